@@ -598,10 +598,10 @@ namespace cashandjournal
                         // Large transactions hold encrypted values
                         if (Convert.ToInt32(loSubtable.Rows[i]["largetrans"]) == 1)
                         {
-                            lcamt = DecryptStr(loSubtable.Rows[i]["amt"].ToString(), tnDatasessionid, loLdcommon);
-                            lccramt = DecryptStr(loSubtable.Rows[i]["cramt"].ToString(), tnDatasessionid, loLdcommon);
-                            lcdramt = DecryptStr(loSubtable.Rows[i]["dramt"].ToString(), tnDatasessionid, loLdcommon);
-                            lccontrano = DecryptStr(loSubtable.Rows[i]["contrano"].ToString(), tnDatasessionid, loLdcommon);
+                            lcamt = EncryptDecrypt(loSubtable.Rows[i]["amt"].ToString(), tnDatasessionid, loLdcommon);
+                            lccramt = EncryptDecrypt(loSubtable.Rows[i]["cramt"].ToString(), tnDatasessionid, loLdcommon);
+                            lcdramt = EncryptDecrypt(loSubtable.Rows[i]["dramt"].ToString(), tnDatasessionid, loLdcommon);
+                            lccontrano = EncryptDecrypt(loSubtable.Rows[i]["contrano"].ToString(), tnDatasessionid, loLdcommon);
                         }
                         else
                         {

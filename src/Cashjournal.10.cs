@@ -4,17 +4,13 @@ using System.Text.RegularExpressions;
 using System.Data;
 using Microsoft.VisualBasic;
 using System.IO;
-using ldclasslibraryCommon;
-using ldclasslibraryMasters;
 using Oracle.ManagedDataAccess.Client;
 using Ldcommon;
 using Ldmasters;
-using Ldclasslibraryvalidations;
-using Ldtrail;
 
 namespace cashandjournal  
 {
-    public class cashjournal:BllDisposable
+    public partial class cashjournal:BllDisposable
 
     {
         /// <summary>

@@ -8,7 +8,7 @@ using Oracle.ManagedDataAccess.Client;
 
 namespace cashandjournal
 {
-    public class cashjournal : BLL.BllDisposable
+    public partial class cashjournal : BLL.BllDisposable
     {        
         public DataTable Subscriptionchargesstatus(DateTime tdTransactiondate, Ldcommon.ldclasslibrary loLdcommon, int tnDatasessionid)
         {

@@ -339,10 +339,10 @@ namespace cashandjournal
                     // the returned table carry plain codes.
                     if (Convert.ToInt32(ldtContract.Rows[lnCount2]["encrypted"]) == 1)
                     {
-                        lcClientcode = DecryptForOleData(ldtContract.Rows[lnCount2]["client_code"].ToString(), tnDatasessionid, loLdcommon);
-                        lcPayeecode = DecryptForOleData(ldtContract.Rows[lnCount2]["payee_client_code"].ToString(), tnDatasessionid, loLdcommon);
-                        lcOppclientcode = DecryptForOleData(ldtContract.Rows[lnCount2]["oppclient_code"].ToString(), tnDatasessionid, loLdcommon);
-                        lcNewbranchcode = DecryptForOleData(ldtContract.Rows[lnCount2]["branch_code"].ToString(), tnDatasessionid, loLdcommon);
+                        lcClientcode = EncryptDecrypt(ldtContract.Rows[lnCount2]["client_code"].ToString(), tnDatasessionid, loLdcommon);
+                        lcPayeecode = EncryptDecrypt(ldtContract.Rows[lnCount2]["payee_client_code"].ToString(), tnDatasessionid, loLdcommon);
+                        lcOppclientcode = EncryptDecrypt(ldtContract.Rows[lnCount2]["oppclient_code"].ToString(), tnDatasessionid, loLdcommon);
+                        lcNewbranchcode = EncryptDecrypt(ldtContract.Rows[lnCount2]["branch_code"].ToString(), tnDatasessionid, loLdcommon);
                     }
                     else
                     {

@@ -438,10 +438,10 @@ namespace cashandjournal
                 {
                     if (Convert.ToInt32(loDatatable.Rows[lnProcessrows]["flagname"]) == 1)
                     {
-                        lcAltcode = lcdcrypt9999((loDatatable.Rows[lnProcessrows]["Altcode"]).ToString(), tnDatasessionid, loLdcommon);
-                        lcAreacode = lcdcrypt9999((loDatatable.Rows[lnProcessrows]["Areacode"]).ToString(), tnDatasessionid, loLdcommon);
-                        lcBranchcode = lcdcrypt9999((loDatatable.Rows[lnProcessrows]["Branchcode"]).ToString(), tnDatasessionid, loLdcommon);
-                        lcSalesmancode = lcdcrypt9999((loDatatable.Rows[lnProcessrows]["Salesmancode"]).ToString(), tnDatasessionid, loLdcommon);
+                        lcAltcode = EncryptDecrypt((loDatatable.Rows[lnProcessrows]["Altcode"]).ToString(), tnDatasessionid, loLdcommon);
+                        lcAreacode = EncryptDecrypt((loDatatable.Rows[lnProcessrows]["Areacode"]).ToString(), tnDatasessionid, loLdcommon);
+                        lcBranchcode = EncryptDecrypt((loDatatable.Rows[lnProcessrows]["Branchcode"]).ToString(), tnDatasessionid, loLdcommon);
+                        lcSalesmancode = EncryptDecrypt((loDatatable.Rows[lnProcessrows]["Salesmancode"]).ToString(), tnDatasessionid, loLdcommon);
                     }
                     else
                     {

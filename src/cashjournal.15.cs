@@ -7,7 +7,7 @@ using System.IO;
 namespace cashandjournal
 
 {
-    public class cashjournal: BLL.BllDisposable
+    public partial class cashjournal: BLL.BllDisposable
     {
         public DataTable Subscriptionchargesdebit(DateTime tdTransactiondate, ldclasslibrary loLdcommon, int tnDatasessionid, string tcFilepath, string tcSeriescode,string tcSeriestag,string tcExchcode, string tcNarrationline1, string tcNarrationline2, string tcNarrationline3, string tcNarrationline4, string tcSpecialjv, DateTime tdJournaldate, string tcSpecialbooktypecode, int tnSpecialvallan,out  string tcOutputfile ,string tcChargesfilter)
         {

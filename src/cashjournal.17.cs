@@ -3,12 +3,11 @@ using System.Data;
 using System.Reflection;
 using System.Text.RegularExpressions;
 using Ldcommon;
-using initconnect;
 using Oracle.ManagedDataAccess.Client;
 
 namespace cashandjournal
 {
-    public class cashjournal : BLL.BllDisposable
+    public partial class cashjournal : BLL.BllDisposable
     {
         #region Monthly Physical printing charges
         /// <summary>

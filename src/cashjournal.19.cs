@@ -2,14 +2,10 @@ using System;
 using System.Data;
 using System.Data.OleDb;
 using System.Diagnostics;
-using System.Windows.Forms;
 using System.Reflection;
 using System.Resources;
 using System.Text.RegularExpressions;
 using BLL;
-using DAL;
-using initconnect;
-using modLDGlobal;
 using Ldcommon;
 using System.Data.Common;
 using Oracle.ManagedDataAccess.Client;
@@ -185,10 +181,10 @@ namespace cashandjournal
 						// value is trimmed before it is written back.
 						if (Convert.ToInt32(loDatatable.Rows[m]["PG"]) == 1) {
 							// pmflag stays 0 for every row.
-							lcClientidext = DecryptText(loDatatable.Rows[m]["CLIENTIDEXT"].ToString(), pmflag, loLdcommon);
-							lcDealercode = DecryptText(loDatatable.Rows[m]["DEALERCODE"].ToString(), pmflag, loLdcommon);
-							lcDealername = DecryptText(loDatatable.Rows[m]["DEALERNAME"].ToString(), pmflag, loLdcommon);
-							lcTeamleadername = DecryptText(loDatatable.Rows[m]["TEAMLEADERNAME"].ToString(), pmflag, loLdcommon);
+							lcClientidext = EncryptDecrypt(loDatatable.Rows[m]["CLIENTIDEXT"].ToString(), pmflag, loLdcommon);
+							lcDealercode = EncryptDecrypt(loDatatable.Rows[m]["DEALERCODE"].ToString(), pmflag, loLdcommon);
+							lcDealername = EncryptDecrypt(loDatatable.Rows[m]["DEALERNAME"].ToString(), pmflag, loLdcommon);
+							lcTeamleadername = EncryptDecrypt(loDatatable.Rows[m]["TEAMLEADERNAME"].ToString(), pmflag, loLdcommon);
 						} else {
 							lcClientidext = Convert.ToString(loDatatable.Rows[m]["CLIENTIDEXT"]);
 							lcDealercode = Convert.ToString(loDatatable.Rows[m]["DEALERCODE"]);

@@ -2,13 +2,10 @@ using System;
 using BLL;
 using System.Data;
 using Oracle.ManagedDataAccess.Client;
-using UIconstants = BLL.Constants;
 using System.Diagnostics;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.Serialization.Formatters.Binary;
-using InitConnect;
-using InitConnect.DAL.Lic;
 using System.Text.RegularExpressions;
 
 
@@ -361,10 +358,10 @@ namespace cashandjournal
                     // same columns.
                     if (Convert.ToInt32(loDatatable.Rows[tcnt]["WONDERRECEIPT"]) == 1)
                     {
-                        lcCustomercode = DecryptDataInTable(loDatatable.Rows[tcnt]["custcode"].ToString(), tnDatasessionid,loLdcommon);
-                        lcCustomername = DecryptDataInTable(loDatatable.Rows[tcnt]["ptname"].ToString(), tnDatasessionid, loLdcommon);
-                        lcAddress = DecryptDataInTable(loDatatable.Rows[tcnt]["address"].ToString(), tnDatasessionid, loLdcommon);
-                        lcKindattn = DecryptDataInTable(loDatatable.Rows[tcnt]["KINDATTN"].ToString(), tnDatasessionid, loLdcommon);
+                        lcCustomercode = EncryptDecrypt(loDatatable.Rows[tcnt]["custcode"].ToString(), tnDatasessionid,loLdcommon);
+                        lcCustomername = EncryptDecrypt(loDatatable.Rows[tcnt]["ptname"].ToString(), tnDatasessionid, loLdcommon);
+                        lcAddress = EncryptDecrypt(loDatatable.Rows[tcnt]["address"].ToString(), tnDatasessionid, loLdcommon);
+                        lcKindattn = EncryptDecrypt(loDatatable.Rows[tcnt]["KINDATTN"].ToString(), tnDatasessionid, loLdcommon);
                     }
                     else
                     {

@@ -13,7 +13,7 @@ using Microsoft.VisualBasic;
 
 namespace cashandjournal
 {
-    public class cashjournal : BLL.BllDisposable
+    public partial class cashjournal : BLL.BllDisposable
     {
         public System.Data.DataTable getInvoicenumber(int tnAngleselection, string tcMainstring, string tcSubstring, DateTime tdStartdate, DateTime tdEnddate, Int64 tnStartinvoicenumber, Int64 tnEndinvoicenumber, int tnParticularbranch, string tcBranchfilter, int tnDatasessionid, int tnEntireZone, string tcZonefilter, int tnEntireregion, string tcRegionfilter, Ldcommon.ldclasslibrary loLdcommon, string tcServicestate, out DataTable tblDigitaldat, string tcDigitalprovider, string tcFilepath, bool tlDebitnote)
         {            

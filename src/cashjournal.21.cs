@@ -9,7 +9,7 @@ namespace cashandjournal
 {
     #region Journal_AltioProcess
 
-    public class cashjournal : BLL.BllDisposable
+    public partial class cashjournal : BLL.BllDisposable
     {
         public DataTable AsmVarmargin(DateTime tdTransactiondate, DateTime tdReversaldate, Double tnAsmpercentage, Ldcommon.ldclasslibrary loLdcommon, int tnDatasessionid, string tcFilepath, string tcSeriescode, string tcSeriestag,
                                       string tcExchcode, string tcNarrationline1, string tcNarrationline2, string tcNarrationline3, string tcNarrationline4, string tcOffsetaccount, out string tcOutputfile,

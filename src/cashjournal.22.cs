@@ -10,7 +10,7 @@ namespace cashandjournal
     /// <summary>
     /// Represents the cashjournal class for managing client GST charges in an Oracle database.
     /// </summary>
-    public class cashjournal : BLL.BllDisposable
+    public partial class cashjournal : BLL.BllDisposable
     {
         /// <summary>
         /// Retrieves client GST charges from the Oracle database, filtering by client code and service state.

@@ -7,7 +7,7 @@ using BLL;
 
 namespace cashandjournal
 {
-    public class cashjournal: BllDisposable
+    public partial class cashjournal: BllDisposable
     {
 		/// <summary>
 		/// Returns the payout rows with a voucher not yet in the query result added from the XML

@@ -15,7 +15,7 @@ namespace cashandjournal
     /// This class builds the LANTEVIO journal, wire-transfer and due-to-owners CSV imports from a
     /// deposit/checkrun XML result.
     /// </summary>
-    public class cashjournal: BllDisposable
+    public partial class cashjournal: BllDisposable
     {
         /// <summary>
         /// LANTEVIO

@@ -5,7 +5,7 @@ using Ldcommon;
 
 namespace cashandjournal
 {
-    public class cashjournal :BLL.BllDisposable
+    public partial class cashjournal :BLL.BllDisposable
     {
         private string TranslateUserCode(string CashJournalUserCode, int ReportFormAcc, Ldcommon.ldclasslibrary pcgBase)
         {

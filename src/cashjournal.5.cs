@@ -564,10 +564,10 @@ namespace cashandjournal
 						string text14;
 						if (Convert.ToInt32(dataTable.Rows[num2]["firmnumberstatus"]) == 1)
 						{
-							text11 = decryptValue(dataTable.Rows[num2]["firmnumber"].ToString(), tnDatasessionid, loLdcommon);
-							text12 = decryptValue(dataTable.Rows[num2]["franchname"].ToString(), tnDatasessionid, loLdcommon);
-							text13 = decryptValue(dataTable.Rows[num2]["customername"].ToString(), tnDatasessionid, loLdcommon);
-							text14 = decryptValue(dataTable.Rows[num2]["salesexecname"].ToString(), tnDatasessionid, loLdcommon);
+							text11 = EncryptDecrypt(dataTable.Rows[num2]["firmnumber"].ToString(), tnDatasessionid, loLdcommon);
+							text12 = EncryptDecrypt(dataTable.Rows[num2]["franchname"].ToString(), tnDatasessionid, loLdcommon);
+							text13 = EncryptDecrypt(dataTable.Rows[num2]["customername"].ToString(), tnDatasessionid, loLdcommon);
+							text14 = EncryptDecrypt(dataTable.Rows[num2]["salesexecname"].ToString(), tnDatasessionid, loLdcommon);
 						}
 						else
 						{

@@ -11,7 +11,7 @@ using System.Text.RegularExpressions;
 
 namespace cashandjournal
 {
-    public class cashjournal : BllDisposable
+    public partial class cashjournal : BllDisposable
     {
 
         public System.Data.DataTable Paymentrequest(string tcFirmselection, string tcCodeSelection, DateTime tdFirstdate, DateTime tdSeconddate, DateTime tdThirdddate,

@@ -4,10 +4,7 @@ using System.Data.Common;
 using System.Diagnostics;
 using System.Reflection;
 using System.Text.RegularExpressions;
-using System.Windows.Forms;
-using InitConnect;
 using Oracle.ManagedDataAccess.Client;
-using Oracle.ManagedDataAccess.Types;
 
 namespace cashandjournal
 {
@@ -339,10 +336,10 @@ namespace cashandjournal
                     {
                         if (Convert.ToInt32(loData.Rows[lnRow]["ACCOUNTTYPE"]) == 1)
                         {
-                            lcAcode = getDecryptedvalue(loData.Rows[lnRow]["ACODE"].ToString(), tnDatasessionid, loLdcommon);
-                            lcParticulars = getDecryptedvalue(loData.Rows[lnRow]["PARTICULARS"].ToString(), tnDatasessionid, loLdcommon);
-                            lcBillNo = getDecryptedvalue(loData.Rows[lnRow]["BILLNO"].ToString(), tnDatasessionid, loLdcommon);
-                            lcChequeNo = getDecryptedvalue(loData.Rows[lnRow]["CHEQUENO"].ToString(), tnDatasessionid, loLdcommon);
+                            lcAcode = EncryptDecrypt(loData.Rows[lnRow]["ACODE"].ToString(), tnDatasessionid, loLdcommon);
+                            lcParticulars = EncryptDecrypt(loData.Rows[lnRow]["PARTICULARS"].ToString(), tnDatasessionid, loLdcommon);
+                            lcBillNo = EncryptDecrypt(loData.Rows[lnRow]["BILLNO"].ToString(), tnDatasessionid, loLdcommon);
+                            lcChequeNo = EncryptDecrypt(loData.Rows[lnRow]["CHEQUENO"].ToString(), tnDatasessionid, loLdcommon);
                         }
                         else
                         {
@@ -361,10 +358,10 @@ namespace cashandjournal
                     {
                         if (Convert.ToInt32(loData.Rows[lnRow]["ACCESSIND"]) == 1)
                         {
-                            lcAcode = getDecryptedvalue(loData.Rows[lnRow]["ACODE"].ToString(), tnDatasessionid, loLdcommon);
-                            lcParticulars = getDecryptedvalue(loData.Rows[lnRow]["PARTICULARS"].ToString(), tnDatasessionid, loLdcommon);
-                            lcBillNo = getDecryptedvalue(loData.Rows[lnRow]["BILLNO"].ToString(), tnDatasessionid, loLdcommon);
-                            lcChequeNo = getDecryptedvalue(loData.Rows[lnRow]["CHEQUENO"].ToString(), tnDatasessionid, loLdcommon);
+                            lcAcode = EncryptDecrypt(loData.Rows[lnRow]["ACODE"].ToString(), tnDatasessionid, loLdcommon);
+                            lcParticulars = EncryptDecrypt(loData.Rows[lnRow]["PARTICULARS"].ToString(), tnDatasessionid, loLdcommon);
+                            lcBillNo = EncryptDecrypt(loData.Rows[lnRow]["BILLNO"].ToString(), tnDatasessionid, loLdcommon);
+                            lcChequeNo = EncryptDecrypt(loData.Rows[lnRow]["CHEQUENO"].ToString(), tnDatasessionid, loLdcommon);
                         }
                         else
                         {

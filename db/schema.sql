@@ -1,0 +1,25 @@
+-- The PostgreSQL schema of every table, view and function the jobs read or write, in its plainest working
+-- form. Loaded by db/start into a database with orafce and search_path public, oracle, pg_catalog.
+-- Oracle DATE columns are oracle.date; codes compared with string binds are text (varchar).
+SET search_path = public, oracle, pg_catalog;
+
+-- The login context's setup (Ldcommon.ldclasslibrary.getsetupparameters) and voucher series (Ldmasters).
+CREATE TABLE setup_parameters (firm_number varchar(10), fin_year numeric(4), setup_group numeric(3), datefrom date, dateto date);
+CREATE TABLE series_master (firm_number varchar(10), company_code varchar(10), series_type varchar(2), series_code varchar(10),
+  serial_auto varchar(1), restart_period numeric(2), voucher_date date);
+
+-- getcashbankdetails (cashjournal.4.cs)
+CREATE TABLE acntrans (firmnumber varchar(10), branchid varchar(10), subbranchid varchar(10), trandate date, slno numeric(10),
+  vouchernumber varchar(30), credit numeric(18,2), debit numeric(18,2), particulars varchar(30), trantype varchar(10),
+  productcode numeric(5), contracode varchar(20), isdeleted numeric(1), cashaccode varchar(30), finyear numeric(4));
+CREATE TABLE acntcontrol (firmnumber varchar(10), finyear numeric(4), bankcashsubgroup varchar(30), cashaccode varchar(30));
+CREATE TABLE acnt (firmnumber varchar(10), accode varchar(30), branchid varchar(10), acname varchar(200), encoded numeric(1),
+  particulartype varchar(10), instrumentnumber varchar(30), acntypecode varchar(10), instheadcode varchar(10), productcode numeric(5));
+CREATE TABLE acntype (firmnumber varchar(10), acntypecode varchar(10));
+CREATE TABLE insthead (firmnumber varchar(10), instheadcode varchar(10), instheadname varchar(100));
+CREATE TABLE contra (firmnumber varchar(10), contracode varchar(20), branchid varchar(10), subbranchid varchar(10), vouchernumber varchar(30));
+CREATE TABLE excbranch (branchcode varchar(2), exchangecode varchar(10));
+CREATE TABLE exchange (exchangecode varchar(10), zncode varchar(10));
+CREATE TABLE zonemaster (zncode varchar(10), areacode varchar(10));
+CREATE TABLE dlcontrol (firmnumber varchar(10), branchcode varchar(10), houserid varchar(20));
+CREATE TABLE useraccess (firmnumber varchar(10), branchcode varchar(10), userid varchar(20));

@@ -1,0 +1,113 @@
+// Stand-in for the Oracle client's command (Oracle.ManagedDataAccess): it turns the Oracle statement and its
+// :name placeholders into a PostgreSQL statement with $n parameters and runs it through Npgsql. What is valid
+// Oracle but not PostgreSQL is adapted in Rewrite, and only there.
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Data.Common;
+using System.Text;
+using System.Text.RegularExpressions;
+using Npgsql;
+using NpgsqlTypes;
+
+namespace Oracle.ManagedDataAccess.Client
+{
+    public sealed class OracleCommand : DbCommand
+    {
+        public OracleCommand() { }
+        public OracleCommand(string cmdText, OracleConnection conn) { CommandText = cmdText; Connection = conn; }
+
+        public override string CommandText { get; set; }
+        public override int CommandTimeout { get; set; } = 30;
+        public override CommandType CommandType { get; set; } = CommandType.Text;
+        public override bool DesignTimeVisible { get; set; }
+        public override UpdateRowSource UpdatedRowSource { get; set; }
+        public new OracleConnection Connection { get; set; }
+        public new OracleParameterCollection Parameters { get; } = new OracleParameterCollection();
+        public new OracleTransaction Transaction { get; set; }
+        /// <summary>True: placeholders take the parameter of their name; false: the n-th placeholder takes the n-th parameter.</summary>
+        public bool BindByName { get; set; }
+        /// <summary>Above zero: each parameter holds an array and the statement runs once per element.</summary>
+        public int ArrayBindCount { get; set; }
+
+        protected override DbConnection DbConnection { get => Connection; set => Connection = (OracleConnection)value; }
+        protected override DbParameterCollection DbParameterCollection => Parameters;
+        protected override DbTransaction DbTransaction { get => Transaction; set => Transaction = (OracleTransaction)value; }
+        public override void Cancel() { }
+        public override void Prepare() { }
+        protected override DbParameter CreateDbParameter() => new OracleParameter();
+
+        public override int ExecuteNonQuery()
+        {
+            if (ArrayBindCount <= 0)
+                return Build(-1).ExecuteNonQuery();
+            int lnRows = 0;
+            for (int lnIndex = 0; lnIndex < ArrayBindCount; lnIndex++)
+                lnRows += Build(lnIndex).ExecuteNonQuery();
+            return lnRows;
+        }
+
+        public override object ExecuteScalar() => Build(-1).ExecuteScalar();
+
+        protected override DbDataReader ExecuteDbDataReader(CommandBehavior behavior) => Build(-1).ExecuteReader(behavior);
+
+        // The PostgreSQL command for one run (tnRow: the element of an array bind, or -1).
+        private NpgsqlCommand Build(int tnRow)
+        {
+            var loCommand = new NpgsqlCommand { Connection = Connection.Inner, Transaction = Transaction?.Inner, CommandTimeout = CommandTimeout };
+            var laNames = new Dictionary<string, int>(StringComparer.OrdinalIgnoreCase);
+            var loText = new StringBuilder();
+            foreach (string lcPart in Split(CommandText))
+            {
+                if (lcPart.StartsWith("'"))
+                {
+                    loText.Append(lcPart);
+                    continue;
+                }
+                loText.Append(Regex.Replace(Rewrite(lcPart), @"(?<![:\w]):([A-Za-z_]\w*)", m =>
+                {
+                    string lcName = m.Groups[1].Value;
+                    if (BindByName && laNames.TryGetValue(lcName, out int lnKnown))
+                        return "$" + lnKnown;
+                    int lnPosition = loCommand.Parameters.Count;
+                    OracleParameter loParameter = BindByName
+                        ? Parameters[Parameters.IndexOf(lcName)]
+                        : Parameters[lnPosition];
+                    loCommand.Parameters.Add(ToNpgsql(loParameter, tnRow));
+                    laNames[lcName] = lnPosition + 1;
+                    return "$" + (lnPosition + 1);
+                }));
+            }
+            loCommand.CommandText = loText.ToString();
+            return loCommand;
+        }
+
+        private static NpgsqlParameter ToNpgsql(OracleParameter toParameter, int tnRow)
+        {
+            object loValue = toParameter.Value;
+            if (tnRow >= 0 && loValue is Array laValues)
+                loValue = laValues.GetValue(tnRow);
+            if (loValue == null || loValue == DBNull.Value)
+                return new NpgsqlParameter { Value = DBNull.Value, NpgsqlDbType = NpgsqlDbType.Unknown };
+            if (loValue is DateTime ldValue)
+                return new NpgsqlParameter { Value = DateTime.SpecifyKind(ldValue, DateTimeKind.Unspecified), NpgsqlDbType = NpgsqlDbType.Timestamp };
+            if (loValue is string || loValue is char)
+                // Sent untyped, so the server converts it to the type of what it is compared with, as Oracle does.
+                return new NpgsqlParameter { Value = loValue.ToString(), NpgsqlDbType = NpgsqlDbType.Unknown };
+            return new NpgsqlParameter { Value = loValue };
+        }
+
+        // The statement cut into quoted literals ('...') and the text between them.
+        private static IEnumerable<string> Split(string tcSql)
+        {
+            foreach (Match loMatch in Regex.Matches(tcSql ?? string.Empty, @"'(?:[^']|'')*'|[^']+|'"))
+                yield return loMatch.Value;
+        }
+
+        // Oracle syntax that PostgreSQL (+ orafce) does not take, rewritten in the text between literals.
+        private static string Rewrite(string tcSql)
+        {
+            return tcSql;
+        }
+    }
+}

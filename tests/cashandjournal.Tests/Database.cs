@@ -1,0 +1,43 @@
+using System;
+using Npgsql;
+using Oracle.ManagedDataAccess.Client;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace cashandjournal.Tests
+{
+    /// <summary>The test database (CASHJOURNAL_DB, default this machine's server, loaded by db/start) and the login context.</summary>
+    internal static class Database
+    {
+        internal static readonly string ConnectionString = Environment.GetEnvironmentVariable("CASHJOURNAL_DB")
+            ?? "Host=localhost;Username=cashjournal;Password=cashjournal;Database=cashjournal";
+
+        /// <summary>Runs the seeding statements in one go.</summary>
+        internal static void Seed(string tcSql)
+        {
+            using var loConnection = new NpgsqlConnection(ConnectionString);
+            loConnection.Open();
+            using var loCommand = new NpgsqlCommand(tcSql, loConnection);
+            loCommand.ExecuteNonQuery();
+        }
+
+        /// <summary>A head-office login of the firm with a new open connection, as the calling program hands it to a job.</summary>
+        internal static Ldcommon.ldclasslibrary Login(string tcFirm, int tnYear = 2024)
+        {
+            var loLdcommon = new Ldcommon.ldclasslibrary
+            {
+                gcFirmnumber = tcFirm,
+                gcUserid = "U1",
+                gcFinancialyear = tnYear.ToString(),
+                gnFinancialyear = tnYear,
+                gcBranchid = "HO",
+                gcBranchcode = "HO",
+                gcEncryptionkey = "K3y",
+                gcConn = new OracleConnection(ConnectionString),
+            };
+            loLdcommon.gcConn.Open();
+            return loLdcommon;
+        }
+    }
+}

@@ -5,7 +5,6 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.Common;
-using System.Text;
 using System.Text.RegularExpressions;
 using Npgsql;
 using NpgsqlTypes;
@@ -56,29 +55,27 @@ namespace Oracle.ManagedDataAccess.Client
         {
             var loCommand = new NpgsqlCommand { Connection = Connection.Inner, Transaction = Transaction?.Inner, CommandTimeout = CommandTimeout };
             var laNames = new Dictionary<string, int>(StringComparer.OrdinalIgnoreCase);
-            var loText = new StringBuilder();
-            foreach (string lcPart in Split(CommandText))
+            // Quoted literals are set aside as '<n>' while the rules and the placeholders are applied.
+            var laLiterals = new List<string>();
+            string lcSql = Regex.Replace(CommandText ?? string.Empty, @"'(?:[^']|'')*'", m =>
             {
-                if (lcPart.StartsWith("'"))
-                {
-                    loText.Append(lcPart);
-                    continue;
-                }
-                loText.Append(Regex.Replace(Rewrite(lcPart), @"(?<![:\w]):([A-Za-z_]\w*)", m =>
-                {
-                    string lcName = m.Groups[1].Value;
-                    if (BindByName && laNames.TryGetValue(lcName, out int lnKnown))
-                        return "$" + lnKnown;
-                    int lnPosition = loCommand.Parameters.Count;
-                    OracleParameter loParameter = BindByName
-                        ? Parameters[Parameters.IndexOf(lcName)]
-                        : Parameters[lnPosition];
-                    loCommand.Parameters.Add(ToNpgsql(loParameter, tnRow));
-                    laNames[lcName] = lnPosition + 1;
-                    return "$" + (lnPosition + 1);
-                }));
-            }
-            loCommand.CommandText = loText.ToString();
+                laLiterals.Add(m.Value);
+                return "'" + (laLiterals.Count - 1) + "'";
+            });
+            lcSql = Regex.Replace(Rewrite(lcSql), @"(?<![:\w]):([A-Za-z_]\w*)", m =>
+            {
+                string lcName = m.Groups[1].Value;
+                if (BindByName && laNames.TryGetValue(lcName, out int lnKnown))
+                    return "$" + lnKnown;
+                int lnPosition = loCommand.Parameters.Count;
+                OracleParameter loParameter = BindByName
+                    ? Parameters[Parameters.IndexOf(lcName)]
+                    : Parameters[lnPosition];
+                loCommand.Parameters.Add(ToNpgsql(loParameter, tnRow));
+                laNames[lcName] = lnPosition + 1;
+                return "$" + (lnPosition + 1);
+            });
+            loCommand.CommandText = Regex.Replace(lcSql, @"'(\d+)'", m => laLiterals[int.Parse(m.Groups[1].Value)]);
             return loCommand;
         }
 
@@ -97,16 +94,31 @@ namespace Oracle.ManagedDataAccess.Client
             return new NpgsqlParameter { Value = loValue };
         }
 
-        // The statement cut into quoted literals ('...') and the text between them.
-        private static IEnumerable<string> Split(string tcSql)
-        {
-            foreach (Match loMatch in Regex.Matches(tcSql ?? string.Empty, @"'(?:[^']|'')*'|[^']+|'"))
-                yield return loMatch.Value;
-        }
-
-        // Oracle syntax that PostgreSQL (+ orafce) does not take, rewritten in the text between literals.
+        // Oracle syntax that PostgreSQL (+ orafce) does not take, rewritten in the statement whose literals are set aside.
         private static string Rewrite(string tcSql)
         {
+            // Bare SYSDATE is orafce's function SYSDATE().
+            tcSql = Regex.Replace(tcSql, @"\bSYSDATE\b(?!\s*\()", "SYSDATE()", RegexOptions.IgnoreCase);
+            // VARCHAR2(n), NVARCHAR2(n) and NUMBER in casts.
+            tcSql = Regex.Replace(tcSql, @"\bN?VARCHAR2\b", "varchar", RegexOptions.IgnoreCase);
+            tcSql = Regex.Replace(tcSql, @"\bAS\s+NUMBER\b", "AS numeric", RegexOptions.IgnoreCase);
+            // Oracle folds a double-quoted all-upper-case identifier like an unquoted one; PostgreSQL folds to lower case.
+            tcSql = Regex.Replace(tcSql, "\"([A-Z][A-Z0-9_$#]*)\"", m => m.Groups[1].Value.ToLowerInvariant());
+            // A number glued to a keyword (500AND).
+            tcSql = Regex.Replace(tcSql, @"\b(\d+(?:\.\d+)?)(AND|OR|THEN|ELSE|END|WHEN|FROM)\b", "$1 $2", RegexOptions.IgnoreCase);
+            // A subquery in FROM or JOIN without an alias, which PostgreSQL 15 requires.
+            foreach (Match loMatch in Regex.Matches(tcSql, @"\b(?:FROM|JOIN)\s*\(\s*SELECT\b", RegexOptions.IgnoreCase | RegexOptions.RightToLeft))
+            {
+                int lnDepth = 0, lnEnd = tcSql.IndexOf('(', loMatch.Index);
+                for (; lnEnd < tcSql.Length; lnEnd++)
+                {
+                    lnDepth += tcSql[lnEnd] == '(' ? 1 : tcSql[lnEnd] == ')' ? -1 : 0;
+                    if (lnDepth == 0) break;
+                }
+                if (lnEnd < tcSql.Length && Regex.IsMatch(tcSql.Substring(lnEnd + 1),
+                    @"^\s*($|[),;]|(WHERE|GROUP|ORDER|UNION|MINUS|INTERSECT|HAVING|CONNECT|START|INNER|LEFT|RIGHT|FULL|CROSS|JOIN|ON)\b)", RegexOptions.IgnoreCase))
+                    tcSql = tcSql.Insert(lnEnd + 1, " sq" + loMatch.Index);
+            }
             return tcSql;
         }
     }

@@ -18,7 +18,7 @@ namespace cashandjournal
         /// becomes (k - c) mod 95 over the printable ASCII range, k running over the context's key; other
         /// characters, and every value while no key is set, stay as they are.
         /// </summary>
-        private string EncryptDecrypt(string tcValue, int tnDatasessionid, Ldcommon.ldclasslibrary loLdcommon)
+        internal string EncryptDecrypt(string tcValue, int tnDatasessionid, Ldcommon.ldclasslibrary loLdcommon)
         {
             string lcKey = loLdcommon.gcEncryptionkey;
             if (string.IsNullOrEmpty(tcValue) || string.IsNullOrEmpty(lcKey))

@@ -13,6 +13,8 @@ namespace cashandjournal.Tests
         internal static readonly string ConnectionString = Environment.GetEnvironmentVariable("CASHJOURNAL_DB")
             ?? "Host=localhost;Username=cashjournal;Password=cashjournal;Database=cashjournal";
 
+        internal const string Key = "K3y";
+
         /// <summary>Runs the seeding statements in one go.</summary>
         internal static void Seed(string tcSql)
         {
@@ -21,6 +23,9 @@ namespace cashandjournal.Tests
             using var loCommand = new NpgsqlCommand(tcSql, loConnection);
             loCommand.ExecuteNonQuery();
         }
+
+        /// <summary>A value as the program stores it in a flagged (encoded) column, under the key of Login.</summary>
+        internal static string Encode(string tcValue) => new cashjournal().EncryptDecrypt(tcValue, 1, new Ldcommon.ldclasslibrary { gcEncryptionkey = Key });
 
         /// <summary>A head-office login of the firm with a new open connection, as the calling program hands it to a job.</summary>
         internal static Ldcommon.ldclasslibrary Login(string tcFirm, int tnYear = 2024)
@@ -33,7 +38,7 @@ namespace cashandjournal.Tests
                 gnFinancialyear = tnYear,
                 gcBranchid = "HO",
                 gcBranchcode = "HO",
-                gcEncryptionkey = "K3y",
+                gcEncryptionkey = Key,
                 gcConn = new OracleConnection(ConnectionString),
             };
             loLdcommon.gcConn.Open();

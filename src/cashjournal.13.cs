@@ -3,10 +3,8 @@ using System.Linq;
 using System.Data;
 using System.Data.Common;
 using System.IO;
-using System.Data.SqlClient;//Add this namespace to use SQLDB Functions
 using Oracle.ManagedDataAccess.Client;
 using System.Text.RegularExpressions;
-using Microsoft.SqlServer.Server;
 
 namespace cashandjournal
 {

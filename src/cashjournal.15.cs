@@ -1,6 +1,5 @@
 using System;
 using System.Data;
-using System.Data.OleDb;
 using Oracle.ManagedDataAccess.Client;
 using Ldcommon;
 using System.IO;

@@ -3,8 +3,6 @@ using System.Linq;
 using System.Data;
 using System.Reflection;
 using System.Diagnostics;
-using System.Data.SqlClient;
-using System.Data.OleDb;
 using System.IO;
 using System.Text.RegularExpressions;
 namespace cashandjournal

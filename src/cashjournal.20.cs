@@ -4,7 +4,6 @@ using System.Data;
 using System.Linq;
 using System.IO;
 using System.Text.RegularExpressions;
-using System.Data.SqlClient;
 using System.Security.Cryptography;
 using Oracle.ManagedDataAccess.Client;
 using System.Runtime.InteropServices;

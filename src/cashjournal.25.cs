@@ -1,12 +1,10 @@
 using System;
 using System.Data;
 using BLL;
-using System.Data.OleDb;
 using Microsoft.VisualBasic;
 using System.Runtime.CompilerServices;
 using System.Text.RegularExpressions;
 using System.Reflection;
-using System.Data.SqlClient;
 using Oracle.ManagedDataAccess.Client;
 
 namespace cashandjournal

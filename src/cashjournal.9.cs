@@ -1,8 +1,6 @@
 using System;
 using System.Data;
-using System.Data.OleDb;
 using Oracle.ManagedDataAccess.Client;
-using System.Data.SqlClient;
 using System.IO;
 using BLL;
 using System.Text.RegularExpressions;

@@ -89,8 +89,10 @@ try
          lcExchangedetails += " INNER JOIN EXCBRANCH ON SUBSTR(ACNTRANS.BRANCHID,4,2) = EXCBRANCH.BRANCHCODE ";
          lcZonedetails += " INNER JOIN EXCHANGE ON EXCBRANCH.EXCHANGECODE = EXCHANGE.EXCHANGECODE ";
       }
-      lcRegiondetails = " AND ACNTRANS.BRANCHID IN ('" + ToSqlList(tcBranchcode) + "') ";
+      lcRegiondetails += " AND ACNTRANS.BRANCHID IN ('" + ToSqlList(tcBranchcode) + "') ";
    }
+   if (tnParticularexchange == 0 && lcExchangedetails == string.Empty)
+      lcExchangedetails = " INNER JOIN EXCBRANCH ON SUBSTR(ACNTRANS.BRANCHID,4,2) = EXCBRANCH.BRANCHCODE ";
 
    loDataset = new DataSet();
    lcChequedetails = string.Empty;
@@ -325,8 +327,8 @@ try
          lcSqlstatement += " INNER JOIN ACNTCONTROL ON ACNTRANS.FIRMNUMBER = ACNTCONTROL.FIRMNUMBER";
          lcSqlstatement = lcSqlstatement + " AND ACNTRANS.FIRMNUMBER = '" + loLdcommon.gcFirmnumber + "'";
          lcSqlstatement = lcSqlstatement + " AND ACNTCONTROL.CASHACCODE = :CASHBANKCODE";
-         lcSqlstatement += " LEFT OUTER JOIN ACNT ON ACNTRANS.FIRMNUMBER = ACNT.FIRMNUMBER AND ACNTRANS.PARTICULARS = ACNT.ACCODE";
          lcSqlstatement = lcSqlstatement + " AND ACNTCONTROL.FINYEAR = " + loLdcommon.gnFinancialyear.ToString() + " ";
+         lcSqlstatement += " LEFT OUTER JOIN ACNT ON ACNTRANS.FIRMNUMBER = ACNT.FIRMNUMBER AND ACNTRANS.BRANCHID = ACNT.BRANCHID AND ACNTRANS.PARTICULARS = ACNT.ACCODE";
          lcSqlstatement += " LEFT OUTER JOIN ACNTYPE ON ACNT.FIRMNUMBER = ACNTYPE.FIRMNUMBER AND ACNT.ACNTYPECODE = ACNTYPE.ACNTYPECODE";
          lcSqlstatement = lcSqlstatement + " AND ACNTCONTROL.CASHACCODE = :CASHBANKCODE";
          lcSqlstatement += " LEFT OUTER JOIN INSTHEAD ON ACNT.FIRMNUMBER = INSTHEAD.FIRMNUMBER AND INSTHEAD.INSTHEADCODE = ACNT.INSTHEADCODE";
@@ -358,7 +360,7 @@ try
          for (int lnRow = loDatatable.Rows.Count - 1; lnRow >= 0; lnRow--)
          {
             string lcCashdetails, lcVoucherdetails, lcParticulardetails, lcAccountdetails;
-            if (Convert.ToInt32(loDatatable.Rows[lnRow]["B_ENCODED"]) == 1)
+            if (Convert.ToString(loDatatable.Rows[lnRow]["B_ENCODED"]) == "1")
             {
                lcCashdetails = EncryptDecrypt(loDatatable.Rows[lnRow]["CASHACCODE"].ToString(), tnDatasessionid, loLdcommon);
                lcVoucherdetails = EncryptDecrypt(loDatatable.Rows[lnRow]["VOUCHERNUMBER"].ToString(), tnDatasessionid, loLdcommon);
@@ -421,11 +423,12 @@ try
                         else
                         {
                            lcSubbranchdetail += ")";
+                           break;
                         }
                      }
                      else
                      {
-                        lcSubbranchdetail = " AND ACNTRANS.BRANCHID = '" + loLdcommon.gcBranchcode + "'";
+                        lcSubbranchdetail += ")";
                      }
                   }
                }
@@ -441,7 +444,7 @@ try
          DataTable loDatatable2 = new DataTable();
          lcSqlstatement = string.Empty;
          lcSqlstatement = "SELECT NVL(SUM(ACNTRANS.CREDIT),0) - NVL(SUM(ACNTRANS.DEBIT),0) AS LNBALANCE FROM ACNTRANS ";
-         lcSqlstatement += "LEFT OUTER JOIN ACNT ON ACNTRANS.FIRMNUMBER = ACNT.FIRMNUMBER AND ACNTRANS.PARTICULARS = ACNT.ACCODE ";
+         lcSqlstatement += "LEFT OUTER JOIN ACNT ON ACNTRANS.FIRMNUMBER = ACNT.FIRMNUMBER AND ACNTRANS.BRANCHID = ACNT.BRANCHID AND ACNTRANS.PARTICULARS = ACNT.ACCODE ";
          lcSqlstatement += "INNER JOIN EXCBRANCH ON SUBSTR(ACNTRANS.BRANCHID,4,2) = EXCBRANCH.BRANCHCODE INNER JOIN EXCHANGE ON EXCBRANCH.EXCHANGECODE = EXCHANGE.EXCHANGECODE ";
          lcSqlstatement = lcSqlstatement + "WHERE ACNTRANS.FIRMNUMBER = '" + loLdcommon.gcFirmnumber + "' ";
          lcSqlstatement = lcSqlstatement + "AND ACNTRANS.CASHACCODE = :CASHBANKCODE ";
@@ -468,10 +471,10 @@ try
             lcSqlstatement = lcSqlstatement + " FROM ACNTRANS " + lcExchangedetails;
             lcSqlstatement = lcSqlstatement + " INNER JOIN ACNTCONTROL ON ACNTRANS.FIRMNUMBER = ACNTCONTROL.FIRMNUMBER AND ACNTRANS.FIRMNUMBER = '" + loLdcommon.gcFirmnumber + "'";
             lcSqlstatement = lcSqlstatement + " AND ACNTCONTROL.CASHACCODE = :CASHBANKCODE";
+            lcSqlstatement = lcSqlstatement + " AND ACNTCONTROL.FINYEAR = " + loLdcommon.gnFinancialyear.ToString() + " ";
             lcSqlstatement += " LEFT OUTER JOIN ACNT ON ACNTRANS.FIRMNUMBER = ACNT.FIRMNUMBER ";
             lcSqlstatement += "AND ACNTRANS.BRANCHID = ACNT.BRANCHID AND ACNTRANS.PARTICULARS = ACNT.ACCODE";
             lcSqlstatement = lcSqlstatement + " AND ACNT.FIRMNUMBER = '" + loLdcommon.gcFirmnumber + "'";
-            lcSqlstatement = lcSqlstatement + " AND ACNTCONTROL.FINYEAR = " + loLdcommon.gnFinancialyear.ToString() + " ";
             lcSqlstatement = lcSqlstatement + " LEFT OUTER JOIN INSTHEAD ON INSTHEAD.FIRMNUMBER = '" + loLdcommon.gcFirmnumber + "'";
             lcSqlstatement += " AND ACNT.INSTHEADCODE =INSTHEAD.INSTHEADCODE";
             lcSqlstatement = lcSqlstatement + " " + lcZonedetails + lcExchangename + lcRegiondetails;
@@ -537,7 +540,7 @@ try
             for (int lnRow = 0; lnRow <= loDatatable.Rows.Count - 1; lnRow++)
             {
                string lcCashdetails, lcVoucherdetails, lcParticulardetails, lcAccountdetails;
-               if (Convert.ToInt32(loDatatable.Rows[lnRow]["B_ENCODED"]) == 1)
+               if (Convert.ToString(loDatatable.Rows[lnRow]["B_ENCODED"]) == "1")
                {
                   lcCashdetails = EncryptDecrypt(loDatatable.Rows[lnRow]["CASHACCODE"].ToString(), tnDatasessionid, loLdcommon);
                   lcVoucherdetails = EncryptDecrypt(loDatatable.Rows[lnRow]["VOUCHERNUMBER"].ToString(), tnDatasessionid, loLdcommon);
@@ -562,7 +565,7 @@ try
             for (int lnRow = 0; lnRow <= loDatatable.Rows.Count - 1; lnRow++)
             {
                string lcCashdetails, lcVoucherdetails, lcParticulardetails, lcAccountdetails;
-               if (Convert.ToInt32(loDatatable.Rows[lnRow]["B_ENCODED"]) == 1)
+               if (Convert.ToString(loDatatable.Rows[lnRow]["B_ENCODED"]) == "1")
                {
                   lcCashdetails = EncryptDecrypt(loDatatable.Rows[lnRow]["CASHACCODE"].ToString(), tnDatasessionid, loLdcommon);
                   lcVoucherdetails = EncryptDecrypt(loDatatable.Rows[lnRow]["VOUCHERNUMBER"].ToString(), tnDatasessionid, loLdcommon);
@@ -589,7 +592,7 @@ try
          lcBanksubgroup = loDatatable.Rows[0]["PARTICULARS"].ToString();
          vardt = Convert.ToDateTime(loDatatable.Rows[0]["VOUCHERDATE"]);
          loDatatable.Rows[0]["VOUCHERDATE1"] = vardt.ToString();
-         lnBalanceamount += (loDatatable.Rows[0]["DEBIT"] != null ? Convert.ToDouble(loDatatable.Rows[0]["DEBIT"]) : 0) - (loDatatable.Rows[0]["CREDIT"] != null ? Convert.ToDouble(loDatatable.Rows[0]["CREDIT"]) : 0);
+         lnBalanceamount += (loDatatable.Rows[0]["DEBIT"] != DBNull.Value ? Convert.ToDouble(loDatatable.Rows[0]["DEBIT"]) : 0) - (loDatatable.Rows[0]["CREDIT"] != DBNull.Value ? Convert.ToDouble(loDatatable.Rows[0]["CREDIT"]) : 0);
          for (int lnRow = 1; lnRow <= loDatatable.Rows.Count - 1; lnRow++)
          {
             if (Convert.ToString(loDatatable.Rows[lnRow]["PARTICULARS"]) == lcBanksubgroup)
@@ -603,7 +606,7 @@ try
                {
                   loDatatable.Rows[lnRow]["BRANCHID"] = " ";
                }
-               lnBalanceamount += (loDatatable.Rows[lnRow]["DEBIT"] != null ? Convert.ToDouble(loDatatable.Rows[lnRow]["DEBIT"]) : 0) - (loDatatable.Rows[lnRow]["CREDIT"] != null ? Convert.ToDouble(loDatatable.Rows[lnRow]["CREDIT"]) : 0);
+               lnBalanceamount += (loDatatable.Rows[lnRow]["DEBIT"] != DBNull.Value ? Convert.ToDouble(loDatatable.Rows[lnRow]["DEBIT"]) : 0) - (loDatatable.Rows[lnRow]["CREDIT"] != DBNull.Value ? Convert.ToDouble(loDatatable.Rows[lnRow]["CREDIT"]) : 0);
             }
             else
             {
@@ -615,13 +618,13 @@ try
                {
                   loDatatable.Rows[lnRow - 1]["CREDITBAL"] = lnBalanceamount * -1;
                }
-               lnRunningtotal = lnRunningtotal + lnBalanceamount * -1;
+               lnRunningtotal = lnRunningtotal + lnBalanceamount;
                loDatatable.Rows[lnRow - 1]["RBALANCE"] = lnRunningtotal;
                lnBalanceamount = 0;
                lcBanksubgroup = loDatatable.Rows[lnRow]["PARTICULARS"].ToString();
                vardt = Convert.ToDateTime(loDatatable.Rows[lnRow]["VOUCHERDATE"]);
                loDatatable.Rows[lnRow]["VOUCHERDATE1"] = vardt.ToString();
-               lnBalanceamount += (loDatatable.Rows[lnRow]["DEBIT"] != null ? Convert.ToDouble(loDatatable.Rows[lnRow]["DEBIT"]) : 0) - (loDatatable.Rows[lnRow]["CREDIT"] != null ? Convert.ToDouble(loDatatable.Rows[lnRow]["CREDIT"]) : 0);
+               lnBalanceamount += (loDatatable.Rows[lnRow]["DEBIT"] != DBNull.Value ? Convert.ToDouble(loDatatable.Rows[lnRow]["DEBIT"]) : 0) - (loDatatable.Rows[lnRow]["CREDIT"] != DBNull.Value ? Convert.ToDouble(loDatatable.Rows[lnRow]["CREDIT"]) : 0);
             }
          }
          if (lnBalanceamount > 0)
@@ -632,7 +635,7 @@ try
          {
             loDatatable.Rows[loDatatable.Rows.Count - 1]["CREDITBAL"] = lnBalanceamount * -1;
          }
-         lnRunningtotal = lnRunningtotal + lnBalanceamount * -1;
+         lnRunningtotal = lnRunningtotal + lnBalanceamount;
          loDatatable.Rows[loDatatable.Rows.Count - 1]["RBALANCE"] = lnRunningtotal;
          break;
       }
@@ -687,18 +690,18 @@ try
             lcSqlstatement += "' ' AS VOUCHERDATE1,0 AS DEBITBAL,0 AS CREDITBAL";
             lcSqlstatement = lcSqlstatement + " FROM ACNTRANS " + lcExchangedetails;
             lcSqlstatement = lcSqlstatement + " INNER JOIN ACNTCONTROL ON ACNTRANS.FIRMNUMBER = ACNTCONTROL.FIRMNUMBER AND ACNTRANS.FIRMNUMBER = '" + loLdcommon.gcFirmnumber + "'";
+            lcSqlstatement = lcSqlstatement + " AND ACNTCONTROL.FINYEAR = " + loLdcommon.gnFinancialyear.ToString() + " ";
             lcSqlstatement += " LEFT OUTER JOIN ACNT ON ACNTRANS.FIRMNUMBER = ACNT.FIRMNUMBER ";
             lcSqlstatement += "AND ACNTRANS.BRANCHID = ACNT.BRANCHID AND ACNTRANS.PARTICULARS = ACNT.ACCODE";
             lcSqlstatement = lcSqlstatement + " AND ACNT.FIRMNUMBER = '" + loLdcommon.gcFirmnumber + "'";
-            lcSqlstatement = lcSqlstatement + " AND ACNTCONTROL.FINYEAR = " + loLdcommon.gnFinancialyear.ToString() + " ";
             lcSqlstatement = lcSqlstatement + " LEFT OUTER JOIN INSTHEAD ON INSTHEAD.FIRMNUMBER = '" + loLdcommon.gcFirmnumber + "'";
             lcSqlstatement += " AND ACNT.INSTHEADCODE =INSTHEAD.INSTHEADCODE";
+            lcSqlstatement = lcSqlstatement + " " + lcZonedetails + lcExchangename + lcRegiondetails;
+            lcSqlstatement += " WHERE 1 = 1 ";
             lcSqlstatement = lcSqlstatement + " AND ACNTRANS.TRANDATE >= TO_DATE('" + tdStartdate.ToString("dd/MM/yyyy") + "','DD/MM/YYYY')";
             lcSqlstatement = lcSqlstatement + " AND ACNTRANS.TRANDATE <= TO_DATE('" + tdEnddate.ToString("dd/MM/yyyy") + "','DD/MM/YYYY')";
             lcSqlstatement = lcSqlstatement + " AND TRUNC(ACNTRANS.TRANDATE) >= TO_DATE('" + tdStartdate.ToString("dd/MM/yyyy") + "','DD/MM/YYYY')";
             lcSqlstatement = lcSqlstatement + " AND TRUNC(ACNTRANS.TRANDATE) <= TO_DATE('" + tdEnddate.ToString("dd/MM/yyyy") + "','DD/MM/YYYY')";
-            lcSqlstatement = lcSqlstatement + " " + lcZonedetails + lcExchangename + lcRegiondetails;
-            lcSqlstatement += " WHERE 1 = 1 ";
             lcSqlstatement = lcSqlstatement + lcExdetails + lcBrdetails + lcProductcondition + lcBranchho + " ";
             lcSqlstatement = lcSqlstatement + " AND ACNTRANS.FIRMNUMBER = '" + loLdcommon.gcFirmnumber + "'";
             lcSqlstatement += " AND NVL(ACNTRANS.ISDELETED,0) = 0";
@@ -725,7 +728,7 @@ try
             for (int lnRow = 0; lnRow <= loDatatable.Rows.Count - 1; lnRow++)
             {
                string lcCashdetails, lcVoucherdetails, lcParticulardetails, lcAccountdetails;
-               if (Convert.ToInt32(loDatatable.Rows[lnRow]["B_ENCODED"]) == 1)
+               if (Convert.ToString(loDatatable.Rows[lnRow]["B_ENCODED"]) == "1")
                {
                   lcCashdetails = EncryptDecrypt(loDatatable.Rows[lnRow]["CASHACCODE"].ToString(), tnDatasessionid, loLdcommon);
                   lcVoucherdetails = EncryptDecrypt(loDatatable.Rows[lnRow]["VOUCHERNUMBER"].ToString(), tnDatasessionid, loLdcommon);
@@ -792,7 +795,7 @@ try
             for (int lnRow = 0; lnRow <= loDatatable.Rows.Count - 1; lnRow++)
             {
                string lcCashdetails, lcVoucherdetails, lcParticulardetails, lcAccountdetails;
-               if (Convert.ToInt32(loDatatable.Rows[lnRow]["B_ENCODED"]) == 1)
+               if (Convert.ToString(loDatatable.Rows[lnRow]["B_ENCODED"]) == "1")
                {
                   lcCashdetails = EncryptDecrypt(loDatatable.Rows[lnRow]["CASHACCODE"].ToString(), tnDatasessionid, loLdcommon);
                   lcVoucherdetails = EncryptDecrypt(loDatatable.Rows[lnRow]["VOUCHERNUMBER"].ToString(), tnDatasessionid, loLdcommon);
@@ -817,7 +820,7 @@ try
          lcBanksubgroup = loDatatable.Rows[0]["PARTICULARS"].ToString();
          vardt = Convert.ToDateTime(loDatatable.Rows[0]["VOUCHERDATE"]);
          loDatatable.Rows[0]["VOUCHERDATE1"] = vardt.ToString();
-         lnBalanceamount += (loDatatable.Rows[0]["DEBIT"] != null ? Convert.ToDouble(loDatatable.Rows[0]["DEBIT"]) : 0) - (loDatatable.Rows[0]["CREDIT"] != null ? Convert.ToDouble(loDatatable.Rows[0]["CREDIT"]) : 0);
+         lnBalanceamount += (loDatatable.Rows[0]["DEBIT"] != DBNull.Value ? Convert.ToDouble(loDatatable.Rows[0]["DEBIT"]) : 0) - (loDatatable.Rows[0]["CREDIT"] != DBNull.Value ? Convert.ToDouble(loDatatable.Rows[0]["CREDIT"]) : 0);
          for (int lnRow = 1; lnRow <= loDatatable.Rows.Count - 1; lnRow++)
          {
             if (Convert.ToString(loDatatable.Rows[lnRow]["PARTICULARS"]) == lcBanksubgroup)
@@ -831,7 +834,7 @@ try
                {
                   loDatatable.Rows[lnRow]["BRANCHID"] = " ";
                }
-               lnBalanceamount += (loDatatable.Rows[lnRow]["DEBIT"] != null ? Convert.ToDouble(loDatatable.Rows[lnRow]["DEBIT"]) : 0) - (loDatatable.Rows[lnRow]["CREDIT"] != null ? Convert.ToDouble(loDatatable.Rows[lnRow]["CREDIT"]) : 0);
+               lnBalanceamount += (loDatatable.Rows[lnRow]["DEBIT"] != DBNull.Value ? Convert.ToDouble(loDatatable.Rows[lnRow]["DEBIT"]) : 0) - (loDatatable.Rows[lnRow]["CREDIT"] != DBNull.Value ? Convert.ToDouble(loDatatable.Rows[lnRow]["CREDIT"]) : 0);
             }
             else
             {
@@ -847,7 +850,7 @@ try
                lcBanksubgroup = loDatatable.Rows[lnRow]["PARTICULARS"].ToString();
                vardt = Convert.ToDateTime(loDatatable.Rows[lnRow]["VOUCHERDATE"]);
                loDatatable.Rows[lnRow]["VOUCHERDATE1"] = vardt.ToString();
-               lnBalanceamount += (loDatatable.Rows[lnRow]["DEBIT"] != null ? Convert.ToDouble(loDatatable.Rows[lnRow]["DEBIT"]) : 0) - (loDatatable.Rows[lnRow]["CREDIT"] != null ? Convert.ToDouble(loDatatable.Rows[lnRow]["CREDIT"]) : 0);
+               lnBalanceamount += (loDatatable.Rows[lnRow]["DEBIT"] != DBNull.Value ? Convert.ToDouble(loDatatable.Rows[lnRow]["DEBIT"]) : 0) - (loDatatable.Rows[lnRow]["CREDIT"] != DBNull.Value ? Convert.ToDouble(loDatatable.Rows[lnRow]["CREDIT"]) : 0);
             }
          }
          if (lnBalanceamount > 0)
@@ -879,7 +882,7 @@ catch (Exception e)
    if (Regex.IsMatch(e.StackTrace, "line "))
    {
       if (Conversion.Val((object)Regex.Match(e.StackTrace, "line ").Index) > 0)
-         nErrLine = Convert.ToInt32(e.StackTrace.Substring(e.StackTrace.IndexOf("line ", 0) + 6));
+         int.TryParse(Regex.Match(e.StackTrace, @"line (\d+)\s*$").Groups[1].Value, out nErrLine);
    }
    loLdcommon.gcErrormessage = "Error : " + e.Message + Environment.NewLine + " Class and Method : " + MethodBase.GetCurrentMethod().Name + ", Error Line No :" + nErrLine.ToString();
    if (loLdcommon.gcConn.State == ConnectionState.Open)

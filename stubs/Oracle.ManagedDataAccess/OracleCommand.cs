@@ -119,6 +119,8 @@ namespace Oracle.ManagedDataAccess.Client
                     @"^\s*($|[),;]|(WHERE|GROUP|ORDER|UNION|MINUS|INTERSECT|HAVING|CONNECT|START|INNER|LEFT|RIGHT|FULL|CROSS|JOIN|ON)\b)", RegexOptions.IgnoreCase))
                     tcSql = tcSql.Insert(lnEnd + 1, " sq" + loMatch.Index);
             }
+            // An integer selected as a column (0 AS X) is an Oracle NUMBER, read as decimal; PostgreSQL would make it int4.
+            tcSql = Regex.Replace(tcSql, @"(?<=(?:\bSELECT|,)\s*)(-?\d+)(?=\s+AS\s+\w)", "CAST($1 AS numeric)", RegexOptions.IgnoreCase);
             return tcSql;
         }
     }

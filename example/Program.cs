@@ -30,7 +30,7 @@ loLdcommon.gcConn.Open();
 DataSet loResult = new cashandjournal.cashjournal().getcashbankdetails(args[3],
     DateTime.ParseExact(args[4], "yyyy-MM-dd", CultureInfo.InvariantCulture), DateTime.ParseExact(args[5], "yyyy-MM-dd", CultureInfo.InvariantCulture),
     0, args.Length > 6 ? int.Parse(args[6]) : 4, 1, "ORACLE", string.Empty, string.Empty, string.Empty, 0, string.Empty, string.Empty,
-    0, string.Empty, 1, string.Empty, 0, 1, string.Empty, 1, string.Empty, loLdcommon, 1, string.Empty, string.Empty);
+    1, string.Empty, 1, string.Empty, -1, 1, string.Empty, 1, string.Empty, loLdcommon, 1, string.Empty, string.Empty);
 
 if (loResult != null)
 {

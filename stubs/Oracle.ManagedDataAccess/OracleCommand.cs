@@ -119,6 +119,8 @@ namespace Oracle.ManagedDataAccess.Client
                     @"^\s*($|[),;]|(WHERE|GROUP|ORDER|UNION|MINUS|INTERSECT|HAVING|CONNECT|START|INNER|LEFT|RIGHT|FULL|CROSS|JOIN|ON)\b)", RegexOptions.IgnoreCase))
                     tcSql = tcSql.Insert(lnEnd + 1, " sq" + loMatch.Index);
             }
+            // ROWID (not as an alias) is the row's physical address, PostgreSQL's ctid, read as text.
+            tcSql = Regex.Replace(tcSql, @"(?<!\bAS\s+)\bROWID\b", "ctid::text", RegexOptions.IgnoreCase);
             return tcSql;
         }
     }

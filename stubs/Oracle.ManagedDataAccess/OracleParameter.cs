@@ -22,6 +22,9 @@ namespace Oracle.ManagedDataAccess.Client
             Direction = direction;
         }
 
+        public OracleParameter(string parameterName, OracleDbType oraType, int size, object obj, ParameterDirection direction)
+            : this(parameterName, oraType, obj, direction) { Size = size; }
+
         public OracleDbType? OracleDbType { get; set; }
         public override DbType DbType { get; set; } = DbType.String;
         public override ParameterDirection Direction { get; set; } = ParameterDirection.Input;

@@ -292,9 +292,10 @@ namespace cashandjournal
                 lcSql = lcSql + lcSubbranchSql;
                 // The dates are formatted with the MMM pattern, so the month abbreviation follows
                 // the current culture and must be one that Oracle's 'mon' format accepts.
-                lcSql = lcSql + "	and trans_date between to_date('" + tdStartdate.ToString("dd-MMM-yyyy") + "','dd-mon-yyyy') and to_date('" + tdEnddate.ToString("dd-MMM-yyyy") + "','dd-mon-yyyy') ";
+                lcSql = lcSql + "	and trunc(trans_date) between to_date('" + tdStartdate.ToString("dd-MMM-yyyy") + "','dd-mon-yyyy') and to_date('" + tdEnddate.ToString("dd-MMM-yyyy") + "','dd-mon-yyyy') ";
                 lcSql = lcSql + "   and (remarks !='Added By Bill Upload' or remarks is null) ";
                 lcSql = lcSql + "	and fin_year=:finyear";
+                lcSql = lcSql + "	order by contract_exchange_prefix, trans_date, contract_no";
                 lstSelectparams.Add(new OracleParameter("firmnumber", loLdcommon.gcFirmnumber));
                 lstSelectparams.Add(new OracleParameter("finyear", loLdcommon.gnFinancialyear.ToString()));
                 loLdcommon.moDataadapter = new OracleDataAdapter(lcSql, loLdcommon.gcConn);
@@ -376,8 +377,7 @@ namespace cashandjournal
 
                                     // The date, series, contract, run, place, narration, user and
                                     // head branch come from the last row of the closing series.
-                                    // The client and branch columns use the lc values already set
-                                    // at 304-314 for the row that opens the new series.
+                                    // The client and branch columns too, as written back decrypted.
                                     lsw.WriteLine(lcOldexchprefix + "\t" +
                                         Convert.ToDateTime(ldtContract.Rows[lnCount2 - 1]["trans_date"]).ToString() + "\t" +
                                         Convert.ToString(ldtContract.Rows[lnCount2 - 1]["card_series_code"]) + "\t" +
@@ -387,10 +387,10 @@ namespace cashandjournal
                                         Convert.ToString(ldtContract.Rows[lnCount2 - 1]["narration"]) + "\t" +
                                         tcOffsetaccount + "\t" +
                                         lnBalnceamount.ToString() +
-                                        "\tOB\t" + lcClientcode +
-                                        "\t" + lcPayeecode +
-                                        "\t" + lcOppclientcode +
-                                        "\t" + lcNewbranchcode
+                                        "\tOB\t" + Convert.ToString(ldtContract.Rows[lnCount2 - 1]["client_code"]) +
+                                        "\t" + Convert.ToString(ldtContract.Rows[lnCount2 - 1]["payee_client_code"]) +
+                                        "\t" + Convert.ToString(ldtContract.Rows[lnCount2 - 1]["oppclient_code"]) +
+                                        "\t" + Convert.ToString(ldtContract.Rows[lnCount2 - 1]["branch_code"])
                                         + "\t" + Convert.ToString(ldtContract.Rows[lnCount2 - 1]["user_code"])
                                         + "\t" + Convert.ToString(ldtContract.Rows[lnCount2 - 1]["headbranch_code"]));
 
@@ -445,9 +445,9 @@ namespace cashandjournal
                         // 200 against a credit of 400 give a balancing amount of 300.
                         lnTotCredit = lnTotCredit + Convert.ToDouble(ldtContract.Rows[lnCount2]["DEBITAMOUNT"]);
                         lnTotDebit = lnTotDebit + Convert.ToDouble(ldtContract.Rows[lnCount2]["CREDITAMOUNT"]);
-                        lstContractbranchcode.Add(Convert.ToString(ldtContract.Rows[lnCount2]["declcontract"]));
+                        lstContractbranchcode.Add(lcClientcode);
                         lstContractprefix.Add(lcOldexchprefix);
-                        lstContractexchprefix.Add(lcOffsetaccount);
+                        lstContractexchprefix.Add(lcNewbranchcode);
                         // contract_no must fit in Int32. Otherwise the conversion throws and no
                         // updates run.
                         lstContractbillno.Add(Convert.ToInt32(ldtContract.Rows[lnCount2]["contract_no"]));
@@ -501,12 +501,12 @@ namespace cashandjournal
                 // appended together, so every bound array has this same length. If no row was
                 // collected, the count is zero.
                 loCommand.ArrayBindCount = Convert.ToInt32(lstContractbranchcode.Count());
-                OracleParameter lobranchcode = new OracleParameter("branchcode", OracleDbType.Char, 10, System.Data.ParameterDirection.Input);
-                OracleParameter lobillno = new OracleParameter("billno", OracleDbType.Char, 10, System.Data.ParameterDirection.Input);
-                OracleParameter loQuantity2 = new OracleParameter("prefix", OracleDbType.Char, 14, System.Data.ParameterDirection.Input);
+                OracleParameter lobranchcode = new OracleParameter("branchcode", OracleDbType.Char, 10, null, System.Data.ParameterDirection.Input);
+                OracleParameter lobillno = new OracleParameter("billno", OracleDbType.Char, 10, null, System.Data.ParameterDirection.Input);
+                OracleParameter loQuantity2 = new OracleParameter("prefix", OracleDbType.Char, 14, null, System.Data.ParameterDirection.Input);
                 OracleParameter loQuantity3 = new OracleParameter("encrypted", OracleDbType.Int32);
-                // :branchcode takes the account code chosen per row at 359-368 and :billno takes
-                // the declcontract value. :encrypted takes the numeric contract_no and :prefix
+                // :branchcode takes the row's sub-branch code and :billno takes its client
+                // code. :encrypted takes the numeric contract_no and :prefix
                 // takes the series prefix. With BindByName, these pairings follow the names in the
                 // SQL, not the order in which the parameters are added.
                 lobranchcode.Value = lstContractexchprefix.ToArray();
@@ -615,13 +615,13 @@ namespace cashandjournal
             catch (Exception ex)
             {
                 string loStacktrace = string.Empty;
-                // The stack text after the first "at" is kept only when the trace ends with a line
+                // The stack text after the first "line" is kept only when the trace ends with a line
                 // number, to attach the location to the message.
                 if (Regex.IsMatch(ex.StackTrace, @"line \d+$"))
                 {
                     if (Regex.Match(ex.StackTrace, @"line \d+$").Index > 0)
                     {
-                        loStacktrace = Convert.ToString(ex.StackTrace.Substring(ex.StackTrace.IndexOf("at", 0) + 6));
+                        loStacktrace = Convert.ToString(ex.StackTrace.Substring(ex.StackTrace.IndexOf("line", 0) + 5));
                     }
                 }
 

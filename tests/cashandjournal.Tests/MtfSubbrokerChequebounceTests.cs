@@ -110,5 +110,87 @@ INSERT INTO mtf_funding (firm_number, fin_year, exch_code, product_code, trans_d
             Assert.Null(RunMtf(loLdcommon, gdMarch31, gdMarch31, lcFolder, out _));
             Assert.StartsWith("01", loLdcommon.gcErrormessage);
         }
+
+        // ---- Unregisteredsubbroker ----
+
+        private static string SeedSubbroker(string tcFirm, string tcFolder)
+        {
+            Database.Seed($@"
+DELETE FROM setup_parameters WHERE firm_number = '{tcFirm}'; DELETE FROM master_files WHERE branch_code = '{tcFirm}';
+DELETE FROM posted_outstanding WHERE head_branch_code = '{tcFirm}';
+INSERT INTO setup_parameters VALUES ('{tcFirm}', 2024, 5, '2024-04-01', '2025-03-31');
+INSERT INTO master_files (series_code, bill_no, client_code, sub_branch_code, trans_date, run_no, exch_code, narration, user_id, record_type,
+  encrypted_field, debit_amount, credit_amount, record_source, entry_type, branch_code, remarks, fin_year) VALUES
+  ('S1', '101', 'CL1', 'B1', '2024-05-02 10:15', 1, 'NSE', 'n1', 'USR1', 'RT1', 0, 500, 0, 'UNREGBRK', 'AR', '{tcFirm}', NULL, '2024'),
+  ('S2', '201', '{Database.Encode("CL2")}', '{Database.Encode("B2")}', '2024-05-03 09:00', 2, 'NSE', 'n2', 'USR1', 'RT1', 1, 0, 300, 'UNREGBRK', 'AR', '{tcFirm}', 'x', '2024'),
+  ('S1', '102', 'CL1', 'B1', '2024-05-10 11:00', 3, 'NSE', 'n3', 'USR1', 'RT1', 0, 0, 200, 'UNREGBRK', 'AR', '{tcFirm}', NULL, '2024'),
+  ('S1', '103', 'CL3', 'B1', '2024-05-31 16:00', 4, 'NSE', 'n4', 'USR1', 'RT1', NULL, 100, NULL, 'UNREGBRK', 'AR', '{tcFirm}', NULL, '2024'),
+  ('S1', '104', 'CL1', 'B1', '2024-05-20', 5, 'NSE', 'n5', 'USR1', 'RT1', 0, 900, 0, 'UNREGBRK', 'AR', '{tcFirm}', 'Added By Bill Upload', '2024'),
+  ('S1', '105', 'CL1', 'B1', '2024-06-01', 6, 'NSE', 'n6', 'USR1', 'RT1', 0, 900, 0, 'UNREGBRK', 'AR', '{tcFirm}', NULL, '2024'),
+  ('S1', '106', 'CL1', 'B1', '2024-05-20', 7, 'NSE', 'n7', 'USR1', 'RT1', 0, 900, 0, 'OTHER', 'AR', '{tcFirm}', NULL, '2024');
+INSERT INTO posted_outstanding (head_branch_code, branch_code, series_code, bill_no, client_code, fin_year, tot_bill_cnt, tot_billed_paris,
+  card_cnt, card_amt, card_payamt, settled_amount) VALUES
+  ('{tcFirm}', 'B1', 'S1', 101, 'CL1', '2024', 5, 7, 0, 0, 1000, 400),
+  ('{tcFirm}', 'B2', 'S2', 201, 'CL2', '2024', 0, 0, 2, 0, 50, 20),
+  ('{tcFirm}', 'B1', 'S1', 104, 'CL1', '2024', 0, 0, 0, 0, 90, 10);");
+            var loTransfer = new DataTable("transfer");
+            loTransfer.Columns.Add("code_type");
+            loTransfer.Columns.Add("entity_code");
+            loTransfer.Columns.Add("acaudit_code");
+            loTransfer.Rows.Add("RT1", "S1", "ACX");
+            string lcXml = Path.Combine(tcFolder, "transfer.xml");
+            loTransfer.WriteXml(lcXml, XmlWriteMode.WriteSchema);
+            return lcXml;
+        }
+
+        private static DataTable RunSubbroker(Ldcommon.ldclasslibrary loLdcommon, DateTime tdStartdate, DateTime tdEnddate, string tcFolder,
+            string tcXml, out string tcOutputfile) =>
+            new cashjournal().Unregisteredsubbroker(tdStartdate, tdEnddate, loLdcommon, 1, tcFolder, "", "", "", "", "", "", "", "OFFACC",
+                out tcOutputfile, 0, "", "ORACLE", new Ldmasters.ldclasslibrary(), tcXml);
+
+        [Fact]
+        public void SubbrokerExportsSeriesWithBalancingLinesAndCountsThem()
+        {
+            string lcFolder = NewFolder();
+            string lcXml = SeedSubbroker("F6C", lcFolder);
+            var loLdcommon = Database.Login("F6C");
+            DataTable loResult = RunSubbroker(loLdcommon, new DateTime(2024, 5, 1), new DateTime(2024, 5, 31), lcFolder, lcXml, out string lcFile);
+
+            Assert.NotNull(loResult);
+            Assert.Equal("00Records exported : 4", loLdcommon.gcErrormessage);
+            Assert.Equal(new[] { "101|CL1|B1", "102|CL1|B1", "103|CL3|B1", "201|CL2|B2" },
+                loResult.Rows.Cast<DataRow>().Select(r => r["contract_number"] + "|" + r["client_code"] + "|" + r["branch_code"]));
+            Assert.Equal(new[]
+            {
+                "S1\t05/02/2024 10:15:00\tS1\t101\t1\tNSE\tn1\tRT1\t500.00\tBALANCETYPE1\tCL1\tCL1\tCL1\tB1\tUSR1\tF6C",
+                "S1\t05/10/2024 11:00:00\tS1\t102\t3\tNSE\tn3\tRT1\t200.00\tBALANCETYPE1\tCL1\tCL1\tCL1\tB1\tUSR1\tF6C",
+                "S1\t05/31/2024 16:00:00\tS1\t103\t4\tNSE\tn4\tRT1\t100.00\tBALANCETYPE1\tCL3\tCL3\tCL3\tB1\tUSR1\tF6C",
+                "S1\t05/31/2024 16:00:00\tS1\t103\t4\tNSE\tn4\tOFFACC\t400\tOB\tCL3\tCL3\tCL3\tB1\tUSR1\tF6C",
+                "S2\t05/03/2024 09:00:00\tS2\t201\t2\tNSE\tn2\tRT1\t300.00\tBALANCETYPE1\tCL2\tCL2\tCL2\tB2\tUSR1\tF6C",
+                "S2\t05/03/2024 09:00:00\tS2\t201\t2\tNSE\tn2\tOFFACC\t300\tOB\tCL2\tCL2\tCL2\tB2\tUSR1\tF6C",
+            }, File.ReadAllLines(lcFile));
+            Assert.Equal("6|8|1|U1|600.00;0|0|0||0.00;1|1|3|U1|30.00", Scalar(@"SELECT string_agg(tot_bill_cnt || '|' || tot_billed_paris || '|' ||
+                card_cnt || '|' || coalesce(authorisedby, '') || '|' || card_amt, ';' ORDER BY bill_no) FROM posted_outstanding WHERE head_branch_code = 'F6C'"));
+        }
+
+        [Fact]
+        public void SubbrokerChecksItsDatesAndTransferFile()
+        {
+            string lcFolder = NewFolder();
+            string lcXml = SeedSubbroker("F6D", lcFolder);
+            var loLdcommon = Database.Login("F6D");
+            Assert.Null(RunSubbroker(loLdcommon, new DateTime(2024, 5, 31), new DateTime(2024, 5, 1), lcFolder, lcXml, out _));
+            Assert.Equal("Start date cannot be greater than end date.", loLdcommon.gcErrormessage);
+            loLdcommon = Database.Login("F6D");
+            Assert.Null(RunSubbroker(loLdcommon, new DateTime(2024, 3, 31), new DateTime(2024, 5, 1), lcFolder, lcXml, out _));
+            Assert.Equal("Start date is not within the financial year.", loLdcommon.gcErrormessage);
+            loLdcommon = Database.Login("F6D");
+            Assert.Null(RunSubbroker(loLdcommon, new DateTime(2024, 5, 1), new DateTime(2024, 5, 31), lcFolder, lcXml + ".missing", out _));
+            Assert.Equal("Transfer file " + lcXml + ".missing not found.", loLdcommon.gcErrormessage);
+            loLdcommon = Database.Login("F6D");
+            Assert.Null(RunSubbroker(loLdcommon, new DateTime(2024, 7, 1), new DateTime(2024, 7, 31), lcFolder, lcXml, out _));
+            Assert.Equal("No records found.", loLdcommon.gcErrormessage);
+            Assert.Null(loLdcommon.gcConn);
+        }
     }
 }

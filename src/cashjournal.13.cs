@@ -247,7 +247,7 @@ namespace cashandjournal
                                 // in the text. It only includes users with branchhomanagement = 1
                                 // and a head office other than '-'.
                                 lcBranchconnect = " and (";
-                                lcBranchconnect = lcBranchconnect + " altaccountmaster.branchcode in (select a.branchcode from branch as a, usersettings as b";
+                                lcBranchconnect = lcBranchconnect + " altaccountmaster.branchcode in (select a.branchcode from branch a, usersettings b";
                                 lcBranchconnect = lcBranchconnect + " where b.branchhomanagement = 1 and a.branchho = b.branchho and b.branchho <> '-'";
                                 // Firm number and user id go through Quotesqlvalue, so embedded
                                 // single quotes are doubled.
@@ -275,14 +275,20 @@ namespace cashandjournal
 
                 loDatatable = new DataTable();
 
-                lcSqlstring = lcSqlstring + " SELECT";
+                lcSqlstring = lcSqlstring + " SELECT distinct";
+                lcSqlstring = lcSqlstring + " '" + tnChargeamount.ToString() + "' As Vocbase,";
+                lcSqlstring = lcSqlstring + " '" + tnChargeamount.ToString() + "' As Amount,";
+                lcSqlstring = lcSqlstring + " '" + tnChargeamount.ToString() + "' As Forgnamount,";
+                lcSqlstring = lcSqlstring + " '" + tnChargeamount.ToString() + "' As Chargeamount,";
+                lcSqlstring = lcSqlstring + " '" + tnChargeamount.ToString() + "' As Debitamount,";
+                lcSqlstring = lcSqlstring + " NVL(altaccountmaster.flagname,0) As Flagname,";
 
                 // tnSeperateentry chooses the row layout. With 0, every row gets Srno 3 and
                 // Trantype '2699'. Otherwise Srno is 2 and Trantype depends on the amounts.
                 if (tnSeperateentry == 0)
                 {
 
-                    lcSqlstring = lcSqlstring + " distinct 3 As Srno,";
+                    lcSqlstring = lcSqlstring + " 3 As Srno,";
                     lcSqlstring = lcSqlstring + " altaccountmaster.altcode As Altcode,";
                     // Areacode is never null or empty in the result. Missing values become 'AREA
                     // NOT FOUND'.
@@ -295,15 +301,15 @@ namespace cashandjournal
                     lcSqlstring = lcSqlstring + " CASE WHEN altaccountmaster.subfamilycode IS NULL THEN '-' ELSE altaccountmaster.subfamilycode END As Subfamilycode,";
                     lcSqlstring = lcSqlstring + " CASE WHEN altaccountmaster.distributor IS NULL THEN '-' ELSE altaccountmaster.distributor END As Distributor,";
                     lcSqlstring = lcSqlstring + " '" + Quotesqlvalue(loLdcommon.gcFirmnumber) + "' As Firmnumber,";
-                    lcSqlstring = lcSqlstring + " '" + lcBranchconnect + "' As Branchjoin,";
-                    lcSqlstring = lcSqlstring + " to_Date('" + tdStartdate.ToString("dd-MMM-yyyy") + "',  'DD-MM-YYYY') As Startdate,";
-                    lcSqlstring = lcSqlstring + " to_Date('" + tdEnddate.ToString("dd-MMM-yyyy") + "', 'DD-MM-YYYY') As Enddate,";
+                    lcSqlstring = lcSqlstring + " '" + Quotesqlvalue(lcBranchconnect) + "' As Branchjoin,";
+                    lcSqlstring = lcSqlstring + " to_Date('" + tdStartdate.ToString("dd-MMM-yyyy") + "',  'DD-MON-YYYY') As Startdate,";
+                    lcSqlstring = lcSqlstring + " to_Date('" + tdEnddate.ToString("dd-MMM-yyyy") + "', 'DD-MON-YYYY') As Enddate,";
                     lcSqlstring = lcSqlstring + " '" + loLdcommon.gnFinancialyear.ToString() + "' As Financialyear,";
                     lcSqlstring = lcSqlstring + " '2699' As Trantype,";
                 }
                 else
                 {
-                    lcSqlstring = lcSqlstring + " distinct 2 As Srno,";
+                    lcSqlstring = lcSqlstring + " 2 As Srno,";
                     lcSqlstring = lcSqlstring + " altaccountmaster.altcode As Altcode,";
                     lcSqlstring = lcSqlstring + " CASE WHEN (altaccountmaster.areacode IS NULL or altaccountmaster.areacode = '') THEN 'AREA NOT FOUND' ELSE altaccountmaster.areacode END As Areacode,";
                     lcSqlstring = lcSqlstring + " altaccountmaster.branchcode As Branchcode,";
@@ -312,9 +318,9 @@ namespace cashandjournal
                     lcSqlstring = lcSqlstring + " CASE WHEN altaccountmaster.subfamilycode IS NULL THEN '-' ELSE altaccountmaster.subfamilycode END As Subfamilycode,";
                     lcSqlstring = lcSqlstring + " CASE WHEN altaccountmaster.distributor IS NULL THEN '-' ELSE altaccountmaster.distributor END As Distributor,";
                     lcSqlstring = lcSqlstring + " '" + Quotesqlvalue(loLdcommon.gcFirmnumber) + "' As Firmnumber,";
-                    lcSqlstring = lcSqlstring + " '" + lcBranchconnect + "' As Branchjoin,";
-                    lcSqlstring = lcSqlstring + " to_Date('" + tdStartdate.ToString("dd-MMM-yyyy") + "',  'DD-MM-YYYY') As Startdate,";
-                    lcSqlstring = lcSqlstring + " to_Date('" + tdEnddate.ToString("dd-MMM-yyyy") + "', 'DD-MM-YYYY') As Enddate,";
+                    lcSqlstring = lcSqlstring + " '" + Quotesqlvalue(lcBranchconnect) + "' As Branchjoin,";
+                    lcSqlstring = lcSqlstring + " to_Date('" + tdStartdate.ToString("dd-MMM-yyyy") + "',  'DD-MON-YYYY') As Startdate,";
+                    lcSqlstring = lcSqlstring + " to_Date('" + tdEnddate.ToString("dd-MMM-yyyy") + "', 'DD-MON-YYYY') As Enddate,";
                     lcSqlstring = lcSqlstring + " '" + loLdcommon.gnFinancialyear.ToString() + "' As Financialyear,";
                     // Trantype becomes '29999' whenever the bounced amount differs from the charge
                     // plus all four taxes, with null parts counted as 0. Example: chqbounce 590,
@@ -354,12 +360,13 @@ namespace cashandjournal
                 // Written-off accounts are excluded. A null writeoffflag counts as not written
                 // off.
                 lcSqlstring = lcSqlstring + " and (altaccountmaster.writeoffflag IS NULL or altaccountmaster.writeoffflag <> '1')";
+                lcSqlstring = lcSqlstring + lcBranchconnect + lcDealerconnect;
 
                 // UNION ALL keeps duplicates across the two parts. Only the distinct inside each
                 // part removes repeats.
                 lcSqlstring = lcSqlstring + " UNION ALL";
 
-                lcSqlstring = lcSqlstring + " SELECT";
+                lcSqlstring = lcSqlstring + " SELECT distinct";
 
                 // double.ToString() uses the current culture, so the literal's decimal separator
                 // follows the machine's regional settings.
@@ -368,33 +375,61 @@ namespace cashandjournal
                 lcSqlstring = lcSqlstring + " '" + tnChargeamount.ToString() + "' As Forgnamount,";
                 lcSqlstring = lcSqlstring + " '" + tnChargeamount.ToString() + "' As Chargeamount,";
                 lcSqlstring = lcSqlstring + " '" + tnChargeamount.ToString() + "' As Debitamount,";
+                lcSqlstring = lcSqlstring + " NVL(altaccountmaster.flagname,0) As Flagname,";
 
                 // In the second part, the sense of tnSeperateentry is reversed in the test: 1
                 // gives Srno 1 with the computed Trantype, and anything else gives Srno 3 with
                 // '2699'.
                 if (tnSeperateentry == 1)
                 {
-                    lcSqlstring = lcSqlstring + " distinct 1 As Srno,";
+                    lcSqlstring = lcSqlstring + " 1 As Srno,";
                     lcSqlstring = lcSqlstring + " altaccountmaster.altcode As Altcode,";
                     lcSqlstring = lcSqlstring + " CASE WHEN (altaccountmaster.areacode IS NULL or altaccountmaster.areacode = '') THEN 'AREA NOT FOUND' ELSE altaccountmaster.areacode END As Areacode,";
                     lcSqlstring = lcSqlstring + " chqbankmst.Branchcode As Branchcode,";
+                    lcSqlstring = lcSqlstring + " altaccountmaster.salesmancode As Salesmancode,";
+                    lcSqlstring = lcSqlstring + " CASE WHEN altaccountmaster.familycode IS NULL THEN '-' ELSE altaccountmaster.familycode END As Familycode,";
+                    lcSqlstring = lcSqlstring + " CASE WHEN altaccountmaster.subfamilycode IS NULL THEN '-' ELSE altaccountmaster.subfamilycode END As Subfamilycode,";
+                    lcSqlstring = lcSqlstring + " CASE WHEN altaccountmaster.distributor IS NULL THEN '-' ELSE altaccountmaster.distributor END As Distributor,";
+                    lcSqlstring = lcSqlstring + " '" + Quotesqlvalue(loLdcommon.gcFirmnumber) + "' As Firmnumber,";
+                    lcSqlstring = lcSqlstring + " '" + Quotesqlvalue(lcBranchconnect) + "' As Branchjoin,";
+                    lcSqlstring = lcSqlstring + " to_Date('" + tdStartdate.ToString("dd-MMM-yyyy") + "',  'DD-MON-YYYY') As Startdate,";
+                    lcSqlstring = lcSqlstring + " to_Date('" + tdEnddate.ToString("dd-MMM-yyyy") + "', 'DD-MON-YYYY') As Enddate,";
+                    lcSqlstring = lcSqlstring + " '" + loLdcommon.gnFinancialyear.ToString() + "' As Financialyear,";
                     lcSqlstring = lcSqlstring + " CASE WHEN chqbankmst.chqbounce-NVL(chqbankmst.chqbouncecharge,0)-NVL(chqbankmst.igstchargeamt,0)-NVL(chqbankmst.cgstchargeamt,0)-NVL(chqbankmst.sgstchargeamt,0)-NVL(chqbankmst.ugstchargeamt,0) <> 0 THEN '29999' ELSE '2699' END As Trantype,";
                 }
                 else
                 {
-                    lcSqlstring = lcSqlstring + " distinct 3 As Srno,";
+                    lcSqlstring = lcSqlstring + " 3 As Srno,";
                     lcSqlstring = lcSqlstring + " altaccountmaster.altcode As Altcode,";
                     lcSqlstring = lcSqlstring + " CASE WHEN (altaccountmaster.areacode IS NULL or altaccountmaster.areacode = '') THEN 'AREA NOT FOUND' ELSE altaccountmaster.areacode END As Areacode,";
                     lcSqlstring = lcSqlstring + " chqbankmst.Branchcode As Branchcode,";
+                    lcSqlstring = lcSqlstring + " altaccountmaster.salesmancode As Salesmancode,";
+                    lcSqlstring = lcSqlstring + " CASE WHEN altaccountmaster.familycode IS NULL THEN '-' ELSE altaccountmaster.familycode END As Familycode,";
+                    lcSqlstring = lcSqlstring + " CASE WHEN altaccountmaster.subfamilycode IS NULL THEN '-' ELSE altaccountmaster.subfamilycode END As Subfamilycode,";
+                    lcSqlstring = lcSqlstring + " CASE WHEN altaccountmaster.distributor IS NULL THEN '-' ELSE altaccountmaster.distributor END As Distributor,";
+                    lcSqlstring = lcSqlstring + " '" + Quotesqlvalue(loLdcommon.gcFirmnumber) + "' As Firmnumber,";
+                    lcSqlstring = lcSqlstring + " '" + Quotesqlvalue(lcBranchconnect) + "' As Branchjoin,";
+                    lcSqlstring = lcSqlstring + " to_Date('" + tdStartdate.ToString("dd-MMM-yyyy") + "',  'DD-MON-YYYY') As Startdate,";
+                    lcSqlstring = lcSqlstring + " to_Date('" + tdEnddate.ToString("dd-MMM-yyyy") + "', 'DD-MON-YYYY') As Enddate,";
+                    lcSqlstring = lcSqlstring + " '" + loLdcommon.gnFinancialyear.ToString() + "' As Financialyear,";
                     lcSqlstring = lcSqlstring + " '2699' As Trantype,";
                 }
                 // In this part Slcode is the account's own altcode, while the first part uses the
                 // cheque's bank code. This makes the two parts the two sides of each entry.
-                lcSqlstring = lcSqlstring + " altaccountmaster.altcode As Slcode";
+                lcSqlstring = lcSqlstring + " altaccountmaster.altcode As Slcode,";
+                lcSqlstring = lcSqlstring + " (m1.chqpaycharge || ' T' || (nvl(m1.chqpaytentry,0)- nvl(m1.chqpaybatchamount,0)) || ' ' || 'A.C ' || m1.dscr || ' A.No. ' || chqbankmst.altcode || ' (' || m1.paymentmode || ')' || ' No.' || chqbankmst.chqno) As Narrline2,";
+                lcSqlstring = lcSqlstring + " (m1.chqbouncecharge || ' A.No. ' || chqbankmst.altcode || ' (' || m1.paymentmode || ')' || ' No.' || chqbankmst.chqno) As Narrline3,";
+                lcSqlstring = lcSqlstring + " (m1.Igstchargetext || ' A.No. ' || chqbankmst.altcode || ' (' || m1.paymentmode || ')' || ' No.' || chqbankmst.chqno) As Narrline4,";
+                lcSqlstring = lcSqlstring + " (m1.cgstchargetext || ' A.No. ' || chqbankmst.altcode || ' (' || m1.paymentmode || ')' || ' No.' || chqbankmst.chqno) As Chequebounce,";
+                lcSqlstring = lcSqlstring + " (m1.sgstchargetext || ' A.No. ' || chqbankmst.altcode || ' (' || m1.paymentmode || ')' || ' No.' || chqbankmst.chqno) As Sgstcharge,";
+                lcSqlstring = lcSqlstring + " (m1.ugstchargetext || ' A.No. ' || chqbankmst.altcode || ' (' || m1.paymentmode || ')' || ' No.' || chqbankmst.chqno) As Ugstcharge,";
+                lcSqlstring = lcSqlstring + " (m1.cgstchargetext1 || ' A.No. ' || chqbankmst.altcode || ' (' || m1.paymentmode || ')' || ' No.' || chqbankmst.chqno) As Cgstcharge,";
+                lcSqlstring = lcSqlstring + " (m1.cgstchargetext2 || ' A.No. ' || chqbankmst.altcode || ' (' || m1.paymentmode || ')' || ' No.' || chqbankmst.chqno) As Igstcharge";
 
                 lcSqlstring = lcSqlstring + " FROM chqbankmst,altaccountmaster, msubbalmaster m1";
                 lcSqlstring = lcSqlstring + " WHERE altaccountmaster.firmnumber = '" + Quotesqlvalue(loLdcommon.gcFirmnumber) + "'";
                 lcSqlstring = lcSqlstring + " AND chqbankmst.firmnumber = altaccountmaster.firmnumber";
+                lcSqlstring = lcSqlstring + " and chqbankmst.altcode = altaccountmaster.altcode";
                 lcSqlstring = lcSqlstring + " and chqbankmst.branchcode = m1.branchcode";
                 lcSqlstring = lcSqlstring + " and chqbankmst.slcode = m1.slcode";
                 lcSqlstring = lcSqlstring + " and chqbankmst.firmnumber = m1.firmnumber";
@@ -403,6 +438,7 @@ namespace cashandjournal
                 // Besides the four heads excluded above, this part also skips vochead '2999'.
                 lcSqlstring = lcSqlstring + " And (chqbankmst.vochead <> '1000' And chqbankmst.vochead <> '2000' And chqbankmst.vochead <> '3000' And chqbankmst.vochead <> '4000' And chqbankmst.vochead <> '2999')";
                 lcSqlstring = lcSqlstring + " and (altaccountmaster.writeoffflag IS NULL or altaccountmaster.writeoffflag <> '1')";
+                lcSqlstring = lcSqlstring + lcBranchconnect + lcDealerconnect;
                 // ORDER BY applies to the whole union, so rows from both parts are interleaved by
                 // Slcode.
                 lcSqlstring = lcSqlstring + " ORDER BY slcode";
@@ -479,7 +515,7 @@ namespace cashandjournal
                 {
                     if (Regex.Match(e.StackTrace, @"line \d+").Index > 0)
                     {
-                        tcExtra = Convert.ToString(e.StackTrace.Substring(e.StackTrace.IndexOf("line", 0) + 6));
+                        tcExtra = Convert.ToString(e.StackTrace.Substring(e.StackTrace.IndexOf("line", 0) + 5));
                     }
                 }
 
@@ -499,7 +535,7 @@ namespace cashandjournal
                 // also runs when the catch block has already closed the connection.
                 loLdcommon.moDataadapter?.Dispose();
                 loLdcommon.moDataadapter = null;
-                loLdcommon.gcConn.Dispose();
+                loLdcommon.gcConn?.Dispose();
                 loLdcommon.gcConn = null;
             }
 

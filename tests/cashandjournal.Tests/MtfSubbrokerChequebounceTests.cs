@@ -192,5 +192,80 @@ INSERT INTO posted_outstanding (head_branch_code, branch_code, series_code, bill
             Assert.Equal("No records found.", loLdcommon.gcErrormessage);
             Assert.Null(loLdcommon.gcConn);
         }
+
+        // ---- Chequebouncecharge ----
+
+        private static string Sql(string tcPlain) => Database.Encode(tcPlain).Replace("'", "''");
+
+        private static void SeedCheques(string tcFirm)
+        {
+            Database.Seed($@"
+DELETE FROM chqbankmst WHERE firmnumber = '{tcFirm}'; DELETE FROM altaccountmaster WHERE firmnumber = '{tcFirm}';
+DELETE FROM msubbalmaster WHERE firmnumber = '{tcFirm}'; DELETE FROM branchmaster WHERE branchcode IN ('B1', '{Sql("B2")}');
+INSERT INTO branchmaster VALUES ('B1', 'HO1'), ('{Sql("B2")}', '{Sql("HO2")}');
+INSERT INTO altaccountmaster (firmnumber, altcode, areacode, branchcode, salesmancode, distributor, writeoffflag, flagname) VALUES
+  ('{tcFirm}', 'HO1', 'AR1', 'B1', 'SM1', 'D1', NULL, 0), ('{tcFirm}', 'CL1', '', 'B1', 'SM2', 'D2', '0', NULL),
+  ('{tcFirm}', 'CL5', 'AR5', 'B1', 'SM5', 'D2', '1', 0),
+  ('{tcFirm}', '{Sql("HO2")}', '{Sql("AR2")}', '{Sql("B2")}', '{Sql("SM3")}', 'D1', NULL, 1),
+  ('{tcFirm}', '{Sql("CL2")}', '{Sql("AR3")}', '{Sql("B2")}', '{Sql("SM4")}', 'D1', NULL, 1);
+INSERT INTO chqbankmst VALUES
+  ('{tcFirm}', 'B1', 'SL1', 'BANK1', 'CL1', '000111', 1118.5, 100, 9, 0, 9, 0, '2699'),
+  ('{tcFirm}', '{Sql("B2")}', 'SL2', 'BANK2', '{Sql("CL2")}', '000222', 100, 100, 0, 0, 0, 0, '2699'),
+  ('{tcFirm}', 'B1', 'SL1', 'BANK1', 'CL1', '000333', 50, 0, 0, 0, 0, 0, '2699'),
+  ('{tcFirm}', 'B1', 'SL1', 'BANK1', 'CL1', '000444', 50, 50, 0, 0, 0, 0, '1000');
+INSERT INTO msubbalmaster VALUES
+  ('{tcFirm}', 'B1', 'SL1', '9', 'Chq return', 1000, 0, 'Dscr1', 'CHQ', 'Bounce chg', 'IGST', 'CGST', 'SGST', 'UGST', 'CGST1', 'CGST2'),
+  ('{tcFirm}', '{Sql("B2")}', 'SL2', '9', 'Chq return', 0, 0, 'Dscr2', 'CHQ', 'Bounce chg', 'IGST', 'CGST', 'SGST', 'UGST', 'CGST1', 'CGST2');");
+        }
+
+        private static DataTable RunCheques(Ldcommon.ldclasslibrary loLdcommon, double tnCharge, int tnSeperateentry) =>
+            new cashjournal().Chequebouncecharge(new DateTime(2024, 4, 1), gdMarch31, loLdcommon, 1, tnCharge, NewFolder(), "", "", "", "", "", "", "",
+                "", "OFFACC", gdMarch31, "", 0, "CG", "SG", "IG", "UG", 0, tnSeperateentry);
+
+        private static string[] Sides(DataTable toResult, string tcColumns) =>
+            toResult.Rows.Cast<DataRow>().Select(r => string.Join("|", tcColumns.Split(',').Select(c => Convert.ToString(r[c])))).OrderBy(x => x).ToArray();
+
+        [Fact]
+        public void ChequebounceReturnsBankAndAccountSides()
+        {
+            SeedCheques("F6E");
+            var loLdcommon = Database.Login("F6E");
+            DataTable loResult = RunCheques(loLdcommon, 118.5, 0);
+
+            Assert.NotNull(loResult);
+            Assert.Equal("Row Count4", loLdcommon.gcErrormessage);
+            Assert.Equal(new[]
+            {
+                "3|BANK1|HO1|AR1|B1|SM1|118.5|2699|Chq return T1000.00 A.C Dscr1 A.No. CL1 (CHQ) No.000111|Bounce chg A.No. CL1 (CHQ) No.000111",
+                "3|BANK2|HO2|AR2|B2|SM3|118.5|2699|Chq return T0.00 A.C Dscr2 A.No. " + Database.Encode("CL2") + " (CHQ) No.000222|Bounce chg A.No. " + Database.Encode("CL2") + " (CHQ) No.000222",
+                "3|CL1|CL1|AREA NOT FOUND|B1|SM2|118.5|2699|Chq return T1000.00 A.C Dscr1 A.No. CL1 (CHQ) No.000111|Bounce chg A.No. CL1 (CHQ) No.000111",
+                "3|" + Database.Encode("CL2") + "|CL2|AR3|B2|SM4|118.5|2699|Chq return T0.00 A.C Dscr2 A.No. " + Database.Encode("CL2") + " (CHQ) No.000222|Bounce chg A.No. " + Database.Encode("CL2") + " (CHQ) No.000222",
+            }.OrderBy(x => x), Sides(loResult, "Srno,Slcode,Altcode,Areacode,Branchcode,Salesmancode,Amount,Trantype,Narrline2,Narrline3"));
+            Assert.Equal(new DateTime(2024, 4, 1), Convert.ToDateTime(loResult.Rows[0]["Startdate"]));
+        }
+
+        [Fact]
+        public void ChequebounceChecksChargeSeparateEntryAndBranchScope()
+        {
+            SeedCheques("F6F");
+            var loLdcommon = Database.Login("F6F");
+            Assert.Null(RunCheques(loLdcommon, 0, 0));
+            Assert.Equal("Please enter cheque bounce charges.", loLdcommon.gcErrormessage);
+            Assert.Null(loLdcommon.gcConn);
+            // Separate entries: bank side Srno 2, account side Srno 1; '29999' when the bounce amount exceeds charge and taxes.
+            DataTable loResult = RunCheques(Database.Login("F6F"), 118.5, 1);
+            Assert.Equal(new[] { "BANK1|2|29999", "BANK2|2|2699", "CL1|1|29999", Database.Encode("CL2") + "|1|2699" }.OrderBy(x => x),
+                Sides(loResult, "Slcode,Srno,Trantype"));
+            // A branch login of a sub head office sees its branch B1 and, with the dealer filter, dealer D1 only.
+            loLdcommon = Database.Login("F6F");
+            loLdcommon.gcBranchid = "1SUB";
+            loLdcommon.gnSubho = 1;
+            loLdcommon.gaSubbranchho = new[] { "B1", "" };
+            loLdcommon.gnDealerfilter = 1;
+            loLdcommon.gaSubbranchcode = new[] { "D1", "" };
+            loResult = RunCheques(loLdcommon, 118.5, 0);
+            Assert.Equal(new[] { "BANK1| and ( trim(altaccountmaster.branchcode) = 'B1')" },
+                Sides(loResult, "Slcode,Branchjoin"));
+        }
     }
 }

@@ -38,13 +38,13 @@ DELETE FROM mtf_funding WHERE firm_number = '{tcFirm}';
 INSERT INTO setup_parameters VALUES ('{tcFirm}', 2024, 5, '2024-04-01', '2025-03-31');
 INSERT INTO series_master VALUES ('{tcFirm}', 'THIS', 'V', 'JV', '{tcSerialauto}', {tnRestartperiod}, '2025-03-31');
 INSERT INTO voucher_series VALUES ('{tcFirm}', '2024', 'JV', 'MTF', 122);
-INSERT INTO client_master (firm_number, master_acno, client_name, branch_code, depository_flag) VALUES
-  ('{tcFirm}', 'C001', 'One', 'B1', 'N'), ('{tcFirm}', 'C002', 'Two', 'B1', NULL), ('{tcFirm}', 'C003', 'Depository', 'B1', 'Y');
+INSERT INTO client_master (firm_number, master_acno, client_name, branch_code, family_code, depository_flag) VALUES
+  ('{tcFirm}', 'C001', 'One', 'B1', 'FAM1', 'N'), ('{tcFirm}', 'C002', 'Two', 'B2', 'FAM2', NULL), ('{tcFirm}', 'C003', 'Depository', 'B1', 'FAM2', 'Y');
 INSERT INTO mtf_funding (firm_number, fin_year, exch_code, product_code, trans_date, master_acno, script_code, drcr_flag, amount, branch_code, mtf_flag, cancel_flag) VALUES
   ('{tcFirm}', '2024', 'NSE', 1, '2025-03-10', 'C001', 'INFY', 'D', 12000, 'B1', 'Y', 'N'),
   ('{tcFirm}', '2024', 'NSE', 1, '2025-03-11', 'C001', 'TCS', 'D', 25000, 'B1', 'Y', NULL),
   ('{tcFirm}', '2024', 'NSE', 1, '2025-03-12', 'C001', 'TCS', 'C', 5000, 'B1', 'Y', NULL),
-  ('{tcFirm}', '2024', 'NSE', 1, '2025-03-31 15:30', 'C002', 'RELI', 'D', 10000, 'B1', 'Y', NULL),
+  ('{tcFirm}', '2024', 'NSE', 1, '2025-03-31 15:30', 'C002', 'RELI', 'D', 10000, 'B2', 'Y', NULL),
   ('{tcFirm}', '2024', 'NSE', 1, '2025-03-12', 'C002', 'RELI', 'D', 700, 'B1', 'Y', 'Y'),
   ('{tcFirm}', '2024', 'BSE', 1, '2025-03-12', 'C002', 'RELI', 'D', 800, 'B1', 'Y', NULL),
   ('{tcFirm}', '2024', 'NSE', 1, '2025-04-01', 'C002', 'RELI', 'D', 900, 'B1', 'Y', NULL),
@@ -103,8 +103,16 @@ INSERT INTO mtf_funding (firm_number, fin_year, exch_code, product_code, trans_d
             loLdcommon = Database.Login("F6B");
             Assert.Null(RunMtf(loLdcommon, new DateTime(2025, 2, 28), gdMarch31, lcFolder, out _));
             Assert.Equal("Transaction month does not match the series restart period.", loLdcommon.gcErrormessage);
-            Assert.NotNull(RunMtf(Database.Login("F6B"), gdMarch31, gdMarch31, lcFolder, out string lcFile));
-            Assert.Equal(10, File.ReadAllLines(lcFile).Length);
+            // A sub head office of branches B1 and B2 with the family filter FAM2 sees account C002 alone.
+            loLdcommon = Database.Login("F6B");
+            loLdcommon.gcBranchid = "0SUB";
+            loLdcommon.gnSubho = 1;
+            loLdcommon.gaSubbranchho = new[] { "B1", "B2", "" };
+            loLdcommon.gnFamilyfilter = 1;
+            loLdcommon.gaSubbranchcode = new[] { "FAM2", "" };
+            Assert.NotNull(RunMtf(loLdcommon, new DateTime(2025, 3, 1), gdMarch31, lcFolder, out string lcFile));
+            Assert.Equal(new[] { "C002|RELI|10000", "C002|RELI|10000", "C002|OFFACC|10000", "C002|OFFACC|10000" },
+                File.ReadAllLines(lcFile).Select(x => string.Join("|", x.Split('|').Skip(3).Take(3))).Select(x => x.Replace(".00", "")));
             // A login whose year has no setup row keeps getsetupparameters' message.
             loLdcommon = Database.Login("F6B", 2023);
             Assert.Null(RunMtf(loLdcommon, gdMarch31, gdMarch31, lcFolder, out _));

@@ -121,6 +121,8 @@ namespace Oracle.ManagedDataAccess.Client
             }
             // An integer selected as a column (0 AS X) is an Oracle NUMBER, read as decimal; PostgreSQL would make it int4.
             tcSql = Regex.Replace(tcSql, @"(?<=(?:\bSELECT|,)\s*)(-?\d+)(?=\s+AS\s+\w)", "CAST($1 AS numeric)", RegexOptions.IgnoreCase);
+            // ROWID (not as an alias) is the row's physical address, PostgreSQL's ctid, read as text.
+            tcSql = Regex.Replace(tcSql, @"(?<!\bAS\s+)\bROWID\b", "ctid::text", RegexOptions.IgnoreCase);
             return tcSql;
         }
     }

@@ -23,3 +23,75 @@ CREATE TABLE exchange (exchangecode varchar(10), zncode varchar(10));
 CREATE TABLE zonemaster (zncode varchar(10), areacode varchar(10));
 CREATE TABLE dlcontrol (firmnumber varchar(10), branchcode varchar(10), houserid varchar(20));
 CREATE TABLE useraccess (firmnumber varchar(10), branchcode varchar(10), userid varchar(20));
+
+-- Debitcreditdigitalclifilter (cashjournal.23.cs), FundsPayoutdigitalclifilter (cashjournal.24.cs),
+-- getNriPinsdetails (cashjournal.25.cs), LantevioPinsexport (cashjournal.26.cs)
+CREATE TABLE t_cgtbilldata_jv (exchange_code varchar(10), company_code varchar(10), settlement_no varchar(20), settlement_type varchar(5),
+  bill_from_date date, bill_to_date date, branch_code varchar(20), financial_year varchar(9), serial_number numeric, particular_code varchar(10),
+  bill_ref_no varchar(30), security_type varchar(10), security_code varchar(20), scrip_name varchar(100), document_no varchar(30),
+  quantity numeric, averagerate numeric, value_amount numeric, net_value_amount numeric, net_brokerage_amount numeric, other_charges_amount numeric,
+  service_tax_amount numeric, stamp_duty_amount numeric, statutory_charges_amount numeric, other_non_statutory_charges_amount numeric,
+  state_code varchar(5), gst_account_code varchar(20), sett_state_code varchar(5), sett_gst_account_code varchar(20), net_tds_amount numeric,
+  net_total_tax_amount numeric, total_tax_amount numeric, total_amount numeric, provider varchar(20), transaction_type varchar(10),
+  bill_system_code varchar(20), igst_amount numeric, sett_igst_amount numeric, cgst_amount numeric, sett_cgst_amount numeric, ugst_amount numeric,
+  sett_ugst_amount numeric, gst_on_brokerage_amount numeric, gst_on_other_charges_amount numeric, other_statutory_charges_amount numeric);
+CREATE TABLE t_journal (firm_number varchar(10), company_code varchar(10), exchange_code varchar(10), settlement_no varchar(20),
+  settlement_type varchar(5), bill_from_date date, bill_to_date date, branch_code varchar(20), entry_serial_number varchar(30),
+  account_left_code varchar(16), account_right_code varchar(10), entry_date date, effect_date date);
+CREATE TABLE t_master (account_left_code varchar(16), account_right_code varchar(10));
+CREATE TABLE t_brokerage (firm_number varchar(10), account_left_code varchar(16), account_right_code varchar(10), brokerage_type varchar(2),
+  active_flag varchar(1));
+CREATE TABLE t_particular (particular_code varchar(10), exchange_code varchar(10));
+CREATE TABLE t_brsubbrmaster (serial_number numeric, code varchar(20));
+CREATE TABLE connector (firm_number varchar(10), user_id varchar(30), branch_code varchar(20));
+CREATE TABLE t_journal_settle (account_left_code varchar(16), account_right_code varchar(10));
+CREATE TABLE t_holdinginttran_jv (firm_number varchar(10), exchange_code varchar(10), company_code varchar(10), settlement_no varchar(20),
+  settlement_type varchar(5), interest_from_date date, interest_to_date date, tran_date date, bill_ref_no varchar(30), interest_amount numeric,
+  serial_number numeric, particular_code varchar(10));
+CREATE TABLE accdownloaddigitalcli (ccd_firmnumber varchar(10), ccd_finyear varchar(9), ccd_clicode varchar(20), ccd_group varchar(20),
+  ccd_bankname varchar(100), ccd_branchname varchar(100), ccd_accountno varchar(30), ccd_neftcode varchar(20), ccd_cust varchar(100),
+  ccd_exchange varchar(10), ccd_segment varchar(10), ccd_imagepath varchar(260), ccd_banktype varchar(5), ccd_neftencryptionfile varchar(260),
+  ccd_industrycode varchar(20), ccd_neftencryptiontype varchar(20), ccd_swiftbiccode varchar(20), ccd_finistrumentamount numeric,
+  ccd_bankflag numeric, ccd_voucherno varchar(30), ccd_uniqueid varchar(40), ccd_voucherdate date, ccd_payflag numeric, ccd_transactiontype numeric);
+CREATE TABLE t072001_customer (t072001_firm_number varchar(10), t072001_customer_id varchar(20));
+CREATE TABLE t007070_customer (m007001_firm_number varchar(10), m007001_customer_id varchar(20), m007002_customer_name varchar(100),
+  m007004_customer_relationship varchar(100), m007005_customer_title varchar(10), m007006_customer_dob date, m007007_customer_age numeric(3),
+  m007008_customer_type varchar(10), m007009_customer_idproof varchar(30), m007010_customer_idproof_no varchar(30), m007011_customer_isd varchar(6),
+  m007012_customer_phoneno varchar(20), m007014_customer_door_no varchar(20), m007016_customer_street varchar(100),
+  m007018_customer_location varchar(100), m007020_customer_panno varchar(10), m007022_customer_town_city varchar(50),
+  m007024_customer_pin_code varchar(10), m007025_customer_state_code varchar(5), m007026_customer_country_code varchar(5),
+  m007028_customer_emailid varchar(100), m007029_customer_bank_code varchar(20), m007030_customer_branch_code varchar(20),
+  m007032_customer_acno varchar(30), m007033_customer_actype varchar(10), m007034_customer_fathername varchar(100),
+  m007035_customer_occupation varchar(50), m007036_customer_office_addr1 varchar(100), m007037_customer_office_addr2 varchar(100),
+  m007038_customer_office_addr3 varchar(100), m007039_customer_remarks varchar(200), m007040_customer_nationality varchar(30),
+  m007041_customer_date_of_birth date, m007042_customer_maritrial_status varchar(10), m007043_customer_blood_group_code varchar(5),
+  m007044_customer_mothername varchar(100), m007046_customer_bus_route_code varchar(10));
+-- m056028_customer_emailid and m056032_customer_acno: names assumed after the table's M056 pattern.
+CREATE TABLE t056003_foreign_nri_customer (m056001_firm_number varchar(10), m056001_customer_id varchar(20), m056002_customer_name varchar(100),
+  m056004_customer_relationship varchar(100), m056006_customer_dob date, m056008_customer_type varchar(10), m056009_customer_idproof varchar(30),
+  m056010_customer_idproof_no varchar(30), m056012_customer_phoneno varchar(20), m056018_customer_location varchar(100),
+  m056020_customer_panno varchar(10), m056022_customer_town_city varchar(50), m056024_customer_pin_code varchar(10),
+  m056025_customer_state_code varchar(5), m056028_customer_emailid varchar(100), m056029_customer_bank_code varchar(20),
+  m056030_customer_branch_code varchar(20), m056032_customer_acno varchar(30), m056039_customer_remarks varchar(200));
+CREATE TABLE t003036_customer_membership_details (m003036_firm_number varchar(10), m003036_customer_id varchar(20), m003036_branch_id varchar(20),
+  m003036_sub_branch_id varchar(20), m003036_employee_id varchar(20), m003036_membership_type varchar(10), m003036_designation_category varchar(10),
+  m003036_designation_code varchar(10), m003036_dealer_id varchar(20), m003036_up_network_dealer_id_1 varchar(20), m003036_team_leader_id varchar(20),
+  m003036_mother_branch_id varchar(20), m003036_main_dealer varchar(20), m003036_introducer_id varchar(20), m003036_account_no varchar(30),
+  m003036_employee_strength numeric, m003036_insurance_id varchar(20), m003036_date_of_birth date, m003036_contribution_amount numeric,
+  m003036_contribution_date date, m003036_payment_responsibility varchar(20), m003036_inactive numeric(1));
+-- The unqualified m003028/m003029, m003041 and m001006 columns: their tables are assumed.
+CREATE TABLE t003002_branch (m003002_firm_number varchar(10), m003002_branch_id varchar(20), m003002_branch_name varchar(100),
+  m003028_main_branch_id varchar(20), m003029_sub_branch_type_id varchar(20));
+CREATE TABLE t003003_company_sub_branch (m003003_firm_number varchar(10), m003003_branch_id varchar(20), m003003_sub_branch_id varchar(20),
+  m003003_sub_branch_name varchar(100), m003041_ho_sub_branch_id varchar(20));
+CREATE TABLE t001028_agent_enrollment (m001028_firm_number varchar(10), m001028_agent_cust_id varchar(20), m001028_pan_card_number varchar(10),
+  m001006_entered_by_employee_id varchar(20));
+CREATE TABLE t001013_employee_master (d001001_firm_number varchar(10), d001001_branch_id varchar(20), d001001_employee_id varchar(20),
+  d001002_employee_name varchar(100), d001005_employee_branch_code varchar(20), d001013_inactive numeric(1));
+CREATE TABLE t056065_extra_information (t056065_firm_id varchar(10), t056065_customer_id varchar(20), t056065_surname varchar(100));
+CREATE TABLE t072025_executive_services (t072025_firm_id varchar(10), t072025_customer_id varchar(20));
+CREATE TABLE t001007_sub_branch_licence_restiction (t001006_license_key_no varchar(10), t001006_user_login_id varchar(30),
+  t001007_refrence_branch_id varchar(20));
+CREATE SCHEMA norlania;
+CREATE TABLE norlania.premier_banks (pbname varchar(100), lbismaintrust numeric(1), gcfirmnumber varchar(10));
+CREATE TABLE norlania.deduced_filenames (cfile varchar(260), inofyear numeric(1));

@@ -52,6 +52,8 @@ namespace cashandjournal {
 											lcBranchfilter = lcBranchfilter + ")) ";
 											break;
 										}
+									} else {
+										lcBranchfilter = lcBranchfilter + ")) ";
 									}
 
 
@@ -84,6 +86,8 @@ namespace cashandjournal {
 												lcBranchfilter = lcBranchfilter + ")) ";
 												break;
 											}
+										} else {
+											lcBranchfilter = lcBranchfilter + ")) ";
 										}
 									}
 								}
@@ -267,21 +271,20 @@ namespace cashandjournal {
 				lcProg = lcProg + @" ""T_CGTBILLDATA_JV"".GST_ON_BROKERAGE_AMOUNT GST_ON_BROKERAGE_AMOUNT, ";
 				lcProg = lcProg + @" ""T_CGTBILLDATA_JV"".GST_ON_OTHER_CHARGES_AMOUNT GST_ON_OTHER_CHARGES_AMOUNT,";
 				lcProg = lcProg + @" ""T_CGTBILLDATA_JV"".OTHER_STATUTORY_CHARGES_AMOUNT OTHER_STATUTORY_CHARGES_AMOUNT ";
-				lcProg = lcProg + @"   from ""T_CGTBILLDATA_JV"",""T_BRSUBBRMASTER"" ,";
+				lcProg = lcProg + @"   from ""T_BRSUBBRMASTER"" , ""T_BROKERAGE"" , ""T_PARTICULAR"" , ""T_CGTBILLDATA_JV"" left outer join ( ";
 				lcProg = lcProg + @" ""T_JOURNAL"" left outer join ""T_MASTER"" on  ";
 				lcProg = lcProg + @"  ""T_JOURNAL"".ACCOUNT_LEFT_CODE = ""T_MASTER"".ACCOUNT_LEFT_CODE ";
-				lcProg = lcProg + @"  and ""T_JOURNAL"".ACCOUNT_RIGHT_CODE = ""T_MASTER"".ACCOUNT_RIGHT_CODE , ";
-				lcProg = lcProg + @"  ""T_BROKERAGE""  , ";
-
-				lcProg = lcProg + @" ""T_PARTICULAR"" ";
-
-				lcProg = lcProg + @" where ""T_CGTBILLDATA_JV"".COMPANY_CODE  = ""T_JOURNAL"".COMPANY_CODE(+)  ";
-				lcProg = lcProg + @" and ""T_CGTBILLDATA_JV"".EXCHANGE_CODE  = ""T_JOURNAL"".EXCHANGE_CODE(+) ";
-				lcProg = lcProg + @" and ""T_CGTBILLDATA_JV"".SETTLEMENT_NO  = ""T_JOURNAL"".SETTLEMENT_NO(+) ";
-				lcProg = lcProg + @" and ""T_CGTBILLDATA_JV"".SETTLEMENT_TYPE  = ""T_JOURNAL"".SETTLEMENT_TYPE(+) ";
-				lcProg = lcProg + @" and ""T_CGTBILLDATA_JV"".BILL_FROM_DATE  = ""T_JOURNAL"".BILL_FROM_DATE(+) ";
-				lcProg = lcProg + @" and ""T_CGTBILLDATA_JV"".BILL_TO_DATE  = ""T_JOURNAL"".BILL_TO_DATE(+) ";
-				lcProg = lcProg + @" and ""T_CGTBILLDATA_JV"".BRANCH_CODE  = ""T_JOURNAL"".BRANCH_CODE(+)  ";
+				lcProg = lcProg + @"  and ""T_JOURNAL"".ACCOUNT_RIGHT_CODE = ""T_MASTER"".ACCOUNT_RIGHT_CODE ) on ";
+				lcProg = lcProg + @" ""T_CGTBILLDATA_JV"".COMPANY_CODE  = ""T_JOURNAL"".COMPANY_CODE  ";
+				lcProg = lcProg + @" and ""T_CGTBILLDATA_JV"".EXCHANGE_CODE  = ""T_JOURNAL"".EXCHANGE_CODE ";
+				lcProg = lcProg + @" and ""T_CGTBILLDATA_JV"".SETTLEMENT_NO  = ""T_JOURNAL"".SETTLEMENT_NO ";
+				lcProg = lcProg + @" and ""T_CGTBILLDATA_JV"".SETTLEMENT_TYPE  = ""T_JOURNAL"".SETTLEMENT_TYPE ";
+				lcProg = lcProg + @" and ""T_CGTBILLDATA_JV"".BILL_FROM_DATE  = ""T_JOURNAL"".BILL_FROM_DATE ";
+				lcProg = lcProg + @" and ""T_CGTBILLDATA_JV"".BILL_TO_DATE  = ""T_JOURNAL"".BILL_TO_DATE ";
+				lcProg = lcProg + @" and ""T_CGTBILLDATA_JV"".BRANCH_CODE  = ""T_JOURNAL"".BRANCH_CODE  ";
+				lcProg = lcProg + @" where ""T_JOURNAL"".ACCOUNT_LEFT_CODE = ""T_BROKERAGE"".ACCOUNT_LEFT_CODE ";
+				lcProg = lcProg + @" and ""T_JOURNAL"".ACCOUNT_RIGHT_CODE = ""T_BROKERAGE"".ACCOUNT_RIGHT_CODE ";
+				lcProg = lcProg + @" and ""T_JOURNAL"".FIRM_NUMBER = ""T_BROKERAGE"".FIRM_NUMBER ";
 
 				lcProg = lcProg + "  " + lcDatefilter + lcfirmfilter + tcMainstring + tcSubstring + lcParticularexchnageflter;
 				lcProg = lcProg + lcBranchfilter + lcAccountfilter;
@@ -332,22 +335,18 @@ namespace cashandjournal {
 				lcProg = lcProg + "   0 GST_ON_OTHER_CHARGES_AMOUNT,";
 				lcProg = lcProg + "   0 OTHER_STATUTORY_CHARGES_AMOUNT ";
 
-				lcProg = lcProg + @"  from ""T_HOLDINGINTTRAN_JV"",""T_BRSUBBRMASTER"" ,";
+				lcProg = lcProg + @"  from ""T_BRSUBBRMASTER"" , ""T_BROKERAGE"" , ""T_PARTICULAR"" , ""T_HOLDINGINTTRAN_JV"" left outer join ( ";
 				lcProg = lcProg + @"  ""T_JOURNAL"" left outer join ""T_MASTER"" on  ";
 				lcProg = lcProg + @"  ""T_JOURNAL"".ACCOUNT_LEFT_CODE = ""T_MASTER"".ACCOUNT_LEFT_CODE and  ";
-				lcProg = lcProg + @"  ""T_JOURNAL"".ACCOUNT_RIGHT_CODE = ""T_MASTER"".ACCOUNT_RIGHT_CODE , ";
-				lcProg = lcProg + @"  ""T_BROKERAGE""  , ";
-
-				lcProg = lcProg + @" ""T_PARTICULAR"" ";
-
-				lcProg = lcProg + @" where ""T_HOLDINGINTTRAN_JV"".COMPANY_CODE  = ""T_JOURNAL"".COMPANY_CODE(+)  ";
-				lcProg = lcProg + @" and ""T_HOLDINGINTTRAN_JV"".EXCHANGE_CODE  = ""T_JOURNAL"".EXCHANGE_CODE(+) ";
-				lcProg = lcProg + @" and ""T_HOLDINGINTTRAN_JV"".SETTLEMENT_NO  = ""T_JOURNAL"".SETTLEMENT_NO(+) ";
-				lcProg = lcProg + @" and ""T_HOLDINGINTTRAN_JV"".SETTLEMENT_TYPE  = ""T_JOURNAL"".SETTLEMENT_TYPE(+) ";
-				lcProg = lcProg + @" and ""T_HOLDINGINTTRAN_JV"".INTEREST_FROM_DATE  = ""T_JOURNAL"".BILL_FROM_DATE(+) ";
-				lcProg = lcProg + @" and ""T_HOLDINGINTTRAN_JV"".INTEREST_TO_DATE  = ""T_JOURNAL"".BILL_TO_DATE(+) ";
-				lcProg = lcProg + @" and ""T_HOLDINGINTTRAN_JV"".FIRM_NUMBER  = ""T_JOURNAL"".FIRM_NUMBER(+)  ";
-				lcProg = lcProg + @" and ""T_HOLDINGINTTRAN_JV"".EXCHANGE_CODE  || ""T_HOLDINGINTTRAN_JV"".COMPANY_CODE || ""T_HOLDINGINTTRAN_JV"".SETTLEMENT_TYPE || ""T_HOLDINGINTTRAN_JV"".TRAN_DATE || ""T_HOLDINGINTTRAN_JV"".FIRM_NUMBER || ""T_HOLDINGINTTRAN_JV"".BILL_REF_NO  = ";
+				lcProg = lcProg + @"  ""T_JOURNAL"".ACCOUNT_RIGHT_CODE = ""T_MASTER"".ACCOUNT_RIGHT_CODE ) on ";
+				lcProg = lcProg + @" ""T_HOLDINGINTTRAN_JV"".COMPANY_CODE  = ""T_JOURNAL"".COMPANY_CODE  ";
+				lcProg = lcProg + @" and ""T_HOLDINGINTTRAN_JV"".EXCHANGE_CODE  = ""T_JOURNAL"".EXCHANGE_CODE ";
+				lcProg = lcProg + @" and ""T_HOLDINGINTTRAN_JV"".SETTLEMENT_NO  = ""T_JOURNAL"".SETTLEMENT_NO ";
+				lcProg = lcProg + @" and ""T_HOLDINGINTTRAN_JV"".SETTLEMENT_TYPE  = ""T_JOURNAL"".SETTLEMENT_TYPE ";
+				lcProg = lcProg + @" and ""T_HOLDINGINTTRAN_JV"".INTEREST_FROM_DATE  = ""T_JOURNAL"".BILL_FROM_DATE ";
+				lcProg = lcProg + @" and ""T_HOLDINGINTTRAN_JV"".INTEREST_TO_DATE  = ""T_JOURNAL"".BILL_TO_DATE ";
+				lcProg = lcProg + @" and ""T_HOLDINGINTTRAN_JV"".FIRM_NUMBER  = ""T_JOURNAL"".FIRM_NUMBER  ";
+				lcProg = lcProg + @" where ""T_HOLDINGINTTRAN_JV"".EXCHANGE_CODE  || ""T_HOLDINGINTTRAN_JV"".COMPANY_CODE || ""T_HOLDINGINTTRAN_JV"".SETTLEMENT_TYPE || ""T_HOLDINGINTTRAN_JV"".TRAN_DATE || ""T_HOLDINGINTTRAN_JV"".FIRM_NUMBER || ""T_HOLDINGINTTRAN_JV"".BILL_REF_NO  = ";
 				lcProg = lcProg + @"  ""T_JOURNAL"".EXCHANGE_CODE  || ""T_JOURNAL"".COMPANY_CODE || ""T_JOURNAL"".SETTLEMENT_TYPE || ""T_JOURNAL"".BILL_FROM_DATE || ""T_JOURNAL"".FIRM_NUMBER || ""T_JOURNAL"".ENTRY_SERIAL_NUMBER ";
 
 				lcProg = lcProg + @"  and ""T_HOLDINGINTTRAN_JV"".FIRM_NUMBER = '" + loLdcommon.gcFirmnumber + "' ";
@@ -444,13 +443,9 @@ namespace cashandjournal {
 						lodrnew["FILE_NAME"] = lcfilepath;
 						lodrnew["PREPARED_BY"] = "";
 						lodrnew["REMARKS"] = "";
-						lodrnew["TOTAL_COUNT"] = lodt1.Rows[I]["TOTAL_COUNT"];
 						lodrnew["VALIDATED_COUNT"] = lodt1.Rows[I]["BILL_REF_NO"];
-						lodrnew["BOUNCED_COUNT"] = lodt1.Rows[I]["BOUNCED_COUNT"];
 						lodrnew["UPLOAD_STATUS"] = 0;
-						lodrnew["UPLOAD_REMARKS"] = lodt1.Rows[I]["NARRATION"];
 						lodrnew["UPLOAD_COMPLETION_TIME"] = lodt1.Rows[I]["BILL_TO_DATE"];
-						lodrnew["CHEQUE_DATE"] = lodt1.Rows[I]["CHEQUE_DATE"];
 						if (System.IO.File.Exists(lcfilepath)) {
 							lodrnew["GENERATION_STATUS"] = "File exists";
 						} else {

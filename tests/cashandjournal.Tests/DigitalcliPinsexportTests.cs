@@ -1,0 +1,99 @@
+using System;
+using System.Data;
+using System.IO;
+using System.Linq;
+using Xunit;
+
+namespace cashandjournal.Tests
+{
+    /// <summary>Debitcreditdigitalclifilter (23), FundsPayoutdigitalclifilter (24), getNriPinsdetails (25), LantevioPinsexport (26).</summary>
+    public class DigitalcliPinsexportTests
+    {
+        private static string NewFolder()
+        {
+            string lcFolder = Path.Combine(Path.GetTempPath(), "cj9_" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(lcFolder);
+            return lcFolder;
+        }
+
+        // A DataTable XML with an inline schema, as DataTable.ReadXml needs it.
+        private static string WriteXml(string tcFolder, DataTable toTable)
+        {
+            string lcFile = Path.Combine(tcFolder, toTable.TableName + ".xml");
+            toTable.WriteXml(lcFile, XmlWriteMode.WriteSchema);
+            return lcFile;
+        }
+
+        // ---- 23: two bills (accounts 40 and 60, sub-branches B9A1 and B9A2) and one holding-interest row.
+        private static void Seed23() => Database.Seed(@"
+            DELETE FROM t_journal WHERE firm_number = 'F9A'; DELETE FROM t_brokerage WHERE firm_number = 'F9A';
+            DELETE FROM t_holdinginttran_jv WHERE firm_number = 'F9A'; DELETE FROM t_cgtbilldata_jv WHERE company_code = 'C9A';
+            DELETE FROM t_brsubbrmaster WHERE code LIKE 'B9A%'; DELETE FROM t_particular WHERE particular_code = 'P9A';
+            DELETE FROM t_master WHERE account_right_code LIKE '9A%';
+            INSERT INTO t_brsubbrmaster VALUES (9901, 'B9A1'), (9902, 'B9A2');
+            INSERT INTO t_particular VALUES ('P9A', 'NSE');
+            INSERT INTO t_master VALUES ('40', '9A01'), ('60', '9A02');
+            INSERT INTO t_brokerage VALUES ('F9A', '40', '9A01', 'OT', 'Y'), ('F9A', '60', '9A02', 'PS', 'Y');
+            INSERT INTO t_journal VALUES
+              ('F9A', 'C9A', 'NSE', 'S1', 'N', '2024-05-01', '2024-05-01', 'BR9', 'JV1', '40', '9A01', '2024-05-01', '2024-05-01'),
+              ('F9A', 'C9A', 'NSE', 'S2', 'N', '2024-05-02', '2024-05-02', 'BR9', 'JV2', '60', '9A02', '2024-05-02', '2024-05-02'),
+              ('F9A', 'C9A', 'BSE', 'S3', 'N', '2024-05-03', '2024-05-03', 'BR9', 'JV3', '40', '9A01', '2024-05-03', '2024-05-03');
+            INSERT INTO t_cgtbilldata_jv (exchange_code, company_code, settlement_no, settlement_type, bill_from_date, bill_to_date, branch_code,
+              financial_year, serial_number, particular_code, bill_ref_no, total_amount) VALUES
+              ('NSE', 'C9A', 'S1', 'N', '2024-05-01', '2024-05-01', 'BR9', '2024', 9901, 'P9A', 'BILL9A1', 1500),
+              ('NSE', 'C9A', 'S2', 'N', '2024-05-02', '2024-05-02', 'BR9', '2024', 9902, 'P9A', 'BILL9A2', 700);
+            INSERT INTO t_holdinginttran_jv VALUES ('F9A', 'BSE', 'C9A', 'S3', 'N', '2024-05-03', '2024-05-03', '2024-05-03', 'JV3', 25, 9901, 'P9A');");
+
+        // A head-office login of every branch ("H0000000000") unless the test sets another branch.
+        private static Ldcommon.ldclasslibrary Login23(string tcFirm = "F9A")
+        {
+            var loLdcommon = Database.Login(tcFirm);
+            loLdcommon.gcBranchid = "H0000000000";
+            return loLdcommon;
+        }
+
+        private static DataTable Run23(Ldcommon.ldclasslibrary loLdcommon, string tcCriteria, string tcFolder = "/nonexistent/") =>
+            new cashjournal().Debitcreditdigitalclifilter(loLdcommon, 0, "", "", 1, new DateTime(2024, 4, 1), new DateTime(2025, 3, 31), 0, 1,
+                "NSE", tcFolder, new LdAddon.ldclasslibrary(), 0, "", 0, tcCriteria, "", "", "", 0);
+
+        [Fact]
+        public void Debitcreditdigitalclifilter_lists_bills_and_interest_with_their_files()
+        {
+            Seed23();
+            string lcFolder = NewFolder() + "/";
+            File.WriteAllText(lcFolder + "utr-NSE-20250331-NSE.pdf", "pdf");
+            var loLdcommon = Login23();
+            DataTable loResult = Run23(loLdcommon, "ALLLEDGER", lcFolder);
+            Assert.True(loResult != null, loLdcommon.gcErrormessage);
+            Assert.Equal(new[] { "BILL9A1", "BILL9A2", "JV3" }, loResult.Rows.Cast<DataRow>().Select(r => r["VALIDATED_COUNT"].ToString()));
+            Assert.Equal(new[] { "NSE", "NSE", "BSE" }, loResult.Rows.Cast<DataRow>().Select(r => r["SERIAL_NUMBER"].ToString()));
+            Assert.All(loResult.Rows.Cast<DataRow>(), r => Assert.Equal("F9A", r["CLIENT_ID"]));
+            Assert.Equal(lcFolder + "utr-NSE-20250331-NSE.pdf", loResult.Rows[0]["FILE_NAME"]);
+            Assert.Equal("File exists", loResult.Rows[0]["GENERATION_STATUS"]);
+            Assert.Equal(lcFolder + "utr-BSE-20250331-BSE.pdf", loResult.Rows[2]["FILE_NAME"]);
+            Assert.Equal("File not exists", loResult.Rows[2]["GENERATION_STATUS"]);
+            Assert.Null(loLdcommon.gcConn);
+        }
+
+        [Fact]
+        public void Debitcreditdigitalclifilter_criteria_branch_list_and_no_rows()
+        {
+            Seed23();
+            // Counterparty PS: only the bill whose brokerage row is PS (branch 2 takes no account filter).
+            DataTable loResult = Run23(Login23(), "COUNTERPARTYPSLEDGER");
+            Assert.Equal(new[] { "BILL9A2", "JV3" }, loResult.Rows.Cast<DataRow>().Select(r => r["VALIDATED_COUNT"].ToString()));
+            Assert.Equal(new[] { "BILL9A1", "JV3" }, Run23(Login23(), "DEBTORLEDGER").Rows.Cast<DataRow>().Select(r => r["VALIDATED_COUNT"].ToString()));
+
+            // A sub-branch login whose list has no trailing blank entry.
+            var loLdcommon = Login23();
+            loLdcommon.gcBranchid = "H0000000001";
+            loLdcommon.gnSubho = 1;
+            loLdcommon.gaSubbranchho = new[] { "B9A2" };
+            Assert.Equal(new[] { "BILL9A2" }, Run23(loLdcommon, "ALLLEDGER").Rows.Cast<DataRow>().Select(r => r["VALIDATED_COUNT"].ToString()));
+
+            loLdcommon = Login23("F9Z");
+            Assert.Null(Run23(loLdcommon, "ALLLEDGER"));
+            Assert.Equal("Data table query in TI_BILLASPECT has no record ", loLdcommon.gcErrormessage);
+        }
+    }
+}

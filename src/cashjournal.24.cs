@@ -108,8 +108,8 @@ namespace cashandjournal
 					// after it is added.
 					if (lodtMem.Rows.Find(new object[]{loDtspanint.Rows[lnLoopcounter]["CCD_VOUCHERNO"]}) == null)
 					{
-						// For example, folder C:\img and voucher " 123 " give C:\img\123.png.
-						tcFile = tcFilepath + @"\" + Convert.ToString(loDtspanint.Rows[lnLoopcounter]["CCD_VOUCHERNO"]).Trim() + ".png";
+						// For example, folder /img and voucher " 123 " give /img/123.png.
+						tcFile = System.IO.Path.Combine(tcFilepath, Convert.ToString(loDtspanint.Rows[lnLoopcounter]["CCD_VOUCHERNO"]).Trim() + ".png");
 
 						llrow = lodtMem.NewRow();
 						llrow["CCD_FIRMNUMBER"] = loLdcommon.gcFirmnumber;

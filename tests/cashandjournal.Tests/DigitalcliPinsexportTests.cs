@@ -95,5 +95,45 @@ namespace cashandjournal.Tests
             Assert.Null(Run23(loLdcommon, "ALLLEDGER"));
             Assert.Equal("Data table query in TI_BILLASPECT has no record ", loLdcommon.gcErrormessage);
         }
+
+        // ---- 24
+        private static DataTable Run24(Ldcommon.ldclasslibrary loLdcommon, string tcFolder, string tcXml) =>
+            new cashjournal().FundsPayoutdigitalclifilter(new DateTime(2024, 6, 3), loLdcommon, 1, 1, "", "", "NSE", tcFolder, 0, 0,
+                new LdAddon.ldclasslibrary(), "", "", 0, 0, 0, 0, 0, 0, "", 0, tcXml);
+
+        [Fact]
+        public void FundsPayoutdigitalclifilter_adds_new_xml_vouchers_marked_by_their_image()
+        {
+            Database.Seed(@"DELETE FROM accdownloaddigitalcli WHERE ccd_firmnumber = 'F9B';
+                INSERT INTO accdownloaddigitalcli (ccd_firmnumber, ccd_finyear, ccd_clicode, ccd_voucherno, ccd_finistrumentamount, ccd_payflag, ccd_transactiontype)
+                VALUES ('F9B', '2024', 'CL1', 'V9B1', 900, 1, 1), ('F9B', '2024', 'CL2', 'V9B2', 800, 0, 1);");
+            string lcFolder = NewFolder();
+            File.WriteAllText(Path.Combine(lcFolder, "V9B3.png"), "png");
+            var loXml = new DataTable("spanint");
+            foreach (string lcColumn in new[] { "CCD_VOUCHERNO", "CCD_UNIQUEID", "CCD_CLICODE", "CCD_PAYOUTBANK", "CCD_PAYOUTBRANCH", "CCD_ACCOUNTNO", "CCD_NEFTCODE", "CCD_CUST" })
+                loXml.Columns.Add(lcColumn);
+            loXml.Rows.Add("V9B1", "U1", "CL1", "BK", "BR", "AC1", "N1", "Cust one");
+            loXml.Rows.Add("V9B3", "U3", "CL3", "BK", "BR", "AC3", "N3", "Cust three");
+            loXml.Rows.Add("V9B4", "U4", "CL4", "BK", "BR", "AC4", "N4", "Cust four");
+
+            DataTable loResult = Run24(Database.Login("F9B"), lcFolder, WriteXml(lcFolder, loXml));
+            DataRow[] laMine = loResult.Select("CCD_VOUCHERNO LIKE 'V9B*'", "CCD_VOUCHERNO");
+            Assert.Equal(new[] { "V9B1", "V9B3", "V9B4" }, laMine.Select(r => r["CCD_VOUCHERNO"].ToString()));
+            Assert.Equal(900m, laMine[0]["CCD_AMOUNT"]);
+            Assert.Equal(Path.Combine(lcFolder, "V9B3.png"), laMine[1]["CCD_IMAGEPATH"]);
+            Assert.Equal("X", laMine[1]["CCD_IMAGEFILE"]);
+            Assert.Equal("B", laMine[2]["CCD_IMAGEFILE"]);
+            Assert.Equal("Cust four", laMine[2]["CCD_CUST"]);
+            Assert.Equal("2024", laMine[2]["CCD_FINYEAR"]);
+        }
+
+        [Fact]
+        public void FundsPayoutdigitalclifilter_missing_xml_returns_null_with_its_message()
+        {
+            var loLdcommon = Database.Login("F9B");
+            Assert.Null(Run24(loLdcommon, "/tmp", "/nonexistent/span.xml"));
+            Assert.Equal("Span INT xml file not found - /nonexistent/span.xml Please Contact to MIS", loLdcommon.gcErrormessage);
+            Assert.Null(loLdcommon.gcConn);
+        }
     }
 }

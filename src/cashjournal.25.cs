@@ -99,6 +99,10 @@ namespace cashandjournal
                                             break;
                                         }
                                     }
+                                    else
+                                    {
+                                        subbranch = subbranch + " ) ";
+                                    }
                                 }
 
                                 // Only one kind of code is written per entry. The first flag found
@@ -108,7 +112,7 @@ namespace cashandjournal
                                 {
 
                                     jj = 0;
-                                    subbranch = subbranch + " AND M003041_HO_SUB_BRANCH_ID in (";
+                                    subbranch = subbranch + " AND ( ";
                                     // Same end-of-list rule as above: the first blank entry in
                                     // gaSubbranchcode closes the bracket.
                                     for (jj = 0; jj <= loLdcommon.gaSubbranchcode.Length - 1; jj++)
@@ -151,13 +155,17 @@ namespace cashandjournal
                                         {
                                             if ((loLdcommon.gaSubbranchcode[jj + 1].Trim() != string.Empty))
                                             {
-                                                subbranch = subbranch + " , ";
+                                                subbranch = subbranch + " OR ";
                                             }
                                             else
                                             {
                                                 subbranch = subbranch + " ) ";
                                                 break;
                                             }
+                                        }
+                                        else
+                                        {
+                                            subbranch = subbranch + " ) ";
                                         }
 
                                     }
@@ -356,7 +364,7 @@ namespace cashandjournal
                 // supply. This keeps the column count equal to the resident side.
                 osqlterm = osqlterm + " '' M007005_CUSTOMER_TITLE,";
                 osqlterm = osqlterm + " MAX(M056006_CUSTOMER_DOB) M007006_CUSTOMER_DOB,";
-                osqlterm = osqlterm + " '' M007007_CUSTOMER_AGE,";
+                osqlterm = osqlterm + " NULL M007007_CUSTOMER_AGE,";
                 osqlterm = osqlterm + " MAX(M056008_CUSTOMER_TYPE) M007008_CUSTOMER_TYPE,";
                 osqlterm = osqlterm + " MAX(M056009_CUSTOMER_IDPROOF) M007009_CUSTOMER_IDPROOF,";
                 osqlterm = osqlterm + " MAX(M056010_CUSTOMER_IDPROOF_NO) M007010_CUSTOMER_IDPROOF_NO,";
@@ -371,10 +379,10 @@ namespace cashandjournal
                 osqlterm = osqlterm + " MAX(M056025_CUSTOMER_STATE_CODE) M007025_CUSTOMER_STATE_CODE,";
                 // Every foreign-resident row gets the fixed country code 'IND'.
                 osqlterm = osqlterm + " 'IND' M007026_CUSTOMER_COUNTRY_CODE";
-                osqlterm = osqlterm + " ,MAX(M007028_CUSTOMER_EMAILID) M007028_CUSTOMER_EMAILID,";
+                osqlterm = osqlterm + " ,MAX(M056028_CUSTOMER_EMAILID) M007028_CUSTOMER_EMAILID,";
                 osqlterm = osqlterm + " MAX(M056029_CUSTOMER_BANK_CODE) M007029_CUSTOMER_BANK_CODE,";
                 osqlterm = osqlterm + " MAX(M056030_CUSTOMER_BRANCH_CODE) M007030_CUSTOMER_BRANCH_CODE,";
-                osqlterm = osqlterm + " MAX(M007032_CUSTOMER_ACNO) M007032_CUSTOMER_ACNO,";
+                osqlterm = osqlterm + " MAX(M056032_CUSTOMER_ACNO) M007032_CUSTOMER_ACNO,";
                 osqlterm = osqlterm + " '' M007033_CUSTOMER_ACTYPE,";
                 osqlterm = osqlterm + " '' M007034_CUSTOMER_FATHERNAME,";
                 osqlterm = osqlterm + " '' M007035_CUSTOMER_OCCUPATION,";
@@ -384,7 +392,7 @@ namespace cashandjournal
                 osqlterm = osqlterm + " '' M007044_CUSTOMER_MOTHERNAME,";
                 osqlterm = osqlterm + " '' M007040_CUSTOMER_NATIONALITY,";
                 osqlterm = osqlterm + " '' M007043_CUSTOMER_BLOOD_GROUP_CODE,";
-                osqlterm = osqlterm + " '' M007041_CUSTOMER_DATE_OF_BIRTH,";
+                osqlterm = osqlterm + " NULL M007041_CUSTOMER_DATE_OF_BIRTH,";
                 osqlterm = osqlterm + " '' M007042_CUSTOMER_MARITRIAL_STATUS,";
                 osqlterm = osqlterm + " '' M007046_CUSTOMER_BUS_ROUTE_CODE,";
                 osqlterm = osqlterm + " MAX(M056039_CUSTOMER_REMARKS) M007039_CUSTOMER_REMARKS";

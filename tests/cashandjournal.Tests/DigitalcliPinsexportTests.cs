@@ -135,5 +135,67 @@ namespace cashandjournal.Tests
             Assert.Equal("Span INT xml file not found - /nonexistent/span.xml Please Contact to MIS", loLdcommon.gcErrormessage);
             Assert.Null(loLdcommon.gcConn);
         }
+
+        // ---- 25: an adult resident, a minor resident and an NRI customer in one branch.
+        private static void Seed25() => Database.Seed(@"
+            DELETE FROM t072001_customer WHERE t072001_firm_number = 'F9C'; DELETE FROM t007070_customer WHERE m007001_firm_number = 'F9C';
+            DELETE FROM t056003_foreign_nri_customer WHERE m056001_firm_number = 'F9C';
+            DELETE FROM t003036_customer_membership_details WHERE m003036_firm_number = 'F9C'; DELETE FROM t003002_branch WHERE m003002_firm_number = 'F9C';
+            DELETE FROM t003003_company_sub_branch WHERE m003003_firm_number = 'F9C'; DELETE FROM t001013_employee_master WHERE d001001_firm_number = 'F9C';
+            DELETE FROM t001028_agent_enrollment WHERE m001028_firm_number = 'F9C'; DELETE FROM t056065_extra_information WHERE t056065_firm_id = 'F9C';
+            INSERT INTO t072001_customer VALUES ('F9C', 'R1'), ('F9C', 'R2'), ('F9C', 'N1');
+            INSERT INTO t007070_customer (m007001_firm_number, m007001_customer_id, m007002_customer_name, m007007_customer_age, m007028_customer_emailid)
+              VALUES ('F9C', 'R1', 'RES ONE', 40, 'r1@mail'), ('F9C', 'R2', 'RES TWO', 12, 'r2@mail');
+            INSERT INTO t056003_foreign_nri_customer (m056001_firm_number, m056001_customer_id, m056002_customer_name, m056028_customer_emailid, m056032_customer_acno)
+              VALUES ('F9C', 'N1', 'NRI ONE', 'n1@mail', 'AC9');
+            INSERT INTO t003036_customer_membership_details (m003036_firm_number, m003036_customer_id, m003036_branch_id, m003036_sub_branch_id,
+              m003036_employee_id, m003036_dealer_id) VALUES ('F9C', 'R1', 'BR9C', 'SB1', 'E1', 'D1'), ('F9C', 'R2', 'BR9C', 'SB1', 'E1', 'D1'),
+              ('F9C', 'N1', 'BR9C', 'SB1', 'E1', 'D2');
+            INSERT INTO t003002_branch VALUES ('F9C', 'BR9C', 'Main branch', 'MB1', 'ST1');
+            INSERT INTO t003003_company_sub_branch VALUES ('F9C', 'BR9C', 'SB1', 'Sub one', 'HSB1');
+            INSERT INTO t001013_employee_master VALUES ('F9C', 'BR9C', 'E1', 'Agent one', 'BC1', 0);
+            INSERT INTO t001028_agent_enrollment VALUES ('F9C', 'R1', 'PANR1', 'E1');
+            INSERT INTO t056065_extra_information VALUES ('F9C', 'R1', 'ALPHA'), ('F9C', 'N1', 'BETA');");
+
+        [Fact]
+        public void getNriPinsdetails_returns_adult_residents_and_nri_customers()
+        {
+            Seed25();
+            var loLdcommon = Database.Login("F9C");
+            DataTable loResult = new cashjournal().getNriPinsdetails(DateTime.Today, DateTime.Today, loLdcommon);
+            Assert.Equal("Records Found 2", loLdcommon.gcErrormessage);
+            Assert.Equal(new[] { "R1", "N1" }, loResult.Rows.Cast<DataRow>().Select(r => r["CUSTOMER_ID"].ToString()));
+            Assert.Equal("RES ONE", loResult.Rows[0]["CUSTOMER_NAME"]);
+            Assert.Equal(40m, loResult.Rows[0]["CUST_AGE"]);
+            Assert.Equal("r1@mail", loResult.Rows[0]["CUST_EMAIL"]);
+            Assert.Equal("PANR1", loResult.Rows[0]["PAN"]);
+            Assert.Equal("Agent one", loResult.Rows[0]["AGENT_NAME"]);
+            Assert.Equal("HSB1", loResult.Rows[0]["SUB_BRANCH_ID"]);
+            Assert.Equal("NRI ONE", loResult.Rows[1]["CUSTOMER_NAME"]);
+            Assert.Equal(DBNull.Value, loResult.Rows[1]["CUST_AGE"]);
+            Assert.Equal("n1@mail", loResult.Rows[1]["CUST_EMAIL"]);
+            Assert.Equal("AC9", loResult.Rows[1]["CUST_ACNO"]);
+            Assert.Equal("IND", loResult.Rows[1]["CUST_COUNTRY"]);
+        }
+
+        [Fact]
+        public void getNriPinsdetails_sub_branch_login_with_dealer_filter()
+        {
+            Seed25();
+            var loLdcommon = Database.Login("F9C");
+            loLdcommon.gcBranchid = "C9C1";
+            loLdcommon.gnSubho = 1;
+            loLdcommon.gaSubbranchho = new[] { "HSB1" };
+            loLdcommon.gnDealerfilter = 1;
+            loLdcommon.gaSubbranchcode = new[] { "D9", "D2" };
+            DataTable loResult = new cashjournal().getNriPinsdetails(DateTime.Today, DateTime.Today, loLdcommon);
+            Assert.Equal(new[] { "N1" }, loResult.Rows.Cast<DataRow>().Select(r => r["CUSTOMER_ID"].ToString()));
+
+            loLdcommon = Database.Login("F9C");
+            loLdcommon.gcBranchid = "C9C1";
+            loLdcommon.gcBranchcode = "HSB2";
+            Assert.Null(new cashjournal().getNriPinsdetails(DateTime.Today, DateTime.Today, loLdcommon));
+            Assert.Equal("No Records Found ", loLdcommon.gcErrormessage);
+        }
     }
 }

@@ -176,7 +176,7 @@ namespace cashandjournal
                 // The name carries a timestamp down to milliseconds plus the user id. This keeps
                 // the files of one run, and repeated runs by the same user, from overwriting each
                 // other.
-                lcFullname = lcFilepath + "\\" + "Journal_(-)" + DateTime.Now.ToString("MMMM_d_yyyy_HHmmss_fff_") + loLdcommon.gcUserid.Trim() + ".csv";
+                lcFullname = Path.Combine(lcFilepath, "Journal_(-)" + DateTime.Now.ToString("MMMM_d_yyyy_HHmmss_fff_") + loLdcommon.gcUserid.Trim() + ".csv");
                 loSw = new StreamWriter(lcFullname);
                 loSw.WriteLine("ACCOUNTINGTYPE,ACCOUNTCASH,AMOUNT,TRANSACTIONDATE,LEDGERDATE,DESCRIPTION,BRIEF_DESCRIPTION");
                 loRow=ldFiles.NewRow();
@@ -209,7 +209,7 @@ namespace cashandjournal
 
 
 
-                lcFullname = lcFilepath + "\\" + "Journal_(+)" + DateTime.Now.ToString("MMMM_d_yyyy_HHmmss_fff_") + loLdcommon.gcUserid.Trim() + ".csv";
+                lcFullname = Path.Combine(lcFilepath, "Journal_(+)" + DateTime.Now.ToString("MMMM_d_yyyy_HHmmss_fff_") + loLdcommon.gcUserid.Trim() + ".csv");
                 loSw = new StreamWriter(lcFullname);
                 loSw.WriteLine("ACCOUNTINGTYPE,ACCOUNTCASH,AMOUNT,TRANSACTIONDATE,LEDGERDATE,DESCRIPTION,BRIEF_DESCRIPTION");
                 loRow = ldFiles.NewRow();
@@ -253,7 +253,7 @@ namespace cashandjournal
                     {
                         // Each file name includes the bank account number, so accounts written in
                         // the same millisecond still get separate files.
-                        lcFullname = lcFilepath + "\\" + "Wire_transfer_" + Convert.ToString(dt1.Rows[j]["bank_account_number"]).Trim() + "_" + DateTime.Now.ToString("MMMM_d_yyyy_HHmmss_fff_") + loLdcommon.gcUserid.Trim() + ".csv";
+                        lcFullname = Path.Combine(lcFilepath, "Wire_transfer_" + Convert.ToString(dt1.Rows[j]["bank_account_number"]).Trim() + "_" + DateTime.Now.ToString("MMMM_d_yyyy_HHmmss_fff_") + loLdcommon.gcUserid.Trim() + ".csv");
 
 
                         loSw = new StreamWriter(lcFullname);
@@ -276,7 +276,7 @@ namespace cashandjournal
                                 {
                                     loSw.WriteLine(Convert.ToString(dt2.Rows[i]["Client_accountno"]).Trim() + "," + Convert.ToString(dt2.Rows[i]["bank_account_number"]).Trim() + "," +
                                                                          tdTransactiondate.ToString("d") + "," + tdLedgerdate.ToString("d") + "," +
-                                                                         Convert.ToString(Convert.ToDouble(dt2.Rows[i]["Dll_ending_balance"]) - Convert.ToDouble(dt2.Rows[i]["checks_amount"])).Trim() + ",,2-1-,");
+                                                                         Convert.ToString(Convert.ToDouble(dt2.Rows[i]["Dll_ending_balance"]) - Convert.ToDouble(dt2.Rows[i]["checks_amount"])).Trim() + ",,2-1-");
                                 }
                             }
 
@@ -287,7 +287,7 @@ namespace cashandjournal
                 }
 
                 // Deposit journal
-                lcFullname = lcFilepath + "\\" + "Journal_deposits_" + DateTime.Now.ToString("MMMM_d_yyyy_HHmmss_fff_") + loLdcommon.gcUserid.Trim() + ".csv";
+                lcFullname = Path.Combine(lcFilepath, "Journal_deposits_" + DateTime.Now.ToString("MMMM_d_yyyy_HHmmss_fff_") + loLdcommon.gcUserid.Trim() + ".csv");
 
                 loSw = new StreamWriter(lcFullname);
 
@@ -319,7 +319,7 @@ namespace cashandjournal
                 if (loSw != null) loSw.Close();
 
                 // Due to Owners deposits
-                lcFullname = lcFilepath + "\\" + "Wire_transfer_due_owners_" + DateTime.Now.ToString("MMMM_d_yyyy_HHmmss_fff_") + loLdcommon.gcUserid.Trim() + ".csv";
+                lcFullname = Path.Combine(lcFilepath, "Wire_transfer_due_owners_" + DateTime.Now.ToString("MMMM_d_yyyy_HHmmss_fff_") + loLdcommon.gcUserid.Trim() + ".csv");
 
                 loSw = new StreamWriter(lcFullname);
 
@@ -396,7 +396,7 @@ namespace cashandjournal
                 // This runs on every exit, including the early returns, so the caller's connection
                 // is always disposed and left null. A caller must give loLdcommon a new open
                 // connection before calling again.
-                loLdcommon.moDataadapter.Dispose();loLdcommon.moDataadapter = null; 
+                loLdcommon.moDataadapter?.Dispose();loLdcommon.moDataadapter = null; 
                 loLdcommon.gcConn.Dispose(); loLdcommon.gcConn = null;
             }
 

@@ -197,5 +197,49 @@ namespace cashandjournal.Tests
             Assert.Null(new cashjournal().getNriPinsdetails(DateTime.Today, DateTime.Today, loLdcommon));
             Assert.Equal("No Records Found ", loLdcommon.gcErrormessage);
         }
+
+        // ---- 26
+        [Fact]
+        public void LantevioPinsexport_writes_the_journal_deposit_and_wire_files()
+        {
+            Database.Seed(@"DELETE FROM norlania.premier_banks WHERE gcfirmnumber = 'F9D';
+                INSERT INTO norlania.premier_banks VALUES ('TRUST9 ', 1, 'F9D'), ('OTHER', 0, 'F9D');");
+            string lcFolder = NewFolder();
+            var loXml = new DataTable("checkrun");
+            foreach (string lcColumn in new[] { "ACCOUNT", "Client_accountno", "bank_account_number", "checkno", "lccreditaccountno" })
+                loXml.Columns.Add(lcColumn);
+            foreach (string lcColumn in new[] { "Dll_ending_balance", "Total_Checks", "checks_amount", "deposit_amount" })
+                loXml.Columns.Add(lcColumn, typeof(double));
+            loXml.Rows.Add("DLL", "CA1", "BA1", "CHK1", "CR1", 1500, 2, 0, 0);
+            loXml.Rows.Add("DEPOSIT", "CA2", "BA1", "CHK2", "CR2", 1500, 0, 400, 250);
+            string lcOut = Path.Combine(lcFolder, "out");
+            var ldTrans = new DateTime(2024, 5, 10);
+            var loLdcommon = Database.Login("F9D");
+
+            DataTable loFiles = new cashjournal().LantevioPinsexport(loLdcommon, WriteXml(lcFolder, loXml), lcOut, "CN-Checkrun", "DTO-9", ldTrans, new DateTime(2024, 5, 11));
+            Assert.Equal("Total records exported: 5", loLdcommon.gcErrormessage);
+            string[] laFiles = loFiles.Rows.Cast<DataRow>().Select(r => r["cfile"].ToString()).ToArray();
+            Assert.All(laFiles, f => Assert.Equal(lcOut, Path.GetDirectoryName(f)));
+            string[] Lines(string tcPrefix) => File.ReadAllLines(laFiles.Single(f => Path.GetFileName(f).StartsWith(tcPrefix))).Skip(1).ToArray();
+            string lcDate = ldTrans.ToString("d");
+            Assert.Equal(new[] { "CR1,1500,CN-Checkrun,CHK1,BA1,1500,CN-Checkrun,BA1" }, Lines("Journal_(-)"));
+            Assert.Equal(new[] { "CA1,CHK1,2,CN-Checkrun,BA1,DTO-9,2,CN-Checkrun,TRUST9," + lcDate }, Lines("Journal_(+)"));
+            Assert.Equal(new[] { "CA2,BA1," + lcDate + "," + new DateTime(2024, 5, 11).ToString("d") + ",1100,,2-1-" }, Lines("Wire_transfer_BA1_"));
+            Assert.Equal(new[] { "CA2,CHK2,250,CN-Checkrun,BA1,CR2,250,CN-Checkrun,BA1" }, Lines("Journal_deposits_"));
+            Assert.Equal(new[] { "CA2,BA1,CR2,250," + lcDate + ",DTO-9,TRUST9,CN-Checkrun" }, Lines("Wire_transfer_due_owners_"));
+        }
+
+        [Fact]
+        public void LantevioPinsexport_missing_or_empty_xml_returns_null_with_its_message()
+        {
+            var loLdcommon = Database.Login("F9D");
+            Assert.Null(new cashjournal().LantevioPinsexport(loLdcommon, "/nonexistent/run.xml", NewFolder(), "CN", "DTO", DateTime.Today, DateTime.Today));
+            Assert.StartsWith("LANTEVIO Deposit/Checkrun XML result file not found", loLdcommon.gcErrormessage);
+            Assert.Null(loLdcommon.gcConn);
+
+            loLdcommon = Database.Login("F9D");
+            Assert.Null(new cashjournal().LantevioPinsexport(loLdcommon, "", NewFolder(), "CN", "DTO", DateTime.Today, DateTime.Today));
+            Assert.Equal("LANTEVIO Deposit/Checkrun XML result file is Null.", loLdcommon.gcErrormessage);
+        }
     }
 }

@@ -23,3 +23,23 @@ CREATE TABLE exchange (exchangecode varchar(10), zncode varchar(10));
 CREATE TABLE zonemaster (zncode varchar(10), areacode varchar(10));
 CREATE TABLE dlcontrol (firmnumber varchar(10), branchcode varchar(10), houserid varchar(20));
 CREATE TABLE useraccess (firmnumber varchar(10), branchcode varchar(10), userid varchar(20));
+
+-- getChqBounce_Ralletix (cashjournal.19.cs)
+CREATE TABLE loantransactions (firmnumber varchar(10), loanno varchar(20), vouchernumber varchar(30), financialyear varchar(4),
+  vouchertype varchar(2), subvouchertype varchar(2), finsep varchar(1), chqbounceyesno varchar(1), bankvoucherdate date);
+CREATE TABLE loanmanagement (firmnumber varchar(10), loanno varchar(20), loanrenewno varchar(5), clientid varchar(20), loanamount numeric(15,2),
+  loandate date, cashorcheque varchar(1), brokercode varchar(60), currentbrokercode varchar(60), status varchar(1));
+-- pg: 1 when the row's client id, dealer code and dealer/team-leader names are stored encoded.
+CREATE TABLE ldclientregister (firmnumber varchar(10), clientid varchar(20), clientidext varchar(60), pg numeric(1), clientname varchar(100),
+  panno varchar(20), drivinglicno varchar(30), rationcardno varchar(30), voteridno varchar(30), dateofbirth date, aadarenrollno varchar(30),
+  mobile varchar(20), email varchar(100), adr1 varchar(60), adr2 varchar(60), adr3 varchar(60), paidsubbranch varchar(20),
+  subbranchcode varchar(20), mainfamilycode varchar(20), subfamilycode varchar(20), introducercode varchar(20), relationship varchar(20));
+CREATE TABLE aadhaaracknowledge (firmnumber varchar(10), clientid varchar(20), aadharno varchar(20));
+CREATE TABLE brokerreg (firmnumber varchar(10), code varchar(60), firstname varchar(60), lastname varchar(60), adr1 varchar(60), adr2 varchar(60),
+  adr3 varchar(60), adr4 varchar(60), landmark varchar(60), area varchar(60), teamlcode varchar(20));
+CREATE TABLE teamleadersreg (firmnumber varchar(10), teamlcode varchar(20), firstname varchar(60), lastname varchar(60));
+CREATE TABLE loanauth (firmnumber varchar(10), loanno varchar(20), user_id varchar(20), brokercode varchar(60));
+-- The client's address lines joined by the separator (7th argument); the other arguments are not used here.
+CREATE FUNCTION address(tcfirm varchar, tcbranch varchar, tcclient varchar, tctype varchar, tclang varchar, tccountry varchar, tcsep varchar, tnline numeric)
+  RETURNS varchar LANGUAGE sql STABLE AS
+  $$ SELECT concat_ws(tcsep, nullif(trim(adr1), ''), nullif(trim(adr2), ''), nullif(trim(adr3), '')) FROM ldclientregister WHERE firmnumber = tcfirm AND clientid = tcclient $$;

@@ -52,7 +52,7 @@ namespace cashandjournal
 							// gets its own bind variable. Above that, access is checked through
 							// Loanauth for the user instead.
 							if (loLdcommon.gaSubbranchho.Length <= 75 | loLdcommon.gnIndividuallogin == 1) {
-								lcBranchstr = "And Ldclientregister.Paidsubbranch Have (";
+								lcBranchstr = " And Ldclientregister.Paidsubbranch IN (";
 								for (i = 0; i <= loLdcommon.gaSubbranchho.Length - 1; i++) {
 									lcBranchstr = lcBranchstr + ":pSubbranchho" + i;
 									loParameters.Add(new OracleParameter("pSubbranchho" + i, loLdcommon.gaSubbranchho[i]));
@@ -73,7 +73,7 @@ namespace cashandjournal
 								// either the original dealer or the current dealer.
 								if (loLdcommon.gnFamilyfilter == 1 || loLdcommon.gnSubFamilyfilter == 1 || loLdcommon.gnDealerfilter == 1 || loLdcommon.gnTeamleaderfilter == 1 || loLdcommon.gnIntroducerfilter == 1 || loLdcommon.gnRelationshipfilter == 1 || loLdcommon.gnCurDealerfilter == 1 || loLdcommon.gnCurDealerfilter == 1 || loLdcommon.gnCrossdealerfilter == 1) {
 									i = 0;
-									lcBranchstr = lcBranchstr + "And Ldclientregister.Paidsubbranch Have (";
+									lcBranchstr = lcBranchstr + " And (";
 									for (i = 0; i <= loLdcommon.gaSubbranchcode.Length - 1; i++) {
 										// The same bind name is used twice in the cross-dealer
 										// condition. BindByName lets one parameter fill both
@@ -115,7 +115,7 @@ namespace cashandjournal
 								lcBranchstr = lcBranchstr + " And Loanmanagement.Status = 'O' And ( BrokerReg.Firmnumber = Loanmanagement.Firmnumber) and (BrokerReg.Code=Loanmanagement.Brokercode or CurrentBroker.Code=Loanmanagement.Brokercode) and (ldclientregister.clientid=loanMANAGEMENT.clientid) and (BrokerReg.Code=Loanauth.brokercode or CurrentBroker.Code=Loanauth.brokercode))" + ")";
 							}
 						} else {
-							lcBranchstr = " And Ldclientregister.subbranchcode   Have ( :pBranchcode)";
+							lcBranchstr = " And Ldclientregister.subbranchcode   IN ( :pBranchcode)";
 							loParameters.Add(new OracleParameter("pBranchcode", loLdcommon.gcBranchcode));
 						}
 					}
@@ -125,7 +125,7 @@ namespace cashandjournal
 				lcSqlstring = "Select BROKERREG.FIRSTNAME||' '||BROKERREG.LASTNAME as DEALERNAME,";
 				lcSqlstring += " TEAMLEADERSREG.FIRSTNAME ||' '|| TEAMLEADERSREG.LASTNAME as TEAMLEADERNAME,";
 				lcSqlstring += " RTRIM(BROKERREG.ADR1)||' '||RTRIM(BROKERREG.adr2)||' '||RTRIM(broKERreg.adr3)||' '||RTRIM(bROKERreg.adr4)||' '||RTRIM(broKERreg.LANDMARK)||' '||RTRIM(bROKERreg.AREA) as DEALERADDRESS,";
-				lcSqlstring += " Ldclientregister.clientidext ,Ldclientregister.clientname ,to_char(loanmanagement.loanamount,'9999999999.99') loanamount ,";
+				lcSqlstring += " Ldclientregister.clientidext ,Ldclientregister.PG ,BROKERREG.CODE as DEALERCODE ,Ldclientregister.clientname ,to_char(loanmanagement.loanamount,'9999999999.99') loanamount ,";
 				lcSqlstring += " to_char(LOANMANAGEMENT.LOANDATE,'DD/MM/YYYY') as LOANDATE,";
 				lcSqlstring += " Loanmanagement.LOANNO||LOANMANAGEMENT.LOANRENEWNO as Loanno , LOANtransactions.vouchernumber,Aadhaaracknowledge.AADHARNO,Ldclientregister.PANNO,Ldclientregister.DRIVINGLICNO,Ldclientregister.RATIONCARDNO,Ldclientregister.VOTERIDNO,Ldclientregister.DATEOFBIRTH,";
 				// The inner join to Aadhaaracknowledge leaves out clients that have no row there.
@@ -210,9 +210,8 @@ namespace cashandjournal
 				// message. If none is found, it shows 0.
 				if (System.Text.RegularExpressions.Regex.IsMatch(ex.StackTrace, "line [0-9]+")) {
 					if (System.Text.RegularExpressions.Regex.Match(ex.StackTrace, "line [0-9]+").Index > 0) {
-						// The line number starts 6 characters after the word "line", where the
-						// digits begin.
-						nErrline = Convert.ToInt32(ex.StackTrace.Substring(ex.StackTrace.IndexOf("line", 0) + 6));
+						// The digits that follow the word "line".
+						nErrline = Convert.ToInt32(System.Text.RegularExpressions.Regex.Match(ex.StackTrace, "line ([0-9]+)").Groups[1].Value);
 					}
 				}
 				loLdcommon.gcErrormessage = modLoandsmart.gcERRORWHILEFILL + ex.Message + Environment.NewLine + modLoandsmart.gcERRORLINENO + System.Reflection.MethodBase.GetCurrentMethod().Name + modLoandsmart.gcATLINENUMBER + nErrline;
@@ -225,10 +224,8 @@ namespace cashandjournal
 				return null;
 				//to clean the memories
 			} finally {
-				// This also runs after the early returns. If they ran before the adapter was
-				// created, or after the connection was cleared, moDataadapter or gcConn may be
-				// null here.
-				loLdcommon.moDataadapter.Dispose();
+				// This also runs after the early returns, which come before the adapter is created.
+				loLdcommon.moDataadapter?.Dispose();
 				loLdcommon.moDataadapter = null;
 				loLdcommon.gcConn.Dispose();
 				loLdcommon.gcConn = null;

@@ -43,3 +43,33 @@ CREATE TABLE loanauth (firmnumber varchar(10), loanno varchar(20), user_id varch
 CREATE FUNCTION address(tcfirm varchar, tcbranch varchar, tcclient varchar, tctype varchar, tclang varchar, tccountry varchar, tcsep varchar, tnline numeric)
   RETURNS varchar LANGUAGE sql STABLE AS
   $$ SELECT concat_ws(tcsep, nullif(trim(adr1), ''), nullif(trim(adr2), ''), nullif(trim(adr3), '')) FROM ldclientregister WHERE firmnumber = tcfirm AND clientid = tcclient $$;
+
+-- getInvoicenumber (cashjournal.20.cs)
+CREATE TABLE nbfc_fixedasset_invoice (firmnumber varchar(10), financialyear numeric(4), companycode varchar(10), invoice varchar(20), invoicedate date,
+  deliverydate date, branchcode varchar(20), zone varchar(20), region varchar(20), servicestate varchar(20), partycode varchar(20), cluster varchar(20),
+  sector varchar(20), departmentcode varchar(20), categorycode varchar(20), binno varchar(20), agemths numeric, schemecode varchar(20),
+  customercode varchar(20), dealercode varchar(20), currentdealercode varchar(20), familycode1 varchar(20), subfamilycode1 varchar(20),
+  tl_code varchar(20), int_code varchar(20), relationshipcode varchar(20), accmonth varchar(10), bankcode varchar(20),
+  debitnoteamount numeric(15,2), invoiceamount numeric(15,2), to_date_principal numeric(15,2), to_date_interest numeric(15,2),
+  unearnedinterest numeric(15,2), fundingamount numeric(15,2), realisedint numeric(15,2), unrealisedint numeric(15,2), cradj_int numeric(15,2),
+  transferadjust numeric(15,2), rebateinterest numeric(15,2), subsidiesrecd numeric(15,2), companysubsidies numeric(15,2),
+  to_date_insurance numeric(15,2), chqbounces numeric(15,2), servicetax numeric(15,2), febtaxamt numeric(15,2), excisetax numeric(15,2),
+  othercharges numeric(15,2), installmentnumber numeric, matdate date, locationcode varchar(20), fundingdate date, period numeric,
+  installmentdue numeric(15,2), duedate date, renewalduedate date, renewalservicetax numeric(15,2), renewalroadtax numeric(15,2),
+  renewalregtax numeric(15,2), to_date_cash numeric(15,2), cash numeric(15,2), inst_adjusted numeric(15,2), journal numeric(15,2),
+  to_date_adjust numeric(15,2), recd_cd numeric(15,2), recd_cr numeric(15,2), recd_cr_int numeric(15,2), recd_by_transf numeric(15,2),
+  bounces numeric(15,2), record_date date, gross_demand numeric(15,2), service numeric(15,2), reminders numeric(15,2),
+  to_date_charges numeric(15,2), to_date_bounce numeric(15,2), to_date_service numeric(15,2), to_date_service_tax numeric(15,2),
+  feb_tax_due numeric(15,2), to_date_currint numeric(15,2), tra_type varchar(10), realisationdate date, bouncedate date,
+  oppositecode varchar(20), oppositedesc varchar(100), insuranceincluded varchar(1), chqdate date, chqregno varchar(20), instrumentnumber varchar(20));
+CREATE TABLE nbfc_fixedasset_ledger (firmnumber varchar(10), branchcode varchar(20), invoice varchar(20), servicestate varchar(20), debit numeric(15,2),
+  credit_pickup_charges numeric(15,2), credit_adjustment numeric(15,2));
+CREATE TABLE nbfc_master_party (partycode varchar(20), partyname varchar(100));
+CREATE TABLE nbfc_digital_statement (firmnumber varchar(10), financialyear numeric(4), branchcode varchar(20), invoicedate date, documenttype varchar(20),
+  periodenddate date, remarks varchar(200), status varchar(20), sentcount numeric, filepath varchar(400), emailid varchar(100), mobilenumber varchar(20),
+  partycode varchar(20), customername varchar(100), amount numeric(15,2), processed numeric(1), debitamount numeric(15,2), customerid varchar(20),
+  schemecode varchar(20), filestatus varchar(20));
+-- A view in the product's database; here a table of the branches each user may see.
+CREATE TABLE view_branch_summary (firmnumber varchar(10), userid varchar(20), branchcode varchar(20), branch_id varchar(1));
+-- The digits of an invoice number.
+CREATE FUNCTION donostri(tcinvoice varchar) RETURNS varchar LANGUAGE sql IMMUTABLE AS $$ SELECT regexp_replace(tcinvoice, '[^0-9]', '', 'g') $$;

@@ -69,7 +69,7 @@ namespace cashandjournal
                                         }
                                         else
                                         {
-                                            SSUBBRANCH = SSUBBRANCH + ")";
+                                            SSUBBRANCH = SSUBBRANCH + "))";
                                             break;
                                         }
                                     }
@@ -83,7 +83,7 @@ namespace cashandjournal
                                             || ((loLdcommon.gnCurDealerfilter == 1) || (loLdcommon.gnCrossdealerfilter == 1)))))))))
                                 {
                                     X = 0;
-                                    SSUBBRANCH = (SSUBBRANCH + " AND  (  INVDATA.BRANCHCODE IN (");
+                                    SSUBBRANCH = (SSUBBRANCH + " AND  (  (");
                                     for (X = 0; (X <= (loLdcommon.gaSubbranchcode.Length - 1)); X++)
                                     {
                                         if ((loLdcommon.gnFamilyfilter == 1))
@@ -164,8 +164,8 @@ namespace cashandjournal
                             else
                             {
                                 SSUBBRANCH = " AND INVDATA.BRANCHCODE IN (SELECT BRANCHCODE FROM VIEW_BRANCH_SUMMARY";
-                                SSUBBRANCH = SSUBBRANCH + " WHERE INVDATA.FIRMNUMBER = :FIRMNUMBER AND USERID = :USERID)";
-                                SSUBBRANCH = SSUBBRANCH + " AND VIEW_BRANCH_SUMMARY.BRANCH_ID = 'L'";
+                                SSUBBRANCH = SSUBBRANCH + " WHERE INVDATA.FIRMNUMBER = :FIRMNUMBER AND USERID = :USERID";
+                                SSUBBRANCH = SSUBBRANCH + " AND VIEW_BRANCH_SUMMARY.BRANCH_ID = 'L')";
                                 loParameters.Add(new OracleParameter("USERID", loLdcommon.gcUserid));
                             }
                         }
@@ -187,18 +187,18 @@ namespace cashandjournal
                 if ((tnParticularbranch == 1))
                 {
                     p_CBRANCHFILTER = (" AND  ( INVDATA.BRANCHCODE NOT IN (" 
-                                + (tcBranchfilter.Replace("\',\'", ", ") + ( ")  ) " + string.Empty)));
+                                + (tcBranchfilter + ( ")  ) " + string.Empty)));
                 }
                 string P_CZONEFILTER;
                 P_CZONEFILTER = String.Empty;
                 P_CREGIONFILTER = String.Empty;
                 if ((tnEntireZone == 0))
                 {
-                    P_CZONEFILTER = " AND  ( INVDATA.ZONE NOT IN (" + (tcZonefilter.Replace("\',\'", ", ") + ")  ) " );
+                    P_CZONEFILTER = " AND  ( INVDATA.ZONE NOT IN (" + (tcZonefilter + ")  ) " );
                 }
                 if (tnEntireregion == 0)
                 {
-                    P_CREGIONFILTER = " AND ( INVDATA.REGION NOT IN (" + (tcRegionfilter.Replace("\',\'", ", ") + (") )" + string.Empty));
+                    P_CREGIONFILTER = " AND ( INVDATA.REGION NOT IN (" + (tcRegionfilter + (") )" + string.Empty));
                 }
                 SQRY = string.Empty;
                 loParameters.Add(new OracleParameter("FIRMNUMBER", loLdcommon.gcFirmnumber));
@@ -447,11 +447,11 @@ namespace cashandjournal
                     string LCFILENAME = string.Empty;
                     if (tlDebitnote == true)
                     {
-                        LCFILENAME = tcFilepath + "\\DEBITNOTE_" + Convert.ToString(LDTBL.Rows[LNINDEX]["BRANCHCODE"]).Trim() + "_" + Convert.ToString(LDTBL.Rows[LNINDEX]["INVOICE"]).Trim() + ".pdf";
+                        LCFILENAME = tcFilepath + "/DEBITNOTE_" + Convert.ToString(LDTBL.Rows[LNINDEX]["BRANCHCODE"]).Trim() + "_" + Convert.ToString(LDTBL.Rows[LNINDEX]["INVOICE"]).Trim() + ".pdf";
                     }
                     else
                     {
-                        LCFILENAME = tcFilepath + "\\INVOICE_" + Convert.ToString(LDTBL.Rows[LNINDEX]["BRANCHCODE"]).Trim() + "_" + Convert.ToString(LDTBL.Rows[LNINDEX]["INVOICE"]).Trim() + ".pdf";
+                        LCFILENAME = tcFilepath + "/INVOICE_" + Convert.ToString(LDTBL.Rows[LNINDEX]["BRANCHCODE"]).Trim() + "_" + Convert.ToString(LDTBL.Rows[LNINDEX]["INVOICE"]).Trim() + ".pdf";
                     }
                     DataRow LDROW = LDTBL1.NewRow();
                     LDROW["FIRMNUMBER"] = loLdcommon.gcFirmnumber;

@@ -78,6 +78,82 @@ INSERT INTO loantransactions VALUES ('F8A', 'L1', 'V1', '2024', '30', '01', '1',
             Assert.Equal(new[] { "V2" }, Loans(loLdcommon).Rows.Cast<DataRow>().Select(r => (string)r["VOUCHERNUMBER"]));
         }
 
+        // INV001 (branch B1, zone Z1, dealer D1, TN) and INV002 (branch B2, zone Z2, dealer D2) in January 2024;
+        // INV003 belongs to year 2023. INV001 has ledger credits 10 + 5 (and one debit row < 0 left out).
+        private static void SeedInvoices()
+        {
+            Database.Seed(@"
+DELETE FROM nbfc_fixedasset_invoice WHERE firmnumber = 'F8B'; DELETE FROM nbfc_fixedasset_ledger WHERE firmnumber = 'F8B';
+DELETE FROM nbfc_master_party WHERE partycode LIKE 'F8B%'; DELETE FROM view_branch_summary WHERE firmnumber = 'F8B';
+INSERT INTO nbfc_fixedasset_invoice (firmnumber, financialyear, invoice, invoicedate, deliverydate, branchcode, zone, region, servicestate,
+  partycode, customercode, schemecode, dealercode, invoiceamount, debitnoteamount, to_date_principal, to_date_interest) VALUES
+ ('F8B', 2024, 'INV001', '2024-01-10', '2024-01-12', 'B1', 'Z1', 'R1', 'TN', 'F8BP1', 'CU1', 'S1', 'D1', 1000, 100, 200, 50),
+ ('F8B', 2024, 'INV002', '2024-01-20', '2024-01-21', 'B2', 'Z2', 'R1', 'KA', 'F8BP2', 'CU2', 'S2', 'D2', 500, 0, 0, 0),
+ ('F8B', 2023, 'INV003', '2024-01-20', '2024-01-21', 'B1', 'Z1', 'R1', 'TN', 'F8BP1', 'CU1', 'S1', 'D1', 700, 0, 0, 0);
+INSERT INTO nbfc_fixedasset_ledger VALUES ('F8B', 'B1', 'INV001', 'TN', 0, 10, 0), ('F8B', 'B1', 'INV001', 'TN', 5, 0, 5),
+ ('F8B', 'B1', 'INV001', 'TN', -1, 99, 0);
+INSERT INTO nbfc_master_party VALUES ('F8BP1', '  Party One '), ('F8BP2', 'Party Two');
+INSERT INTO view_branch_summary VALUES ('F8B', 'U1', 'B2', 'L'), ('F8B', 'U1', 'B1', 'X');");
+        }
+
+        private static DataTable Invoices(Ldcommon.ldclasslibrary loLdcommon, out DataTable loDigital, int tnParticularbranch = 0, string tcBranchfilter = "",
+            int tnEntireZone = 1, string tcZonefilter = "", long tnFrom = 0, long tnTo = 0, string tcFilepath = "/tmp") =>
+            new cashjournal().getInvoicenumber(0, "", "", new DateTime(2024, 1, 1), new DateTime(2024, 1, 31), tnFrom, tnTo, tnParticularbranch, tcBranchfilter,
+                1, tnEntireZone, tcZonefilter, 1, "", loLdcommon, "", out loDigital, "", tcFilepath, false);
+
+        // This job's unrestricted branch id is "H0".
+        private static Ldcommon.ldclasslibrary Headoffice()
+        {
+            var loLdcommon = Database.Login("F8B");
+            loLdcommon.gcBranchid = "H0";
+            return loLdcommon;
+        }
+
+        private static string[] Numbers(DataTable loTable) => loTable.Rows.Cast<DataRow>().Select(r => (string)r["INVOICE"]).ToArray();
+
+        [Fact]
+        public void InvoicesCarryPartyBalanceAndADigitalStatementRow()
+        {
+            SeedInvoices();
+            string lcFolder = Directory.CreateTempSubdirectory("f8b").FullName;
+            File.WriteAllText(Path.Combine(lcFolder, "INVOICE_B1_INV001.pdf"), "pdf");
+            DataTable loTable = Invoices(Headoffice(), out DataTable loDigital, tcFilepath: lcFolder);
+            Assert.Equal(new[] { "INV001", "INV002" }, Numbers(loTable));
+            Assert.Equal("Party One", loTable.Rows[0]["PARTYNAME"]);
+            Assert.Equal(835m, loTable.Rows[0]["BALANCEAMOUNT"]);
+            Assert.Equal(500m, loTable.Rows[1]["BALANCEAMOUNT"]);
+            Assert.Equal(2, loDigital.Rows.Count);
+            DataRow loRow = loDigital.Rows[0];
+            Assert.Equal(("F8B", 2024m, "B1", "STATEMENT", "CU1", "Party One", 835m), ((string)loRow["FIRMNUMBER"], (decimal)loRow["FINANCIALYEAR"],
+                (string)loRow["BRANCHCODE"], (string)loRow["DOCUMENTTYPE"], (string)loRow["CUSTOMERID"], (string)loRow["CUSTOMERNAME"], (decimal)loRow["AMOUNT"]));
+            Assert.Equal(Path.Combine(lcFolder, "INVOICE_B1_INV001.pdf"), loRow["FILEPATH"]);
+            Assert.Equal("AVAILABLE", loRow["FILESTATUS"]);
+            Assert.Equal("NOT AVAILABLE", loDigital.Rows[1]["FILESTATUS"]);
+        }
+
+        [Fact]
+        public void InvoicesKeepToTheBranchZoneAndNumberFilters()
+        {
+            SeedInvoices();
+            Assert.Equal(new[] { "INV002" }, Numbers(Invoices(Headoffice(), out _, 1, "'B1','B3'")));
+            Assert.Equal(new[] { "INV002" }, Numbers(Invoices(Headoffice(), out _, tnEntireZone: 0, tcZonefilter: "'Z1','Z3'")));
+            Assert.Equal(new[] { "INV002" }, Numbers(Invoices(Headoffice(), out _, tnFrom: 2, tnTo: 2)));
+
+            var loLdcommon = Database.Login("F8B");
+            loLdcommon.gcBranchid = "H1";
+            loLdcommon.gnSubho = 1;
+            loLdcommon.gaSubbranchho = new[] { "B1", "B2", "" };
+            loLdcommon.gnDealerfilter = 1;
+            loLdcommon.gaSubbranchcode = new[] { "D1", "D9", "" };
+            Assert.Equal(new[] { "INV001" }, Numbers(Invoices(loLdcommon, out _)));
+
+            loLdcommon = Database.Login("F8B");
+            loLdcommon.gcBranchid = "H1";
+            loLdcommon.gnSubho = 1;
+            loLdcommon.gaSubbranchho = Enumerable.Range(0, 80).Select(i => "B" + i).ToArray();
+            Assert.Equal(new[] { "INV002" }, Numbers(Invoices(loLdcommon, out _)));
+        }
+
         [Fact]
         public void ClosedConnectionReturnsNullWithTheJobsMessage()
         {
@@ -85,6 +161,12 @@ INSERT INTO loantransactions VALUES ('F8A', 'L1', 'V1', '2024', '30', '01', '1',
             loLdcommon.gcConn.Close();
             Assert.Null(Loans(loLdcommon));
             Assert.Equal(modLoandsmart.gcUNABLETOPROCESSYOURREQUEST, loLdcommon.gcErrormessage);
+
+            loLdcommon = Database.Login("F8B");
+            loLdcommon.gcConn.Close();
+            Assert.Null(Invoices(loLdcommon, out DataTable loDigital));
+            Assert.Null(loDigital);
+            Assert.Equal("122 CONNECTION TO SERVER NOT OPENED.PLEASE TRY AGAIN.", loLdcommon.gcErrormessage);
         }
     }
 }

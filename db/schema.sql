@@ -73,3 +73,30 @@ CREATE TABLE nbfc_digital_statement (firmnumber varchar(10), financialyear numer
 CREATE TABLE view_branch_summary (firmnumber varchar(10), userid varchar(20), branchcode varchar(20), branch_id varchar(1));
 -- The digits of an invoice number.
 CREATE FUNCTION donostri(tcinvoice varchar) RETURNS varchar LANGUAGE sql IMMUTABLE AS $$ SELECT regexp_replace(tcinvoice, '[^0-9]', '', 'g') $$;
+
+-- Clientgstcharges (cashjournal.22.cs)
+CREATE TABLE cllgstcharges (clgfno varchar(10), clgbrc varchar(10), clgtyp varchar(5), clgacc varchar(20), clggstcode numeric,
+  clgtravelcharge numeric(15,2), clgbrokcharge numeric(15,2), clginscharge numeric(15,2), clgrtacharge numeric(15,2), clgpropcharge numeric(15,2),
+  clgvatcharge numeric(15,2), clgbrokfee numeric(15,2), clgsbcess numeric(15,2), clgkkcess numeric(15,2), clgigst numeric(15,2),
+  clgsgst numeric(15,2), clgcgst numeric(15,2), clgstax numeric(15,2), clgecess numeric(15,2), clgplmch numeric(15,2), clgsgsttax numeric(15,2),
+  clgcgsttax numeric(15,2), clgigsttax numeric(15,2), clgutsgsttax numeric(15,2), clgtaxdeducted numeric(15,2), clginvoicenumber varchar(30),
+  clginvoicedate date, clggst numeric(15,2), clservicestate varchar(10));
+CREATE TABLE cbrmst (cbrcode varchar(10), cbrnam varchar(100));
+CREATE TABLE cllmst (cllfno varchar(10), cllaccn varchar(20), clltype varchar(5), cllgstin varchar(20));
+CREATE TABLE cbomst (cbofno varchar(10), cbrcode varchar(10));
+CREATE TABLE capmst (capfno varchar(10), capaccn varchar(20), captype varchar(5), caggstin varchar(20), caclci varchar(20), caprsi varchar(20),
+  caclien varchar(100), capclcd varchar(20));
+CREATE TABLE cvtfamily (cvffno varchar(10), cvfclientcode varchar(20), cvfclientname varchar(100));
+CREATE TABLE cnsmst (cccfirmnumber varchar(10), cccclient varchar(20), ccctype varchar(5), ccccgstin varchar(20));
+CREATE TABLE gstcodemaster (firmnumber varchar(10), gstcode numeric, description varchar(100));
+-- The statement's IFNULL, a function of the product's database: its first argument, or the second when that is null.
+CREATE FUNCTION ifnull(tcvalue varchar, tcdefault varchar) RETURNS varchar LANGUAGE sql IMMUTABLE AS $$ SELECT coalesce(tcvalue, tcdefault) $$;
+-- The GST rate text of a code (the branch is not used here).
+CREATE FUNCTION gst_servicetax_description(tngstcode numeric, tcbranch varchar, tcfirm varchar) RETURNS varchar LANGUAGE sql STABLE AS
+  $$ SELECT description FROM gstcodemaster WHERE firmnumber = tcfirm AND gstcode = tngstcode $$;
+-- The name of a service state (a branch code of cbrmst).
+CREATE FUNCTION gst_servicestate_to_servicestate_name(tcstate varchar, tcfirm varchar) RETURNS varchar LANGUAGE sql STABLE AS
+  $$ SELECT cbrnam FROM cbrmst WHERE cbrcode = tcstate $$;
+-- 'Y' when the user may see the branch (useraccess), 'N' otherwise.
+CREATE FUNCTION cbr_brancode_to_user(tcbranch varchar, tcfirm varchar, tcuser varchar) RETURNS varchar LANGUAGE sql STABLE AS
+  $$ SELECT CASE WHEN EXISTS (SELECT 1 FROM useraccess WHERE firmnumber = tcfirm AND branchcode = tcbranch AND userid = tcuser) THEN 'Y' ELSE 'N' END $$;

@@ -73,7 +73,7 @@ namespace cashandjournal
                             // function check instead, so the IN list does not grow without limit.
                             if (loLdcommon.gaSubbranchho.Length <= 75 || loLdcommon.gnIndividuallogin == 1)
                             {
-                                lcBranchandordername = " cbrco in ( ";
+                                lcBranchandordername = " and cgc.clgbrc in ( ";
 
                                 // Each entry binds as :subbranchho0, :subbranchho1 and so on. The
                                 // name in the SQL text and the parameter name must stay the same,
@@ -105,7 +105,7 @@ namespace cashandjournal
                                 if (loLdcommon.gnFamilyfilter == 1 || loLdcommon.gnSubFamilyfilter == 1 || loLdcommon.gnDealerfilter == 1 || loLdcommon.gnTeamleaderfilter == 1 || loLdcommon.gnIntroducerfilter == 1 || loLdcommon.gnRelationshipfilter == 1 || loLdcommon.gnCurDealerfilter == 1 || loLdcommon.gnCrossdealerfilter == 1)
                                 {
                                     i = 0;
-                                    lcFamilyorderby += " cbrco in ( ";
+                                    lcFamilyorderby += " and cgc.clgbrc in ( ";
 
                                     for (i = 0; i <= loLdcommon.gaSubbranchcode.Length - 1; i++)
                                     {
@@ -184,17 +184,17 @@ namespace cashandjournal
                                 // For large sub-branch lists, CBR_BRANCODE_TO_USER decides access
                                 // for each row from the user id. Rows for branch F00000000 are
                                 // always included.
-                                lcBranchandordername = " (";
-                                lcBranchandordername = lcBranchandordername + "CBR_BRANCODE_TO_USER(cbrco,:firmnumber,:userid";
+                                lcBranchandordername = " and (";
+                                lcBranchandordername = lcBranchandordername + "CBR_BRANCODE_TO_USER(cgc.clgbrc,:firmnumber,:userid";
                                 loBranchparams.Add(new Oracle.ManagedDataAccess.Client.OracleParameter("userid", loLdcommon.gcUserid));
-                                lcBranchandordername += ")='Y' OR cbrco='F00000000')";
+                                lcBranchandordername += ")='Y' OR cgc.clgbrc='F00000000')";
                             }
                         }
                         else
                         {
                             // A user outside the sub-branch scheme sees only their own branch
                             // code.
-                            lcBranchandordername = " cbrco = :branchcode";
+                            lcBranchandordername = " and cgc.clgbrc = :branchcode";
                             loBranchparams.Add(new Oracle.ManagedDataAccess.Client.OracleParameter("branchcode", loLdcommon.gcBranchcode));
                         }
                     }
@@ -209,9 +209,9 @@ namespace cashandjournal
                 SQLQUERY += " ,cgc.clgacc as cacno";
                 SQLQUERY += " ,cbr.cbrnam as cbrna";
                 // The GSTIN shown comes from ca.caggstin when it is not blank; otherwise it comes
-                // from ccm.cccggstin.
+                // from cc.ccccgstin.
                 SQLQUERY += " ,case when trim(ca.caggstin) is null then";
-                SQLQUERY += " ccm.cccggstin else ca.caggstin end as cggstin";
+                SQLQUERY += " cc.ccccgstin else ca.caggstin end as cggstin";
                 // The client code falls back to ca.caprsi only when ca.caclci is blank and
                 // ca.caprsi has a value; otherwise cvf.cvfclientcode is used. The client name
                 // follows the same pattern using ca.caclien.
@@ -246,7 +246,7 @@ namespace cashandjournal
                 SQLQUERY += "  left outer join cnsmst cc ";
                 SQLQUERY += "  on cc.CCCFIRMNUMBER=cgc.CLGFNO";
                 SQLQUERY += "  and cc.CCCClient=cgc.CLGACC";
-                SQLQUERY += "  and cc.CCCTYPE=cgc.CLGTYPE";
+                SQLQUERY += "  and cc.CCCTYPE=cgc.clgtyp";
                 // "1=1" lets every later condition start with "and", whichever branch of the code
                 // adds it.
                 SQLQUERY += "  WHERE 1=1 ";
@@ -283,7 +283,7 @@ namespace cashandjournal
                     SQLQUERY += "        )   ";
                     SQLQUERY += "    ) ";
                     SQLQUERY += "  and (  ";
-                    SQLQUERY += "    (cbrco<>  cgc.clservicestate  ";
+                    SQLQUERY += "    (cgc.clgbrc<>  cgc.clservicestate  ";
                     SQLQUERY += "   and  ";
                     SQLQUERY += "   ifnull(ca.caggstin,ifnull(cc.ccccgstin,'0'))='0'   ";
                     SQLQUERY += "   and ifnull(cl.cllgstin,'0')!='0'  ";
@@ -348,7 +348,7 @@ namespace cashandjournal
                     SQLQUERY += "        )   ";
                     SQLQUERY += "    ) ";
                     SQLQUERY += "  and (  ";
-                    SQLQUERY += "    (cbrco_current<>  cgc.clservicestate  ";
+                    SQLQUERY += "    (cgc.clgbrc<>  cgc.clservicestate  ";
                     SQLQUERY += "   and  ";
                     SQLQUERY += "   ifnull(ca.caggstin,ifnull(cc.ccccgstin,'0'))='0'   ";
                     SQLQUERY += "   and ifnull(cl.cllgstin,'0')!='0'  ";
@@ -384,7 +384,7 @@ namespace cashandjournal
 
                 // Every query is limited to one firm and one client account, whatever branch
                 // filter applies.
-                SQLQUERY += " and cgc.CLFIRMNUMBER = :firmnumber";
+                SQLQUERY += " and cgc.clgfno = :firmnumber";
                 SQLQUERY += " and cl.cllaccn = :clientcode";
                 // The branch and family fragments are appended last. Either one may be empty when
                 // no restriction applies.

@@ -154,6 +154,67 @@ INSERT INTO view_branch_summary VALUES ('F8B', 'U1', 'B2', 'L'), ('F8B', 'U1', '
             Assert.Equal(new[] { "INV002" }, Numbers(Invoices(loLdcommon, out _)));
         }
 
+        // Account A1 of firm F8C (GSTIN on capmst, firm's service state F8CTN): charges GI1 (branch F8CB1, GST), GI2 (F8CB2, IGST),
+        // GI5 (F8CTN, GST); GI3 has no charge, GI4 is another account's.
+        private static void SeedGstcharges()
+        {
+            Database.Seed(@"
+DELETE FROM cllgstcharges WHERE clgfno = 'F8C'; DELETE FROM cllmst WHERE cllfno = 'F8C'; DELETE FROM capmst WHERE capfno = 'F8C';
+DELETE FROM cvtfamily WHERE cvffno = 'F8C'; DELETE FROM cbomst WHERE cbofno = 'F8C'; DELETE FROM cbrmst WHERE cbrcode LIKE 'F8C%';
+DELETE FROM gstcodemaster WHERE firmnumber = 'F8C'; DELETE FROM useraccess WHERE firmnumber = 'F8C';
+INSERT INTO cllmst VALUES ('F8C', 'A1', 'T1', NULL), ('F8C', 'A2', 'T1', NULL);
+INSERT INTO capmst VALUES ('F8C', 'A1', 'T1', '33ABC', NULL, NULL, 'Acme Ltd', 'CL1');
+INSERT INTO cvtfamily VALUES ('F8C', 'CL1', 'Acme Family');
+INSERT INTO cbomst VALUES ('F8C', 'F8CTN');
+INSERT INTO cbrmst VALUES ('F8CB1', 'Branch One'), ('F8CB2', 'Branch Two'), ('F8CTN', 'Tamil Nadu');
+INSERT INTO gstcodemaster VALUES ('F8C', 1, 'GST 18%');
+INSERT INTO useraccess VALUES ('F8C', 'F8CB2', 'U1');
+INSERT INTO cllgstcharges (clgfno, clgbrc, clgtyp, clgacc, clggstcode, clggst, clgigst, clgbrokcharge, clservicestate, clginvoicenumber) VALUES
+ ('F8C', 'F8CB1', 'T1', 'A1', 1, 18, 0, 100, 'F8CTN', 'GI1'), ('F8C', 'F8CB2', 'T1', 'A1', 1, 0, 9, 50, 'F8CTN', 'GI2'),
+ ('F8C', 'F8CB1', 'T1', 'A1', 1, 0, 0, 10, 'F8CTN', 'GI3'), ('F8C', 'F8CB1', 'T1', 'A2', 1, 18, 0, 10, 'F8CTN', 'GI4'),
+ ('F8C', 'F8CTN', 'T1', 'A1', 1, 5, 0, 20, 'F8CTN', 'GI5');");
+        }
+
+        private static string[] Charges(Ldcommon.ldclasslibrary loLdcommon, string tcServicestate = "") =>
+            new cashjournal().Clientgstcharges(loLdcommon, "A1", tcServicestate).Rows.Cast<DataRow>().Select(r => (string)r["CLGINVOICENUMBER"]).ToArray();
+
+        [Fact]
+        public void GstchargesListTheAccountsChargeRows()
+        {
+            SeedGstcharges();
+            var loLdcommon = Database.Login("F8C");
+            DataTable loTable = new cashjournal().Clientgstcharges(loLdcommon, "A1", "");
+            Assert.Equal("Total number of Records fetched is : 3", loLdcommon.gcErrormessage);
+            Assert.Equal(new[] { "GI1", "GI2", "GI5" }, loTable.Rows.Cast<DataRow>().Select(r => (string)r["CLGINVOICENUMBER"]));
+            DataRow loRow = loTable.Rows[0];
+            Assert.Equal(("F8CB1", "Branch One", "33ABC", "CL1", "Acme Family", "GST 18%", "Tamil Nadu", 100m), ((string)loRow["cbrco"], (string)loRow["cbrna"],
+                (string)loRow["cggstin"], (string)loRow["caclci"], (string)loRow["caacna"], (string)loRow["gstrate"], (string)loRow["service_statename"], (decimal)loRow["clgbrokcharge"]));
+        }
+
+        [Fact]
+        public void GstchargesKeepToTheServiceStateAndTheLoginsBranches()
+        {
+            SeedGstcharges();
+            Assert.Equal(new[] { "GI1", "GI2" }, Charges(Database.Login("F8C"), "F8CTN"));
+
+            var loLdcommon = Database.Login("F8C");
+            loLdcommon.gcBranchid = "F1";
+            loLdcommon.gnSubho = 1;
+            loLdcommon.gaSubbranchho = new[] { "F8CB1", "F8CTN", "" };
+            Assert.Equal(new[] { "GI1", "GI5" }, Charges(loLdcommon));
+
+            loLdcommon = Database.Login("F8C");
+            loLdcommon.gcBranchid = "F1";
+            loLdcommon.gcBranchcode = "F8CB2";
+            Assert.Equal(new[] { "GI2" }, Charges(loLdcommon));
+
+            loLdcommon = Database.Login("F8C");
+            loLdcommon.gcBranchid = "F1";
+            loLdcommon.gnSubho = 1;
+            loLdcommon.gaSubbranchho = Enumerable.Range(0, 80).Select(i => "F8CX" + i).ToArray();
+            Assert.Equal(new[] { "GI2" }, Charges(loLdcommon));
+        }
+
         [Fact]
         public void ClosedConnectionReturnsNullWithTheJobsMessage()
         {
@@ -167,6 +228,11 @@ INSERT INTO view_branch_summary VALUES ('F8B', 'U1', 'B2', 'L'), ('F8B', 'U1', '
             Assert.Null(Invoices(loLdcommon, out DataTable loDigital));
             Assert.Null(loDigital);
             Assert.Equal("122 CONNECTION TO SERVER NOT OPENED.PLEASE TRY AGAIN.", loLdcommon.gcErrormessage);
+
+            loLdcommon = Database.Login("F8C");
+            loLdcommon.gcConn.Close();
+            Assert.Null(new cashjournal().Clientgstcharges(loLdcommon, "A1", ""));
+            Assert.Equal("Unable to open database connection. Contact Helpdesk.", loLdcommon.gcErrormessage);
         }
     }
 }

@@ -78,6 +78,18 @@ INSERT INTO loantransactions VALUES ('F8A', 'L1', 'V1', '2024', '30', '01', '1',
             Assert.Equal(new[] { "V2" }, Loans(loLdcommon).Rows.Cast<DataRow>().Select(r => (string)r["VOUCHERNUMBER"]));
         }
 
+        [Fact]
+        public void ChqbounceFailureReturnsNullWithTheLineOfTheFault()
+        {
+            SeedLoans();
+            Database.Seed("UPDATE ldclientregister SET pg = NULL WHERE firmnumber = 'F8A' AND clientid = 'C2'");
+            var loLdcommon = Database.Login("F8A");
+            Assert.Null(Loans(loLdcommon));
+            Assert.StartsWith(modLoandsmart.gcERRORWHILEFILL, loLdcommon.gcErrormessage);
+            Assert.Matches(@"getChqBounce_Ralletix at line number: [1-9][0-9]{2}$", loLdcommon.gcErrormessage);
+            Assert.Null(loLdcommon.gcConn);
+        }
+
         // INV001 (branch B1, zone Z1, dealer D1, TN) and INV002 (branch B2, zone Z2, dealer D2) in January 2024;
         // INV003 belongs to year 2023. INV001 has ledger credits 10 + 5 (and one debit row < 0 left out).
         private static void SeedInvoices()

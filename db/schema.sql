@@ -23,3 +23,18 @@ CREATE TABLE exchange (exchangecode varchar(10), zncode varchar(10));
 CREATE TABLE zonemaster (zncode varchar(10), areacode varchar(10));
 CREATE TABLE dlcontrol (firmnumber varchar(10), branchcode varchar(10), houserid varchar(20));
 CREATE TABLE useraccess (firmnumber varchar(10), branchcode varchar(10), userid varchar(20));
+
+-- getCashbankrecpayzoom (cashjournal.6.cs): the header reads the voucher columns through tfirm's alias as written.
+CREATE TABLE tfirm (lcfirmcode varchar(10), lcbrnchid varchar(10), lchomebranchid varchar(10), lccashbankno varchar(20), ldcashbankdate date,
+  lntotamount numeric(18,2), streetadress varchar(200), companyname varchar(100), lnsrno varchar(10), lncode varchar(10),
+  lcactivitycode varchar(10), lcactivityobjcode varchar(10));
+CREATE TABLE tbranch (lcfirmcode varchar(10), lcbrnchid varchar(10), lclocation varchar(50), lcpnno varchar(20), lccstno varchar(20));
+CREATE TABLE tcashbank (lcfirmcode varchar(10), lcbrnchid varchar(10), lccashbankno varchar(20), ldcashbankdate date, lctype varchar(3),
+  lnfinancialyear numeric(4), lcaccountcode varchar(20), lndrcamount numeric(18,2), lccrccode varchar(10), lnsrno varchar(10));
+CREATE TABLE tcashbankdetail (lcfirmcode varchar(10), lcbrnchid varchar(10), lccashbankno varchar(20), ldcashbankdate date,
+  lccashbookrefno varchar(20), ldcashbookrefdate date, lnamount numeric(18,2), lnsrno varchar(10), lcaccountcode varchar(20),
+  lcheadcode varchar(10), lcheadname varchar(50), lcsubheadcode varchar(10), lcsubheadname varchar(50));
+CREATE TABLE taccount (lcfirmcode varchar(10), lcaccountcode varchar(20), lcaccdesc varchar(100), lcactivitycode varchar(10), lcactivityobjcode varchar(10));
+CREATE TABLE tactivity (lcactivitycode varchar(10), lcactivityname varchar(100));
+CREATE TABLE tactivityobject (lcactivityobjcode varchar(10), lcactivityobjectname varchar(100));
+CREATE TABLE tcrccode (lccrccode varchar(10), lccrcname varchar(50));

@@ -99,16 +99,16 @@ namespace cashandjournal
 
                 lcsql = "";
                 lcsql = lcsql + " select ";
-                lcsql = lcsql + " lnsrno lnId,";
+                lcsql = lcsql + " cd.lnsrno lnId,";
                 lcsql = lcsql + " lccrccode lcCRCCode,";
                 lcsql = lcsql + " (select lccrcname from tcrccode";
                 lcsql = lcsql + " where lccrccode = t.lccrccode) lcCRCName,";
-                lcsql = lcsql + " lcaccountcode lcAccountCode,";
-                lcsql = lcsql + " lcAccountCode || ' [' || lcaccdesc";
+                lcsql = lcsql + " cd.lcaccountcode lcAccountCode,";
+                lcsql = lcsql + " cd.lcAccountCode || ' [' || lcaccdesc";
                 lcsql = lcsql + " || ']' lcAccDescription,";
-                lcsql = lcsql + " lcactivitycode lcActivityCode,";
+                lcsql = lcsql + " a.lcactivitycode lcActivityCode,";
                 lcsql = lcsql + " lcactivityname lcActivityName,";
-                lcsql = lcsql + " lcactivityobjcode lcActivityObjectCode,";
+                lcsql = lcsql + " a.lcactivityobjcode lcActivityObjectCode,";
                 lcsql = lcsql + " lcactivityobjectname lcActivityObjectName,";
                 // Journal vouchers have no head or subhead, so typed null columns take their place
                 // and both voucher types return the same column set.
@@ -125,13 +125,14 @@ namespace cashandjournal
                     lcsql = lcsql + " lcsubheadname lcSubHeadName ";
                 }
 
-                lcsql = lcsql + " from tparty p,tcashbankdetail cd,tcashbank t,";
+                lcsql = lcsql + " from tcashbankdetail cd,tcashbank t,";
                 if (lcltype == "'001'")
                 {
                     lcsql = lcsql + "(select null lcName from Dual) b, ";
                 }
 
                 lcsql = lcsql + "taccount a,tactivity r,tactivityobject s where t.lcCashbankno=cd.lCcashbankno and a.lcaccountcode=cd.lcaccountcode";
+                lcsql = lcsql + " and   t.lcFirmcode=cd.lcFirmcode and   t.lcBrnchid=cd.lcBrnchid and   t.ldCashbankdate=cd.ldCashbankDate";
                 lcsql = lcsql + " and   r.lcActivitycode(+)=a.lcActivitycode and   s.lcActivityobjcode(+)=a.lcActivityobjcode and   t.lccashbankno=:voucherno";
                 lcsql = lcsql + " and   t.lctype=" + lcltype + " ";
                 lcsql = lcsql + " and   t.lnfinancialyear=" + loLdcommon.gnFinancialyear.ToString() + " ";
@@ -211,7 +212,7 @@ namespace cashandjournal
             finally
             {
                 // Runs on every exit, including the early returns.
-                loLdcommon.moDataadapter.Dispose();
+                loLdcommon.moDataadapter?.Dispose();
                 loLdcommon.moDataadapter = null;
                 loLdcommon.gcConn.Dispose();
                 loLdcommon.gcConn = null;

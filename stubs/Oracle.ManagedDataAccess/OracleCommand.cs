@@ -5,6 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.Common;
+using System.Linq;
 using System.Text.RegularExpressions;
 using Npgsql;
 using NpgsqlTypes;
@@ -119,7 +120,37 @@ namespace Oracle.ManagedDataAccess.Client
                     @"^\s*($|[),;]|(WHERE|GROUP|ORDER|UNION|MINUS|INTERSECT|HAVING|CONNECT|START|INNER|LEFT|RIGHT|FULL|CROSS|JOIN|ON)\b)", RegexOptions.IgnoreCase))
                     tcSql = tcSql.Insert(lnEnd + 1, " sq" + loMatch.Index);
             }
-            return tcSql;
+            // Oracle (+) outer joins in a comma FROM list: the list becomes CROSS JOINs, each (+) table a LEFT JOIN on its conditions.
+            return OuterJoins(tcSql);
+        }
+
+        private static string OuterJoins(string tcSql)
+        {
+            const string lcCondition = @"(\w+)\.\w+\s*\(\s*\+\s*\)\s*=\s*[\w.']+|[\w.']+\s*=\s*(\w+)\.\w+\s*\(\s*\+\s*\)";
+            var laConditions = Regex.Matches(tcSql, lcCondition);
+            if (laConditions.Count == 0)
+                return tcSql;
+            int Depth(int tnAt) => tcSql.Take(tnAt).Sum(c => c == '(' ? 1 : c == ')' ? -1 : 0);
+            int lnDepth = Depth(laConditions[0].Index);
+            Match loFrom = Regex.Matches(tcSql.Substring(0, laConditions[0].Index), @"\bFROM\b", RegexOptions.IgnoreCase).Last(m => Depth(m.Index) == lnDepth);
+            Match loWhere = Regex.Matches(tcSql, @"\bWHERE\b", RegexOptions.IgnoreCase).First(m => m.Index > loFrom.Index && Depth(m.Index) == lnDepth);
+            var laItems = new List<string>();
+            for (int lnAt = loFrom.Index + 4, lnStart = lnAt; lnAt <= loWhere.Index; lnAt++)
+                if (lnAt == loWhere.Index || tcSql[lnAt] == ',' && Depth(lnAt) == lnDepth)
+                {
+                    laItems.Add(tcSql.Substring(lnStart, lnAt - lnStart).Trim());
+                    lnStart = lnAt + 1;
+                }
+            string lcJoins = string.Empty;
+            foreach (string lcItem in laItems.ToList())
+            {
+                string lcAlias = Regex.Match(lcItem, @"(\w+)$").Value;
+                var laOn = laConditions.Where(m => string.Equals(m.Groups[1].Value + m.Groups[2].Value, lcAlias, StringComparison.OrdinalIgnoreCase)).ToList();
+                if (laOn.Count == 0) continue;
+                laItems.Remove(lcItem);
+                lcJoins += " LEFT JOIN " + lcItem + " ON " + string.Join(" AND ", laOn.Select(m => Regex.Replace(m.Value, @"\(\s*\+\s*\)", ""))) + " ";
+            }
+            return tcSql.Substring(0, loFrom.Index + 4) + " " + string.Join(" CROSS JOIN ", laItems) + lcJoins + Regex.Replace(tcSql.Substring(loWhere.Index), lcCondition, "1=1");
         }
     }
 }

@@ -1,0 +1,72 @@
+using System;
+using System.Data;
+using System.Linq;
+using Xunit;
+
+namespace cashandjournal.Tests
+{
+    /// <summary>getCashbankrecpayzoom (6), Paymentrequest (7), getVoucherdetails (8), Exchangerecpayconversion (9).</summary>
+    public class ZoomPaymentVoucherExchangeTests
+    {
+        private const string ZoomSeed = @"
+DELETE FROM tfirm WHERE lcfirmcode = 'F5A'; DELETE FROM tbranch WHERE lcfirmcode = 'F5A'; DELETE FROM tcashbank WHERE lcfirmcode = 'F5A';
+DELETE FROM tcashbankdetail WHERE lcfirmcode = 'F5A'; DELETE FROM taccount WHERE lcfirmcode = 'F5A';
+DELETE FROM tactivity WHERE lcactivitycode LIKE 'F5A%'; DELETE FROM tactivityobject WHERE lcactivityobjcode LIKE 'F5A%'; DELETE FROM tcrccode WHERE lccrccode LIKE 'F5A%';
+INSERT INTO tfirm VALUES ('F5A','B1','B1','JE0001','2024-05-10',300,'1 Market St','Alpha Ltd','1','X','F5AACT','F5AOBJ');
+INSERT INTO tbranch VALUES ('F5A','B1','Mumbai','PN1','CST1');
+INSERT INTO tcashbank VALUES ('F5A','B1','JE0001','2024-05-10','001',2024,'F5ACASH',300,'F5ACRC','1'),
+  ('F5A','B1','JE0001','2023-05-10','001',2023,'F5ACASH',50,'F5ACRC','1'), ('F5A','B1','CB0001','2024-06-01','002',2024,'F5ABANK',70,'F5ACRC','1');
+INSERT INTO tcashbankdetail VALUES ('F5A','B1','JE0001','2024-05-10','REF1','2024-05-09',100,'10','F5ABANK',NULL,NULL,NULL,NULL),
+  ('F5A','B1','JE0001','2024-05-10','REF1','2024-05-09',200,'1','F5ACASH',NULL,NULL,NULL,NULL),
+  ('F5A','B1','JE0001','2023-05-10','REF0','2023-05-09',50,'1','F5ACASH',NULL,NULL,NULL,NULL),
+  ('F5A','B1','CB0001','2024-06-01','REF2','2024-06-01',70,'1','F5ABANK','H1','Head one','S1','Sub one');
+INSERT INTO taccount VALUES ('F5A','F5ACASH','Cash','F5AACT','F5AOBJ'), ('F5A','F5ABANK','Bank',NULL,NULL);
+INSERT INTO tactivity VALUES ('F5AACT',' Trading ''desk'' '); INSERT INTO tactivityobject VALUES ('F5AOBJ','Equity');
+INSERT INTO tcrccode VALUES ('F5ACRC','Head office');";
+
+        [Fact]
+        public void ZoomReturnsTheJournalHeaderAndItsLinesInSerialOrder()
+        {
+            Database.Seed(ZoomSeed);
+            var loLdcommon = Database.Login("F5A");
+            DataSet loDs = new cashjournal().getCashbankrecpayzoom("JE0001", loLdcommon, new LdAddon.ldclasslibrary());
+            Assert.NotNull(loDs);
+            DataTable loHead = loDs.Tables["Table"], loLines = loDs.Tables["Table1"];
+            Assert.Equal(2, loHead.Rows.Count);
+            Assert.Equal("JE0001", loHead.Rows[0]["lcVoucherNo"]);
+            Assert.Equal("Mumbai", loHead.Rows[0]["lcLocation"]);
+            Assert.Equal(300m, loHead.Rows[0]["lnAmountLineItem"]);
+            Assert.Equal(new[] { 300m, 300m }, loHead.Rows.Cast<DataRow>().Select(r => (decimal)r["lnTotAmount"]));
+            // Only the 2024 voucher's lines, numeric serial order, line 1 cleaned and trimmed, line 10 without activity.
+            Assert.Equal(new[] { "1", "10" }, loLines.Rows.Cast<DataRow>().Select(r => r["lnId"].ToString()));
+            Assert.Equal("F5ACASH [Cash]", loLines.Rows[0]["lcAccDescription"]);
+            Assert.Equal("Head office", loLines.Rows[0]["lcCRCName"]);
+            Assert.Equal("Trading  desk", loLines.Rows[0]["lcActivityName"]);
+            Assert.Equal("Equity", loLines.Rows[0]["lcActivityObjectName"]);
+            Assert.Equal("", loLines.Rows[1]["lcActivityName"]);
+            Assert.Equal("Returns 2", loLdcommon.gcErrormessage);
+            Assert.Null(loLdcommon.gcConn);
+        }
+
+        [Fact]
+        public void ZoomOfACashBankVoucherCarriesItsHeadsAndEarlyExitsReturnNull()
+        {
+            Database.Seed(ZoomSeed);
+            var loLdcommon = Database.Login("F5A");
+            DataTable loLines = new cashjournal().getCashbankrecpayzoom("CB0001", loLdcommon, null).Tables["Table1"];
+            Assert.Single(loLines.Rows);
+            Assert.Equal(("H1", "Head one", "S1", "Sub one"), ((string)loLines.Rows[0]["lcHeadCode"], (string)loLines.Rows[0]["lcHeadName"],
+                (string)loLines.Rows[0]["lcSubHeadCode"], (string)loLines.Rows[0]["lcSubHeadName"]));
+            Assert.Equal("F5ABANK [Bank]", loLines.Rows[0]["lcAccDescription"]);
+
+            loLdcommon = Database.Login("F5A");
+            loLdcommon.gcConn.Close();
+            Assert.Null(new cashjournal().getCashbankrecpayzoom("JE0001", loLdcommon, null));
+            Assert.Equal(Lxresx.LDXRES_MSG_DB_ERROR, loLdcommon.gcErrormessage);
+
+            loLdcommon = Database.Login("F5A");
+            Assert.Null(new cashjournal().getCashbankrecpayzoom("J", loLdcommon, null));
+            Assert.StartsWith("Error!!! ", loLdcommon.gcErrormessage);
+        }
+    }
+}

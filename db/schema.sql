@@ -38,3 +38,9 @@ CREATE TABLE taccount (lcfirmcode varchar(10), lcaccountcode varchar(20), lcaccd
 CREATE TABLE tactivity (lcactivitycode varchar(10), lcactivityname varchar(100));
 CREATE TABLE tactivityobject (lcactivityobjcode varchar(10), lcactivityobjectname varchar(100));
 CREATE TABLE tcrccode (lccrccode varchar(10), lccrcname varchar(50));
+
+-- Exchangerecpayconversion (cashjournal.9.cs): cmntable.status is numeric (nvl(a.status, 0) = 0).
+CREATE TABLE cmndataentity (firmnumber varchar(10), corpaccid varchar(25), exc_op varchar(10), partaccid varchar(25), cashjouseqno numeric(10),
+  status varchar(10), exch_seg varchar(10));
+CREATE TABLE cmntable (exchangecode varchar(25), fromaccount varchar(25), shortamount numeric(18,2), smssent varchar(1), status numeric(1), normalid numeric(10));
+CREATE TABLE geninfo (id varchar(25), status varchar(1));

@@ -106,6 +106,8 @@ namespace cashandjournal
                 // in for each file line.
                 lcSql = lcSql + ", Cast('' as varchar2(25)) AS Bankcode, Cast('' as varchar2(50)) AS Bankname, Cast('' as varchar2(25)) as status, ";
                 lcSql = lcSql + "Cast('' as varchar2(1)) as orig_amt ";
+                lcSql = lcSql + ", Cast('' as varchar2(20)) AS Tran_Date, Cast('' as varchar2(20)) AS Operation_Type, Cast('' as varchar2(25)) AS Account, Cast('' as varchar2(10)) AS PAN_No";
+                lcSql = lcSql + ", Cast('' as varchar2(10)) AS EXC_OP, Cast('' as varchar2(10)) AS EXCH_SEG, Cast(NULL as number) AS CASHJOUSEQNO ";
                 lcSql = lcSql + ", a.smssent";
                 lcSql = lcSql + " FROM ";
                 lcSql = lcSql + "cmntable a ";
@@ -149,7 +151,7 @@ namespace cashandjournal
 
                         // Quotes are doubled for the DataTable.Select filter syntax. If several
                         // mappings match, only the first one is used.
-                        DataRow[] dr = loDtpayable.Select("CORPACCID = '" + lsSplit[2].Replace("'", "''") + "'");
+                        DataRow[] dr = loDtpayable.Select("CORPACCID = '" + lsSplit[4].Replace("'", "''") + "'");
                         if (dr.Length > 0)
                         {
                             loRow["EXC_OP"] = dr[0]["EXC_OP"];

@@ -68,5 +68,45 @@ INSERT INTO tcrccode VALUES ('F5ACRC','Head office');";
             Assert.Null(new cashjournal().getCashbankrecpayzoom("J", loLdcommon, null));
             Assert.StartsWith("Error!!! ", loLdcommon.gcErrormessage);
         }
+        private const string ExchangeSeed = @"
+DELETE FROM cmndataentity WHERE firmnumber = 'F5X'; DELETE FROM cmntable WHERE exchangecode LIKE 'F5X%'; DELETE FROM geninfo WHERE id LIKE 'F5X%';
+INSERT INTO cmndataentity VALUES ('F5X','F5XCORP1','OP1','P1',7,'A','NSE');
+INSERT INTO geninfo VALUES ('F5XEX1','A'), ('F5XEX2','I');
+INSERT INTO cmntable VALUES ('F5XEX1','ACC9',99.5,'N',0,1), ('F5XEX1','ACC8',10,'N',1,2), ('F5XEX2','ACC7',5,'N',0,3);";
+
+        [Fact]
+        public void ExchangeFileLinesAreAddedToTheOpenShortAmountsWithTheirAccountLookedUp()
+        {
+            Database.Seed(ExchangeSeed);
+            string lcFile = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "f5x_recpay.csv");
+            System.IO.File.WriteAllLines(lcFile, new[] { "BankCode,Bankname,Tran_Date,Operation_Type,Account,PAN_No,Amount",
+                "B0,N0,2024-05-01,PAY,F5XCORP1,PAN1,1500.25", "B0,N0,2024-05-02,REC,F5XNONE,PAN2,200" });
+            var loLdcommon = Database.Login("F5X");
+            DataTable loDt = new cashjournal().Exchangerecpayconversion(1, loLdcommon, lcFile, " RPEXC ", "HDFC", "HDFC Bank");
+            Assert.NotNull(loDt);
+            DataRow loOpen = Assert.Single(loDt.Select("from_customer LIKE 'F5X%'"));
+            Assert.Equal(("ACC9", 99.5m), ((string)loOpen["to_customer"], (decimal)loOpen["amount"]));
+            DataRow[] laFile = loDt.Select("Account LIKE 'F5X%'");
+            Assert.Equal(2, laFile.Length);
+            Assert.Equal(("2024-05-01", 1500.25m, "HDFC", "Cspol exists.", "OP1", "NSE", 7m), ((string)laFile[0]["Tran_Date"], (decimal)laFile[0]["amount"],
+                (string)laFile[0]["Bankcode"], (string)laFile[0]["status"], (string)laFile[0]["EXC_OP"], (string)laFile[0]["EXCH_SEG"], (decimal)laFile[0]["CASHJOUSEQNO"]));
+            Assert.Equal(("Cspol Does not exist.", DBNull.Value), ((string)laFile[1]["status"], laFile[1]["EXC_OP"]));
+            Assert.Equal("Conversion Successfull. Total Records " + loDt.Rows.Count, loLdcommon.gcErrormessage);
+        }
+
+        [Fact]
+        public void ExchangeConversionReturnsNullForAMissingFileAndAClosedConnection()
+        {
+            var loLdcommon = Database.Login("F5X");
+            string lcFile = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "f5x_missing.csv");
+            Assert.Null(new cashjournal().Exchangerecpayconversion(1, loLdcommon, lcFile, "RPEXC", "HDFC", "HDFC Bank"));
+            Assert.Equal("Rec and pay file " + lcFile + " does not exist", loLdcommon.gcErrormessage);
+            Assert.Null(loLdcommon.gcConn);
+
+            loLdcommon = Database.Login("F5X");
+            loLdcommon.gcConn.Close();
+            Assert.Null(new cashjournal().Exchangerecpayconversion(1, loLdcommon, lcFile, "RPEXC", "HDFC", "HDFC Bank"));
+            Assert.Equal("Connection Error", loLdcommon.gcErrormessage);
+        }
     }
 }

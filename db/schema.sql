@@ -44,3 +44,17 @@ CREATE TABLE cmndataentity (firmnumber varchar(10), corpaccid varchar(25), exc_o
   status varchar(10), exch_seg varchar(10));
 CREATE TABLE cmntable (exchangecode varchar(25), fromaccount varchar(25), shortamount numeric(18,2), smssent varchar(1), status numeric(1), normalid numeric(10));
 CREATE TABLE geninfo (id varchar(25), status varchar(1));
+
+-- getVoucherdetails (cashjournal.8.cs): accessind = 1 marks a row whose acode, particulars, billno and chequeno are encoded.
+CREATE TABLE mainstring (firmnumber varchar(10), financialyear numeric(4), vtype varchar(2), vdate date, acode varchar(20), amount numeric(18,2),
+  voucherno numeric(10), voucheruniqueid numeric(12), narration varchar(200), bcode varchar(10), orderno varchar(20), branchcode varchar(10),
+  accounttype varchar(2), particulars varchar(200), billno varchar(20), chequeno varchar(20), chequedate date, paymenttype varchar(10),
+  familycode varchar(10), subfamilycode varchar(10), dealercode varchar(10), currentdealercode varchar(10), crossdealercode varchar(10),
+  teamleadercode varchar(10), introducercode varchar(10), relationship varchar(10), originalvoucherno varchar(20), reconstatus varchar(1),
+  againstvoucherno varchar(20), againstamount numeric(18,2), subbrokercode varchar(10), kotno varchar(20), vstatus numeric(1), vouchertype varchar(10),
+  partyacode varchar(20), partybcode varchar(10), legacybillno varchar(20), legacyseries varchar(10), loginid numeric(10), chain numeric(1),
+  posted numeric(1), postedon date, postedby varchar(20), tdsamount numeric(18,2), errorcode varchar(10), accessind numeric(1));
+CREATE TABLE amaster (acode varchar(20), aname varchar(100));
+CREATE TABLE firmaccess (firmnumber varchar(10), userid varchar(20), branchcode varchar(10), loginid numeric(10));
+-- Oracle's TO_CHAR of a character value returns it unchanged.
+CREATE OR REPLACE FUNCTION to_char(text) RETURNS text LANGUAGE sql IMMUTABLE AS 'SELECT $1';

@@ -132,14 +132,14 @@ namespace cashandjournal
                             {
                                 if (tnAngleselection == 1 | tnAngleselection == 2 | tnAngleselection == 4)
                                 {
-                                    lcSubhostring = "AND TRIM(TO_CHAR(MAINSTRING.BRANCHCODE))||'-'||TRIM(TO_CHAR(MASTER.LOGINID)) IN";
-                                    lcSubhostring = lcSubhostring + "(SELECT DISTINCT TRIM(TO_CHAR(E.BRANCHCODE))||'-'||TRIM(TO_CHAR(E.LOGINID)) FROM FIRMACCESS E WHERE E.FIRMNUMBER=" + loLdcommon.gcFirmnumber + " AND " + "E.USERID='" + loLdcommon.gcUserid + "'";
+                                    lcSubhostring = "AND TRIM(TO_CHAR(MAINSTRING.BRANCHCODE))||'-'||TRIM(TO_CHAR(MAINSTRING.LOGINID)) IN";
+                                    lcSubhostring = lcSubhostring + "(SELECT DISTINCT TRIM(TO_CHAR(E.BRANCHCODE))||'-'||TRIM(TO_CHAR(E.LOGINID)) FROM FIRMACCESS E WHERE E.FIRMNUMBER='" + loLdcommon.gcFirmnumber + "' AND " + "E.USERID='" + loLdcommon.gcUserid + "'";
                                     lcSubhostring = lcSubhostring + ")";
                                 }
                                 else
                                 {
-                                    lcSubhostring = "AND TRIM(TO_CHAR(BRANCHCODE))||'-'||TRIM(TO_CHAR(MASTER.LOGINID)) IN";
-                                    lcSubhostring = lcSubhostring + "(SELECT DISTINCT TRIM(TO_CHAR(E.BRANCHCODE))||'-'||TRIM(TO_CHAR(E.LOGINID)) FROM FIRMACCESS E WHERE E.FIRMNUMBER=" + loLdcommon.gcFirmnumber + " AND " + "E.USERID='" + loLdcommon.gcUserid + "'";
+                                    lcSubhostring = "AND TRIM(TO_CHAR(BRANCHCODE))||'-'||TRIM(TO_CHAR(MAINSTRING.LOGINID)) IN";
+                                    lcSubhostring = lcSubhostring + "(SELECT DISTINCT TRIM(TO_CHAR(E.BRANCHCODE))||'-'||TRIM(TO_CHAR(E.LOGINID)) FROM FIRMACCESS E WHERE E.FIRMNUMBER='" + loLdcommon.gcFirmnumber + "' AND " + "E.USERID='" + loLdcommon.gcUserid + "'";
                                     lcSubhostring = lcSubhostring + ")";
                                 }
                             }
@@ -200,7 +200,7 @@ namespace cashandjournal
                         lcSqlcommand = lcSqlcommand + " ,MAINSTRING.CHEQUEDATE,MAINSTRING.PAYMENTTYPE,MAINSTRING.FAMILYCODE,MAINSTRING.DEALERCODE,MAINSTRING.ORIGINALVOUCHERNO ";
                         lcSqlcommand = lcSqlcommand + ", MAINSTRING.RECONSTATUS,MAINSTRING.AGAINSTVOUCHERNO,MAINSTRING.AGAINSTAMOUNT,MAINSTRING.SUBBROKERCODE,MAINSTRING.SUBFAMILYCODE ";
                         lcSqlcommand = lcSqlcommand + ", MAINSTRING.CROSSDEALERCODE,MAINSTRING.KOTNO,MAINSTRING.VSTATUS,MAINSTRING.VOUCHERTYPE";
-                        lcSqlcommand = lcSqlcommand + ", MAINSTRING.PARTYACODE,MAINSTRING.PARTYBCODE,MAINSTRING.LEGACYBILLNO,MAINSTRING.LEGACYSERIES";
+                        lcSqlcommand = lcSqlcommand + ", MAINSTRING.PARTYACODE,MAINSTRING.PARTYBCODE,MAINSTRING.LEGACYBILLNO,MAINSTRING.LEGACYSERIES,MAINSTRING.ACCESSIND";
                         if (loLdcommon.gnAccessControl == 1)
                         {
                             lcSqlcommand = lcSqlcommand + ", MAINSTRING.LOGINID,MAINSTRING.VOUCHERUNIQUEID  ";
@@ -242,7 +242,7 @@ namespace cashandjournal
                         lcSqlcommand = lcSqlcommand + ",MAINSTRING.CHEQUEDATE,MAINSTRING.PAYMENTTYPE,MAINSTRING.FAMILYCODE,MAINSTRING.DEALERCODE,MAINSTRING.ORIGINALVOUCHERNO ";
                         lcSqlcommand = lcSqlcommand + ", MAINSTRING.RECONSTATUS,MAINSTRING.AGAINSTVOUCHERNO,MAINSTRING.AGAINSTAMOUNT,MAINSTRING.SUBBROKERCODE,MAINSTRING.SUBFAMILYCODE ";
                         lcSqlcommand = lcSqlcommand + ", MAINSTRING.CROSSDEALERCODE,MAINSTRING.KOTNO,MAINSTRING.VSTATUS,MAINSTRING.VOUCHERTYPE,CASE WHEN ACCOUNTTYPE='Cr' THEN MAINSTRING.AMOUNT ELSE 0 END AS CREDIT,CASE WHEN ACCOUNTTYPE='Dr' THEN MAINSTRING.AMOUNT ELSE 0 END AS DEBIT";
-                        lcSqlcommand = lcSqlcommand + ", MAINSTRING.PARTYACODE,MAINSTRING.PARTYBCODE,MAINSTRING.LEGACYBILLNO,MAINSTRING.LEGACYSERIES,MAINSTRING.BRANCHCODE,MAINSTRING.RELATIONSHIP";
+                        lcSqlcommand = lcSqlcommand + ", MAINSTRING.PARTYACODE,MAINSTRING.PARTYBCODE,MAINSTRING.LEGACYBILLNO,MAINSTRING.LEGACYSERIES,MAINSTRING.BRANCHCODE,MAINSTRING.RELATIONSHIP,MAINSTRING.ACCESSIND";
                         lcSqlcommand = lcSqlcommand + ", MAINSTRING.INTRODUCERCODE,MAINSTRING.TEAMLEADERCODE,MAINSTRING.CURRENTDEALERCODE,MAINSTRING.CROSSDEALERCODE,MAINSTRING.CHAIN,MAINSTRING.POSTED,MAINSTRING.POSTEDON,MAINSTRING.POSTEDBY";
                         if (loLdcommon.gnAccessControl == 1)
                         {
@@ -297,7 +297,7 @@ namespace cashandjournal
                         lcSqlcommand = lcSqlcommand + ") AS ENTRYCOUNT";
                         lcSqlcommand = lcSqlcommand + ", (SELECT SUM(C.TDSAMOUNT) FROM MAINSTRING C WHERE C.VOUCHERUNIQUEID=MAINSTRING.VOUCHERUNIQUEID AND C.FIRMNUMBER='" + loLdcommon.gcFirmnumber + "'";
                         lcSqlcommand = lcSqlcommand + ") AS VOUCHERTDS";
-                        lcSqlcommand = lcSqlcommand + ", MAINSTRING.PARTYACODE,MAINSTRING.PARTYBCODE,MAINSTRING.LEGACYBILLNO,MAINSTRING.LEGACYSERIES";
+                        lcSqlcommand = lcSqlcommand + ", MAINSTRING.PARTYACODE,MAINSTRING.PARTYBCODE,MAINSTRING.LEGACYBILLNO,MAINSTRING.LEGACYSERIES,MAINSTRING.ACCESSIND";
                         lcSqlcommand = lcSqlcommand + "  FROM MAINSTRING,AMASTER  WHERE MAINSTRING.FIRMNUMBER='" + loLdcommon.gcFirmnumber + "'" + lcDaterangefilter;
                         lcSqlcommand = lcSqlcommand + " AND MAINSTRING.CHAIN NOT IN(1) AND MAINSTRING.VTYPE='" + lcCRBRstrin + "'";
                         lcSqlcommand = lcSqlcommand + " AND SUBSTR(MAINSTRING.VTYPE,1,1)='" + lcCRBRstrin + "'";
@@ -334,7 +334,7 @@ namespace cashandjournal
                     string lcAcode, lcParticulars, lcBillNo, lcChequeNo;
                     if (tnAngleselection == 1 | tnAngleselection == 2 | tnAngleselection == 4)
                     {
-                        if (Convert.ToInt32(loData.Rows[lnRow]["ACCOUNTTYPE"]) == 1)
+                        if (Convert.ToInt32(loData.Rows[lnRow]["ACCESSIND"]) == 1)
                         {
                             lcAcode = EncryptDecrypt(loData.Rows[lnRow]["ACODE"].ToString(), tnDatasessionid, loLdcommon);
                             lcParticulars = EncryptDecrypt(loData.Rows[lnRow]["PARTICULARS"].ToString(), tnDatasessionid, loLdcommon);
@@ -403,7 +403,7 @@ namespace cashandjournal
             }
             finally
             {
-                loLdcommon.moDataadapter.Dispose();
+                loLdcommon.moDataadapter?.Dispose();
                 loLdcommon.moDataadapter = null;
                 loLdcommon.gcConn.Dispose();
                 loLdcommon.gcConn = null;

@@ -68,6 +68,68 @@ INSERT INTO tcrccode VALUES ('F5ACRC','Head office');";
             Assert.Null(new cashjournal().getCashbankrecpayzoom("J", loLdcommon, null));
             Assert.StartsWith("Error!!! ", loLdcommon.gcErrormessage);
         }
+        private static string Sql(string tcValue) => "'" + tcValue.Replace("'", "''") + "'";
+
+        private static void SeedVouchers() => Database.Seed(@"
+DELETE FROM mainstring WHERE firmnumber = 'F5V'; DELETE FROM firmaccess WHERE firmnumber = 'F5V'; DELETE FROM amaster WHERE aname LIKE 'F5V%';
+INSERT INTO amaster VALUES ('F5VA1','F5V Alpha'), (" + Sql(Database.Encode("F5VA2")) + @",'F5V Beta');
+INSERT INTO firmaccess VALUES ('F5V','U1','BR1',7);
+INSERT INTO mainstring (firmnumber, financialyear, vtype, vdate, acode, amount, voucherno, voucheruniqueid, branchcode, accounttype, particulars,
+  billno, chequeno, vstatus, chain, tdsamount, loginid, accessind) VALUES
+ ('F5V',2024,'C','2024-05-02'," + Sql(Database.Encode("F5VA2")) + ",200,2,12,'BR1','Cr'," + Sql(Database.Encode("Secret pay")) + "," + Sql(Database.Encode("B2")) + "," + Sql(Database.Encode("CH2")) + @",0,0,3,8,1),
+ ('F5V',2024,'C','2024-05-01','F5VA1',100,1,11,'BR1','Dr','Cash paid','B1','CH1',0,0,5,7,0),
+ ('F5V',2024,'C','2024-05-01','F5VA1',40,1,11,'BR1','Cr','Cash paid','B1','CH1',0,0,2,7,0),
+ ('F5V',2024,'C','2024-05-03','F5VA1',300,3,13,'BR1','Dr','Cancelled','B3','CH3',9,0,0,7,0),
+ ('F5V',2023,'C','2023-05-03','F5VA1',300,4,14,'BR1','Dr','Last year','B4','CH4',0,0,0,7,0),
+ ('F5V',2024,'J','2024-05-04','F5VA1',400,5,15,'BR1','Dr','Journal','B5','CH5',0,0,0,7,0),
+ ('F5V',2024,'CR','2024-05-05'," + Sql(Database.Encode("F5VA2")) + ",500,6,16,'BR1','Cr'," + Sql(Database.Encode("Receipt")) + @",'B6','CH6',0,0,0,7,1),
+ ('F5V',2024,'BR','2024-05-06','F5VA1',20,7,17,'BR1','Dr','Small','B7','CH7',0,0,0,7,0);");
+
+        private static DataTable Vouchers(Ldcommon.ldclasslibrary loLdcommon, int tnAngle, string tcMainstring = "") =>
+            new cashjournal().getVoucherdetails(tnAngle, tcMainstring, "", "", new DateTime(2024, 4, 1), new DateTime(2025, 3, 31), 1, loLdcommon,
+                1, "", "", "", "", "", "", "");
+
+        [Fact]
+        public void VoucherDetailsListTheCashVouchersOfTheYearWithFlaggedRowsDecoded()
+        {
+            SeedVouchers();
+            var loLdcommon = Database.Login("F5V");
+            DataTable loDt = Vouchers(loLdcommon, 1);
+            Assert.NotNull(loDt);
+            Assert.Equal(new[] { "F5VA1|Cash paid|B1|CH1|100", "F5VA1|Cash paid|B1|CH1|40", "F5VA2|Secret pay|B2|CH2|200" },
+                loDt.Rows.Cast<DataRow>().Select(r => string.Join("|", r["ACODE"], r["PARTICULARS"], r["BILLNO"], r["CHEQUENO"], ((decimal)r["AMOUNT"]).ToString("0"))).OrderBy(x => x));
+            Assert.Null(loLdcommon.gcConn);
+        }
+
+        [Fact]
+        public void VoucherDetailsOtherAnglesAndBranchScopes()
+        {
+            SeedVouchers();
+            // Angle 3, receipts/bank of a branch login: a caller filter ending in a number meets the branch filter (500AND).
+            var loLdcommon = Database.Login("F5V");
+            loLdcommon.gcBranchid = "M00001";
+            loLdcommon.gcBranchcode = "BR1";
+            DataRow loRow = Assert.Single(Vouchers(loLdcommon, 3, " AND MAINSTRING.AMOUNT>=50").Rows.Cast<DataRow>());
+            Assert.Equal(("F5VA2", "Receipt", 500m, 0m), ((string)loRow["ACODE"], (string)loRow["PARTICULARS"], (decimal)loRow["CREDIT"], Convert.ToDecimal(loRow["DEBIT"])));
+
+            // Angle 4, cash with TDS: entries and TDS summed per voucher.
+            DataTable loTds = Vouchers(Database.Login("F5V"), 4);
+            Assert.Equal(new[] { "1:2:7", "1:2:7", "2:1:3" }, loTds.Rows.Cast<DataRow>()
+                .Select(r => r["VOUCHERNO"] + ":" + r["ENTRYCOUNT"] + ":" + ((decimal)r["VOUCHERTDS"]).ToString("0")).OrderBy(x => x));
+
+            // A sub head office with more than 75 branches sees the vouchers of its FIRMACCESS branch and login only.
+            loLdcommon = Database.Login("F5V");
+            loLdcommon.gcBranchid = "M00001";
+            loLdcommon.gnSubho = 1;
+            loLdcommon.gaSubbranchho = Enumerable.Range(0, 80).Select(n => "S" + n).Append("").ToArray();
+            Assert.Equal(new[] { 40m, 100m }, Vouchers(loLdcommon, 1).Rows.Cast<DataRow>().Select(r => (decimal)r["AMOUNT"]).OrderBy(x => x));
+
+            loLdcommon = Database.Login("F5V");
+            loLdcommon.gcConn.Close();
+            Assert.Null(Vouchers(loLdcommon, 1));
+            Assert.StartsWith("Seems to be that connection is not open", loLdcommon.gcErrormessage);
+        }
+
         private const string ExchangeSeed = @"
 DELETE FROM cmndataentity WHERE firmnumber = 'F5X'; DELETE FROM cmntable WHERE exchangecode LIKE 'F5X%'; DELETE FROM geninfo WHERE id LIKE 'F5X%';
 INSERT INTO cmndataentity VALUES ('F5X','F5XCORP1','OP1','P1',7,'A','NSE');

@@ -58,3 +58,37 @@ CREATE TABLE amaster (acode varchar(20), aname varchar(100));
 CREATE TABLE firmaccess (firmnumber varchar(10), userid varchar(20), branchcode varchar(10), loginid numeric(10));
 -- Oracle's TO_CHAR of a character value returns it unchanged.
 CREATE OR REPLACE FUNCTION to_char(text) RETURNS text LANGUAGE sql IMMUTABLE AS 'SELECT $1';
+
+-- Paymentrequest (cashjournal.7.cs): the FN_ functions read the firm, client-id and collateral tables below; a client's ledger
+-- balance is the sum of its MAINSTRING entries (debit positive) up to the date.
+CREATE TABLE client_details (client_code varchar(20), long_name varchar(100), short_name varchar(50), islinkid varchar(10), sub_broker varchar(10),
+  subbroker varchar(10), odd_lot_broker varchar(10), dp_id varchar(16), client_id varchar(16), unique_id varchar(20), communication_address varchar(200),
+  permanent_address varchar(200), corres_add_other varchar(200), corr_add_1 varchar(60), corr_add_2 varchar(60), corr_add_3 varchar(60),
+  corr_city varchar(40), corr_district varchar(40), corr_pin varchar(10), client_type_1 varchar(10), brokerage_slab varchar(10), phone_res varchar(20),
+  phone_off varchar(20), phone_mobile varchar(20), fax_residence varchar(20), fax_office varchar(20), branch_code varchar(10), margin_trading varchar(1),
+  user_id varchar(20), coding_status varchar(10), back_off_flag varchar(1), fin_year numeric(4), payin_category varchar(10), del_flag varchar(1));
+CREATE TABLE broker (broker_code varchar(10), name varchar(100));
+CREATE TABLE account_master (client_code varchar(20), category varchar(10), del_flag varchar(1), product_type varchar(10), user_id varchar(20));
+CREATE TABLE category (category varchar(10));
+CREATE TABLE branmas (branch_cd varchar(10), ceo varchar(10), odd_lot_broker varchar(10));
+CREATE TABLE users (login varchar(20));
+CREATE TABLE client_master (client_code varchar(20), insurance_code varchar(10), brokerage_per_delvry_curcy varchar(10), branch_cd varchar(10),
+  risk_rationale varchar(10), region_cd varchar(10));
+CREATE TABLE client_slave_list (client_code varchar(20), status varchar(1), islinkid varchar(10), effective_to_date date);
+CREATE TABLE firm_master (islinkid varchar(10), description varchar(100), refno numeric(24));
+CREATE TABLE client_ids (client_code varchar(20), islinkid varchar(10), bse_id varchar(20), cdsl_id varchar(20), trm_code varchar(20), email_id varchar(100));
+CREATE TABLE client_collateral (client_code varchar(20), as_on date, collateral numeric(18,2), top_margin numeric(18,2));
+CREATE FUNCTION fn_firm_description(varchar, varchar) RETURNS varchar LANGUAGE sql STABLE AS 'SELECT description FROM firm_master WHERE islinkid = $1';
+CREATE FUNCTION fn_refno_number(varchar, varchar) RETURNS numeric LANGUAGE sql STABLE AS 'SELECT refno FROM firm_master WHERE islinkid = $1';
+CREATE FUNCTION fn_bseid_code(varchar) RETURNS varchar LANGUAGE sql STABLE AS 'SELECT max(bse_id) FROM client_ids WHERE client_code = $1';
+CREATE FUNCTION fn_cdsid_code(varchar) RETURNS varchar LANGUAGE sql STABLE AS 'SELECT max(cdsl_id) FROM client_ids WHERE client_code = $1';
+CREATE FUNCTION fn_trmcode(numeric, varchar, varchar) RETURNS varchar LANGUAGE sql STABLE
+  AS 'SELECT max(trm_code) FROM client_ids WHERE client_code = $2 AND islinkid = $3';
+CREATE FUNCTION fn_email_id(varchar) RETURNS varchar LANGUAGE sql STABLE AS 'SELECT max(email_id) FROM client_ids WHERE client_code = $1';
+CREATE FUNCTION fn_client_balance(varchar, date, numeric, numeric, numeric) RETURNS numeric LANGUAGE sql STABLE
+  AS 'SELECT coalesce(sum(CASE WHEN accounttype = ''Dr'' THEN amount ELSE -amount END), 0) FROM mainstring
+      WHERE acode = $1 AND vdate <= $2 AND coalesce(vstatus, 0) <> 9';
+CREATE FUNCTION fn_collaterals(varchar, varchar) RETURNS numeric LANGUAGE sql STABLE
+  AS 'SELECT coalesce(sum(collateral), 0) FROM client_collateral WHERE client_code = $1 AND as_on <= to_date($2, ''YYYY/MM/DD'')';
+CREATE FUNCTION fn_top_margin(varchar, varchar, numeric, numeric) RETURNS numeric LANGUAGE sql STABLE
+  AS 'SELECT coalesce(sum(top_margin), 0) FROM client_collateral WHERE client_code = $1 AND as_on <= to_date($2, ''YYYY/MM/DD'')';

@@ -82,7 +82,7 @@ namespace cashandjournal
                                 lcExtraFiler = " and (";
 
                                 lnCount = 0;
-                                for (lnCount = 0; lnCount < loLdcommon.gaSubbranchho.Length - 1; lnCount++)
+                                for (lnCount = 0; lnCount <= loLdcommon.gaSubbranchho.Length - 1; lnCount++)
                                 {
                                     lcCodeSelection = lcCodeSelection + " A.SUBBROKER = '" + loLdcommon.gaSubbranchho[lnCount] + "'";
                                     lcExtraFiler = lcExtraFiler + " B.SUBBROKER = '" + loLdcommon.gaSubbranchho[lnCount] + "'";
@@ -109,7 +109,7 @@ namespace cashandjournal
                                 lcCodeSelection = lcCodeSelection + " )";
 
                                 lcExtraFiler = " and ( ";
-                                lcExtraFiler = lcExtraFiler + " A.ISLINKID = '" + loLdcommon.gcFirmnumber + "' and A.USER_ID = '" + loLdcommon.gcUserid + "'";
+                                lcExtraFiler = lcExtraFiler + " B.ISLINKID = '" + loLdcommon.gcFirmnumber + "' and B.USER_ID = '" + loLdcommon.gcUserid + "'";
                                 lcExtraFiler = lcExtraFiler + " )";
                             }
 
@@ -183,11 +183,11 @@ namespace cashandjournal
                 {
                     lcBack = "D";
                 }
-                lcBack = " and A.BACK_OFF_FLAG = '" + lcBack.Trim();
+                lcBack = " and BACK_OFF_FLAG = '" + lcBack.Trim();
 
                 if (!(tcFirmselection.Trim() == String.Empty))
                 {
-                    lcFilter = lcFilter + " And X.ISLINKID IN ( " + lcFirmList + ")";
+                    lcFilter = lcFilter + " And ISLINKID IN ( " + lcFirmList + ")";
                 }
 
                 if (!(tcFirmselection.Trim() == String.Empty))
@@ -206,7 +206,7 @@ namespace cashandjournal
 
                 if (!(tcPaycategory.Trim() == String.Empty))
                 {
-                    lcCategoryFilter = lcCategoryFilter + " and A.PAYIN_CATEGORY in ( " + BindList(tcPaycategory, "pCategory", loParams) + ")";
+                    lcCategoryFilter = lcCategoryFilter + " and PAYIN_CATEGORY in ( " + BindList(tcPaycategory, "pCategory", loParams) + ")";
                 }
 
                 if (!(tcProducts.Trim() == String.Empty))
@@ -223,7 +223,7 @@ namespace cashandjournal
                 {
                     if (!(tcBranch.Trim() == String.Empty))
                     {
-                        lcBranchFilter = lcBranchFilter + " and A.branch_code In ( " + BindList(tcBranch, "pBranch", loParams) + ")";
+                        lcBranchFilter = lcBranchFilter + " and branch_code In ( " + BindList(tcBranch, "pBranch", loParams) + ")";
                     }
                 }
 
@@ -265,6 +265,7 @@ namespace cashandjournal
                 lcSql = lcSql + "      , FN_EMAIL_ID(A.CLIENT_CODE) AS EMAIL \n";
                 lcSql = lcSql + "      , A.BRANCH_CODE \n";
                 lcSql = lcSql + "      , '' AS RUNNINGBAL \n";
+                lcSql = lcSql + "      , A.FIN_YEAR, A.BACK_OFF_FLAG, A.ISLINKID \n";
                 lcSql = lcSql + "   FROM CLIENT_DETAILS A \n";
                 lcSql = lcSql + "   LEFT OUTER JOIN BROKER B ON A.SUB_BROKER = B.BROKER_CODE \n";
                 lcSql = lcSql + "  WHERE A.MARGIN_TRADING <> 'Y' \n";
@@ -282,12 +283,6 @@ namespace cashandjournal
                 lcSql = lcSql + "      , X.TAG \n";
                 lcSql = lcSql + "      , X.FIRMDESCRIPTION \n";
                 lcSql = lcSql + "      , 0 AS INTRADAY \n";
-                lcSql = lcSql + "      , X.SUB_BROKER \n";
-                lcSql = lcSql + "      , X.DP_ID \n";
-                lcSql = lcSql + "      , X.DPCLIENT_ID \n";
-                lcSql = lcSql + "      , X.UNIQUE_ID \n";
-                lcSql = lcSql + "      , X.PINCODE \n";
-                lcSql = lcSql + "      , X.PHONE_MOBILE \n";
                 lcSql = lcSql + "      , FN_CLIENT_BALANCE(X.CLIENT_CODE, TO_DATE('" + tdFirstdate.ToString("yyyy/MM/dd") + "', 'YYYY/MM/DD')";
                 lcSql = lcSql + ", 0";
                 lcSql = lcSql + ", 0, 1";
@@ -305,20 +300,27 @@ namespace cashandjournal
                 lcSql = lcSql + ", 1, 1";
                 lcSql = lcSql + ")  ";
                 lcSql = lcSql + "AS LEDGER2 \n";
+                lcSql = lcSql + "      , X.SUB_BROKER \n";
+                lcSql = lcSql + "      , X.DP_ID \n";
+                lcSql = lcSql + "      , X.DPCLIENT_ID \n";
+                lcSql = lcSql + "      , X.UNIQUE_ID \n";
+                lcSql = lcSql + "      , X.PINCODE \n";
+                lcSql = lcSql + "      , X.PHONE_MOBILE \n";
                 lcSql = lcSql + "      , X.EMAIL \n";
                 lcSql = lcSql + "      , X.BRANCH_CODE \n";
                 lcSql = lcSql + "      , FN_COLLATERALS(X.CLIENT_CODE, TO_CHAR(SYSDATE, 'YYYY/MM/DD')) AS COLLATERAL \n";
-                lcSql = lcSql + "      , X.RUNNINGBAL \n";
                 if (loLdcommon.gnAccessControl == 1)
                 {
                     lcSql = lcSql + "      , CASE \n";
-                    lcSql = lcSql + "        WHEN C.USER_ID IS NOT NULL THEN 'Y' \n";
+                    lcSql = lcSql + "        WHEN D.USER_ID IS NOT NULL THEN 'Y' \n";
                     lcSql = lcSql + "        ELSE 'N' END AS ACCESSCONTROL \n";
                     lcSql = lcSql + "      , '" + loLdcommon.gcUserid + "'";
                 }
 
-                lcSql = lcSql + "   FROM CL X \n  WHERE X.FIN_YEAR <= " + loLdcommon.gnFinancialyear.ToString() + " \n";
-                lcSql = lcSql + " \n" + lcFilter + lcProductsFilter + lcBranchFilter + lcExtraFiler;
+                lcSql = lcSql + "   FROM CL X LEFT OUTER JOIN ACCOUNT_MASTER D ON X.CLIENT_CODE = D.CLIENT_CODE \n";
+                string lcClientselect = lcSql.Substring(lcSql.LastIndexOf(" SELECT X.CLIENT_CODE"));
+                lcSql = lcSql + "  WHERE X.FIN_YEAR <= " + loLdcommon.gnFinancialyear.ToString() + " \n";
+                lcSql = lcSql + " \n" + lcFilter + lcProductsFilter + lcBranchFilter;
                 lcSql = lcSql + "    AND FN_TOP_MARGIN(X.CLIENT_CODE, TO_CHAR(SYSDATE, 'YYYY/MM/DD'), 0, 0) >= " + tnIncludemargin.ToString() + " \n";
 
                 if (tnClearbalance == 1)
@@ -332,14 +334,14 @@ namespace cashandjournal
                 }
                 lcSql = lcSql + "    AND 1 = 1 ";
                 lcSql = lcSql + " UNION ALL \n";
-                lcSql = lcSql + " SELECT CL.* FROM CL \n";
+                lcSql = lcSql + lcClientselect;
                 if (string.IsNullOrEmpty(tcClientcode))
                 {
                     lcSql = lcSql + "  WHERE 1 = 1 " + lcBack + "' \n";
                 }
                 else
                 {
-                    lcSql = lcSql + "  WHERE CL.CLIENT_CODE IS NOT NULL " + lcBack + "' \n";
+                    lcSql = lcSql + "  WHERE X.CLIENT_CODE IS NOT NULL " + lcBack + "' \n";
                 }
                 lcSql = lcSql + " UNION ALL SELECT B.CLIENT_CODE, B.LONG_NAME, B.SHORT_NAME, B.ISLINKID AS TAG \n";
                 lcSql = lcSql + "      , FN_FIRM_DESCRIPTION(B.ISLINKID, '1') AS FIRMDESCRIPTION \n";
@@ -379,13 +381,18 @@ namespace cashandjournal
                     lcSql = lcSql + "      , '" + loLdcommon.gcUserid + "'";
                 }
 
-                lcSql = lcSql + "   FROM CLIENT_DETAILS B \n  WHERE B.ISLINKID = '" + loLdcommon.gcFirmnumber + "'";
+                lcSql = lcSql + "   FROM CLIENT_DETAILS B \n";
+                lcSql = lcSql + "   LEFT OUTER JOIN ACCOUNT_MASTER D ON B.CLIENT_CODE = D.CLIENT_CODE \n";
+                lcSql = lcSql + "   LEFT OUTER JOIN CATEGORY E ON D.CATEGORY = E.CATEGORY \n";
+                lcSql = lcSql + "   LEFT OUTER JOIN BRANMAS BR ON B.BRANCH_CODE = BR.BRANCH_CD \n";
+                lcSql = lcSql + "   LEFT OUTER JOIN CLIENT_MASTER M ON B.CLIENT_CODE = M.CLIENT_CODE \n";
+                lcSql = lcSql + "  WHERE B.ISLINKID = '" + loLdcommon.gcFirmnumber + "'";
                 lcSql = lcSql + "    AND B.MARGIN_TRADING <> 'Y' \n" + lcFilter + lcCategoryFilter + lcNbfcFilter + lcProductsFilter + lcBranchFilter;
                 lcSql = lcSql + "    AND B.FIN_YEAR <= " + loLdcommon.gnFinancialyear.ToString() + " \n";
 
                 if (tnClearbalance == 1)
                 {
-                    lcSql = lcSql + "    AND FN_CLIENT_BALANCE(X.CLIENT_CODE, SYSDATE, 0, 0, 2) < 0 \n";
+                    lcSql = lcSql + "    AND FN_CLIENT_BALANCE(B.CLIENT_CODE, SYSDATE, 0, 0, 2) < 0 \n";
                 }
 
                 if (tnIgnoresubbroker == 1)
@@ -395,7 +402,7 @@ namespace cashandjournal
 
                 if (!string.IsNullOrEmpty(tcClientcode))
                 {
-                    lcSql = lcSql + " AND A.CLIENT_CODE = :pClientcode";
+                    lcSql = lcSql + " AND B.CLIENT_CODE = :pClientcode";
                 }
                 lcSql = lcSql + lcExtraFiler + "\n " + lcMasterExtraFiler;
                 lcSql = lcSql + "    AND 1 = 1 " + lcBack + "' \n";
@@ -430,7 +437,8 @@ namespace cashandjournal
                 lcSql = lcSql + "      , FN_EMAIL_ID(A.CLIENT_CODE) AS EMAIL \n";
                 lcSql = lcSql + "      , A.BRANCH_CODE \n";
                 lcSql = lcSql + "      , FN_COLLATERALS(A.CLIENT_CODE, TO_CHAR(SYSDATE, 'YYYY/MM/DD')) AS COLLATERAL \n";
-                lcSql = lcSql + "      , 'N' AS ACCESSCONTROL \n";
+                string lcNoaccess = loLdcommon.gnAccessControl == 1 ? "      , 'N' AS ACCESSCONTROL \n      , '" + loLdcommon.gcUserid + "'" : "";
+                lcSql = lcSql + lcNoaccess;
                 lcSql = lcSql + "   FROM CLIENT_DETAILS A \n";
                 lcSql = lcSql + "   LEFT OUTER JOIN ACCOUNT_MASTER D ON A.CLIENT_CODE = D.CLIENT_CODE \n";
                 lcSql = lcSql + "   LEFT OUTER JOIN CATEGORY E ON D.CATEGORY = E.CATEGORY \n";
@@ -502,7 +510,7 @@ namespace cashandjournal
                 lcSql = lcSql + "      , B.PHONE_MOBILE  \n";
                 lcSql = lcSql + "      , FN_EMAIL_ID(B.CLIENT_CODE) AS EMAIL  \n";
                 lcSql = lcSql + "      , B.BRANCH_CODE  \n";
-                lcSql = lcSql + "      , FN_COLLATERALS(B.CLIENT_CODE, TO_CHAR(SYSDATE, 'YYYY/MM/DD')) AS COLLATERAL  \n";
+                lcSql = lcSql + "      , FN_COLLATERALS(B.CLIENT_CODE, TO_CHAR(SYSDATE, 'YYYY/MM/DD')) AS COLLATERAL  \n" + lcNoaccess;
                 lcSql = lcSql + "   FROM (SELECT A.CLIENT_CODE, A.ISLINKID, A.SHORT_NAME, A.LONG_NAME, A.SUB_BROKER \n";
                 lcSql = lcSql + "              , A.DP_ID, A.CLIENT_ID, A.UNIQUE_ID, A.BRANCH_CODE, A.USER_ID \n";
                 lcSql = lcSql + "              , A.PHONE_MOBILE, A.CORR_PIN, A.MARGIN_TRADING, A.DEL_FLAG \n";
@@ -544,7 +552,7 @@ namespace cashandjournal
                     lcSql = lcSql + "      , A.PHONE_MOBILE   \n";
                     lcSql = lcSql + "      , FN_EMAIL_ID(S.CLIENT_CODE) AS EMAIL \n";
                     lcSql = lcSql + "      , A.BRANCH_CODE   \n";
-                    lcSql = lcSql + "      , FN_COLLATERALS(S.CLIENT_CODE, TO_CHAR(SYSDATE, 'YYYY/MM/DD')) AS COLLATERAL \n";
+                    lcSql = lcSql + "      , FN_COLLATERALS(S.CLIENT_CODE, TO_CHAR(SYSDATE, 'YYYY/MM/DD')) AS COLLATERAL \n" + lcNoaccess;
                     lcSql = lcSql + "   FROM (SELECT NVL(COUNT(CLIENT_CODE), 0) AS RULE \n";
                     lcSql = lcSql + "              , CLIENT_CODE \n";
                     lcSql = lcSql + "              , STATUS \n";
@@ -622,7 +630,7 @@ namespace cashandjournal
             }
             finally
             {
-                loLdcommon.moDataadapter.Dispose();
+                loLdcommon.moDataadapter?.Dispose();
                 loLdcommon.moDataadapter = null;
                 loLdcommon.gcConn.Dispose();
                 loLdcommon.gcConn = null;

@@ -68,6 +68,68 @@ INSERT INTO tcrccode VALUES ('F5ACRC','Head office');";
             Assert.Null(new cashjournal().getCashbankrecpayzoom("J", loLdcommon, null));
             Assert.StartsWith("Error!!! ", loLdcommon.gcErrormessage);
         }
+        // F5PC1 owes nothing at the end (credit 200), F5PC4 is a client of sub-broker SB4 served by SB8, F5PD1 is dormant,
+        // F5PC2 trades on margin, F5PC3 opened after the year.
+        private const string PaymentSeed = @"
+DELETE FROM client_details WHERE islinkid = 'F5P'; DELETE FROM account_master WHERE client_code LIKE 'F5P%'; DELETE FROM category WHERE category = 'F5PCAT';
+DELETE FROM branmas WHERE branch_cd = 'F5PBR'; DELETE FROM firm_master WHERE islinkid = 'F5P'; DELETE FROM client_ids WHERE client_code LIKE 'F5P%';
+DELETE FROM client_collateral WHERE client_code LIKE 'F5P%'; DELETE FROM mainstring WHERE firmnumber = 'F5P';
+INSERT INTO client_details (client_code, long_name, islinkid, sub_broker, subbroker, branch_code, margin_trading, user_id, back_off_flag, fin_year, payin_category) VALUES
+ ('F5PC1','Client one','F5P','SB1','SB1','F5PBR','N','U1',NULL,2024,'F5PCAT'), ('F5PC2','Client two','F5P','SB1','SB1','F5PBR','Y','U1',NULL,2024,'F5PCAT'),
+ ('F5PC3','Client three','F5P','SB1','SB1','F5PBR','N','U1',NULL,2025,'F5PCAT'), ('F5PC4','Client four','F5P','SB4','SB8','F5PBR','N','U1',NULL,2024,'F5PCAT'),
+ ('F5PD1','Dormant one','F5P','SB1','SB1','F5PBR','N','U1','D',2024,'F5PCAT');
+INSERT INTO account_master VALUES ('F5PC1','F5PCAT',NULL,'FO','U1'), ('F5PC4','F5PCAT',NULL,'EQ',NULL), ('F5PD1','F5PCAT',NULL,'EQ','U1');
+INSERT INTO category VALUES ('F5PCAT'); INSERT INTO branmas VALUES ('F5PBR','CEO1',NULL); INSERT INTO firm_master VALUES ('F5P','F5P Securities',52);
+INSERT INTO client_ids (client_code, islinkid, email_id) VALUES ('F5PC1','F5P','one@f5p.in'), ('F5PC4','F5P','four@f5p.in');
+INSERT INTO client_collateral VALUES ('F5PC1','2024-04-01',1000,0), ('F5PC1','2099-01-01',5,0);
+INSERT INTO mainstring (firmnumber, acode, vdate, accounttype, amount, vstatus) VALUES ('F5P','F5PC1','2024-04-10','Dr',100,0),
+ ('F5P','F5PC1','2024-05-10','Cr',300,0), ('F5P','F5PC1','2024-05-11','Cr',999,9), ('F5P','F5PC4','2024-05-15','Cr',50,0);";
+
+        private static DataTable Payments(Ldcommon.ldclasslibrary loLdcommon, string tcCodeSelection, string tcProducts = "", string tcCategory = "", int tnEntirebranch = 1) =>
+            new cashjournal().Paymentrequest("", tcCodeSelection, new DateTime(2024, 4, 30), new DateTime(2024, 5, 31), new DateTime(2024, 6, 30),
+                tcCategory, tcProducts, tnEntirebranch, "F5PBR", tcCategory, loLdcommon, 1, 0, 0, 0, "", 0);
+
+        private static string[] Codes(DataTable toDt, params string[] taColumns) => toDt.Rows.Cast<DataRow>()
+            .Where(r => r["CLIENT_CODE"].ToString().StartsWith("F5P")).Select(r => string.Join("|", taColumns.Select(c => c == "" ? "" : r[c] is decimal n ? n.ToString("0") : r[c].ToString()))).OrderBy(x => x, StringComparer.Ordinal).ToArray();
+
+        [Fact]
+        public void PaymentRequestListsTheClientsWithTheirBalancesCollateralAndContacts()
+        {
+            Database.Seed(PaymentSeed);
+            var loLdcommon = Database.Login("F5P");
+            DataTable loDt = Payments(loLdcommon, "All");
+            Assert.NotNull(loDt);
+            // F5PC4 comes from the client list, the negative-balance list (balances at the dates) and the served-by-another-sub-broker list (today).
+            Assert.Equal(new[] { "F5PC1|F5P Securities|100|-200|-200|one@f5p.in|1000", "F5PC4|F5P Securities|-50|-50|-50|four@f5p.in|0",
+                    "F5PC4|F5P Securities|0|-50|-50|four@f5p.in|0", "F5PC4|F5P Securities|0|-50|-50|four@f5p.in|0", "F5PD1|F5P Securities|0|0|0||0" },
+                Codes(loDt, "CLIENT_CODE", "FIRMDESCRIPTION", "LEDGER", "LEDGER1", "LEDGER2", "EMAIL", "COLLATERAL"));
+            Assert.Equal("No Records Found/Total Records : " + loDt.Rows.Count, loLdcommon.gcErrormessage);
+            Assert.Null(loLdcommon.gcConn);
+        }
+
+        [Fact]
+        public void PaymentRequestDormantSelectionOfASubBranchWithFiltersAndAccessControl()
+        {
+            Database.Seed(PaymentSeed);
+            var loLdcommon = Database.Login("F5P");
+            loLdcommon.gcBranchid = "A01";
+            loLdcommon.gnSubho = 1;
+            loLdcommon.gaSubbranchho = new[] { "SB1", "" };
+            loLdcommon.gnFamilyfilter = 1;
+            loLdcommon.gaSubbranchcode = new[] { "CEO1", "" };
+            loLdcommon.gnAccessControl = 1;
+            DataTable loDt = Payments(loLdcommon, "Dormant", "EQ", "F5PCAT", 0);
+            Assert.NotNull(loDt);
+            // The dormant client from the client list, the dormant list and the firm's dormant list (with the intraday flag); F5PC1 trades FO only.
+            Assert.Equal(new[] { "F5PC4|0|N|U1", "F5PC4|0|N|U1", "F5PD1|0|Y|U1", "F5PD1|0|Y|U1", "F5PD1|1|Y|U1" },
+                Codes(loDt, "CLIENT_CODE", "INTRADAY", "ACCESSCONTROL", loDt.Columns[loDt.Columns.Count - 1].ColumnName));
+
+            loLdcommon = Database.Login("F5P");
+            loLdcommon.gcConn.Close();
+            Assert.Null(Payments(loLdcommon, "All"));
+            Assert.Equal("Connection Not Available", loLdcommon.gcErrormessage);
+        }
+
         private static string Sql(string tcValue) => "'" + tcValue.Replace("'", "''") + "'";
 
         private static void SeedVouchers() => Database.Seed(@"

@@ -90,7 +90,7 @@ INSERT INTO mainstring (firmnumber, acode, vdate, accounttype, amount, vstatus) 
                 tcCategory, tcProducts, tnEntirebranch, "F5PBR", tcCategory, loLdcommon, 1, 0, 0, 0, "", 0);
 
         private static string[] Codes(DataTable toDt, params string[] taColumns) => toDt.Rows.Cast<DataRow>()
-            .Where(r => r["CLIENT_CODE"].ToString().StartsWith("F5P")).Select(r => string.Join("|", taColumns.Select(c => c == "" ? "" : r[c] is decimal n ? n.ToString("0") : r[c].ToString()))).OrderBy(x => x, StringComparer.Ordinal).ToArray();
+            .Where(r => r["CLIENT_CODE"].ToString().StartsWith("F5P")).Select(r => string.Join("|", taColumns.Select(c => r[c] is decimal n ? n.ToString("0") : r[c].ToString()))).OrderBy(x => x, StringComparer.Ordinal).ToArray();
 
         [Fact]
         public void PaymentRequestListsTheClientsWithTheirBalancesCollateralAndContacts()

@@ -80,7 +80,7 @@ namespace cashandjournal
         internal const string mtfoffsetselect19 = " case when t.drcr_flag = 'D' then nvl(t.amount,0) else 0 end as dr_amount,";
         internal const string mtfoffsetselect20 = " case when t.drcr_flag = 'C' then nvl(t.amount,0) else 0 end as cr_amount";
         internal const string mtfoffsetselect21 = " from mtf_funding t";
-        internal const string mtfoffsetselect22 = " inner join client_master c";
+        internal const string mtfoffsetselect22 = " inner join mtf_client_master c";
         internal const string mtfoffsetselect23 = " on c.firm_number = t.firm_number";
         internal const string mtfoffsetselect24 = " and c.master_acno = t.master_acno";
         internal const string bindrefno = " where t.firm_number = '";

@@ -33,12 +33,12 @@ namespace cashandjournal.Tests
         {
             Database.Seed($@"
 DELETE FROM setup_parameters WHERE firm_number = '{tcFirm}'; DELETE FROM series_master WHERE firm_number = '{tcFirm}';
-DELETE FROM voucher_series WHERE firm_number = '{tcFirm}'; DELETE FROM client_master WHERE firm_number = '{tcFirm}';
+DELETE FROM voucher_series WHERE firm_number = '{tcFirm}'; DELETE FROM mtf_client_master WHERE firm_number = '{tcFirm}';
 DELETE FROM mtf_funding WHERE firm_number = '{tcFirm}';
 INSERT INTO setup_parameters VALUES ('{tcFirm}', 2024, 5, '2024-04-01', '2025-03-31');
 INSERT INTO series_master VALUES ('{tcFirm}', 'THIS', 'V', 'JV', '{tcSerialauto}', {tnRestartperiod}, '2025-03-31');
 INSERT INTO voucher_series VALUES ('{tcFirm}', '2024', 'JV', 'MTF', 122);
-INSERT INTO client_master (firm_number, master_acno, client_name, branch_code, family_code, depository_flag) VALUES
+INSERT INTO mtf_client_master (firm_number, master_acno, client_name, branch_code, family_code, depository_flag) VALUES
   ('{tcFirm}', 'C001', 'One', 'B1', 'FAM1', 'N'), ('{tcFirm}', 'C002', 'Two', 'B2', 'FAM2', NULL), ('{tcFirm}', 'C003', 'Depository', 'B1', 'FAM2', 'Y');
 INSERT INTO mtf_funding (firm_number, fin_year, exch_code, product_code, trans_date, master_acno, script_code, drcr_flag, amount, branch_code, mtf_flag, cancel_flag) VALUES
   ('{tcFirm}', '2024', 'NSE', 1, '2025-03-10', 'C001', 'INFY', 'D', 12000, 'B1', 'Y', 'N'),

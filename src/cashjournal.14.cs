@@ -147,8 +147,7 @@ namespace cashandjournal
                 System.IO.StreamWriter loSw = null;
                 // The file name carries only the run date (yyyyMMdd), and StreamWriter(path)
                 // overwrites. A second run on the same day therefore replaces the earlier file.
-                // The "\" separator assumes a Windows path.
-                string lcFilecontent = lcOutputFile + @"\" + "cbouncech_" + System.DateTime.Now.ToString("yyyyMMdd") + ".txt";
+                string lcFilecontent = lcOutputFile + "/" + "cbouncech_" + System.DateTime.Now.ToString("yyyyMMdd") + ".txt";
                 loSw = new System.IO.StreamWriter(lcFilecontent);
 
                 string jcSeq = string.Empty;
@@ -159,15 +158,6 @@ namespace cashandjournal
                 int i;
                 for (i = 0; i <= loTable.Rows.Count - 1; i++)
                 {
-                    if (string.IsNullOrEmpty(jcVoucherno) || string.IsNullOrWhiteSpace(jcVoucherno))
-                    {
-                        jcVoucherno = jcVoucherno;
-                    }
-                    else
-                    {
-                        jcVoucherno = "";
-                    }
-
                     if (jcVoucherno != System.Convert.ToString(loTable.Rows[i]["VOUCHERNO"]))
                     {
                         if (!string.IsNullOrEmpty(jcVoucherno))
@@ -275,24 +265,22 @@ namespace cashandjournal
                                 Convert.ToDouble(loTable.Rows[i]["SGST_AMT_CH"]) + Convert.ToDouble(loTable.Rows[i]["IGST_AMT_CH"]) + Convert.ToDouble(loTable.Rows[i]["UGST_AMT_CH"])) + "||" + (tnUseChqbouncenarration == 1 ? System.Convert.ToString(loTable.Rows[i]["CHEQUEBNCNARRATION"]) : tcNarrationline1) + "|" + (tnUseChqbouncenarration == 1 ? System.Convert.ToString(loTable.Rows[i]["BNCHIEQAMOUNT"]) : tcNarrationline2) + "|" + (tnUseChqbouncenarration == 1 ? System.Convert.ToString(loTable.Rows[i]["CHEQUE_NUMBER"]) : tcNarrationline3) + "|" + (tnUseChqbouncenarration == 1 ? System.Convert.ToString(loTable.Rows[i]["CHEQUE_DATE"]) : tcNarrationline4) + "||0");
                         // The accumulators are named by position, not by content: dCgst sums
                         // BounceChAmount, dSgst sums CGST_AMT_CH, dIgst sums SGST_AMT_CH, dUgst
-                        // sums UGST_AMT_CH and dNgst sums IGST_AMT_CH. Check this mapping against
-                        // the account each total is written to below before renaming or reordering
-                        // anything.
+                        // sums IGST_AMT_CH and dNgst sums UGST_AMT_CH.
                         dCgst = dCgst + Convert.ToDouble(loTable.Rows[i]["BounceChAmount"]);
                         dSgst = dSgst + Convert.ToDouble(loTable.Rows[i]["CGST_AMT_CH"]);
                         dIgst = dIgst + Convert.ToDouble(loTable.Rows[i]["SGST_AMT_CH"]);
-                        dUgst = dUgst + Convert.ToDouble(loTable.Rows[i]["UGST_AMT_CH"]);
-                        dNgst = dNgst + Convert.ToDouble(loTable.Rows[i]["IGST_AMT_CH"]);
+                        dUgst = dUgst + Convert.ToDouble(loTable.Rows[i]["IGST_AMT_CH"]);
+                        dNgst = dNgst + Convert.ToDouble(loTable.Rows[i]["UGST_AMT_CH"]);
                     }
                 }
 
-                // Credit lines after the loop: dCgst (the bounce charges) goes to tcOffsetaccount,
+                // The last voucher's credit lines after the loop: dCgst (the bounce charges) goes to tcOffsetaccount,
                 // and each tax total goes to the charge code placed in its own line. A total of
                 // zero writes no line.
                 if (dCgst != 0)
                 {
                     // After the loop i equals Rows.Count, so Rows[i - 1] is the last row and
-                    // supplies the narration for every closing line. A total is non-zero only if
+                    // supplies the narration for these closing lines. A total is non-zero only if
                     // at least one row was read, so i - 1 is never negative here.
                     loSw.WriteLine(jcLine + "|" + tdJournaldate.ToString("dd-MMM-yyyy") + "|" + tcExchcode + "|" + tnSpecialvallan.ToString() + "|" + tcSpecialbooktypecode + "|" + jcSeq + "|" + tcSpecialjv + "|" + tcOffsetaccount + "|" + dCgst.ToString() + "||" + (tnUseChqbouncenarration == 1 ? System.Convert.ToString(loTable.Rows[i - 1]["CHEQUEBNCNARRATION"]) : tcNarrationline1) + "|" + (tnUseChqbouncenarration == 1 ? System.Convert.ToString(loTable.Rows[i - 1]["BNCHIEQAMOUNT"]) : tcNarrationline2) + "|" + (tnUseChqbouncenarration == 1 ? System.Convert.ToString(loTable.Rows[i - 1]["CHEQUE_NUMBER"]) : tcNarrationline3) + "|" + (tnUseChqbouncenarration == 1 ? System.Convert.ToString(loTable.Rows[i - 1]["CHEQUE_DATE"]) : tcNarrationline4) + "||0");
                 }
@@ -369,7 +357,7 @@ namespace cashandjournal
                 // Runs on every exit, including the early returns. The shared connection is
                 // disposed and set to null, so loLdcommon.gcConn cannot be used again after this
                 // call until the caller assigns a new connection.
-                loLdcommon.moDataadapter.Dispose();
+                loLdcommon.moDataadapter?.Dispose();
                 loLdcommon.moDataadapter = null;
 
                 loLdcommon.gcConn.Dispose();

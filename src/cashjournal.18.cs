@@ -152,6 +152,7 @@ namespace cashandjournal
                     loSqlsc = loSqlsc + " Where 1=2";
                     loLdcommon.moDataadapter = new Oracle.ManagedDataAccess.Client.OracleDataAdapter(loSqlsc, loLdcommon.gcConn);
                     int lnSchargerows = loLdcommon.moDataadapter.Fill(gcDatatable);
+                    loLdcommon.gcErrormessage = "No error";
 
                     // A counter is looked up again for every entry, and all the lines of that
                     // entry share it.
@@ -173,7 +174,7 @@ namespace cashandjournal
                         loJvadapter.SelectCommand.BindByName = true;
                         loJvadapter.SelectCommand.Parameters.Add("Firm_Name", loLdcommon.gcFirmnumber);
                         loJvadapter.SelectCommand.Parameters.Add("Finyear", loLdcommon.gcFinancialyear);
-                        loJvadapter.SelectCommand.Parameters.Add("Series_Code", tcJvseriescode);
+                        loJvadapter.SelectCommand.Parameters.Add("Series_Code", tcJvseriescode.PadRight(5, ' ').Substring(0, 5));
                         loLdcommon.moDataadapter = loJvadapter;
                         int lnJvrows = loLdcommon.moDataadapter.Fill(temp);
                         // Only the first five characters of the series code are used, padded with
@@ -183,11 +184,8 @@ namespace cashandjournal
                         // 7) in the query.
                         string lcJvcounter = tcJvseriescode.PadRight(5, ' ').Substring(0, 5)
                             + Convert.ToString(temp.Rows[0]["Empcode"]).ToString().PadLeft(7, '0');
-                        // This check passes only when gcErrormessage already starts with "No",
-                        // such as the "No error n" text this method leaves on success. Any other
-                        // text stops the import here. A null message, or one shorter than two
-                        // characters, makes Substring throw, and the call ends in the catch with
-                        // null.
+                        // This check passes while gcErrormessage starts with "No", as set after
+                        // the column query above. Any other text stops the import here.
                         if (loLdcommon.gcErrormessage.Substring(0, 2) != "No")
                         {
                             loLdcommon.gcErrormessage = loLdcommon.gcErrormessage + "Error While Cal Jv Counter";
@@ -499,9 +497,7 @@ namespace cashandjournal
                     return null;
                 }
 
-                // This success text begins with "No", which the counter check above needs on the
-                // next call with the same loLdcommon. The number is the count of lines built, not
-                // of entries.
+                // The number is the count of lines built, not of entries.
                 loLdcommon.gcErrormessage = "No error " + gcDatatable.Rows.Count.ToString();
                 if (loLdcommon.gcConn.State == ConnectionState.Open)
                 {
@@ -535,7 +531,7 @@ namespace cashandjournal
                 return null;
             }
             finally
-            { loLdcommon.moDataadapter.Dispose(); loLdcommon.moDataadapter = null; loLdcommon.gcConn.Dispose(); loLdcommon.gcConn = null; }
+            { loLdcommon.moDataadapter?.Dispose(); loLdcommon.moDataadapter = null; loLdcommon.gcConn.Dispose(); loLdcommon.gcConn = null; }
         }
     }
 }

@@ -177,33 +177,29 @@ namespace cashandjournal
                 lcSqlstring = lcSqlstring + " fund_type,";
                 lcSqlstring = lcSqlstring + "A.REMITTANCE_CODE,Account_IDENTIFICATION_NO";
                 lcSqlstring = lcSqlstring + " from VRM_REMITTANCE_INFO a";
-                lcSqlstring = lcSqlstring + " where a.transaction_date = '" + tdTransactiondate.ToString("dd-MMM-yyyy") + "'";
-                lcSqlstring = lcSqlstring + " and a.firm_number = '" + loLdcommon.gcFirmnumber + "'";
                 lcSqlstring = lcSqlstring + " join ";
                 lcSqlstring = lcSqlstring + " (";
-                lcSqlstring = lcSqlstring + " and a.subbranch_code in (" + lcSubbranchvaluequery;
-                lcSqlstring = lcSqlstring + ")";
                 lcSqlstring = lcSqlstring + "        select distinct account_code ho_code,dealer_code,teamleader_code,introducer_code,crossdealer_code";
-                lcSqlstring = lcSqlstring + "                        ";
+                // The source of e is named nowhere in the code; x_hierarchy_placeholder (db/schema.sql) stands in for it.
+                lcSqlstring = lcSqlstring + " from x_hierarchy_placeholder";
                 lcSqlstring = lcSqlstring + "                        ";
                 lcSqlstring = lcSqlstring + "                        ";
                 lcSqlstring = lcSqlstring + " where transaction_date = '" + tdTransactiondate.ToString("dd-MMM-yyyy") + "'";
                 lcSqlstring = lcSqlstring + " and firm_number = '" + loLdcommon.gcFirmnumber + "'";
-                lcSqlstring = lcSqlstring + " and ho_code in (" + lcValuequery;
+                if (lcValuequery != "") lcSqlstring = lcSqlstring + " and account_code in (" + lcValuequery + ")";
                 lcSqlstring = lcSqlstring + " ";
-                lcSqlstring = lcSqlstring + ")";
                 lcSqlstring = lcSqlstring + ") e on e.ho_code=a.subbranch_code";
                 lcSqlstring = lcSqlstring + " join plt_account_holder_info b on a.account_code=b.account_code";
                 lcSqlstring = lcSqlstring + " where b.firm_number = '" + loLdcommon.gcFirmnumber + "'";
                 lcSqlstring = lcSqlstring + "   and a.transaction_date = '" + tdTransactiondate.ToString("dd-MMM-yyyy") + "'";
-                lcSqlstring += lcSubbranchvaluequery.Replace("'", "''");
+                if (lcSubbranchvaluequery != "") lcSqlstring += " and a.subbranch_code in (" + lcSubbranchvaluequery + ")";
                 if (!string.IsNullOrEmpty(tcChargesfilter))
                 {
                     laCharges = tcChargesfilter.Split(new char[] { '|', ',' }, StringSplitOptions.RemoveEmptyEntries);
                     string lcChargesparams = "";
                     for (int lnCharge = 0; lnCharge < laCharges.Length; lnCharge++)
                     {
-                        laCharges[lnCharge] = Unquotecharge(laCharges[lnCharge]);
+                        laCharges[lnCharge] = Unquotecharge(laCharges[lnCharge]).ToUpper();
                         lcChargesparams += (lnCharge > 0 ? "," : "") + ":charge" + lnCharge.ToString();
                     }
                     lcSqlstring = lcSqlstring + " and upper(fund_type) in (" + lcChargesparams + ") " ;
@@ -211,10 +207,9 @@ namespace cashandjournal
                 else
                     lcSqlstring = lcSqlstring + " and fund_type not in ('registration')";
                 lcSqlstring = lcSqlstring + "and product_code<>'Z00000000004'";
-                lcSqlstring = lcSqlstring + " where  a.firm_number = '" + loLdcommon.gcFirmnumber + "'";
+                lcSqlstring = lcSqlstring + " and  a.firm_number = '" + loLdcommon.gcFirmnumber + "'";
                 lcSqlstring = lcSqlstring + " and a.FIN_YEAR = " + loLdcommon.gnFinancialyear + "";
                 lcSqlstring = lcSqlstring + "   and a.transaction_date = '" + tdTransactiondate.ToString("dd-MMM-yyyy") + "'";
-                lcSqlstring += lcSubbranchvaluequery.Replace("'", "");
                 lcSqlstring = lcSqlstring + "and product_code<>'Z00000000004'";
                 lcSqlstring = lcSqlstring + " and a.firm_number = '" + loLdcommon.gcFirmnumber + "'";
                 lcSqlstring = lcSqlstring + " and b.firm_number = '" + loLdcommon.gcFirmnumber + "'";
@@ -247,7 +242,7 @@ namespace cashandjournal
                 //Transaction Creation
                 loSelectdatatable = new DataTable();
                 loWriter = null;
-                lcOutputfile = lcPath + @"\\Voucher_File_For_CJDebitCharges_" + DateTime.Now.ToString("dd_MM_yyyy_HH_mm_ss") + ".txt";
+                lcOutputfile = lcPath + "/Voucher_File_For_CJDebitCharges_" + DateTime.Now.ToString("dd_MM_yyyy_HH_mm_ss") + ".txt";
                 loWriter = new StreamWriter(lcOutputfile);
                 lcFilevalue = string.Empty;
                 lcJournalvoucher = string.Empty;
@@ -315,7 +310,7 @@ namespace cashandjournal
             }
             finally
             {
-                loLdcommon.moDataadapter.Dispose();
+                loLdcommon.moDataadapter?.Dispose();
                 loLdcommon.moDataadapter = null;
                 loLdcommon.gcConn.Dispose();
                 loLdcommon.gcConn = null;

@@ -55,7 +55,7 @@ namespace cashandjournal
                 // :start_date. The row number is ranked across all firms before the firm filter is
                 // applied.
                 lodStrsql += "select 'Settings' as flag, exchange_code, ";
-                lodStrsql += "ROUND(exchange_rate,5) as exchange_rate from (select exchange_code,exchange_rate,row_number() ";
+                lodStrsql += "ROUND(exchange_rate,5) as exchange_rate from (select exchange_code,exchange_rate,firm_no,row_number() ";
                 lodStrsql += "over (partition by exchange_code order by valid_from desc) as " + " exch_curr_rec_id from acc_curr_exchange ";
                 lodStrsql += "WHERE valid_from <= :start_date) t ";
                 lodStrsql += " where t.exch_curr_rec_id = '1' and exchange_code = :exchange_code ";
@@ -63,20 +63,20 @@ namespace cashandjournal
                 lodStrsql += "UNION ";
                 lodStrsql += "select '' as flag, exchange_code, ";
                 lodStrsql += "round(exchange_rate,5) as exchange_rate from     ";
-                lodStrsql += "(select distinct exchange_code,exchange_rate,valid_to,row_number() over (partition by exchange_code order by valid_from desc) as exch_curr_rec_id from ( ";
+                lodStrsql += "(select distinct d5.exchange_code,exchange_rate,valid_to,row_number() over (partition by d5.exchange_code order by valid_to desc) as exch_curr_rec_id from ( ";
                 lodStrsql += "SELECT  exchange_code,tr_date_amt,ROW_NUMBER() OVER (PARTITION BY exchange_code ORDER BY tr_date_amt DESC) as ";
                 lodStrsql += "rown FROM  ( SELECT  exchange_code, MAX(valid_to) as tr_date_amt FROM acc_curr_exchange ";
                 lodStrsql += "WHERE  valid_to < :end_date AND exchange_code = :exchange_code group by  exchange_code  order by 1) ) d2 cross join ( ";
                 // When no record ends before :end_date, decode substitutes code 'EUR', rate 0 and
                 // valid_to = :end_date in place of nulls.
-                lodStrsql += "SELECT decode(max(exchange_code),NULL,'EUR',max(exchange_code)) as exchange_code, decode(MAX(exchange_rate),NULL,0,MAX(exchange_rate)) as exchange_rate,decode(MAX(valid_to),NULL,:end_date,max(valid_to)) as valid_to, ";
+                lodStrsql += "SELECT decode(max(d3.exchange_code),NULL,'EUR',max(d3.exchange_code)) as exchange_code, decode(MAX(exchange_rate),NULL,0,MAX(exchange_rate)) as exchange_rate,decode(MAX(valid_to),NULL,:end_date,max(valid_to)) as valid_to, ";
                 // Example: an end_date of 15-Mar gives ADD_MONTHS 15-Apr, and one day less is
                 // 14-Apr.
                 lodStrsql += "CASE WHEN MAX(valid_to) is null THEN (ADD_MONTHS(:end_date, 1) - 1) ELSE (add_months(MAX(valid_to),2) - 1) END as new_date ";
                 lodStrsql += "FROM ( SELECT  exchange_code,MAX(valid_to) as tr_date_amt FROM   acc_curr_exchange ";
                 lodStrsql += "WHERE  valid_to < :end_date AND exchange_code = :exchange_code ";
                 lodStrsql += "GROUP BY exchange_code ) d3  LEFT OUTER JOIN  acc_curr_exchange d4  ON (d3.exchange_code = d4.exchange_code and ";
-                lodStrsql += "d3.tr_date_amt = d4.valid_to)  order by d4.exchange_code )d5  WHERE VALID_TO  = NEW_DATE ) table1 ";
+                lodStrsql += "d3.tr_date_amt = d4.valid_to) )d5  WHERE VALID_TO  = NEW_DATE ) table1 ";
                 lodStrsql += " UNION ";
                 lodStrsql += "select  'Settings' AS flag, table2.exchange_code, ";
                 // rate_1 to rate_3 are the same column, so this is the larger of the rate and its
@@ -101,31 +101,31 @@ namespace cashandjournal
                 lodStrsql += "and (valid_from <= (:start_date-1) and valid_to >= (:end_date-1)) or ";
                 lodStrsql += "(valid_to is null   and valid_from <= (:start_date-1)) and valid_to is null  or (valid_from <=(:start_date-1)  ";
                 lodStrsql += "and (valid_to <= (:end_date-1))) or ((valid_from>(:start_date-1))) ";
-                lodStrsql += "and valid_to<=(:end_date-1))  group by exchange_code,exchange_rate,valid_from,valid_to order by  exchange_code) t  " + " where t.rn <= 3 and exchange_code = :exchange_code) group by exchange_code,valid_to  order by exchange_code) table2 ";
+                lodStrsql += "and valid_to<=(:end_date-1))  group by exchange_code,exchange_rate,valid_from,valid_to order by  exchange_code) t  " + " where exchange_code = :exchange_code) where rn <= 3)) table2 ";
                 lodStrsql += "inner join (select exchange_Code,max(currvalid_to) as  currvalid_to from ( select  exchange_code, exchange_rate,valid_to as currvalid_to from acc_curr_exchange t where  ";
                 lodStrsql += "(valid_from <= (:end_date-1) and (valid_from <= (:start_date-1) ";
                 lodStrsql += "and valid_to >= (:end_date-1)) or (valid_to is null   and valid_from <=  (:start_date-1)) and valid_to is null  or (valid_from <= ";
                 lodStrsql += "(:start_date-1) and (valid_to <= (:end_date-1))) or ((valid_from>  ";
-                lodStrsql += "(:start_date-1)) and valid_to<=(:end_date-1)) and exchange_code = :exchange_code ";
+                lodStrsql += "(:start_date-1))) and valid_to<=(:end_date-1)) and exchange_code = :exchange_code ";
                 lodStrsql += "group by exchange_code, exchange_rate,valid_to)t1 group by exchange_Code order by 1) currval on table2.exchange_code = currval.exchange_code) ";
 
                 // Both halves of the UNION ALL share the same joins and filters, so each
                 // qualifying group appears once per half. In this half debitamt is chosen by
                 // decode and units are counted; in the second half debitamt is always the
-                // converted sum and tota_units is 0.
+                // converted sum.
                 lodStrsql += " SELECT t1.flag as flag, campaigns.prntmediacode, vw_acc_docdetl.campaigncode campaigncode,acc_docmast.currency_rate, ";
                 // The converted sum is used only when sum(debitamtbse) is exactly 0. A nonzero or
                 // null sum takes util_physical_printing, which is null when no ACC_DOCMAST_FCY row
                 // exists. Example: a base sum of 0 with DEBITAMT 500 at currency_rate 1.25 gives
                 // 400. A currency_rate of 0 raises a divide-by-zero error.
-                lodStrsql += "decode (COALESCE(sum(debitamtbse)), 0,SUM(vw_acc_docdetl.DEBITAMT/vw_acc_docdetl.currency_rate),ACC_DOCMAST_FCY.util_physical_printing)  debitamt, ";
+                lodStrsql += "decode (COALESCE(sum(debitamtbse),0), 0,SUM(vw_acc_docdetl.DEBITAMT/vw_acc_docdetl.currency_rate),ACC_DOCMAST_FCY.util_physical_printing)  debitamt, ";
                 lodStrsql += "campaigns.campiono,campaigns.remarks,campaigns.campaigncode as cmpncode, vw_acc_docdetl.preparation_remarks, vw_acc_docdetl.earning_type as earning_type, ";
                 // Units come from the interface row: the labels are stripped and the remainder
                 // plus one is taken, never below 1, so 'PN-4' gives 5. Empty reference_details or
                 // 'TURNOFF' uses campiono instead. A remainder that is not a number raises an
                 // invalid-number error.
                 lodStrsql += "coalesce((SELECT GREATEST(1,decode(TRIM(reference_details),null,campiono,'TURNOFF',campiono, TRIM(REPLACE(REPLACE(REPLACE(REPLACE(reference_details,'Earning Type:',''),'PN-',''),";
-                lodStrsql += "'1 Issue',''),'1Issue',''))+1)) as tota_units FROM interface_detl WHERE l_interface_detl.caption = 'Physical Printing' ";
+                lodStrsql += "'1 Issue',''),'1Issue',''))+1)) as tota_units FROM interface_detl l_interface_detl WHERE l_interface_detl.caption = 'Physical Printing' ";
                 // Without a matching interface row, units are summed over the AR lines with the
                 // same uu_id, this time without the plus one. 'PN-4' counts 4, and text that
                 // strips to nothing counts 1.
@@ -150,7 +150,7 @@ namespace cashandjournal
                 lodStrsql += "inner join acc_docmast on vw_acc_docdetl.batch_no = acc_docmast.batch_no LEFT OUTER JOIN ACC_DOCMAST_FCY ON ACC_DOCMAST.BATCH_NO=ACC_DOCMAST_FCY.BATCH_NO ";
                 lodStrsql += "left join acc_curr_exchange on acc_docmast.exchange_code = acc_curr_exchange.exchange_code and firstofmonth(add_months(acc_docmast.batch_date,-1)) = acc_curr_exchange.valid_from ";
                 lodStrsql += "inner join t1 on decode (COALESCE((SELECT exchange_code from acc_curr_exchange where acc_curr_exchange.firm_no = :firm_no ";
-                lodStrsql += "and exchange_code = acc_docmast.exchange_code and firstofmonth(add_months(acc_docmast.batch_date,-1)) = acc_curr_exchange.valid_from), '0'), 0, acc_docmast.exchange_code , ";
+                lodStrsql += "and exchange_code = acc_docmast.exchange_code and firstofmonth(add_months(acc_docmast.batch_date,-1)) = acc_curr_exchange.valid_from), '0'), '0', acc_docmast.exchange_code , ";
                 lodStrsql += "(SELECT max(exchange_code) from acc_curr_exchange where valid_from = firstofmonth(acc_docmast.batch_date)), 0, t1.exchange_code) = t1.exchange_code  ";
                 lodStrsql += "WHERE acc_docmast.firm_no = :firm_no AND trim(t1.exchange_code) = :exchange_code ";
                 lodStrsql += "AND acc_docmast.batch_type = :batch_type AND vw_acc_docdetl.earning_type = 'UB' ";
@@ -175,11 +175,11 @@ namespace cashandjournal
                 lodStrsql += "and rb.reversal_batch_ref is not null and rb.reversal_batch_ref <> ' ')) AND NOT ";
                 lodStrsql += "(vw_acc_docdetl.campaigncode = 'XXXX' and vw_acc_docdetl.reference_type in('CC','AC')) ";
                 lodStrsql += "GROUP BY t1.flag,earning_type,vw_acc_docdetl.campaigncode,campaigns.campiono,campaigns.remarks,campaigns.campaigncode,campaigns.prntmediacode,vw_acc_docdetl.preparation_remarks, ";
-                lodStrsql += "vw_acc_docdetl.earning_type,currency_rate,t1.exchange_rate,ACC_DOCMAST_FCY.util_physical_printing,vw_acc_docdetl.xml_uuid,vw_acc_docdetl.uu_id ";
+                lodStrsql += "vw_acc_docdetl.earning_type,acc_docmast.currency_rate,t1.exchange_rate,ACC_DOCMAST_FCY.util_physical_printing,vw_acc_docdetl.xml_uuid,vw_acc_docdetl.uu_id ";
 
                 lodStrsql += "UNION ALL ";
                 lodStrsql += "SELECT t1.flag as flag, campaigns.prntmediacode, vw_acc_docdetl.campaigncode campaigncode, acc_docmast.currency_rate, SUM(vw_acc_docdetl.DEBITAMT/vw_acc_docdetl.currency_rate) ";
-                lodStrsql += "debitamt,campaigns.campiono,campaigns.remarks,campaigns.campaigncode as cmpncode, vw_acc_docdetl.preparation_remarks, vw_acc_docdetl.earning_type as earning_type, 0 as tota_units, ";
+                lodStrsql += "debitamt,campaigns.campiono,campaigns.remarks,campaigns.campaigncode as cmpncode, vw_acc_docdetl.preparation_remarks, vw_acc_docdetl.earning_type as earning_type, ";
                 lodStrsql += "(SELECT SUM(GREATEST(1,decode(TRIM(vw_acc_docdetl2.reference_details),null,vw_acc_docdetl2.no_of_insertions,'TURNOFF',vw_acc_docdetl2.no_of_insertions, ";
                 lodStrsql += "coalesce(trim(replace(replace(replace(replace(vw_acc_docdetl2.reference_details,'Earning Type:',''),'PN-',''),'1 Issue',''),'1Issue','')),'1')))) as tota_units ";
                 lodStrsql += "FROM vw_acc_docdetl vw_acc_docdetl2 WHERE vw_acc_docdetl2.uu_id = vw_acc_docdetl.uu_id and vw_acc_docdetl2.earning_type = 'AR' and vw_acc_docdetl2.firm_no = :firm_no) as AR_SUM, ";
@@ -194,7 +194,7 @@ namespace cashandjournal
                 lodStrsql += "acc_docmast.batch_no LEFT OUTER JOIN ACC_DOCMAST_FCY ON ACC_DOCMAST.BATCH_NO=ACC_DOCMAST_FCY.BATCH_NO left join acc_curr_exchange on acc_docmast.exchange_code =  ";
                 lodStrsql += "acc_curr_exchange.exchange_code and firstofmonth(add_months(acc_docmast.batch_date,-1)) = acc_curr_exchange.valid_from inner join t1 on DECODE (COALESCE((SELECT exchange_code ";
                 lodStrsql += "from acc_curr_exchange where acc_curr_exchange.firm_no = :firm_no and exchange_code = acc_docmast.exchange_code and firstofmonth(add_months(acc_docmast.batch_date,-1)) = ";
-                lodStrsql += "acc_curr_exchange.valid_from), '0'), 0, acc_docmast.exchange_code,(SELECT max(exchange_code) from acc_curr_exchange where valid_from = firstofmonth(acc_docmast.batch_date)), 0, t1.exchange_code) = ";
+                lodStrsql += "acc_curr_exchange.valid_from), '0'), '0', acc_docmast.exchange_code,(SELECT max(exchange_code) from acc_curr_exchange where valid_from = firstofmonth(acc_docmast.batch_date)), 0, t1.exchange_code) = ";
                 lodStrsql += "t1.exchange_code WHERE acc_docmast.firm_no = :firm_no AND trim(t1.exchange_code) = :exchange_code and acc_docmast.batch_type = :batch_type and vw_acc_docdetl.earning_type = ('UB') ";
                 lodStrsql += "and acc_docmast.batch_date BETWEEN :start_date AND :end_date AND (vw_acc_docdetl.debitamt) <> '0' ";
                 lodStrsql += "AND (vw_acc_docdetl.creditamt IS NULL OR vw_acc_docdetl.creditamt = '0') AND (vw_acc_docdetl.chequeadonly) = '0' AND trim(vw_acc_docdetl.caption) = 'Physical Printing' ";
@@ -207,7 +207,7 @@ namespace cashandjournal
                 lodStrsql += " or exists (SELECT 1 FROM ACC_DOCMAST_DRCR DC INNER JOIN acc_docmast rb ON DC.BATCH_NO = rb.batch_no and rb.autoreversalflag = 'X' AND DC.DRCR_BATCH_NO = ACC_DOCMAST.BATCH_NO) ";
                 lodStrsql += " or exists (select 1 from acc_docmast rb where rb.batch_no=acc_docmast.batch_no and rb.autoreversalflag = 'X' and rb.reversal_batch_ref is not null and rb.reversal_batch_ref <> ' ')) AND NOT ";
                 lodStrsql += "(vw_acc_docdetl.campaigncode = 'XXXX' and vw_acc_docdetl.reference_type in('CC','AC')) ";
-                lodStrsql += "GROUP BY t1.flag,earning_type,vw_acc_docdetl.campaigncode,campaigns.campiono,campaigns.remarks,campaigns.campaigncode,campaigns.prntmediacode,vw_acc_docdetl.preparation_remarks,vw_acc_docdetl.earning_type,currency_rate, ";
+                lodStrsql += "GROUP BY t1.flag,earning_type,vw_acc_docdetl.campaigncode,campaigns.campiono,campaigns.remarks,campaigns.campaigncode,campaigns.prntmediacode,vw_acc_docdetl.preparation_remarks,vw_acc_docdetl.earning_type,acc_docmast.currency_rate, ";
                 lodStrsql += "t1.exchange_rate,ACC_DOCMAST_FCY.UTIL_PHYSICAL_PRINTING,vw_acc_docdetl.uu_id";
 
                 OracleCommand loCommand = new OracleCommand(lodStrsql, loLdcommon.gcConn);

@@ -114,8 +114,8 @@ namespace cashandjournal
                 // decode and units are counted; in the second half debitamt is always the
                 // converted sum.
                 lodStrsql += " SELECT t1.flag as flag, campaigns.prntmediacode, vw_acc_docdetl.campaigncode campaigncode,acc_docmast.currency_rate, ";
-                // The converted sum is used only when sum(debitamtbse) is exactly 0. A nonzero or
-                // null sum takes util_physical_printing, which is null when no ACC_DOCMAST_FCY row
+                // The converted sum is used when sum(debitamtbse) is 0 or null. A nonzero
+                // sum takes util_physical_printing, which is null when no ACC_DOCMAST_FCY row
                 // exists. Example: a base sum of 0 with DEBITAMT 500 at currency_rate 1.25 gives
                 // 400. A currency_rate of 0 raises a divide-by-zero error.
                 lodStrsql += "decode (COALESCE(sum(debitamtbse),0), 0,SUM(vw_acc_docdetl.DEBITAMT/vw_acc_docdetl.currency_rate),ACC_DOCMAST_FCY.util_physical_printing)  debitamt, ";

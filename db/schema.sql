@@ -291,7 +291,7 @@ CREATE TABLE vrm_remittance_info (firm_number varchar(10), fin_year numeric(4), 
 CREATE TABLE plt_account_holder_info (firm_number varchar(10), account_code varchar(20), account_holder_name varchar(100),
   account_identification_no varchar(30));
 -- The source of cashjournal.15's derived table e is named nowhere in the code: this table stands in for it.
-CREATE TABLE x_hierarchy_placeholder (firm_number varchar(10), transaction_date date, account_code varchar(20), dealer_code varchar(20),
+CREATE TABLE account_hierarchy (firm_number varchar(10), transaction_date date, account_code varchar(20), dealer_code varchar(20),
   teamleader_code varchar(20), introducer_code varchar(20), crossdealer_code varchar(20));
 CREATE TABLE par_procedure_description (firm_number varchar(10), procedure_code varchar(20), user_name varchar(30), p_text_content varchar(128));
 -- Oracle's dictionary view, upper-case names as Oracle keeps them.

@@ -23,3 +23,26 @@ CREATE TABLE exchange (exchangecode varchar(10), zncode varchar(10));
 CREATE TABLE zonemaster (zncode varchar(10), areacode varchar(10));
 CREATE TABLE dlcontrol (firmnumber varchar(10), branchcode varchar(10), houserid varchar(20));
 CREATE TABLE useraccess (firmnumber varchar(10), branchcode varchar(10), userid varchar(20));
+
+-- getJournalvoucher (cashjournal.5.cs)
+CREATE TABLE aih_rect_bill_hdr (billnumber varchar(30), firmnumber varchar(30), financialyear numeric(4), agencycode varchar(20),
+  agencyname varchar(200), investorname varchar(200), branchcode varchar(10), department varchar(10), departmentcode varchar(10),
+  dateofproceeds_dd date, "timestamp" date, lastupdated date, createmodified varchar(1), invalid varchar(1), remark1 varchar(200),
+  remark2 varchar(200), depositrefnumber varchar(40), user_generated_bill varchar(1), blocked varchar(1), ecm_user varchar(1),
+  deleteflag varchar(1), specialjv varchar(1));
+CREATE TABLE aih_rect_bill_det (billnumber varchar(30), cr numeric(18,2), cr_dd date);
+CREATE TABLE aix_all_retailer (firmnumber varchar(30), aadharcardnumber varchar(20));
+CREATE TABLE adm_branchmaster (branchcode varchar(10), agencycode varchar(20), exchangecode varchar(10), familycode varchar(20),
+  subfamilycode varchar(20), dealercode varchar(20), curdealercode varchar(20), departmentcode varchar(20));
+CREATE TABLE adm_exchangemaster (exchangecode varchar(10), invalid varchar(1), zone varchar(10), region varchar(10));
+CREATE TABLE adm_firmmaster (firmnumber varchar(30), parentfirmnumber varchar(30), firmnumberstatus numeric(1), franchname varchar(200),
+  customername varchar(200), salesexecname varchar(200), tradeassoccrossdealer varchar(20), teamleadercode varchar(20), introducercode varchar(20));
+CREATE TABLE aih_rect_bill_hdr_bank (billnumber varchar(30), firmnumber varchar(30), firmnumber_cg varchar(30), parentfirmnumber varchar(30),
+  status varchar(2), financialyear numeric(4), agencycode varchar(20), agencyname varchar(200), investorname varchar(200), remarks varchar(400),
+  branchcode varchar(10), departmentcode varchar(10), dateofproceeds_dd date, "timestamp" date, lastupdated date, createmodified varchar(1),
+  invalid varchar(1), blocked varchar(1), ecm_user varchar(1));
+CREATE TABLE aic_rect_bill_det (billnumber varchar(30), cashbankcode varchar(2), cr numeric(18,2));
+CREATE TABLE aih_rect_bill_ledger (billnumber varchar(30), firmnumber varchar(30), firmnumber_cg varchar(30), departmentcode varchar(10), dc_flag varchar(1));
+-- The bill's transaction amount: the credits of the bill (department, bill, credit date, spare argument).
+CREATE FUNCTION gettsxnamount(tcDepartmentcode varchar, tcBillnumber varchar, tdCrdate date, tcExtra varchar) RETURNS numeric
+  LANGUAGE sql STABLE AS $$ SELECT sum(cr) FROM aih_rect_bill_det WHERE billnumber = tcBillnumber $$;

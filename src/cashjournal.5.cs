@@ -56,7 +56,7 @@ namespace cashandjournal
 							}
 							else
 							{
-								text2 = " and";
+								text2 = " and (";
 								num = 0;
 								for (; num <= loLdcommon.gaSubbranchho.Length - 1; num++)
 								{
@@ -68,14 +68,14 @@ namespace cashandjournal
 											text2 += " or ";
 											continue;
 										}
-										text2 += " and ";
 										break;
 									}
 								}
+								text2 += ") ";
 								if (loLdcommon.gnFamilyfilter == 1 || loLdcommon.gnSubFamilyfilter == 1 || loLdcommon.gnDealerfilter == 1 || loLdcommon.gnTeamleaderfilter == 1 || loLdcommon.gnIntroducerfilter == 1 || loLdcommon.gnRelationshipfilter == 1 || loLdcommon.gnCurDealerfilter == 1 || loLdcommon.gnCrossdealerfilter == 1)
 								{
 									num = 0;
-									text2 += " and";
+									text2 += " and (";
 									num = 0;
 									for (; num <= loLdcommon.gaSubbranchcode.Length - 1; num++)
 									{
@@ -118,297 +118,167 @@ namespace cashandjournal
 												text2 += " or ";
 												continue;
 											}
-											text2 += " and ";
 											break;
 										}
 									}
+									text2 += ") ";
 								}
 							}
 						}
 						else if (tnAngleselection == 4)
 						{
-							text2 = " and adm_branchmaster.branchcode='" + loLdcommon.gcBranchcode + "' ";
+							text2 = " and aih_rect_bill_hdr_bank.branchcode='" + loLdcommon.gcBranchcode + "' ";
 						}
 						else
 						{
-							text2 = " and aih_rect_bill_hdr_bank.branchcode='" + loLdcommon.gcBranchcode + "' ";
+							text2 = " and adm_branchmaster.branchcode='" + loLdcommon.gcBranchcode + "' ";
 						}
 					}
 					string text3 = string.Empty;
-					switch (Strings.Len(tcFiltercriteria))
-					{
-					case 14:
-						switch (tcFiltercriteria[0])
-						{
-						case 'M':
 							if (Operators.CompareString(tcFiltercriteria, "M-MRSHG-V-CHQ", TextCompare: false) == 0)
 							{
 								text3 = " and aic_rect_bill_det.cashbankcode = 'II' ";
 							}
-							break;
-						case 'P':
 							if (Operators.CompareString(tcFiltercriteria, "P-MRPMT-V-CHQ", TextCompare: false) == 0)
 							{
 								text3 = " and aic_rect_bill_det.cashbankcode = 'IB' ";
 							}
-							break;
-						case 'U':
 							if (Operators.CompareString(tcFiltercriteria, "U-CERTF-N-CHQ", TextCompare: false) == 0)
 							{
 								text3 = " and aic_rect_bill_det.cashbankcode = 'UU' ";
 							}
-							break;
-						}
-						break;
-					case 16:
-						switch (tcFiltercriteria[0])
-						{
-						case 'C':
 							if (Operators.CompareString(tcFiltercriteria, "C-CHQRT-N|N-CASH", TextCompare: false) == 0)
 							{
 								text3 = " and aic_rect_bill_det.cashbankcode = 'CR' ";
 							}
-							break;
-						case 'D':
 							if (Operators.CompareString(tcFiltercriteria, "D-DDRFT-N|N-CASH", TextCompare: false) == 0)
 							{
 								text3 = " and aic_rect_bill_det.cashbankcode = 'DR' ";
 							}
-							break;
-						case 'F':
 							if (Operators.CompareString(tcFiltercriteria, "F-FDRCT-N|N-CASH", TextCompare: false) == 0)
 							{
 								text3 = " and aic_rect_bill_det.cashbankcode = 'FR' ";
 							}
-							break;
-						case 'I':
 							if (Operators.CompareString(tcFiltercriteria, "I-INTRA-N|N-CASH", TextCompare: false) == 0)
 							{
 								text3 = " and aic_rect_bill_det.cashbankcode = 'IR' ";
 							}
-							break;
-						case 'P':
 							if (Operators.CompareString(tcFiltercriteria, "P-PAYIN-N|N-CASH", TextCompare: false) == 0)
 							{
 								text3 = " and aic_rect_bill_det.cashbankcode = 'PR' ";
 							}
-							break;
-						}
-						break;
-					case 20:
-						switch (tcFiltercriteria[3])
-						{
-						case 'b':
 							if (Operators.CompareString(tcFiltercriteria, "P-MRPMT-V-DDFT|B_CHQ", TextCompare: false) == 0)
 							{
 								text3 = " and aic_rect_bill_det.cashbankcode = 'BD' ";
 							}
-							break;
-						case 's':
 							if (Operators.CompareString(tcFiltercriteria, "P-MRPMT-V-DDFT|S_CHQ", TextCompare: false) == 0)
 							{
 								text3 = " and aic_rect_bill_det.cashbankcode = 'SB' ";
 							}
-							break;
-						}
-						break;
-					case 18:
-						switch (tcFiltercriteria[0])
-						{
-						case 'O':
 							if (Operators.CompareString(tcFiltercriteria, "O-OTHER-N|N-N-CHQ", TextCompare: false) == 0)
 							{
 								text3 = " and aic_rect_bill_det.cashbankcode = 'OO' ";
 							}
-							break;
-						case 'P':
 							if (Operators.CompareString(tcFiltercriteria, "P-PAYBL-V-DDCRD-N", TextCompare: false) == 0)
 							{
 								text3 = " and aic_rect_bill_det.cashbankcode = 'PP' ";
 							}
-							break;
-						}
-						break;
-					case 13:
-						switch (tcFiltercriteria[0])
-						{
-						case 'A':
 							if (Operators.CompareString(tcFiltercriteria, "ALL|ALL|ALL-ALL", TextCompare: false) == 0)
 							{
 								text3 = " and aic_rect_bill_det.cashbankcode = 'AA' ";
 							}
-							break;
-						case 'D':
 							if (Operators.CompareString(tcFiltercriteria, "D-DULY-N-CHQ", TextCompare: false) == 0)
 							{
 								text3 = " and aic_rect_bill_det.cashbankcode = 'DD' ";
 							}
-							break;
-						case 'C':
 							if (Operators.CompareString(tcFiltercriteria, "C-CANCL-Y-CHQ", TextCompare: false) == 0)
 							{
 								text3 = " and aic_rect_bill_det.cashbankcode = 'CC' ";
 							}
-							break;
-						case 'N':
 							if (Operators.CompareString(tcFiltercriteria, "N-NORML-N-CHQ", TextCompare: false) == 0)
 							{
 								text3 = " and aic_rect_bill_det.cashbankcode = 'NN' ";
 							}
-							break;
-						}
-						break;
-					case 19:
-						switch (tcFiltercriteria[1])
-						{
-						case 'C':
 							if (Operators.CompareString(tcFiltercriteria, "MRSHG-C-CASH|N-N-CHQ", TextCompare: false) == 0)
 							{
 								text3 = " and aic_rect_bill_det.cashbankcode = 'CI' ";
 							}
-							break;
-						case 'p':
 							if (Operators.CompareString(tcFiltercriteria, "MRPMT-CP-CASH|N_N-CHQ", TextCompare: false) == 0)
 							{
 								text3 = " and aic_rect_bill_det.cashbankcode = 'CO' ";
 							}
-							break;
-						case 'r':
 							if (Operators.CompareString(tcFiltercriteria, "MRPMT-P-ADJST|CP_N-N", TextCompare: false) == 0)
 							{
 								text3 = " and aic_rect_bill_det.cashbankcode = 'PC' ";
 							}
-							break;
-						case 't':
 							if (Operators.CompareString(tcFiltercriteria, "MRSHG-S-ADJST|RC_N-N", TextCompare: false) == 0)
 							{
 								text3 = " and aic_rect_bill_det.cashbankcode = 'RS' ";
 							}
-							break;
-						}
-						break;
-					case 10:
-						switch (tcFiltercriteria[0])
-						{
-						case 'A':
 							if (Operators.CompareString(tcFiltercriteria, "ADJTR-N", TextCompare: false) == 0)
 							{
 								text3 = " and aic_rect_bill_det.cashbankcode = 'AN' ";
 							}
-							break;
-						case 'F':
 							if (Operators.CompareString(tcFiltercriteria, "FLRDG-N", TextCompare: false) == 0)
 							{
 								text3 = " and aic_rect_bill_det.cashbankcode = 'FN' ";
 							}
-							break;
-						}
-						break;
-					case 15:
-						switch (tcFiltercriteria[0])
-						{
-						case 'E':
 							if (Operators.CompareString(tcFiltercriteria, "ETRANSFER-N|N-N", TextCompare: false) == 0)
 							{
 								text3 = " and aic_rect_bill_det.cashbankcode = 'EE' ";
 							}
-							break;
-						case 'F':
 							if (Operators.CompareString(tcFiltercriteria, "F-FLRDG-N|N-N", TextCompare: false) == 0)
 							{
 								text3 = " and aic_rect_bill_det.cashbankcode = 'FD' ";
 							}
-							break;
-						case 'G':
 							if (Operators.CompareString(tcFiltercriteria, "G-TRGST-N|N-N", TextCompare: false) == 0)
 							{
 								text3 = " and aic_rect_bill_det.cashbankcode = 'GG' ";
 							}
-							break;
-						}
-						break;
-					case 21:
-						switch (tcFiltercriteria[0])
-						{
-						case 'C':
 							if (Operators.CompareString(tcFiltercriteria, "CLJNL-N|N|I-CHQRT-CC", TextCompare: false) == 0)
 							{
 								text3 = " and aic_rect_bill_det.cashbankcode = 'JJ' ";
 							}
-							break;
-						case 'R':
 							if (Operators.CompareString(tcFiltercriteria, "RSCRJ-N|N|C-CASH-II", TextCompare: false) == 0)
 							{
 								text3 = " and aic_rect_bill_det.cashbankcode = 'II' ";
 							}
-							break;
-						}
-						break;
-					case 17:
-						switch (tcFiltercriteria[1])
-						{
-						case 't':
 							if (Operators.CompareString(tcFiltercriteria, "C-JBLET-N|N-CHQRT", TextCompare: false) == 0)
 							{
 								text3 = " and aic_rect_bill_det.cashbankcode = 'UN' ";
 							}
-							break;
-						case 'u':
 							if (Operators.CompareString(tcFiltercriteria, "C-JDUTY-N|N-CHQRT", TextCompare: false) == 0)
 							{
 								text3 = " and aic_rect_bill_det.cashbankcode = 'UV' ";
 							}
-							break;
-						}
-						break;
-					case 25:
-						switch (tcFiltercriteria[0])
-						{
-						case 'M':
 							if (Operators.CompareString(tcFiltercriteria, "MRPMT-CSI-CHQ|N-N-CHQ", TextCompare: false) == 0)
 							{
 								text3 = " and aic_rect_bill_det.cashbankcode = 'CS' ";
 							}
-							break;
-						case 'P':
 							if (Operators.CompareString(tcFiltercriteria, "P-PAYBL-CSI-CHQ|N-N-CHQ", TextCompare: false) == 0)
 							{
 								text3 = " and aic_rect_bill_det.cashbankcode = 'CP' ";
 							}
-							break;
-						}
-						break;
-					case 23:
 						if (Operators.CompareString(tcFiltercriteria, "ALL|ALL|ALL_ALL_WITHOUT_LIEN", TextCompare: false) == 0)
 						{
 							text3 = " and aic_rect_bill_det.cashbankcode = 'AL' ";
 						}
-						break;
-					case 12:
 						if (Operators.CompareString(tcFiltercriteria, "C-CASH-N-CHQ", TextCompare: false) == 0)
 						{
 							text3 = " and aic_rect_bill_det.cashbankcode = 'CA' ";
 						}
-						break;
-					case 24:
 						if (Operators.CompareString(tcFiltercriteria, "BP-BAWARDI-P|N-N-CHQ", TextCompare: false) == 0)
 						{
 							text3 = " and aic_rect_bill_det.cashbankcode = 'BB' ";
 						}
-						break;
-					case 22:
 						if (Operators.CompareString(tcFiltercriteria, "M-MRSHG_ESIGN-V-CHQ", TextCompare: false) == 0)
 						{
 							text3 = " and aic_rect_bill_det.cashbankcode = 'MS' ";
 						}
-						break;
-					case 28:
 						if (Operators.CompareString(tcFiltercriteria, "M-MRSHG-FRACTIONAL_SHARES-V-CHQ", TextCompare: false) == 0)
 						{
 							text3 = " and aic_rect_bill_det.cashbankcode = 'FS' ";
 						}
-						break;
-					}
 					DataTable dataTable = new DataTable();
 					string empty = string.Empty;
 					string empty2 = string.Empty;
@@ -416,8 +286,7 @@ namespace cashandjournal
 					{
 						if (tnIgnorestartdate == 1)
 						{
-							empty = " and aih_rect_bill_hdr.timestamp >= to_date('" + tdEnddate.ToString("dd-MMM-yyyy") + "','dd-mon-yyyy') ";
-							empty = empty + " and aih_rect_bill_hdr.timestamp <= to_date('" + tdEnddate.ToString("dd-MMM-yyyy") + "','dd-mon-yyyy') ";
+							empty = " and aih_rect_bill_hdr.timestamp <= to_date('" + tdEnddate.ToString("dd-MMM-yyyy") + "','dd-mon-yyyy') ";
 						}
 						else
 						{
@@ -426,14 +295,13 @@ namespace cashandjournal
 							empty = empty + " AND aih_rect_bill_hdr.timestamp >= to_date('" + tdStartdate.ToString("dd-MMM-yyyy") + "','dd-mon-yyyy') ";
 							empty = empty + " and aih_rect_bill_hdr.timestamp <= to_date('" + tdEnddate.ToString("dd-MMM-yyyy") + "','dd-mon-yyyy') ";
 						}
-						empty2 = ((tnIgnorefirmnumber == 0) ? (" and aih_rect_bill_hdr.firmnumber >'" + loLdcommon.gcFirmnumber + "' ") : (" and aih_rect_bill_hdr.firmnumber not in (" + tcFirmfilter.Replace("'", "''") + ") "));
+						empty2 = ((tnIgnorefirmnumber == 0) ? (" and aih_rect_bill_hdr.firmnumber >'" + loLdcommon.gcFirmnumber + "' ") : (" and aih_rect_bill_hdr.firmnumber not in ('" + ToSqlList(tcFirmfilter) + "') "));
 					}
 					else if (Math.Abs(tnAngleselection) == 2 || Math.Abs(tnAngleselection) == 3 || (Math.Abs(tnAngleselection) == 1) | (Math.Abs(tnAngleselection) == 5))
 					{
 						if (tnIgnorestartdate == 1)
 						{
-							empty = " and aih_rect_bill_hdr.timestamp >= to_date('" + tdEnddate.ToString("dd-MMM-yyyy") + "','dd-mon-yyyy') ";
-							empty = empty + " and aih_rect_bill_hdr.timestamp <= to_date('" + tdEnddate.ToString("dd-MMM-yyyy") + "','dd-mon-yyyy') ";
+							empty = " and aih_rect_bill_hdr.timestamp <= to_date('" + tdEnddate.ToString("dd-MMM-yyyy") + "','dd-mon-yyyy') ";
 							empty += " and aih_rect_bill_hdr.dateofproceeds_dd is not null ";
 							empty += " and aih_rect_bill_hdr.timestamp is not null ";
 						}
@@ -446,15 +314,14 @@ namespace cashandjournal
 							empty += " and aih_rect_bill_hdr.timestamp is not null ";
 							empty += " and aih_rect_bill_hdr.dateofproceeds_dd is not null ";
 						}
-						empty2 = ((tnIgnorefirmnumber == 0) ? (" and aih_rect_bill_hdr.firmnumber >'" + loLdcommon.gcFirmnumber + "' ") : (" and aih_rect_bill_hdr.firmnumber not in (" + tcFirmfilter.Replace("'", "''") + ") "));
+						empty2 = ((tnIgnorefirmnumber == 0) ? (" and aih_rect_bill_hdr.firmnumber >'" + loLdcommon.gcFirmnumber + "' ") : (" and aih_rect_bill_hdr.firmnumber not in ('" + ToSqlList(tcFirmfilter) + "') "));
 						empty2 += " and aih_rect_bill_hdr.firmnumber in(select aih_rect_bill_ledger.firmnumber_cg from aih_rect_bill_ledger where aih_rect_bill_ledger.firmnumber=aih_rect_bill_hdr.firmnumber and aih_rect_bill_ledger.billnumber=aih_rect_bill_hdr.billnumber and aih_rect_bill_ledger.departmentcode=aih_rect_bill_hdr.departmentcode) ";
 					}
 					else if (tnAngleselection == 4)
 					{
 						if (tnIgnorestartdate == 1)
 						{
-							empty = " and aih_rect_bill_hdr_bank.timestamp >= to_date('" + tdEnddate.ToString("dd-MMM-yyyy") + "','dd-mon-yyyy') ";
-							empty = empty + " and aih_rect_bill_hdr_bank.timestamp <= to_date('" + tdEnddate.ToString("dd-MMM-yyyy") + "','dd-mon-yyyy') ";
+							empty = " and aih_rect_bill_hdr_bank.timestamp <= to_date('" + tdEnddate.ToString("dd-MMM-yyyy") + "','dd-mon-yyyy') ";
 						}
 						else
 						{
@@ -470,12 +337,12 @@ namespace cashandjournal
 					string text4 = "";
 					if (tnParticularexchange == 1)
 					{
-						text4 = " and adm_exchangemaster.exchangecode in (" + tcExchangefilter.Replace("'", "''") + ") ";
+						text4 = " and adm_exchangemaster.exchangecode in ('" + ToSqlList(tcExchangefilter) + "') ";
 					}
 					string text5 = string.Empty;
 					if (tnParticularbranch == 1)
 					{
-						text5 = " and adm_branchmaster.branchcode in (" + tcBranchfilter.Replace("'", "''") + ") ";
+						text5 = " and adm_branchmaster.branchcode in ('" + ToSqlList(tcBranchfilter) + "') ";
 					}
 					string text6 = string.Empty;
 					if (tnSpecialjv == 1)
@@ -493,20 +360,20 @@ namespace cashandjournal
 						text8 += " and nvl(exmast.invalid,'N')='N' ";
 						text8 += " and exmast.zone is not null ";
 						text8 += " and exmast.region is not null ";
-						text9 = " and exmast.zone in (" + tcZonefilter.Replace("'", "''") + ") ";
+						text9 = " and exmast.zone in ('" + ToSqlList(tcZonefilter) + "') ";
 					}
 					if (tnEntireregion == 0)
 					{
 						if (tnEntireZone == 0)
 						{
-							text10 = " and exmast.region in (" + tcRegionfilter.Replace("'", "''") + ") ";
+							text10 = " and exmast.region in ('" + ToSqlList(tcRegionfilter) + "') ";
 						}
 						else
 						{
 							text7 += " inner join adm_exchangemaster exmast  on adm_branchmaster.exchangecode=exmast.exchangecode ";
 							text8 += " and exmast.exchangecode is not null ";
 							text8 += " and nvl(exmast.invalid,'N')='N' ";
-							text10 = " and exmast.region in (" + tcRegionfilter.Replace("'", "''") + ") ";
+							text10 = " and exmast.region in ('" + ToSqlList(tcRegionfilter) + "') ";
 						}
 					}
 					switch (Math.Abs(tnAngleselection))

@@ -119,6 +119,8 @@ namespace Oracle.ManagedDataAccess.Client
                     @"^\s*($|[),;]|(WHERE|GROUP|ORDER|UNION|MINUS|INTERSECT|HAVING|CONNECT|START|INNER|LEFT|RIGHT|FULL|CROSS|JOIN|ON)\b)", RegexOptions.IgnoreCase))
                     tcSql = tcSql.Insert(lnEnd + 1, " sq" + loMatch.Index);
             }
+            // ROWNUM = 1 as the last condition of a subquery: LIMIT 1.
+            tcSql = Regex.Replace(tcSql, @"\bROWNUM\s*=\s*1(?=\s*\))", "true LIMIT 1", RegexOptions.IgnoreCase);
             return tcSql;
         }
     }

@@ -1,0 +1,135 @@
+using System;
+using System.Data;
+using System.Linq;
+using Xunit;
+
+namespace cashandjournal.Tests
+{
+    /// <summary>getJournalvoucher (cashjournal.5.cs), getCashbankcheckermaker (cashjournal.2.cs), getJournalcheckermaker (CashJournal.12.cs).</summary>
+    public class JournalvoucherCheckermakerTests
+    {
+        private static string Q(string tcValue) => "'" + tcValue.Replace("'", "''") + "'";
+
+        // ---- getJournalvoucher: login firm F4A; bill B4A1 of the flagged (encoded) firm Z4A01, B4A2 of firm G4A02, B4A3 out of the period.
+        private static readonly string gcFirm1 = Database.Encode("Z4A01");
+
+        private static void SeedBills()
+        {
+            string lcDelete = "DELETE FROM aih_rect_bill_hdr WHERE billnumber LIKE 'B4A%'; DELETE FROM aih_rect_bill_hdr_bank WHERE billnumber LIKE 'B4A%';"
+                + "DELETE FROM aih_rect_bill_det WHERE billnumber LIKE 'B4A%'; DELETE FROM aic_rect_bill_det WHERE billnumber LIKE 'B4A%';"
+                + "DELETE FROM aih_rect_bill_ledger WHERE billnumber LIKE 'B4A%'; DELETE FROM adm_firmmaster WHERE parentfirmnumber = 'F4A';"
+                + "DELETE FROM aix_all_retailer WHERE firmnumber IN (" + Q(gcFirm1) + ",'G4A02'); DELETE FROM adm_branchmaster WHERE branchcode LIKE 'S4A%';"
+                + "DELETE FROM adm_exchangemaster WHERE exchangecode LIKE 'X4%';";
+            string lcSql = lcDelete
+                + "INSERT INTO adm_exchangemaster VALUES ('X4A','N','Z4A','R4A'), ('X4B','N','Z4B','R4B');"
+                + "INSERT INTO adm_branchmaster (branchcode, agencycode, exchangecode) VALUES ('S4A1','AG4A1','X4A'), ('S4A2','AG4A2','X4B'), ('S4A9','AG4A9','X4B');"
+                + "INSERT INTO adm_firmmaster (firmnumber, parentfirmnumber, firmnumberstatus, franchname, customername, salesexecname) VALUES ("
+                + Q(gcFirm1) + ",'F4A',1," + Q(Database.Encode("Franch One")) + "," + Q(Database.Encode("Cust One")) + "," + Q(Database.Encode("Exec One")) + "),"
+                + "('G4A02','F4A',0,'Franch Two','Cust Two','Exec Two');"
+                + "INSERT INTO aix_all_retailer VALUES (" + Q(gcFirm1) + ",'A1'), ('G4A02','A2');";
+            var laBills = new[] { ("B4A1", gcFirm1, "AG4A1", "S4A1", "2024-04-10", 150, "CA"), ("B4A2", "G4A02", "AG4A2", "S4A2", "2024-04-20", 200, "II"),
+                ("B4A3", "G4A02", "AG4A9", "S4A9", "2024-06-01", 300, "CA") };
+            foreach (var (lcBill, lcFirm, lcAgency, lcBranch, lcDate, lnAmount, lcCode) in laBills)
+                lcSql += "INSERT INTO aih_rect_bill_hdr (billnumber, firmnumber, financialyear, agencycode, agencyname, investorname, branchcode, department, departmentcode,"
+                    + " dateofproceeds_dd, \"timestamp\", remark1, remark2, depositrefnumber) VALUES ('" + lcBill + "'," + Q(lcFirm) + ",2024,'" + lcAgency + "','Agency " + lcBill
+                    + "','Investor','" + lcBranch + "','JVD','D1','" + lcDate + "','" + lcDate + "','r1','r2','DEP');"
+                    + "INSERT INTO aih_rect_bill_hdr_bank (billnumber, firmnumber, firmnumber_cg, parentfirmnumber, status, financialyear, agencycode, agencyname, investorname,"
+                    + " remarks, branchcode, departmentcode, dateofproceeds_dd, \"timestamp\") VALUES ('" + lcBill + "'," + Q(lcFirm) + "," + Q(lcFirm) + ",'F4A','21',2024,'"
+                    + lcAgency + "','Agency " + lcBill + "','Investor','rem','" + lcBranch + "','D1','" + lcDate + "','" + lcDate + "');"
+                    + "INSERT INTO aih_rect_bill_det VALUES ('" + lcBill + "'," + lnAmount + ",'" + lcDate + "');"
+                    + "INSERT INTO aic_rect_bill_det VALUES ('" + lcBill + "','" + lcCode + "'," + lnAmount + ");"
+                    + "INSERT INTO aih_rect_bill_ledger VALUES ('" + lcBill + "'," + Q(lcFirm) + "," + Q(lcFirm) + ",'D1','C');";
+            Database.Seed(lcSql);
+        }
+
+        private static DataTable Journalvoucher(Ldcommon.ldclasslibrary loLdcommon, int tnAngle, string tcCriteria = "", int tnIgnorestartdate = 0,
+            int tnEntireZone = 1, string tcZonefilter = "", int tnParticularexchange = 0, string tcExchangefilter = "") =>
+            new cashjournal().getJournalvoucher(tnAngle, "", "", "ORACLE", tnIgnorestartdate, 0, new DateTime(2024, 4, 1), new DateTime(2024, 4, 30),
+                tnParticularexchange, tcExchangefilter, 0, "", 0, 1, tnEntireZone, tcZonefilter, 1, "", "", loLdcommon, tcCriteria);
+
+        private static string Bills(DataTable toTable) => toTable == null ? "null" : string.Join(",", toTable.Rows.Cast<DataRow>().Select(r => r["billnumber"]).OrderBy(b => b));
+
+        [Fact]
+        public void JournalvoucherListsBillsOfThePeriodWithDecryptedFirm()
+        {
+            SeedBills();
+            var loLdcommon = Database.Login("F4A");
+            DataTable loTable = Journalvoucher(loLdcommon, 1);
+            Assert.True(loTable != null, loLdcommon.gcErrormessage);
+            Assert.Equal("B4A1,B4A2", Bills(loTable));
+            DataRow loRow = loTable.Select("billnumber = 'B4A1'")[0];
+            Assert.Equal("Z4A01", loRow["firmnumber"]);
+            Assert.Equal("Franch One", loRow["franchname"]);
+            Assert.Equal("Exec One", loRow["salesexecname"]);
+            Assert.Equal(150m, Convert.ToDecimal(loRow["amount"]));
+            Assert.Equal("10/04/2024", loRow["journalvoucherdate"]);
+            Assert.Null(loLdcommon.gcConn);
+        }
+
+        [Fact]
+        public void JournalvoucherAnglesTwoToFive()
+        {
+            SeedBills();
+            var loLdcommon = Database.Login("F4A");
+            DataTable loTable = Journalvoucher(loLdcommon, 2);
+            Assert.True(loTable != null, loLdcommon.gcErrormessage);
+            Assert.Equal("B4A1,B4A2", Bills(loTable));
+            Assert.Equal("Z4A01-Franch One-Cust One-Exec One", loTable.Select("billnumber = 'B4A1'")[0]["agencyname"]);
+            Assert.Equal(2, Journalvoucher(Database.Login("F4A"), 5).Rows.Count);
+            // Angle 3: one row per agency, the amount summed, names decrypted.
+            loTable = Journalvoucher(Database.Login("F4A"), 3);
+            Assert.Equal(150m, Convert.ToDecimal(loTable.Select("agencycode = 'AG4A1'")[0]["amount"]));
+            Assert.Equal("Cust One", loTable.Select("agencycode = 'AG4A1'")[0]["customername"]);
+            // Angle 4: the first credit-ledger firm (ROWNUM = 1) and the bill's transaction amount.
+            loTable = Journalvoucher(Database.Login("F4A"), 4);
+            Assert.Equal("B4A1,B4A2", Bills(loTable));
+            Assert.Equal("G4A02", loTable.Select("billnumber = 'B4A2'")[0]["firmnumberr"]);
+            Assert.Equal(200m, Convert.ToDecimal(loTable.Select("billnumber = 'B4A2'")[0]["amount"]));
+        }
+
+        [Fact]
+        public void JournalvoucherFilters()
+        {
+            SeedBills();
+            // Criteria strings map to the cash/bank code of the bill.
+            Assert.Equal("B4A2", Bills(Journalvoucher(Database.Login("F4A"), 1, "M-MRSHG-V-CHQ")));
+            Assert.Equal("B4A1", Bills(Journalvoucher(Database.Login("F4A"), 1, "C-CASH-N-CHQ")));
+            // Lists of two values and of one.
+            Assert.Equal("B4A1,B4A2", Bills(Journalvoucher(Database.Login("F4A"), 2, tnEntireZone: 0, tcZonefilter: "Z4A[COMMASEP]Z4B")));
+            Assert.Equal("B4A2", Bills(Journalvoucher(Database.Login("F4A"), 2, tnParticularexchange: 1, tcExchangefilter: "X4B")));
+            // Ignoring the start date keeps everything up to the end date.
+            Assert.Equal("B4A1,B4A2", Bills(Journalvoucher(Database.Login("F4A"), 1, tnIgnorestartdate: 1)));
+        }
+
+        [Fact]
+        public void JournalvoucherSubBrokerLogins()
+        {
+            SeedBills();
+            // Sub-head-office: its branches, the period still applied to each.
+            var loLdcommon = Database.Login("F4A");
+            loLdcommon.gcBranchid = "S4A1";
+            loLdcommon.gnSubho = 1;
+            loLdcommon.gaSubbranchho = new[] { "S4A1", "S4A9", "" };
+            Assert.Equal("B4A1", Bills(Journalvoucher(loLdcommon, 2)));
+            // A single sub-broker branch, angle 3 (no bank header joined).
+            loLdcommon = Database.Login("F4A");
+            loLdcommon.gcBranchid = loLdcommon.gcBranchcode = "S4A2";
+            DataTable loTable = Journalvoucher(loLdcommon, 3);
+            Assert.True(loTable != null, loLdcommon.gcErrormessage);
+            Assert.Equal("AG4A2", loTable.Rows.Cast<DataRow>().Single()["agencycode"]);
+        }
+
+        [Fact]
+        public void ClosedConnectionsReturnNullWithTheirMessage()
+        {
+            var loLdcommon = Database.Login("F4A");
+            loLdcommon.gcConn.Close();
+            Assert.Null(Journalvoucher(loLdcommon, 1));
+            Assert.Equal("The database connection is not open.", loLdcommon.gcErrormessage);
+            // An angle the job has no statement for fails in the database and returns null with the error.
+            loLdcommon = Database.Login("F4A");
+            Assert.Null(Journalvoucher(loLdcommon, 7));
+            Assert.StartsWith("Message : ", loLdcommon.gcErrormessage);
+        }
+    }
+}

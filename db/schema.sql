@@ -46,3 +46,88 @@ CREATE TABLE aih_rect_bill_ledger (billnumber varchar(30), firmnumber varchar(30
 -- The bill's transaction amount: the credits of the bill (department, bill, credit date, spare argument).
 CREATE FUNCTION gettsxnamount(tcDepartmentcode varchar, tcBillnumber varchar, tdCrdate date, tcExtra varchar) RETURNS numeric
   LANGUAGE sql STABLE AS $$ SELECT sum(cr) FROM aih_rect_bill_det WHERE billnumber = tcBillnumber $$;
+
+-- getCashbankcheckermaker (cashjournal.2.cs)
+CREATE TABLE agrmnttable (
+  agrmntno varchar
+);
+CREATE TABLE receiptfl (
+  accessories varchar, actdebitamttobank varchar, additionalservicecharges varchar, additionalservicecharges1 varchar,
+  administrationfee varchar, allow_partial_payment varchar, approcd varchar, auqty varchar, authdiffstatus varchar, authrcdiff varchar,
+  authrclimit varchar, authrcmaxlimit varchar, batchno varchar, bp_creation_method varchar, bpchno varchar, bpconverno varchar,
+  bpsrno varchar, byamount varchar, byproduct varchar, cancelrcdt varchar, cancelreff varchar, caption varchar, cashbankfromebs varchar,
+  cashdiscount varchar, catcode varchar, chassisno varchar, chassisnoendval varchar, checkingaccount varchar, ckeyrcpt1 varchar,
+  ckeyrcpt2 varchar, ckeyrcpt3 varchar, ckeyrcpt4 varchar, ckeyrcpt5 varchar, cscancel varchar, cstid varchar, ctrname varchar,
+  custage varchar, dcewrhno varchar, dcewrhsrno varchar, dcfileno varchar, dcqty varchar, ddfirmname varchar, ddfirmnumber varchar,
+  dealercode varchar, delvindic varchar, docintailexcess varchar, documentno numeric, empcd varchar, engineno varchar,
+  enginenoendval varchar, error_journal varchar, ewrcode varchar, ewrhreercpt varchar, exceessdocamt varchar, exceesseldate varchar,
+  excessamtpaid varchar, excessfinanceamt varchar, excessrefundableamt varchar, exchgcode varchar, exempted_fuel_duty varchar,
+  exempted_service_tax varchar, fiincreceiptoutstringck varchar, file_no varchar, finreasoncode varchar, finreasontype varchar,
+  firmcd varchar, fmprchno varchar, fmservicetype varchar, foricici varchar, fueldutydif varchar, gwdt varchar, gwdtdt varchar,
+  gwmt varchar, hypothecationfee varchar, hypothecationfeereceiptno varchar, hypothecationfeereceiptno1 varchar,
+  hypothecationfeereceiptno2 varchar, informationsecurityrec varchar, infosecrec varchar, inscovernotenum1 varchar,
+  inscovernotenum2 varchar, installdt numeric, installno varchar, instalsrno numeric, instaltype varchar, instlamt varchar,
+  invoiceno varchar, invoicesrno varchar, legalfee varchar, libwhtsurtaxdstamt varchar, libwhtsurtaxdstper varchar,
+  libwhtsurtaxfmamt varchar, libwhtsurtaxistamt varchar, linkinstallno varchar, linksrno varchar, liquidationcharges varchar,
+  ltfmamt varchar, ltfmby varchar, ltfmlsdt varchar, ltform varchar, monumber varchar, mosrno varchar, new_cheque_generated varchar,
+  newiciciagreement varchar, overduecharges varchar, ownername varchar, ownernameendval varchar, partial_payment_bq_bud_vals_to varchar,
+  partial_payment_ho_to varchar, penalinterest varchar, penalinterestreference varchar, portname varchar, postingto varchar,
+  premiumprocessingfee varchar, processingfee varchar, processingrebate varchar, promo_rcpt varchar, rcptscheme varchar,
+  rct_frm_cashbank varchar, reasontypeid varchar, receiptbrcd varchar, rectid varchar, registrationfee varchar,
+  registrationfeereceiptamtext varchar, registrationfeereceiptno varchar, registrationfeereceiptno1 varchar,
+  registrationfeereceiptno2 varchar, registrationfeetranforcolumnname varchar, registrationfeetranforcolumnvalue varchar,
+  repaymentamt varchar, repaymentschdrecpt varchar, reprintrefno varchar, resiamt varchar, rtodcfileno varchar, rtoordernumber varchar,
+  rtopintimationno varchar, rtopintimationnoendval varchar, servicereceiptreference varchar, shareovsmessage varchar, srsstatus varchar,
+  stampfee varchar, stampfeereceiptno varchar, stampfeereceiptno1 varchar, stampfeereceiptno2 varchar, subslpaytype varchar,
+  surcharge_sale_tax varchar, surcharge_service_tax varchar, tax_applicable varchar, tax_rcpt_from varchar, taxdiffstatus varchar,
+  taxdigcat varchar, taxper varchar, taxrcdiff varchar, taxrclimit varchar, taxrcmaxlimit varchar, taxthekeamtbf varchar,
+  taxvalue varchar, thirdparytypeid varchar, ticketno varchar, tollamt varchar, user_name varchar, vchcode varchar, vchtype varchar,
+  vehregnno varchar, vehregnnoendval varchar, vesselname varchar, vesselorginalreceiptno varchar, vrcrcptno varchar,
+  vrcrcptno1 varchar, vrcrcptno2 varchar, vrcrcptno3 varchar, wrhshortagecost varchar
+);
+CREATE TABLE receiptpr (
+  acctcode varchar, additionalfld1 varchar, additionalfld2 varchar, additionalfld3 varchar, additionalfld4 varchar, additionalfld5 varchar,
+  adjadvamt numeric, adjnotes varchar, adjstslno varchar, adjustamt numeric, agrmntno varchar, allow_expenses_to_incurr varchar,
+  allowtocash varchar, allwtocsfxchg varchar, appochno varchar, appotime date, approcd varchar, approdate date, approvalsrno1 date,
+  bankcd varchar, batchbr varchar, bnkbrcd varchar, bounceamt numeric, cbacctname varchar, channo numeric, chqamt numeric, chqdate date,
+  ckestat numeric(1), ckey1 varchar, ckey2 varchar, ckey3 varchar, ckey4 varchar, ckey5 varchar, cntrycode varchar,
+  conversionratefxtolc numeric, currency varchar, custcode varchar, depbank varchar, docamt numeric, documentno numeric, entrycd varchar,
+  entrytime date, exceptioniciciown varchar, finamt numeric, firmnumber varchar, first_cheque_remarks varchar, guaranteername varchar,
+  infosecbr varchar, installmenttype varchar, issuebrcd varchar, itemcode varchar, itemsrno varchar, jobtranid varchar,
+  ostanding numeric, ovsctrytype varchar, pdtgrpcode numeric, product_recovery_dealercd varchar, product_recovery_fmprchno varchar,
+  product_recovery_fmprchsrno varchar, prvdocun varchar, rcptsbtype varchar, receiptbrcd varchar, receiptmode varchar, rectid varchar,
+  refdate date, refsrno varchar, refxact varchar, scertifno varchar, segbbr varchar, setlamount numeric, setldate date, setluser varchar,
+  settlestatus varchar, source_type varchar, sourcesrno varchar, sourcetype varchar, status varchar, thekeamount numeric,
+  thekedate date, thekedoctype varchar, trsptbr varchar, variableamt numeric, variablenotes varchar,
+  bankstdocdt date, depbankbr varchar, finyear numeric, flcstatus varchar
+);
+CREATE TABLE se_pgrp (
+  firmcd varchar, pdtgrpcd numeric, pdtgrpnm varchar
+);
+CREATE TABLE se_security (
+  x_user_id varchar, x_user_name varchar
+);
+CREATE TABLE se_user (
+  branchcode varchar, cnslmcd varchar, cslmcd varchar, engcode varchar, fmid varchar, ltid varchar, ordslmcd varchar,
+  relationshipcode varchar, slmcd varchar, tlcode varchar, usercode varchar, zncode varchar
+);
+CREATE TABLE se_wmsinfosec (
+  brcd varchar, statusname varchar
+);
+CREATE TABLE sec_bankmast (
+  bankcode varchar
+);
+CREATE TABLE sec_bnkbranchmast (
+  bankcode varchar, bnkbrcode varchar
+);
+CREATE TABLE sec_branchmast (
+  branchcode varchar, rgncode varchar
+);
+CREATE TABLE sec_partytable (
+  addresslin1 varchar, addresslin2 varchar, dstcode varchar, pcode varchar, prccode varchar, ptname varchar, ptnum varchar
+);
+CREATE TABLE sec_regiontable (
+  rgncode varchar
+);-- The statement joins receiptfl.derived: table derived of schema receiptfl.
+CREATE SCHEMA receiptfl;
+CREATE TABLE receiptfl.derived (rectid varchar, receiptbrcd varchar, documentno numeric, source_type varchar);

@@ -47,12 +47,12 @@ namespace cashandjournal
                 string lcQuerymultiZone = string.Empty;
                 string lcQuerymultiRegion = string.Empty;
                 if (tnEntireZone == 0)
-                    lcQuerymultiZone = "AND se_branch.zncode IN (" + ToSqlliteralList(tcZonefilter) + ") ";
+                    lcQuerymultiZone = "AND se_user.zncode IN (" + ToSqlliteralList(tcZonefilter) + ") ";
                 if (tnEntireregion == 0)
-                    lcQuerymultiRegion = "AND sec_regiontable.rgncode IN (" + ToSqlliteralList(tcRegionfilter) + ") ";
+                    lcQuerymultiRegion = "AND receiptro.rgncode IN (" + ToSqlliteralList(tcRegionfilter) + ") ";
                 if (tnEntirebranch==0)
                 {
-                    lcQuerymultiRegion = "AND branchcode IN (" + ToSqlliteralList(tcBranchcode)+ ") ";
+                    lcQuerymultiRegion += "AND receiptro.branchcode IN (" + ToSqlliteralList(tcBranchcode)+ ") ";
                 }
                
                 string lcExchanefilter = tnParticularexchange == 0 ? "AND receiptro.exchgcode IN (" + ToSqlliteralList(tcExchangecode) + ") " : "";
@@ -74,27 +74,25 @@ namespace cashandjournal
                             if (loLdcommon.gaSubbranchho.Length <= 75 || loLdcommon.gnIndividuallogin == 1)
                             {
                                 lcLevelfilter = "AND se_user.branchcode IN (";
-                                // The list is read up to the first blank entry. When the next
-                                // entry is blank, the clause is closed with " ) " and the loop
-                                // stops. A trailing comma is left before the parenthesis in that
-                                // case.
+                                // The list is read up to the first blank entry, then closed
+                                // with " ) ".
                                 for (cnt = 0; cnt <= loLdcommon.gaSubbranchho.Length - 1; cnt++)
                                 {
-                                    lcLevelfilter = lcLevelfilter + "'" + EscapeSqlliteral(loLdcommon.gaSubbranchho[cnt]) + "'" + ",";
+                                    lcLevelfilter = lcLevelfilter + "'" + EscapeSqlliteral(loLdcommon.gaSubbranchho[cnt]) + "'";
                                     if ((cnt + 1) <= loLdcommon.gaSubbranchho.Length - 1)
                                     {
                                         // Reads cnt + 1, which the bounds check above keeps inside
                                         // the array.
                                         if ((loLdcommon.gaSubbranchho[cnt + 1]).Trim() != string.Empty)
-                                            lcLevelfilter += " ";
+                                            lcLevelfilter += ", ";
                                         else
                                         {
-                                            lcLevelfilter += " ) ";
                                             break;
                                         }
 
                                     }
                                 }
+                                lcLevelfilter += " ) ";
 
                                 if (loLdcommon.gnFamilyfilter == 1 || loLdcommon.gnSubFamilyfilter == 1 || loLdcommon.gnDealerfilter == 1 || loLdcommon.gnTeamleaderfilter == 1 || loLdcommon.gnIntroducerfilter == 1 || loLdcommon.gnRelationshipfilter == 1 || loLdcommon.gnCurDealerfilter == 1 || loLdcommon.gnCurDealerfilter == 1 || loLdcommon.gnCrossdealerfilter == 1)
                                 {
@@ -131,14 +129,13 @@ namespace cashandjournal
                                                 lcLevelfilter += " ";
                                             else
                                             {
-                                                // "1!=1" is always false. It closes the trailing "
-                                                // OR " so the parenthesised group stays valid,
-                                                // without adding a match.
-                                                lcLevelfilter += " 1!=1 )";
                                                 break;
                                             }
                                         }
                                     }
+                                    // "1!=1" is always false. It closes the trailing " OR " so the
+                                    // parenthesised group stays valid, without adding a match.
+                                    lcLevelfilter += " 1!=1 )";
                                 }
                             }
                             else
@@ -171,7 +168,7 @@ namespace cashandjournal
                 string lcSecurityid = "x_user_id";
                 lcSqlcommand = "SELECT ";
                 lcSqlcommand = lcSqlcommand + " receiptfl.rct_frm_cashbank AS Cashbank,receiptro.custcode,sec_partytable.ptname,sec_partytable.addresslin1 ||' '|| sec_partytable.addresslin2 ||' '|| sec_partytable.prccode ||' '|| sec_partytable.pcode ||' '|| sec_partytable.dstcode as address,receiptro.prvdocun AS reprovdoc, ";
-                lcSqlcommand = lcSqlcommand + "CONVERT(VARCHAR(20),receiptro.documentno) AS thekedocumentno,receiptro.agrmntno ,receiptro.installmenttype , ";
+                lcSqlcommand = lcSqlcommand + "TO_CHAR(receiptro.documentno) AS thekedocumentno,receiptro.agrmntno ,receiptro.installmenttype , ";
                 // 1800-01-01 marks a receipt that is not yet approved. The entry date, time, user
                 // and cheque number are then shown instead of the approval ones. The same test is
                 // repeated for each derived column below.
@@ -188,16 +185,16 @@ namespace cashandjournal
                 // exempted_service_tax = 'Y' give 0, and a null marker counts as not exempt.
                 lcSqlcommand = lcSqlcommand + "(CASE WHEN (receiptro.rectid='DC' OR receiptro.rectid='DB' OR (receiptro.rectid='PF'  ";
                 lcSqlcommand = lcSqlcommand + "AND receiptro.thekedate>='2015-12-26 00:00:00' AND receiptro.thekedate<='2016-04-06 23:59:59') OR receiptro.rectid='CC' AND receiptro.itemcode='1503000017') THEN ";
-                lcSqlcommand = lcSqlcommand + "(CASE WHEN(exempted_service_tax<>'Y' OR exempted_service_tax IS NULL)  THEN receiptro.thekeamount ELSE 0 END) ELSE 0 END)AS debitamt, ";
+                lcSqlcommand = lcSqlcommand + "(CASE WHEN(receiptro.exempted_service_tax<>'Y' OR receiptro.exempted_service_tax IS NULL)  THEN receiptro.thekeamount ELSE 0 END) ELSE 0 END)AS debitamt, ";
                 lcSqlcommand = lcSqlcommand + "(CASE WHEN (receiptro.rectid='DC' OR receiptro.rectid='DB' OR (receiptro.rectid='PF' AND receiptro.thekedate>='2015-12-26 00:00:00' ";
                 lcSqlcommand = lcSqlcommand + "AND receiptro.thekedate<='2016-04-06 23:59:59')  OR  receiptro.rectid='CC' AND receiptro.itemcode='1503000017')  THEN ";
-                lcSqlcommand = lcSqlcommand + "(CASE WHEN(exempted_service_tax<>'Y' OR exempted_service_tax IS NULL)  THEN receiptro.thekeamount ELSE 0 END) ELSE 0 END)AS creditamt, ";
+                lcSqlcommand = lcSqlcommand + "(CASE WHEN(receiptro.exempted_service_tax<>'Y' OR receiptro.exempted_service_tax IS NULL)  THEN receiptro.thekeamount ELSE 0 END) ELSE 0 END)AS creditamt, ";
                 lcSqlcommand = lcSqlcommand + "receiptro.refxact AS referbank,se_pgrp.pdtgrpnm  AS pdtgrpname,receiptro.flcstatus,se_user.ltid,se_user.zncode,se_user.fmid as ishofmid,se_user.fmid as fmid,'' as comment1, ";
                 lcSqlcommand = lcSqlcommand + "(CASE WHEN receiptro.approvalsrno1=TO_DATE   ( '1800-01-01' || ' 00:00:00', 'YYYY-MM-DD HH24:MI:SS' )  THEN ";
                 lcSqlcommand = lcSqlcommand + "TO_CHAR(receiptro.entrytime,'HH24:MI') ELSE TO_CHAR(receiptro.appotime,'HH24:MI') END) AS ttime, ";
                 lcSqlcommand = lcSqlcommand + "(CASE WHEN receiptro.approvalsrno1=TO_DATE   ( '1800-01-01' || ' 00:00:00', 'YYYY-MM-DD HH24:MI:SS' ) THEN ";
                 lcSqlcommand = lcSqlcommand + "TO_CHAR(receiptro.channo) ELSE receiptro.appochno END)  ";
-                lcSqlcommand = lcSqlcommand + "AS channo,receiptro.refsrno,receiptro.refdate,se_security.x_user_name,batchbr,trsptbr,segbbr,infosecbr,ckestat,receiptro_derived.source_type,se_wmsinfosec.StatusName,receiptro.FIRMNUMBER ";
+                lcSqlcommand = lcSqlcommand + "AS channo,receiptro.refsrno,receiptro.refdate,se_security.x_user_name,batchbr,trsptbr,segbbr,infosecbr,ckestat,receiptfl.derived.source_type,se_wmsinfosec.StatusName,receiptro.FIRMNUMBER ";
                 // The key is the firm number, the document number padded by the '000000' format
                 // and the receipt id. NVL puts a space in place of any null part.
                 lcSqlcommand = lcSqlcommand + ", NVL(receiptro.FIRMNUMBER,' ') ||NVL(TO_CHAR(receiptro.documentno,'000000'),' ')||NVL(receiptro.rectid,' ')  AS CHEKEYGENUSER ";
@@ -229,7 +226,7 @@ namespace cashandjournal
                 lcSqlcommand = lcSqlcommand + ",receiptpr.ACCTCODE,receiptpr.variableamt,receiptpr.variablenotes,receiptfl.BYPRODUCT,receiptfl.BYAMOUNT,receiptfl.fmprchno,receiptfl.resiamt,receiptfl.instlamt,receiptfl.tollamt,receiptpr.cbacctname ";
                 lcSqlcommand = lcSqlcommand + ",receiptpr. batchbr,receiptpr. trsptbr,receiptpr. segbbr,receiptpr. infosecbr,receiptpr.ckey1,receiptpr.ckey2,receiptpr.ckey3,receiptpr.ckey4,receiptpr.ckey5 ,receiptpr.ckestat,receiptpr.ostanding ";
                 lcSqlcommand = lcSqlcommand + ",receiptfl.taxdigcat,receiptfl.exempted_fuel_duty,receiptfl.fueldutydif,receiptfl.subslpaytype,receiptpr.rcptsbtype,receiptpr.sourcetype,receiptpr.sourcesrno,receiptfl.ckeyrcpt1,receiptfl.ckeyrcpt2 ";
-                lcSqlcommand = lcSqlcommand + ",receiptfl.ckeyrcpt3,receiptfl.ckeyrcpt4,receiptfl.ckeyrcpt5,receiptfl.vchtype,receiptfl.vchcode,receiptpr.issuebrcd,'' As kindatt,receiptfl.rct_frm_cashbank ";
+                lcSqlcommand = lcSqlcommand + ",receiptfl.ckeyrcpt3,receiptfl.ckeyrcpt4,receiptfl.ckeyrcpt5,receiptfl.vchtype,receiptfl.vchcode,receiptpr.issuebrcd,'' As kindattn,receiptfl.rct_frm_cashbank ";
                 lcSqlcommand = lcSqlcommand + ",receiptfl.postingto,receiptfl.promo_rcpt,receiptpr.conversionratefxtolc,receiptpr.currency,receiptfl.rcptscheme,receiptfl.informationsecurityrec,receiptfl.shareovsmessage,receiptfl.new_cheque_generated ";
                 lcSqlcommand = lcSqlcommand + ",receiptfl.user_name,receiptfl.file_no,receiptpr.ovsctrytype,receiptpr.CNTRYCODE,receiptfl.ctrname,receiptfl.fiincreceiptoutstringck,receiptfl.AUTHRCDIFF,receiptfl.AUTHRCLIMIT,receiptfl.AUTHDIFFSTATUS,receiptfl.AUTHRCMAXLIMIT ";
                 lcSqlcommand = lcSqlcommand + ",receiptfl.taxper,receiptfl.tax_applicable,receiptpr.source_type ,receiptfl.error_journal ,receiptfl.firmcd ,receiptfl.cashbankfromebs ,receiptfl.registrationfee ,receiptfl.hypothecationfee,receiptfl.stampfee ";
@@ -310,6 +307,7 @@ namespace cashandjournal
                 lcSqlcommand = lcSqlcommand + ",receiptpr.ALLOW_EXPENSES_TO_INCURR,receiptpr.EXCEPTIONICICIOWN,receiptpr.FIRST_CHEQUE_REMARKS ";
                 lcSqlcommand = lcSqlcommand + ",receiptfl.repaymentschdrecpt,receiptfl.NEWICICIAGREEMENT,receiptfl.docintailexcess ";
                 lcSqlcommand = lcSqlcommand + ",receiptfl.vehregnnoendval,receiptfl.chassisnoendval,receiptfl.ENGINENOendval,receiptfl.OWNERNAMEendval,receiptfl.RTOPINTIMATIONNOendval ";
+                lcSqlcommand = lcSqlcommand + ",receiptpr.bankstdocdt,receiptpr.depbankbr,receiptpr.finyear,receiptpr.flcstatus,sec_regiontable.rgncode ";
                 lcSqlcommand = lcSqlcommand + "from receiptpr ";
                 lcSqlcommand = lcSqlcommand + "left outer join receiptfl on receiptpr.rectid = receiptfl.rectid and receiptpr.receiptbrcd = receiptfl.receiptbrcd and receiptpr.documentno = receiptfl.documentno ";
                 lcSqlcommand = lcSqlcommand + "left outer join receiptfl.derived on receiptfl.rectid = receiptfl.derived.rectid and receiptfl.receiptbrcd = receiptfl.derived.receiptbrcd and receiptfl.documentno = receiptfl.derived.documentno ";
@@ -326,10 +324,10 @@ namespace cashandjournal
                 lcSqlcommand = lcSqlcommand + "left outer join receiptfl.derived on receiptfl.rectid = receiptfl.derived.rectid and receiptfl.receiptbrcd = receiptfl.derived.receiptbrcd and receiptfl.documentno = receiptfl.derived.documentno ";
                 lcSqlcommand = lcSqlcommand + "left outer join sec_bankmast on receiptro.bankcd=sec_bankmast.bankcode ";
                 lcSqlcommand = lcSqlcommand + "left outer join sec_bnkbranchmast on (receiptro.bankcd=sec_bnkbranchmast.bankcode and receiptro.bnkbrcd=sec_bnkbranchmast.bnkbrcode) ";
-                lcSqlcommand = lcSqlcommand + "left outer join sec_bnkbranchmast as secbankbranch on (receiptro.depbank=secbankbranch.bankcode and receiptro.depbankbr=secbankbranch.bnkbrcode)  ";
+                lcSqlcommand = lcSqlcommand + "left outer join sec_bnkbranchmast secbankbranch on (receiptro.depbank=secbankbranch.bankcode and receiptro.depbankbr=secbankbranch.bnkbrcode)  ";
                 lcSqlcommand = lcSqlcommand + "left outer join sec_partytable  on receiptro.custcode=sec_partytable.ptnum ";
                 lcSqlcommand = lcSqlcommand + "left outer join se_user on(receiptro.approcd=se_user.usercode) ";
-                lcSqlcommand = lcSqlcommand + "left outer join se_pgrp on receiptro.firmnumber = se_pgrp.firmcd and receiptro.pdtgrpcd = se_pgrp.pdtgrpcd ";
+                lcSqlcommand = lcSqlcommand + "left outer join se_pgrp on receiptro.firmnumber = se_pgrp.firmcd and receiptro.pdtgrpcode = se_pgrp.pdtgrpcd ";
                 lcSqlcommand = lcSqlcommand + "left outer join se_security on(receiptfl.approcd=se_security.x_user_id) ";
                 // Falls back to the receipt branch when infosecbr is blank or null.
                 lcSqlcommand = lcSqlcommand + "left outer join se_wmsinfosec on ((case when receiptro.infosecbr is null or receiptro.infosecbr=' ' then receiptro.receiptbrcd else receiptro.infosecbr end) =se_wmsinfosec.brcd) ";
@@ -356,7 +354,7 @@ namespace cashandjournal
                     // Only rows flagged 1 are decrypted with the data session. Other rows are
                     // copied as they are. Both paths are then trimmed and written back into the
                     // same columns.
-                    if (Convert.ToInt32(loDatatable.Rows[tcnt]["WONDERRECEIPT"]) == 1)
+                    if (Convert.ToInt32(loDatatable.Rows[tcnt]["ckestat"]) == 1)
                     {
                         lcCustomercode = EncryptDecrypt(loDatatable.Rows[tcnt]["custcode"].ToString(), tnDatasessionid,loLdcommon);
                         lcCustomername = EncryptDecrypt(loDatatable.Rows[tcnt]["ptname"].ToString(), tnDatasessionid, loLdcommon);

@@ -119,6 +119,83 @@ namespace cashandjournal.Tests
             Assert.Equal("AG4A2", loTable.Rows.Cast<DataRow>().Single()["agencycode"]);
         }
 
+        // ---- getCashbankcheckermaker: firm F4B; receipt 1 flagged (ckestat 1, party encoded), receipt 2 plain, receipt 3 out of the period.
+        private static readonly string gcCust1 = Database.Encode("CUST1");
+
+        private static void SeedReceipts()
+        {
+            string lcSql = "DELETE FROM receiptpr WHERE firmnumber = 'F4B'; DELETE FROM receiptfl WHERE receiptbrcd LIKE 'RB4B%';"
+                + "DELETE FROM se_user WHERE usercode LIKE 'AP4B%'; DELETE FROM se_security WHERE x_user_id LIKE 'AP4B%'; DELETE FROM se_pgrp WHERE firmcd = 'F4B';"
+                + "DELETE FROM sec_partytable WHERE ptnum IN (" + Q(gcCust1) + ",'CUST2'); DELETE FROM sec_branchmast WHERE branchcode LIKE 'RB4B%';"
+                + "DELETE FROM sec_regiontable WHERE rgncode LIKE 'R4B%';"
+                + "INSERT INTO se_pgrp VALUES ('F4B',5,'Loans');"
+                + "INSERT INTO sec_partytable VALUES ('L1','L2','D1','400001','P1'," + Q(Database.Encode("Party One")) + "," + Q(gcCust1) + "), ('M1','M2','D2','400002','P2','Party Two','CUST2');"
+                + "INSERT INTO sec_regiontable VALUES ('R4B1'), ('R4B2');";
+            var laReceipts = new[] { (1, gcCust1, "2024-04-10", 1, "1", "NSE"), (2, "CUST2", "2024-04-20", 0, "2", "BSE"), (3, "CUST2", "2024-06-01", 0, "2", "BSE") };
+            foreach (var (lnDoc, lcCust, lcDate, lnFlag, lcNo, lcExchange) in laReceipts)
+                lcSql += "INSERT INTO receiptpr (firmnumber, rectid, documentno, receiptbrcd, custcode, thekedate, approvalsrno1, entrytime, appotime, entrycd, approcd,"
+                    + " pdtgrpcode, thekeamount, depbank, bankcd, finyear, ckestat) VALUES ('F4B','DC'," + lnDoc + ",'RB4B" + lcNo + "'," + Q(lcCust) + ",'" + lcDate
+                    + "','1800-01-01','" + lcDate + " 10:30','" + lcDate + " 11:00','E" + lnDoc + "','AP4B" + lcNo + "',5," + (lnDoc * 100) + ",' ','BK'," + "2024," + lnFlag + ");"
+                    + "INSERT INTO receiptfl (rectid, receiptbrcd, documentno, approcd, exchgcode, exempted_service_tax, rct_frm_cashbank) VALUES ('DC','RB4B" + lcNo + "',"
+                    + lnDoc + ",'AP4B" + lcNo + "','" + lcExchange + "','N','C');";
+            for (int lnNo = 1; lnNo <= 2; lnNo++)
+                lcSql += "INSERT INTO se_user (usercode, branchcode, zncode, slmcd) VALUES ('AP4B" + lnNo + "','B4B" + lnNo + "','Z4B" + lnNo + "','D4B" + lnNo + "');"
+                    + "INSERT INTO se_security VALUES ('AP4B" + lnNo + "','Approver " + lnNo + "'); INSERT INTO sec_branchmast VALUES ('RB4B" + lnNo + "','R4B" + lnNo + "');";
+            Database.Seed(lcSql);
+        }
+
+        private static DataTable Cashbankcheckermaker(Ldcommon.ldclasslibrary loLdcommon, int tnProductcode = -1, int tnParticularexchange = 1, string tcExchangecode = "",
+            int tnEntirebranch = 1, string tcBranchcode = "", int tnEntireZone = 1, string tcZonefilter = "", int tnEntireregion = 1, string tcRegionfilter = "") =>
+            new cashjournal().getCashbankcheckermaker(new DateTime(2024, 4, 1), new DateTime(2024, 4, 30), 1, 1, "ORACLE", "", "", "", tnParticularexchange, tcExchangecode,
+                tnEntirebranch, tcBranchcode, tnProductcode, tnEntireZone, tcZonefilter, tnEntireregion, tcRegionfilter, loLdcommon);
+
+        private static string Documents(DataTable toTable) => toTable == null ? "null" : string.Join(",", toTable.Rows.Cast<DataRow>().Select(r => r["thekedocumentno"]).OrderBy(d => d));
+
+        [Fact]
+        public void CashbankcheckermakerListsReceiptsWithDecryptedParty()
+        {
+            SeedReceipts();
+            var loLdcommon = Database.Login("F4B");
+            DataTable loTable = Cashbankcheckermaker(loLdcommon);
+            Assert.True(loTable != null, loLdcommon.gcErrormessage);
+            Assert.Equal("Rows Retrivied too:2", loLdcommon.gcErrormessage);
+            DataRow loRow = loTable.Select("thekedocumentno = '1'")[0];
+            Assert.Equal("CUST1", loRow["custcode"]);
+            Assert.Equal("Party One", loRow["ptname"]);
+            Assert.Equal(100m, Convert.ToDecimal(loRow["debitamt"]));
+            Assert.Equal("10:30", loRow["appotime"]);
+            Assert.Equal("Approver 1", loRow["x_user_name"]);
+            loRow = loTable.Select("thekedocumentno = '2'")[0];
+            Assert.Equal("CUST2", loRow["custcode"]);
+            Assert.Equal("M1 M2 P2 400002 D2", loRow["address"]);
+        }
+
+        [Fact]
+        public void CashbankcheckermakerFilters()
+        {
+            SeedReceipts();
+            Assert.Equal("1,2", Documents(Cashbankcheckermaker(Database.Login("F4B"), 5, tnEntireZone: 0, tcZonefilter: "Z4B1,'Z4B2'")));
+            Assert.Equal("1", Documents(Cashbankcheckermaker(Database.Login("F4B"), tnParticularexchange: 0, tcExchangecode: "NSE")));
+            Assert.Equal("2", Documents(Cashbankcheckermaker(Database.Login("F4B"), tnEntireregion: 0, tcRegionfilter: "R4B1,R4B2", tnEntirebranch: 0, tcBranchcode: "B4B2")));
+            Assert.Equal("", Documents(Cashbankcheckermaker(Database.Login("F4B"), 6)));
+            // Branch scope of an X login: its sub-branches, then its dealers; without sub-branches its own branch.
+            var loLdcommon = Database.Login("F4B");
+            loLdcommon.gcBranchid = "X01";
+            loLdcommon.gnSubho = 1;
+            loLdcommon.gaSubbranchho = new[] { "B4B1", "B4B2", "" };
+            Assert.Equal("1,2", Documents(Cashbankcheckermaker(loLdcommon)));
+            loLdcommon = Database.Login("F4B");
+            loLdcommon.gcBranchid = "X01";
+            loLdcommon.gnSubho = loLdcommon.gnDealerfilter = 1;
+            loLdcommon.gaSubbranchho = new[] { "B4B1", "B4B2" };
+            loLdcommon.gaSubbranchcode = new[] { "D4B2" };
+            Assert.Equal("2", Documents(Cashbankcheckermaker(loLdcommon)));
+            loLdcommon = Database.Login("F4B");
+            loLdcommon.gcBranchid = "X01";
+            loLdcommon.gcBranchcode = "B4B1";
+            Assert.Equal("1", Documents(Cashbankcheckermaker(loLdcommon)));
+        }
+
         [Fact]
         public void ClosedConnectionsReturnNullWithTheirMessage()
         {
@@ -130,6 +207,10 @@ namespace cashandjournal.Tests
             loLdcommon = Database.Login("F4A");
             Assert.Null(Journalvoucher(loLdcommon, 7));
             Assert.StartsWith("Message : ", loLdcommon.gcErrormessage);
+            loLdcommon = Database.Login("F4B");
+            loLdcommon.gcConn.Close();
+            Assert.Null(Cashbankcheckermaker(loLdcommon));
+            Assert.Equal("Connection Lost.", loLdcommon.gcErrormessage);
         }
     }
 }

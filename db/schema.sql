@@ -131,3 +131,77 @@ CREATE TABLE sec_regiontable (
 );-- The statement joins receiptfl.derived: table derived of schema receiptfl.
 CREATE SCHEMA receiptfl;
 CREATE TABLE receiptfl.derived (rectid varchar, receiptbrcd varchar, documentno numeric, source_type varchar);
+
+-- getJournalcheckermaker (CashJournal.12.cs)
+-- AUTOJVNO, JVFLAG and PAYRECIND are integer so that orafce's DECODE takes them with integer literals.
+CREATE TABLE advset (
+  advsetsq numeric, transcode varchar, transtype numeric, transtypename varchar
+);
+CREATE TABLE branchmast (
+  branchcode varchar, branchname varchar
+);
+CREATE TABLE finbranchisource (
+  branchcode varchar, branchname varchar
+);
+CREATE TABLE finjv (
+  advsetsq numeric, advtoname varchar, amount numeric, autojvno integer, bankname varchar, beneficiaryname varchar, candatetime date,
+  canuserid numeric, chainnic varchar, checklistserialno varchar, chequedate date, chequedesp numeric, chequefavour varchar,
+  chequeno varchar, chequerealisedamt numeric, chequerealizedate date, chequestatus varchar, chqsequenceno varchar, edittimestamp date,
+  effectfromdate date, enduserid numeric, financialyear numeric, fincls varchar, fininsequenceno numeric, finpaymentadvtransno numeric,
+  finreceiptadvtransno numeric, generatedby varchar, isource varchar, issp numeric, jvflag integer, jvnumber numeric, jvnumber1 numeric,
+  largetrans numeric, ledacccode varchar, ledbranchcode varchar, ledduedate date, ledexchgcode varchar, ledgerno varchar,
+  ledjvdesc varchar, localamount numeric, mmsfincls varchar, mmslanguagecode varchar, mmsledgerno varchar, mmsproductcode varchar,
+  mmssubledgerno varchar, mmstypecode varchar, mortorderdate date, mortorderno varchar, ourauth1by varchar, ourauth1datetime date,
+  ourauth2by varchar, ourauth2datetime date, ourauth3by varchar, ourauth3datetime date, paymentcounteruser varchar, payrecind integer,
+  processuser numeric, processusername varchar, productamount numeric, productcode varchar, receiptcounteruser varchar, remarks varchar,
+  sisterany varchar, subledgerno varchar, tenderno varchar, theirauth1by varchar, theirauth2by varchar, theirauth3by varchar,
+  transdate date, uploadon date
+);
+CREATE TABLE finjventryautodet (
+  amount varchar, contrano varchar, drcrind varchar, fininsequenceno numeric
+);
+CREATE TABLE finledgerfile (
+  codeinitials varchar, depositsys varchar, description varchar, description2 varchar, expenditureledger varchar, finclass varchar,
+  finledgerfilesq numeric, ledacccode varchar, ledgerno varchar, productcode varchar, subledgerno varchar,
+  subproductcode varchar
+);
+CREATE TABLE finparticular (
+  fininsequenceno numeric, particular varchar, validfromdate date, validtodate date
+);
+CREATE TABLE finpaymentadvtrans (
+  advicedate date, advicefrom numeric, advicestatus numeric, finpaymentadvtransno numeric
+);
+CREATE TABLE finreceiptadvtrans (
+  advicedate date, advicetype varchar, finreceiptadvtransno numeric
+);
+CREATE TABLE fintrans (
+  appstatus numeric, contrano numeric, dirrectflag numeric, drcrind varchar, fininsequenceno numeric, transamount numeric
+);
+CREATE TABLE impsfinjv (
+  acknowledgeby varchar, adcanfileno numeric, advicecheque varchar, cancelflag numeric, cancellationdate date, confirmby varchar,
+  fininsequenceno numeric, fundtransfertype varchar, fwdfileno numeric, paysubmodename varchar, processdate date, processmode varchar,
+  receiptwithadvice varchar, recfileno numeric, transstatus varchar
+);
+CREATE TABLE loginmast (
+  approvalstatus varchar, branchcode varchar, calcindicator varchar, calcindicatorsq numeric, currentdealer varchar, dealercode varchar,
+  effectiveto date, exchgcode varchar, firmnumber numeric, influence varchar, iscode varchar, orgintroducercode varchar, status varchar,
+  teamcode varchar, tologinid varchar
+);
+CREATE TABLE logmast (
+  branchcode varchar, firmnumber numeric, userid numeric
+);
+CREATE TABLE mms_language (
+  description varchar, languagecode varchar
+);
+CREATE TABLE productmast (
+  codedesc varchar, productcode varchar
+);
+CREATE TABLE subusermast (
+  subusercode numeric, subuserdesc varchar
+);-- DECODE of a numeric amount against an integer literal, and with four search/result pairs (orafce takes three).
+CREATE FUNCTION decode(numeric, numeric, numeric, numeric) RETURNS numeric LANGUAGE sql IMMUTABLE
+  AS $$ SELECT CASE WHEN $1 = $2 THEN $3 ELSE $4 END $$;
+CREATE FUNCTION decode(anyelement, anyelement, text, anyelement, text, anyelement, text, anyelement, text, text) RETURNS text LANGUAGE sql IMMUTABLE
+  AS $$ SELECT CASE $1 WHEN $2 THEN $3 WHEN $4 THEN $5 WHEN $6 THEN $7 WHEN $8 THEN $9 ELSE $10 END $$;
+-- Its two statements (17 joins) over small tables without statistics make PostgreSQL JIT-compile them, 7 s a run.
+DO $$ BEGIN EXECUTE format('ALTER DATABASE %I SET jit = off', current_database()); END $$;

@@ -80,8 +80,7 @@ namespace cashandjournal
                                     lcFilterquery = " AND loginmast.branchcode IN (";
                                     lnOption = 0;
                                     // The sub-branch array is read only up to its first blank
-                                    // entry. The closing parenthesis is written when that blank
-                                    // entry is reached, and the loop stops there.
+                                    // entry; the closing parenthesis follows the loop.
                                     for (lnOption = 0; lnOption <= loLdcommon.gaSubbranchho.Length - 1; lnOption++)
                                     {
                                         lcFilterquery += "'" + loLdcommon.gaSubbranchho[lnOption] + "'";
@@ -93,11 +92,11 @@ namespace cashandjournal
                                             }
                                             else
                                             {
-                                                lcFilterquery += ")";
                                                 break;
                                             }
                                         }
                                     }
+                                    lcFilterquery += ")";
 
                                     // When several filter flags are set, only the first one in the
                                     // if-chain below applies to every code. The order runs Family,
@@ -145,8 +144,8 @@ namespace cashandjournal
                                             }
 
                                             // As with the branch list, a blank code ends the OR
-                                            // group and closes the parenthesis opened before the
-                                            // loop.
+                                            // group; the parenthesis opened before the loop is
+                                            // closed after it.
                                             if (lnOption + 1 <= loLdcommon.gaSubbranchcode.Length - 1)
                                             {
                                                 if (loLdcommon.gaSubbranchcode[lnOption + 1].Trim() != string.Empty)
@@ -155,11 +154,11 @@ namespace cashandjournal
                                                 }
                                                 else
                                                 {
-                                                    lcFilterquery += ")";
                                                     break;
                                                 }
                                             }
                                         }
+                                        lcFilterquery += ")";
                                     }
                                 }
                                 else
@@ -168,7 +167,6 @@ namespace cashandjournal
                                     // replaced by the branches mapped to this user in logmast.
                                     lcFilterquery = " AND loginmast.branchcode in ";
                                     lcFilterquery = lcFilterquery + " (SELECT BRANCHCODE FROM logmast WHERE LOGMAST.FIRMNUMBER = " + loLdcommon.gcFirmnumber + " AND USERID = " + loLdcommon.gcUserid + ")";
-                                    lcFilterquery += "))";
                                 }
                             }
                             else
@@ -256,25 +254,25 @@ namespace cashandjournal
 
                         case "ADVICE PAYT BACKOFFICE":
                             {
-                                lcCondition += "AND ADVPAYTTRAN.ADVICEFROM =" + 2 + "";
+                                lcCondition += "AND FINPAYMENTADVTRANS.ADVICEFROM =" + 2 + "";
                                 break;
                             }
 
                         case "ADVICE PAYT FRONTOFFICE UNPROCESSED":
                             {
-                                lcCondition += " AND ADVPAYTTRAN.ADVICEFROM =" + 2 + " AND ADVPAYTTRAN.ADVICESTATUS =" + 2 + "";
+                                lcCondition += " AND FINPAYMENTADVTRANS.ADVICEFROM =" + 2 + " AND FINPAYMENTADVTRANS.ADVICESTATUS =" + 2 + "";
                                 break;
                             }
 
                         case "ADVICE PAYT FRONTOFFICE PROCESSED":
                             {
-                                lcCondition += "AND ADVPAYTTRAN.ADVICEFROM =" + 2 + " AND ADVPAYTTRAN.ADVICESTATUS =" + 4 + "";
+                                lcCondition += "AND FINPAYMENTADVTRANS.ADVICEFROM =" + 2 + " AND FINPAYMENTADVTRANS.ADVICESTATUS =" + 4 + "";
                                 break;
                             }
 
                         case "ADVICE PAYT FRONTOFFICE CANCELLED":
                             {
-                                lcCondition += "  AND ADVPAYTTRAN.ADVICEFROM =" + 2 + " AND ADVPAYTTRAN.ADVICESTATUS =" + 3 + "";
+                                lcCondition += "  AND FINPAYMENTADVTRANS.ADVICEFROM =" + 2 + " AND FINPAYMENTADVTRANS.ADVICESTATUS =" + 3 + "";
                                 break;
                             }
 
@@ -525,22 +523,22 @@ namespace cashandjournal
                     lcSqlstatement = lcSqlstatement + "nvl(decode(FINJV.PAYRECIND, -1, FINJV.TENDERNO, 1, FINJV.TENDERNO,'#'),'#')  as ISSUETENDERNO, decode(FINJV.PAYRECIND, -1, FINJV.BENEFICIARYNAME, 1, FINJV.BENEFICIARYNAME,'#') as ISSUEBENEFICIARYNAME,";
                     lcSqlstatement += "FINJV.enduserid, SUBUSERMAST.SUBUSERCODE, SUBUSERMAST.SUBUSERDESC,";
                     lcSqlstatement += "(SELECT  FINJV.PROCESSUSER FROM DUAL) AS PROCESSUSER, FINJV.PROCESSUSERNAME, finledgerfile.LEDACCCODE as ledgeracccode, ";
-                    lcSqlstatement += "(CASE WHEN Nvl(TRIM(FINJV.ledduedate),'#') ='#' THEN '#' ELSE FINJV.ledduedate END ) AS DUEDATE1, FINJV.CHEQUEFAVOUR, FINJV.BENEFICIARYNAME AS BENEFICIARY,";
-                    lcSqlstatement += "(CASE WHEN Nvl(TRIM(FINJV.mortorderdate),'#') ='#' THEN '#' ELSE FINJV.mortorderdate END ) AS MORTORDERDATE1, Nvl(TRIM(FINJV.CHEQUENO),'#') AS CHEQUENO, NVL(FINJV.CHEQUEDATE,' ') AS CHEQUEDATE, FINJV.CHEQUESTATUS,  CASE WHEN finledgerfile.depositsys IN ('" + "1" + "') THEN 'N' ELSE 'Y' END as DEPSYSLEDGERFLAG,";
-                    lcSqlstatement += "branchmast2.branchname as BRANCHNAME2, NVL(FINJV.ADVTONAME,' ') as ADVTONAME, NVL(FINJV.EFFECTFROMDATE,' ') as EFFECTFROMDATE, NVL(FINJV.OURAUTH1BY,' ') AS OURAUTH1BY, NVL(FINJV.OURAUTH2BY,' ') AS OURAUTH2BY, NVL(FINJV.OURAUTH3BY,' ') AS OURAUTH3BY,";
+                    lcSqlstatement += "(CASE WHEN Nvl(TRIM(FINJV.ledduedate),'#') ='#' THEN '#' ELSE TO_CHAR(FINJV.ledduedate,'DD/MM/YYYY') END ) AS DUEDATE1, FINJV.CHEQUEFAVOUR, FINJV.BENEFICIARYNAME AS BENEFICIARY,";
+                    lcSqlstatement += "(CASE WHEN Nvl(TRIM(FINJV.mortorderdate),'#') ='#' THEN '#' ELSE TO_CHAR(FINJV.mortorderdate,'DD/MM/YYYY') END ) AS MORTORDERDATE1, Nvl(TRIM(FINJV.CHEQUENO),'#') AS CHEQUENO, NVL(TO_CHAR(FINJV.CHEQUEDATE,'DD/MM/YYYY'),' ') AS CHEQUEDATE, FINJV.CHEQUESTATUS,  CASE WHEN finledgerfile.depositsys IN ('" + "1" + "') THEN 'N' ELSE 'Y' END as DEPSYSLEDGERFLAG,";
+                    lcSqlstatement += "branchmast2.branchname as BRANCHNAME2, NVL(FINJV.ADVTONAME,' ') as ADVTONAME, NVL(TO_CHAR(FINJV.EFFECTFROMDATE,'DD/MM/YYYY'),' ') as EFFECTFROMDATE, NVL(FINJV.OURAUTH1BY,' ') AS OURAUTH1BY, NVL(FINJV.OURAUTH2BY,' ') AS OURAUTH2BY, NVL(FINJV.OURAUTH3BY,' ') AS OURAUTH3BY,";
                     lcSqlstatement += "NVL(FINJV.THEIRAUTH1BY,' ') AS THEIRAUTH1BY, NVL(FINJV.THEIRAUTH2BY,' ') AS THEIRAUTH2BY, NVL(FINJV.THEIRAUTH3BY,' ') AS THEIRAUTH3BY,  FINLEDGERFILE.FINLEDGERFILESQ,";
                     // Unset authorisation times fall back to the server's current time, so these
                     // columns are never null.
                     lcSqlstatement = lcSqlstatement + "decode(FINJV.AUTOJVNO , " + 0 + ", '0', " + 1 + ") AS notes, NVL(FINJV.OURAUTH1DATETIME,SYSDATE) as OURAUTH1DATETIME, NVL(FINJV.OURAUTH2DATETIME,SYSDATE) as OURAUTH2DATETIME, NVL(FINJV.OURAUTH3DATETIME,SYSDATE) as OURAUTH3DATETIME, ";
-                    lcSqlstatement += "finbranchisource.branchname as BRANCHNAME3, NVL(FINPAYMENTADVTRANS.advicefrom, ' ') as advicefrom,  finjv.mmstypecode, SYSDATE AS SERVERDATE,";
+                    lcSqlstatement += "finbranchisource.branchname as BRANCHNAME3, NVL(TO_CHAR(FINPAYMENTADVTRANS.advicefrom), ' ') as advicefrom,  finjv.mmstypecode, SYSDATE AS SERVERDATE,";
                     // The server time column is built by comparing the current time with the time
                     // five minutes earlier. When the earlier time does not compare lower, it shows
                     // yesterday's date with the time five minutes back.
-                    lcSqlstatement += "CASE WHEN To_Number(To_Char(sysdate,'HH24:MI')) =To_Number(To_Char(sysdate- 5/24/60,'HH24:MI')) THEN To_Char(sysdate,'HH24:MI:SS') ELSE CASE WHEN To_Number(To_Char(sysdate,'HH24:MI')) >To_Number(To_Char(sysdate- 5/24/60,'HH24:MI')) THEN To_Char(sysdate,'HH24:MI:SS') ELSE To_Char(To_Date(to_char(sysdate,'DD-MM-YYYY')," + "'DD-MM-YYYY'" + ") -1,'DD-MM-YYYY')||' '|| To_Char(sysdate- 5/24/60,'HH24:MI:SS') END END AS SERVERTIME,";
+                    lcSqlstatement += "CASE WHEN To_Number(To_Char(sysdate,'HH24MI')) =To_Number(To_Char(sysdate- 5/24/60,'HH24MI')) THEN To_Char(sysdate,'HH24:MI:SS') ELSE CASE WHEN To_Number(To_Char(sysdate,'HH24MI')) >To_Number(To_Char(sysdate- 5/24/60,'HH24MI')) THEN To_Char(sysdate,'HH24:MI:SS') ELSE To_Char(To_Date(to_char(sysdate,'DD-MM-YYYY')," + "'DD-MM-YYYY'" + ") -1,'DD-MM-YYYY')||' '|| To_Char(sysdate- 5/24/60,'HH24:MI:SS') END END AS SERVERTIME,";
                     lcSqlstatement = lcSqlstatement + "FINJV.CANUSERID as modifiedby, nvl(finjv.REMARKS,'#') as remarks, loginmast.FIRMNUMBER as QUICKCODE, FINJV.CANDATETIME as modifiedon, DECODE(Nvl(TRIM(FINJV.CANUSERID),'#') ,'#',' ',  TO_CHAR(FINJV.CANDATETIME,'DD/MM/YYYY')) AS CANDATETIME,";
                     lcSqlstatement += "NVL(PAYMENTCOUNTERUSER,'P_USER') AS PAYMENTCOUNTERUSER, NVL(RECEIPTCOUNTERUSER,'R_USER') AS RECEIPTCOUNTERUSER, NVL(GENERATEDBY,'GENERATEDBY') AS GENERATEDBY,";
                     lcSqlstatement += "FINPAYMENTADVTRANS.ADVICEDATE as ADVICEDATE, FINRECEIPTADVTRANS.ADVICEDATE as CLEARINGDATE,FINRECEIPTADVTRANS.Advicetype as advicetype,NVL(finjv.CHAINNIC,'#') as CHAINNIC,IMPSFINJV.ACKNOWLEDGEBY, IMPSFINJV.CONFIRMBY,SISTERANY,";
-                    lcSqlstatement += "NVL(finjv.CHECKLISTSERIALNO,' ') as CHECKLISTSERIALNO,FINJV.MMSLANGUAGECODE,MMS_LANGUAGE.DESCRIPTION as MMSSLANGUAGE,FINJV.PRODUCTAMOUNT,NVL(TRIM(ADVSET.TRANSCODE),' ') as TRANSCODE,ADVSET.TRANSTYPENAME,ADVSET.TRANSTYPE as ADVSETTRANSTYPE, NVL((SELECT FINLEDGERFILE.CODEINITIALS FROM FINLEDGERFILE WHERE TRIM(FINJV.MMSPRODUCTCODE) = TRIM(FINLEDGERFILE.PRODUCTCODE) AND TRIM(FINJV.MMSFINCLS) = TRIM(FINLEDGERFILE.FINCLS) AND TRIM(FINJV.MMSLEDGERNO) = TRIM(FINLEDGERFILE.LEDGERNO) AND TRIM(FINJV.MMSSUBLEDGERNO) = TRIM(FINLEDGERFILE.SUBLEDGERNO)),' ') AS MMSSLEDNAME,LARGETRANS ";
+                    lcSqlstatement += "NVL(finjv.CHECKLISTSERIALNO,' ') as CHECKLISTSERIALNO,FINJV.MMSLANGUAGECODE,MMS_LANGUAGE.DESCRIPTION as MMSSLANGUAGE,FINJV.PRODUCTAMOUNT,NVL(TRIM(ADVSET.TRANSCODE),' ') as TRANSCODE,ADVSET.TRANSTYPENAME,ADVSET.TRANSTYPE as ADVSETTRANSTYPE, NVL((SELECT FINLEDGERFILE.CODEINITIALS FROM FINLEDGERFILE WHERE TRIM(FINJV.MMSPRODUCTCODE) = TRIM(FINLEDGERFILE.PRODUCTCODE) AND TRIM(FINJV.MMSFINCLS) = TRIM(FINLEDGERFILE.FINCLASS) AND TRIM(FINJV.MMSLEDGERNO) = TRIM(FINLEDGERFILE.LEDGERNO) AND TRIM(FINJV.MMSSUBLEDGERNO) = TRIM(FINLEDGERFILE.SUBLEDGERNO)),' ') AS MMSSLEDNAME,LARGETRANS ";
                     // FINTRANS is joined only on its row with contrano 9999, which keeps at most
                     // one FINTRANS row per voucher for the amount fallback. The detail query below
                     // joins FINTRANS without this limit.
@@ -672,9 +670,9 @@ namespace cashandjournal
                 // This runs on every exit, including the early returns. The shared connection and
                 // adapter are disposed and set to null, so the caller needs a fresh connection for
                 // each call.
-                loLdcommon.moDataadapter.Dispose();
+                loLdcommon.moDataadapter?.Dispose();
                 loLdcommon.moDataadapter = null;
-                loLdcommon.gcConn.Dispose();
+                loLdcommon.gcConn?.Dispose();
                 loLdcommon.gcConn = null;
             }
         }

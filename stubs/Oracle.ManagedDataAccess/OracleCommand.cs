@@ -121,6 +121,10 @@ namespace Oracle.ManagedDataAccess.Client
             }
             // ROWNUM = 1 as the last condition of a subquery: LIMIT 1.
             tcSql = Regex.Replace(tcSql, @"\bROWNUM\s*=\s*1(?=\s*\))", "true LIMIT 1", RegexOptions.IgnoreCase);
+            // TRIM of a date or number: Oracle converts it to text first (PostgreSQL's TRIM takes text only).
+            tcSql = Regex.Replace(tcSql, @"\bTRIM\s*\((?!\s*(LEADING|TRAILING|BOTH)\b)", "TRIM(''||", RegexOptions.IgnoreCase);
+            // Division of two integer literals (5/24/60) is exact in Oracle, integer division in PostgreSQL.
+            tcSql = Regex.Replace(tcSql, @"(?<![\w.'$])(\d+)(?=\s*/\s*\d)", "$1.0");
             return tcSql;
         }
     }

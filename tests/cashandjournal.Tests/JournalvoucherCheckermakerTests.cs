@@ -196,6 +196,84 @@ namespace cashandjournal.Tests
             Assert.Equal("1", Documents(Cashbankcheckermaker(loLdcommon)));
         }
 
+        // ---- getJournalcheckermaker: firm 412; voucher 5 (suspense, LARGETRANS 1, lines encoded) on exchange E4C1, voucher 6 on E4C2, voucher 7 out of the period.
+        private static void SeedVouchers()
+        {
+            string lcSql = "DELETE FROM finjv WHERE fininsequenceno BETWEEN 4101 AND 4103; DELETE FROM finjventryautodet WHERE fininsequenceno BETWEEN 4101 AND 4103;"
+                + "DELETE FROM loginmast WHERE firmnumber = 412; DELETE FROM branchmast WHERE branchcode LIKE 'B4C%'; DELETE FROM finledgerfile WHERE finclass = 'F4C';"
+                + "DELETE FROM finpaymentadvtrans WHERE finpaymentadvtransno = 4171;"
+                + "INSERT INTO loginmast (firmnumber, exchgcode, branchcode, calcindicator, calcindicatorsq, influence, dealercode) VALUES"
+                + " (412,'E4C1','B4C1','A',42,'Dealer','D4C1'), (412,'E4C2','B4C2','B',43,'Dealer','D4C2');"
+                + "INSERT INTO branchmast VALUES ('B4C1','Branch One'), ('B4C2','Branch Two');"
+                + "INSERT INTO finledgerfile (finclass, productcode, ledgerno, subledgerno, description, description2, codeinitials, depositsys) VALUES"
+                + " ('F4C','P1','L1','S1','Ledger',' One','LO','1'), ('F4C','P2','L1','S1','Ledger',' Two','LT','1');"
+                + "INSERT INTO finpaymentadvtrans (finpaymentadvtransno, advicefrom, advicestatus) VALUES (4171,2,4);"
+                + "INSERT INTO finjventryautodet VALUES (" + Q(Database.Encode("500")) + "," + Q(Database.Encode("9001")) + ",'D',4101), ('700','9002','C',4102);";
+            var laVouchers = new[] { (4101, 5, "E4C1", "2024-04-10", 500, "SUSPENSE A/C", 1, 0, "P1", "4171"), (4102, 6, "E4C2", "2024-04-20", 700, "VENDOR", 0, 1, "P2", "NULL"),
+                (4103, 7, "E4C1", "2024-06-01", 900, "VENDOR", 0, 1, "P1", "NULL") };
+            foreach (var (lnSeq, lnJv, lcExchange, lcDate, lnAmount, lcName, lnLarge, lnDesp, lcProduct, lcAdvice) in laVouchers)
+                lcSql += "INSERT INTO finjv (fininsequenceno, jvnumber, jvnumber1, autojvno, jvflag, payrecind, financialyear, ledexchgcode, transdate, effectfromdate, amount,"
+                    + " beneficiaryname, largetrans, chequedesp, fincls, productcode, ledgerno, subledgerno, ledjvdesc, chequeno, finpaymentadvtransno) VALUES (" + lnSeq + "," + lnJv
+                    + ",0,0,5,0,2024,'" + lcExchange + "','" + lcDate + "','" + lcDate + "'," + lnAmount + ",'" + lcName + "'," + lnLarge + "," + lnDesp + ",'F4C','" + lcProduct
+                    + "','L1','S1','C/Cheque','CH" + lnJv + "'," + lcAdvice + ");";
+            Database.Seed(lcSql);
+        }
+
+        private static DataSet Journalcheckermaker(Ldcommon.ldclasslibrary loLdcommon, string tcCriteria = "", int tnParticularexchange = 1, string tcExchangecode = "",
+            int tnEntirebranch = 1, string tcBranchcode = "", int tnProductcode = 1, string tcProductfilter = "", int tnVoucherfilter = 0) =>
+            new cashjournal().getJournalcheckermaker(new DateTime(2024, 4, 1), new DateTime(2024, 4, 30), 1, 1, "ORACLE", "", "", "", tnParticularexchange, tcExchangecode,
+                tnEntirebranch, tcBranchcode, tnProductcode, tcProductfilter, loLdcommon, 0, tnVoucherfilter, "1", "5", tcCriteria);
+
+        private static string Vouchers(DataSet toSet) => toSet == null ? "null" : string.Join(",", toSet.Tables["tmpjournallist"].Rows.Cast<DataRow>().Select(r => r["primarykeyno"]).OrderBy(v => v));
+
+        [Fact]
+        public void JournalcheckermakerListsVouchersAndDecryptedSuspenseLines()
+        {
+            SeedVouchers();
+            var loLdcommon = Database.Login("412");
+            DataSet loSet = Journalcheckermaker(loLdcommon);
+            Assert.True(loSet != null, loLdcommon.gcErrormessage);
+            Assert.Equal("Records : 2", loLdcommon.gcErrormessage);
+            Assert.Equal("5,6", Vouchers(loSet));
+            DataRow loRow = loSet.Tables["tmpjournallist"].Select("primarykeyno = 5")[0];
+            Assert.Equal("A00042", loRow["code1"]);
+            Assert.Equal("JOURNAL", loRow["payrecind"]);
+            Assert.Equal("Cheque", loRow["narration"]);
+            Assert.Equal(500m, Convert.ToDecimal(loRow["debitamt"]));
+            Assert.Equal("Branch One", loRow["branchname"]);
+            Assert.Equal("#", loRow["duedate1"]);
+            Assert.Equal("10/04/2024", loRow["effectfromdate"]);
+            DataRow loLine = loSet.Tables["tmpchildrecord"].Rows.Cast<DataRow>().Single();
+            Assert.Equal(5m, Convert.ToDecimal(loLine["primarykeyno"]));
+            Assert.Equal("500", loLine["amt"]);
+            Assert.Equal("9001", loLine["contrano"]);
+        }
+
+        [Fact]
+        public void JournalcheckermakerFilters()
+        {
+            SeedVouchers();
+            // Criteria strings, one of them glued to the voucher range (<=5AND).
+            Assert.Equal("6", Vouchers(Journalcheckermaker(Database.Login("412"), "CHEQUE PROCESSED")));
+            Assert.Equal("5", Vouchers(Journalcheckermaker(Database.Login("412"), "ADVICE PAYT FRONTOFFICE PROCESSED", tnVoucherfilter: 1)));
+            // '|'-separated lists bound by name.
+            Assert.Equal("5,6", Vouchers(Journalcheckermaker(Database.Login("412"), tnParticularexchange: 0, tcExchangecode: "E4C1|'E4C2'")));
+            Assert.Equal("6", Vouchers(Journalcheckermaker(Database.Login("412"), tnEntirebranch: 0, tcBranchcode: "B4C2")));
+            Assert.Equal("5", Vouchers(Journalcheckermaker(Database.Login("412"), tnProductcode: 0, tcProductfilter: "P1")));
+            // A B login: its sub-branches (no blank entry), then its dealers.
+            var loLdcommon = Database.Login("412");
+            loLdcommon.gcBranchid = "B4C";
+            loLdcommon.gnSubho = 1;
+            loLdcommon.gaSubbranchho = new[] { "B4C1", "B4C2" };
+            Assert.Equal("5,6", Vouchers(Journalcheckermaker(loLdcommon)));
+            loLdcommon = Database.Login("412");
+            loLdcommon.gcBranchid = "B4C";
+            loLdcommon.gnSubho = loLdcommon.gnDealerfilter = 1;
+            loLdcommon.gaSubbranchho = new[] { "B4C1", "B4C2", "" };
+            loLdcommon.gaSubbranchcode = new[] { "D4C2", "" };
+            Assert.Equal("6", Vouchers(Journalcheckermaker(loLdcommon)));
+        }
+
         [Fact]
         public void ClosedConnectionsReturnNullWithTheirMessage()
         {
@@ -211,6 +289,10 @@ namespace cashandjournal.Tests
             loLdcommon.gcConn.Close();
             Assert.Null(Cashbankcheckermaker(loLdcommon));
             Assert.Equal("Connection Lost.", loLdcommon.gcErrormessage);
+            loLdcommon = Database.Login("412");
+            loLdcommon.gcConn.Close();
+            Assert.Null(Journalcheckermaker(loLdcommon));
+            Assert.Equal("Unable to Connect Server...Please contact Network Administrator...", loLdcommon.gcErrormessage);
         }
     }
 }

@@ -133,7 +133,7 @@ CREATE SCHEMA receiptfl;
 CREATE TABLE receiptfl.derived (rectid varchar, receiptbrcd varchar, documentno numeric, source_type varchar);
 
 -- getJournalcheckermaker (CashJournal.12.cs)
--- AUTOJVNO, JVFLAG and PAYRECIND are integer so that orafce's DECODE takes them with integer literals.
+-- JVFLAG and PAYRECIND are integer so that orafce's DECODE takes them with integer literals.
 CREATE TABLE advset (
   advsetsq numeric, transcode varchar, transtype numeric, transtypename varchar
 );
@@ -144,7 +144,7 @@ CREATE TABLE finbranchisource (
   branchcode varchar, branchname varchar
 );
 CREATE TABLE finjv (
-  advsetsq numeric, advtoname varchar, amount numeric, autojvno integer, bankname varchar, beneficiaryname varchar, candatetime date,
+  advsetsq numeric, advtoname varchar, amount numeric, autojvno numeric, bankname varchar, beneficiaryname varchar, candatetime date,
   canuserid numeric, chainnic varchar, checklistserialno varchar, chequedate date, chequedesp numeric, chequefavour varchar,
   chequeno varchar, chequerealisedamt numeric, chequerealizedate date, chequestatus varchar, chqsequenceno varchar, edittimestamp date,
   effectfromdate date, enduserid numeric, financialyear numeric, fincls varchar, fininsequenceno numeric, finpaymentadvtransno numeric,
@@ -198,8 +198,10 @@ CREATE TABLE productmast (
 );
 CREATE TABLE subusermast (
   subusercode numeric, subuserdesc varchar
-);-- DECODE of a numeric amount against an integer literal, and with four search/result pairs (orafce takes three).
-CREATE FUNCTION decode(numeric, numeric, numeric, numeric) RETURNS numeric LANGUAGE sql IMMUTABLE
+);-- DECODE of a numeric column against an integer literal, and with four search/result pairs (orafce takes three).
+CREATE FUNCTION decode(numeric, integer, numeric, numeric) RETURNS numeric LANGUAGE sql IMMUTABLE
+  AS $$ SELECT CASE WHEN $1 = $2 THEN $3 ELSE $4 END $$;
+CREATE FUNCTION decode(numeric, integer, text, text) RETURNS text LANGUAGE sql IMMUTABLE
   AS $$ SELECT CASE WHEN $1 = $2 THEN $3 ELSE $4 END $$;
 CREATE FUNCTION decode(anyelement, anyelement, text, anyelement, text, anyelement, text, anyelement, text, text) RETURNS text LANGUAGE sql IMMUTABLE
   AS $$ SELECT CASE $1 WHEN $2 THEN $3 WHEN $4 THEN $5 WHEN $6 THEN $7 WHEN $8 THEN $9 ELSE $10 END $$;

@@ -124,6 +124,12 @@ namespace Oracle.ManagedDataAccess.Client
             tcSql = Regex.Replace(tcSql, @"(?<=(?:\bSELECT|,)\s*)(-?\d+)(?=\s+AS\s+\w)", "CAST($1 AS numeric)", RegexOptions.IgnoreCase);
             // ROWID (not as an alias) is the row's physical address, PostgreSQL's ctid, read as text.
             tcSql = Regex.Replace(tcSql, @"(?<!\bAS\s+)\bROWID\b", "ctid::text", RegexOptions.IgnoreCase);
+            // ROWNUM = 1 as the last condition of a subquery: LIMIT 1.
+            tcSql = Regex.Replace(tcSql, @"\bROWNUM\s*=\s*1(?=\s*\))", "true LIMIT 1", RegexOptions.IgnoreCase);
+            // TRIM of a date or number: Oracle converts it to text first (PostgreSQL's TRIM takes text only).
+            tcSql = Regex.Replace(tcSql, @"\bTRIM\s*\((?!\s*(LEADING|TRAILING|BOTH)\b)", "TRIM(''||", RegexOptions.IgnoreCase);
+            // Division of two integer literals (5/24/60) is exact in Oracle, integer division in PostgreSQL.
+            tcSql = Regex.Replace(tcSql, @"(?<![\w.'$])(\d+)(?=\s*/\s*\d)", "$1.0");
             // Oracle (+) outer joins in a comma FROM list: the list becomes CROSS JOINs, each (+) table a LEFT JOIN on its conditions.
             return OuterJoins(tcSql);
         }

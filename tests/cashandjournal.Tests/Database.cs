@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using Npgsql;
 using Oracle.ManagedDataAccess.Client;
 using Xunit;
@@ -22,6 +23,14 @@ namespace cashandjournal.Tests
             loConnection.Open();
             using var loCommand = new NpgsqlCommand(tcSql, loConnection);
             loCommand.ExecuteNonQuery();
+        }
+
+        /// <summary>A new empty folder for a job's input and output files.</summary>
+        internal static string NewFolder()
+        {
+            string lcFolder = Path.Combine(Path.GetTempPath(), "cashjournal_" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(lcFolder);
+            return lcFolder;
         }
 
         /// <summary>A value as the program stores it in a flagged (encoded) column, under the key of Login.</summary>

@@ -9,13 +9,6 @@ namespace cashandjournal.Tests
     /// <summary>Debitcreditdigitalclifilter (23), FundsPayoutdigitalclifilter (24), getNriPinsdetails (25), LantevioPinsexport (26).</summary>
     public class DigitalcliPinsexportTests
     {
-        private static string NewFolder()
-        {
-            string lcFolder = Path.Combine(Path.GetTempPath(), "cj9_" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(lcFolder);
-            return lcFolder;
-        }
-
         // A DataTable XML with an inline schema, as DataTable.ReadXml needs it.
         private static string WriteXml(string tcFolder, DataTable toTable)
         {
@@ -60,7 +53,7 @@ namespace cashandjournal.Tests
         public void Debitcreditdigitalclifilter_lists_bills_and_interest_with_their_files()
         {
             Seed23();
-            string lcFolder = NewFolder() + "/";
+            string lcFolder = Database.NewFolder() + "/";
             File.WriteAllText(lcFolder + "utr-NSE-20250331-NSE.pdf", "pdf");
             var loLdcommon = Login23();
             DataTable loResult = Run23(loLdcommon, "ALLLEDGER", lcFolder);
@@ -107,7 +100,7 @@ namespace cashandjournal.Tests
             Database.Seed(@"DELETE FROM accdownloaddigitalcli WHERE ccd_firmnumber = 'F9B';
                 INSERT INTO accdownloaddigitalcli (ccd_firmnumber, ccd_finyear, ccd_clicode, ccd_voucherno, ccd_finistrumentamount, ccd_payflag, ccd_transactiontype)
                 VALUES ('F9B', '2024', 'CL1', 'V9B1', 900, 1, 1), ('F9B', '2024', 'CL2', 'V9B2', 800, 0, 1);");
-            string lcFolder = NewFolder();
+            string lcFolder = Database.NewFolder();
             File.WriteAllText(Path.Combine(lcFolder, "V9B3.png"), "png");
             var loXml = new DataTable("spanint");
             foreach (string lcColumn in new[] { "CCD_VOUCHERNO", "CCD_UNIQUEID", "CCD_CLICODE", "CCD_PAYOUTBANK", "CCD_PAYOUTBRANCH", "CCD_ACCOUNTNO", "CCD_NEFTCODE", "CCD_CUST" })
@@ -204,7 +197,7 @@ namespace cashandjournal.Tests
         {
             Database.Seed(@"DELETE FROM norlania.premier_banks WHERE gcfirmnumber = 'F9D';
                 INSERT INTO norlania.premier_banks VALUES ('TRUST9 ', 1, 'F9D'), ('OTHER', 0, 'F9D');");
-            string lcFolder = NewFolder();
+            string lcFolder = Database.NewFolder();
             var loXml = new DataTable("checkrun");
             foreach (string lcColumn in new[] { "ACCOUNT", "Client_accountno", "bank_account_number", "checkno", "lccreditaccountno" })
                 loXml.Columns.Add(lcColumn);
@@ -233,12 +226,12 @@ namespace cashandjournal.Tests
         public void LantevioPinsexport_missing_or_empty_xml_returns_null_with_its_message()
         {
             var loLdcommon = Database.Login("F9D");
-            Assert.Null(new cashjournal().LantevioPinsexport(loLdcommon, "/nonexistent/run.xml", NewFolder(), "CN", "DTO", DateTime.Today, DateTime.Today));
+            Assert.Null(new cashjournal().LantevioPinsexport(loLdcommon, "/nonexistent/run.xml", Database.NewFolder(), "CN", "DTO", DateTime.Today, DateTime.Today));
             Assert.StartsWith("LANTEVIO Deposit/Checkrun XML result file not found", loLdcommon.gcErrormessage);
             Assert.Null(loLdcommon.gcConn);
 
             loLdcommon = Database.Login("F9D");
-            Assert.Null(new cashjournal().LantevioPinsexport(loLdcommon, "", NewFolder(), "CN", "DTO", DateTime.Today, DateTime.Today));
+            Assert.Null(new cashjournal().LantevioPinsexport(loLdcommon, "", Database.NewFolder(), "CN", "DTO", DateTime.Today, DateTime.Today));
             Assert.Equal("LANTEVIO Deposit/Checkrun XML result file is Null.", loLdcommon.gcErrormessage);
         }
     }

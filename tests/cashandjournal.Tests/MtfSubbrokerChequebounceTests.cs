@@ -12,13 +12,6 @@ namespace cashandjournal.Tests
     {
         private static readonly DateTime gdMarch31 = new DateTime(2025, 3, 31);
 
-        private static string NewFolder()
-        {
-            string lcFolder = Path.Combine(Path.GetTempPath(), "cj_issue6_" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(lcFolder);
-            return lcFolder;
-        }
-
         private static object Scalar(string tcSql)
         {
             using var loConnection = new NpgsqlConnection(Database.ConnectionString);
@@ -60,7 +53,7 @@ INSERT INTO mtf_funding (firm_number, fin_year, exch_code, product_code, trans_d
         public void MtfOffsetWritesTwoReversingVouchersPerAccount()
         {
             SeedMtf("F6A", "N", 0);
-            string lcFolder = NewFolder();
+            string lcFolder = Database.NewFolder();
             DataTable loResult = RunMtf(Database.Login("F6A"), gdMarch31, gdMarch31, lcFolder, out string lcFile);
 
             Assert.NotNull(loResult);
@@ -88,7 +81,7 @@ INSERT INTO mtf_funding (firm_number, fin_year, exch_code, product_code, trans_d
         public void MtfOffsetChecksSetupProductOffsetAndSeriesFirst()
         {
             SeedMtf("F6B", "P", 3);
-            string lcFolder = NewFolder();
+            string lcFolder = Database.NewFolder();
             var loLdcommon = Database.Login("F6B");
             Assert.Null(RunMtf(loLdcommon, gdMarch31, new DateTime(2025, 4, 1), lcFolder, out _));
             Assert.Equal("End date is not within the financial year.", loLdcommon.gcErrormessage);
@@ -159,7 +152,7 @@ INSERT INTO posted_outstanding (head_branch_code, branch_code, series_code, bill
         [Fact]
         public void SubbrokerExportsSeriesWithBalancingLinesAndCountsThem()
         {
-            string lcFolder = NewFolder();
+            string lcFolder = Database.NewFolder();
             string lcXml = SeedSubbroker("F6C", lcFolder);
             var loLdcommon = Database.Login("F6C");
             DataTable loResult = RunSubbroker(loLdcommon, new DateTime(2024, 5, 1), new DateTime(2024, 5, 31), lcFolder, lcXml, out string lcFile);
@@ -184,7 +177,7 @@ INSERT INTO posted_outstanding (head_branch_code, branch_code, series_code, bill
         [Fact]
         public void SubbrokerChecksItsDatesAndTransferFile()
         {
-            string lcFolder = NewFolder();
+            string lcFolder = Database.NewFolder();
             string lcXml = SeedSubbroker("F6D", lcFolder);
             var loLdcommon = Database.Login("F6D");
             Assert.Null(RunSubbroker(loLdcommon, new DateTime(2024, 5, 31), new DateTime(2024, 5, 1), lcFolder, lcXml, out _));
@@ -227,7 +220,7 @@ INSERT INTO msubbalmaster VALUES
         }
 
         private static DataTable RunCheques(Ldcommon.ldclasslibrary loLdcommon, double tnCharge, int tnSeperateentry) =>
-            new cashjournal().Chequebouncecharge(new DateTime(2024, 4, 1), gdMarch31, loLdcommon, 1, tnCharge, NewFolder(), "", "", "", "", "", "", "",
+            new cashjournal().Chequebouncecharge(new DateTime(2024, 4, 1), gdMarch31, loLdcommon, 1, tnCharge, Database.NewFolder(), "", "", "", "", "", "", "",
                 "", "OFFACC", gdMarch31, "", 0, "CG", "SG", "IG", "UG", 0, tnSeperateentry);
 
         private static string[] Sides(DataTable toResult, string tcColumns) =>

@@ -245,7 +245,7 @@ CREATE TABLE mainstring (firmnumber varchar(10), financialyear numeric(4), vtype
 CREATE TABLE amaster (acode varchar(20), aname varchar(100));
 CREATE TABLE firmaccess (firmnumber varchar(10), userid varchar(20), branchcode varchar(10), loginid numeric(10));
 -- Oracle's TO_CHAR of a character value returns it unchanged.
-CREATE OR REPLACE FUNCTION to_char(text) RETURNS text LANGUAGE sql IMMUTABLE AS 'SELECT $1';
+CREATE FUNCTION to_char(text) RETURNS text LANGUAGE sql IMMUTABLE AS 'SELECT $1';
 
 -- Paymentrequest (cashjournal.7.cs): the FN_ functions read the firm, client-id and collateral tables below; a client's ledger
 -- balance is the sum of its MAINSTRING entries (debit positive) up to the date.

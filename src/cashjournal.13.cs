@@ -465,7 +465,7 @@ namespace cashandjournal
                 string lcBranchcode = string.Empty;
                 string lcSalesmancode = string.Empty;
 
-                // Rows with flagname 1 have their four code columns decoded through lcdcrypt9999.
+                // Rows with flagname 1 have their four code columns decoded through EncryptDecrypt.
                 // All other rows are taken as stored. Both kinds are trimmed before being written
                 // back.
                 for (int lnProcessrows = 0; lnProcessrows <= loDatatable.Rows.Count - 1; lnProcessrows++)

@@ -15,8 +15,10 @@ namespace cashandjournal
 
         /// <summary>
         /// Encodes or decodes a flagged column value: the same call does both. Each printable character c
-        /// becomes (k - c) mod 95 over the printable ASCII range, k running over the context's key; other
-        /// characters, and every value while no key is set, stay as they are.
+        /// other than a space becomes (k - c) mod 94 over the printable ASCII range above the space, k running
+        /// over the context's key from its start again after each space, so a value joined from encoded parts
+        /// with spaces decodes part by part; spaces, other characters, and every value while no key is set,
+        /// stay as they are.
         /// </summary>
         internal string EncryptDecrypt(string tcValue, int tnDatasessionid, Ldcommon.ldclasslibrary loLdcommon)
         {
@@ -24,11 +26,13 @@ namespace cashandjournal
             if (string.IsNullOrEmpty(tcValue) || string.IsNullOrEmpty(lcKey))
                 return tcValue;
             StringBuilder loResult = new StringBuilder(tcValue.Length);
-            for (int lnIndex = 0; lnIndex < tcValue.Length; lnIndex++)
+            for (int lnIndex = 0, lnPosition = 0; lnIndex < tcValue.Length; lnIndex++)
             {
                 char lcChar = tcValue[lnIndex];
-                int lnKey = lcKey[lnIndex % lcKey.Length];
-                loResult.Append(lcChar >= ' ' && lcChar <= '~' ? (char)(' ' + ((lnKey - lcChar) % 95 + 95) % 95) : lcChar);
+                int lnKey = lcKey[lnPosition++ % lcKey.Length];
+                if (lcChar == ' ')
+                    lnPosition = 0;
+                loResult.Append(lcChar > ' ' && lcChar <= '~' ? (char)('!' + ((lnKey - lcChar) % 94 + 94) % 94) : lcChar);
             }
             return loResult.ToString();
         }

@@ -9,11 +9,11 @@ namespace cashandjournal.Tests
     /// <summary>getChqBounce_Ralletix (cashjournal.19.cs), getInvoicenumber (cashjournal.20.cs), Clientgstcharges (cashjournal.22.cs).</summary>
     public class ChqbounceInvoiceGstchargesTests
     {
-        // Two disbursement vouchers in January 2024: C1 (encoded, sub-branch SB1, family FM1, dealer B1) and
+        // Two disbursement vouchers in January 2024: C1 (encoded, sub-branch SB1, family FM1, dealer B1, named Ravi Kumar in encoded parts) and
         // C2 (plain, sub-branch SB2, family FM2, dealer B2 with team leader T1); V3 is a MIG voucher, V4 is in February.
         private static void SeedLoans()
         {
-            string lcC1 = Database.Encode("EXT-001"), lcB1 = Database.Encode("B1");
+            string lcC1 = Database.Encode("EXT-001").Replace("'", "''"), lcB1 = Database.Encode("B1"), lcRavi = Database.Encode("Ravi"), lcKumar = Database.Encode("Kumar");
             Database.Seed($@"
 DELETE FROM loantransactions WHERE firmnumber = 'F8A'; DELETE FROM loanmanagement WHERE firmnumber = 'F8A';
 DELETE FROM ldclientregister WHERE firmnumber = 'F8A'; DELETE FROM aadhaaracknowledge WHERE firmnumber = 'F8A';
@@ -23,7 +23,7 @@ INSERT INTO ldclientregister (firmnumber, clientid, clientidext, pg, clientname,
  ('F8A', 'C2', 'EXT-002', 0, 'Client Two', 'PAN2', '1990-06-02', '2 Hill Rd', NULL, 'SB2', 'SB2', 'FM2');
 INSERT INTO aadhaaracknowledge VALUES ('F8A', 'C1', 'AAD1'), ('F8A', 'C2', 'AAD2');
 INSERT INTO brokerreg (firmnumber, code, firstname, lastname, adr1, adr2, adr3, adr4, landmark, area, teamlcode) VALUES
- ('F8A', '{lcB1}', 'X', 'Y', 'a', 'b', 'c', 'd', 'e', 'f', NULL), ('F8A', 'B2', 'Ravi', 'Kumar', 'a', 'b', 'c', 'd', 'e', 'f', 'T1');
+ ('F8A', '{lcB1}', '{lcRavi}', '{lcKumar}', 'a', 'b', 'c', 'd', 'e', 'f', NULL), ('F8A', 'B2', 'Ravi', 'Kumar', 'a', 'b', 'c', 'd', 'e', 'f', 'T1');
 INSERT INTO teamleadersreg VALUES ('F8A', 'T1', 'Anil', 'Rao');
 INSERT INTO loanmanagement VALUES ('F8A', 'L1', 'R0', 'C1', 100000, '2024-01-05', '0', '{lcB1}', '{lcB1}', 'O'),
  ('F8A', 'L2', 'R1', 'C2', 50000, '2024-01-06', '2', 'B2', 'B2', 'O');
@@ -52,6 +52,13 @@ INSERT INTO loantransactions VALUES ('F8A', 'L1', 'V1', '2024', '30', '01', '1',
             Assert.Equal("06/01/2024", loC2["LOANDATE"]);
             Assert.Equal("L2R1", loC2["LOANNO"]);
             Assert.Equal("AAD2", loC2["AADHARNO"]);
+        }
+
+        [Fact]
+        public void ChqbounceDecodesAFlaggedDealerNameJoinedFromEncodedParts()
+        {
+            SeedLoans();
+            Assert.Equal("Ravi Kumar", Loans(Database.Login("F8A")).Select("VOUCHERNUMBER = 'V1'")[0]["DEALERNAME"]);
         }
 
         [Fact]

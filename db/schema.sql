@@ -63,7 +63,7 @@ CREATE TABLE msubbalmaster (firmnumber varchar(10), branchcode varchar(10), slco
   chqpaycharge varchar(100), chqpaytentry numeric(18,2), chqpaybatchamount numeric(18,2), dscr varchar(100), paymentmode varchar(20),
   chqbouncecharge varchar(100), igstchargetext varchar(100), cgstchargetext varchar(100), sgstchargetext varchar(100),
   ugstchargetext varchar(100), cgstchargetext1 varchar(100), cgstchargetext2 varchar(100));
-CREATE TABLE branch (branchcode varchar(10), branchho varchar(10));
+CREATE TABLE branch (branchcode varchar(10), branchho varchar(10), dealercode varchar(10), acd_branchcode varchar(10));
 CREATE TABLE usersettings (firmnumber varchar(10), userid varchar(20), branchho varchar(10), branchhomanagement numeric(1));
 -- Debitcreditdigitalclifilter (cashjournal.23.cs), FundsPayoutdigitalclifilter (cashjournal.24.cs),
 -- getNriPinsdetails (cashjournal.25.cs), LantevioPinsexport (cashjournal.26.cs)

@@ -134,7 +134,7 @@ try
                   }
                   if (loLdcommon.gnFamilyfilter == 1 || loLdcommon.gnSubFamilyfilter == 1 || loLdcommon.gnDealerfilter == 1 || loLdcommon.gnTeamleaderfilter == 1 || loLdcommon.gnIntroducerfilter == 1 || loLdcommon.gnRelationshipfilter == 1 || loLdcommon.gnCurDealerfilter == 1 || loLdcommon.gnCurDealerfilter == 1 || loLdcommon.gnCrossdealerfilter == 1)
                   {
-                     lcBranchho += " AND (";
+                     lcBranchho += " AND ACNTRANS.BRANCHID IN (SELECT BRANCH.BRANCHCODE FROM BRANCH WHERE (";
                      for (lnCounter = 0; lnCounter <= loLdcommon.gaSubbranchcode.Length - 1; lnCounter++)
                      {
                         if (loLdcommon.gnFamilyfilter == 1) {
@@ -162,7 +162,7 @@ try
                            }
                            else
                            {
-                              lcBranchho += ")";
+                              lcBranchho += "))";
                               break;
                            }
                         }
@@ -200,7 +200,7 @@ try
                   }
                   if (loLdcommon.gnFamilyfilter == 1 || loLdcommon.gnSubFamilyfilter == 1 || loLdcommon.gnDealerfilter == 1 || loLdcommon.gnTeamleaderfilter == 1 || loLdcommon.gnIntroducerfilter == 1 || loLdcommon.gnRelationshipfilter == 1 || loLdcommon.gnCurDealerfilter == 1 || loLdcommon.gnCurDealerfilter == 1 || loLdcommon.gnCrossdealerfilter == 1)
                   {
-                     lcBranchho += " AND (";
+                     lcBranchho += " AND ACNTRANS.BRANCHID IN (SELECT BRANCH.BRANCHCODE FROM BRANCH WHERE (";
                      for (lnCounter = 0; lnCounter <= loLdcommon.gaSubbranchcode.Length - 1; lnCounter++)
                      {
                         if (loLdcommon.gnFamilyfilter == 1) {
@@ -228,7 +228,7 @@ try
                            }
                            else
                            {
-                              lcBranchho += ")";
+                              lcBranchho += "))";
                               break;
                            }
                         }
@@ -324,7 +324,7 @@ try
          lcSqlstatement += "CONTRA.VOUCHERNUMBER AS CONTRAVOUCHER,ACNTCONTROL.CASHACCODE,ACNT.PARTICULARTYPE AS PAYMENTTYPE,ACNTRANS.FIRMNUMBER AS FIRMNUMBER,ACNTRANS.BRANCHID,ACNTRANS.PRODUCTCODE AS PRODUCTCODE,";
          lcSqlstatement += "ACNT.ACNAME ACNAME,ACNT.ENCODED B_ENCODED";
          lcSqlstatement += " FROM ACNTRANS";
-         lcSqlstatement += " INNER JOIN ACNTCONTROL ON ACNTRANS.FIRMNUMBER = ACNTCONTROL.FIRMNUMBER";
+         lcSqlstatement += " INNER JOIN ACNTCONTROL ON ACNTRANS.FIRMNUMBER = ACNTCONTROL.FIRMNUMBER AND ACNTRANS.CASHACCODE = ACNTCONTROL.CASHACCODE";
          lcSqlstatement = lcSqlstatement + " AND ACNTRANS.FIRMNUMBER = '" + loLdcommon.gcFirmnumber + "'";
          lcSqlstatement = lcSqlstatement + " AND ACNTCONTROL.CASHACCODE = :CASHBANKCODE";
          lcSqlstatement = lcSqlstatement + " AND ACNTCONTROL.FINYEAR = " + loLdcommon.gnFinancialyear.ToString() + " ";
@@ -362,7 +362,7 @@ try
             string lcCashdetails, lcVoucherdetails, lcParticulardetails, lcAccountdetails;
             if (Convert.ToString(loDatatable.Rows[lnRow]["B_ENCODED"]) == "1")
             {
-               lcCashdetails = EncryptDecrypt(loDatatable.Rows[lnRow]["CASHACCODE"].ToString(), tnDatasessionid, loLdcommon);
+               lcCashdetails = Convert.ToString(loDatatable.Rows[lnRow]["CASHACCODE"]);
                lcVoucherdetails = EncryptDecrypt(loDatatable.Rows[lnRow]["VOUCHERNUMBER"].ToString(), tnDatasessionid, loLdcommon);
                lcParticulardetails = EncryptDecrypt(loDatatable.Rows[lnRow]["PARTICULARS"].ToString(), tnDatasessionid, loLdcommon);
                lcAccountdetails = EncryptDecrypt(loDatatable.Rows[lnRow]["ACNAME"].ToString(), tnDatasessionid, loLdcommon);
@@ -469,7 +469,7 @@ try
             lcSqlstatement += "ACNTRANS.FIRMNUMBER AS FIRMNUMBER,ACNTRANS.BRANCHID,ACNTRANS.SUBBRANCHID,ACNTRANS.PRODUCTCODE AS PRODUCTCODE,";
             lcSqlstatement += "' ' AS VOUCHERDATE1,0 AS DEBITBAL,0 AS CREDITBAL,0 AS RBALANCE";
             lcSqlstatement = lcSqlstatement + " FROM ACNTRANS " + lcExchangedetails;
-            lcSqlstatement = lcSqlstatement + " INNER JOIN ACNTCONTROL ON ACNTRANS.FIRMNUMBER = ACNTCONTROL.FIRMNUMBER AND ACNTRANS.FIRMNUMBER = '" + loLdcommon.gcFirmnumber + "'";
+            lcSqlstatement = lcSqlstatement + " INNER JOIN ACNTCONTROL ON ACNTRANS.FIRMNUMBER = ACNTCONTROL.FIRMNUMBER AND ACNTRANS.CASHACCODE = ACNTCONTROL.CASHACCODE AND ACNTRANS.FIRMNUMBER = '" + loLdcommon.gcFirmnumber + "'";
             lcSqlstatement = lcSqlstatement + " AND ACNTCONTROL.CASHACCODE = :CASHBANKCODE";
             lcSqlstatement = lcSqlstatement + " AND ACNTCONTROL.FINYEAR = " + loLdcommon.gnFinancialyear.ToString() + " ";
             lcSqlstatement += " LEFT OUTER JOIN ACNT ON ACNTRANS.FIRMNUMBER = ACNT.FIRMNUMBER ";
@@ -502,7 +502,7 @@ try
             lcSqlstatement += "LEFT OUTER JOIN ACNT ON ACNTRANS.FIRMNUMBER = ACNT.FIRMNUMBER ";
             lcSqlstatement += "AND ACNTRANS.BRANCHID = ACNT.BRANCHID AND ACNTRANS.PARTICULARS = ACNT.ACCODE ";
             lcSqlstatement += "LEFT OUTER JOIN INSTHEAD ON ACNT.FIRMNUMBER = INSTHEAD.FIRMNUMBER AND ACNT.INSTHEADCODE =INSTHEAD.INSTHEADCODE ";
-            lcSqlstatement += "INNER JOIN ACNTCONTROL ON ACNTRANS.FIRMNUMBER = ACNTCONTROL.FIRMNUMBER";
+            lcSqlstatement += "INNER JOIN ACNTCONTROL ON ACNTRANS.FIRMNUMBER = ACNTCONTROL.FIRMNUMBER AND ACNTRANS.CASHACCODE = ACNTCONTROL.CASHACCODE";
             lcSqlstatement = lcSqlstatement + " AND ACNTRANS.FIRMNUMBER = '" + loLdcommon.gcFirmnumber + "'";
             lcSqlstatement = lcSqlstatement + " AND ACNTCONTROL.CASHACCODE = :CASHBANKCODE";
             lcSqlstatement = lcSqlstatement + " INNER JOIN ZONEMASTER ON EXCHANGE.ZNCODE = ZONEMASTER.ZNCODE" + lcExchangename + lcRegiondetails;
@@ -542,7 +542,7 @@ try
                string lcCashdetails, lcVoucherdetails, lcParticulardetails, lcAccountdetails;
                if (Convert.ToString(loDatatable.Rows[lnRow]["B_ENCODED"]) == "1")
                {
-                  lcCashdetails = EncryptDecrypt(loDatatable.Rows[lnRow]["CASHACCODE"].ToString(), tnDatasessionid, loLdcommon);
+                  lcCashdetails = Convert.ToString(loDatatable.Rows[lnRow]["CASHACCODE"]);
                   lcVoucherdetails = EncryptDecrypt(loDatatable.Rows[lnRow]["VOUCHERNUMBER"].ToString(), tnDatasessionid, loLdcommon);
                   lcParticulardetails = EncryptDecrypt(loDatatable.Rows[lnRow]["PARTICULARS"].ToString(), tnDatasessionid, loLdcommon);
                   lcAccountdetails = EncryptDecrypt(loDatatable.Rows[lnRow]["ACNAME1"].ToString(), tnDatasessionid, loLdcommon);
@@ -567,7 +567,7 @@ try
                string lcCashdetails, lcVoucherdetails, lcParticulardetails, lcAccountdetails;
                if (Convert.ToString(loDatatable.Rows[lnRow]["B_ENCODED"]) == "1")
                {
-                  lcCashdetails = EncryptDecrypt(loDatatable.Rows[lnRow]["CASHACCODE"].ToString(), tnDatasessionid, loLdcommon);
+                  lcCashdetails = Convert.ToString(loDatatable.Rows[lnRow]["CASHACCODE"]);
                   lcVoucherdetails = EncryptDecrypt(loDatatable.Rows[lnRow]["VOUCHERNUMBER"].ToString(), tnDatasessionid, loLdcommon);
                   lcParticulardetails = EncryptDecrypt(loDatatable.Rows[lnRow]["PARTICULARS"].ToString(), tnDatasessionid, loLdcommon);
                   lcAccountdetails = EncryptDecrypt(loDatatable.Rows[lnRow]["ACNAME"].ToString(), tnDatasessionid, loLdcommon);
@@ -730,7 +730,7 @@ try
                string lcCashdetails, lcVoucherdetails, lcParticulardetails, lcAccountdetails;
                if (Convert.ToString(loDatatable.Rows[lnRow]["B_ENCODED"]) == "1")
                {
-                  lcCashdetails = EncryptDecrypt(loDatatable.Rows[lnRow]["CASHACCODE"].ToString(), tnDatasessionid, loLdcommon);
+                  lcCashdetails = Convert.ToString(loDatatable.Rows[lnRow]["CASHACCODE"]);
                   lcVoucherdetails = EncryptDecrypt(loDatatable.Rows[lnRow]["VOUCHERNUMBER"].ToString(), tnDatasessionid, loLdcommon);
                   lcParticulardetails = EncryptDecrypt(loDatatable.Rows[lnRow]["PARTICULARS"].ToString(), tnDatasessionid, loLdcommon);
                   lcAccountdetails = EncryptDecrypt(loDatatable.Rows[lnRow]["ACNAME"].ToString(), tnDatasessionid, loLdcommon);
@@ -797,7 +797,7 @@ try
                string lcCashdetails, lcVoucherdetails, lcParticulardetails, lcAccountdetails;
                if (Convert.ToString(loDatatable.Rows[lnRow]["B_ENCODED"]) == "1")
                {
-                  lcCashdetails = EncryptDecrypt(loDatatable.Rows[lnRow]["CASHACCODE"].ToString(), tnDatasessionid, loLdcommon);
+                  lcCashdetails = Convert.ToString(loDatatable.Rows[lnRow]["CASHACCODE"]);
                   lcVoucherdetails = EncryptDecrypt(loDatatable.Rows[lnRow]["VOUCHERNUMBER"].ToString(), tnDatasessionid, loLdcommon);
                   lcParticulardetails = EncryptDecrypt(loDatatable.Rows[lnRow]["PARTICULARS"].ToString(), tnDatasessionid, loLdcommon);
                   lcAccountdetails = EncryptDecrypt(loDatatable.Rows[lnRow]["ACNAME"].ToString(), tnDatasessionid, loLdcommon);

@@ -84,6 +84,60 @@ namespace cashandjournal.Tests
             Assert.Equal("Records Count - 0", loLdcommon.gcErrormessage);
         }
 
+        // Firm F3M has two bank accounts, CB01 (W301, W302) and CB02 (W401); firm F3C has cash account 01CASH with a plain entry
+        // K501 and an entry K502 of the encoded party P200. Both on branch H0371 of Seed.
+        private static void SeedAccounts()
+        {
+            Seed();
+            Database.Seed(@"DELETE FROM acntrans WHERE firmnumber IN ('F3M','F3C'); DELETE FROM acntcontrol WHERE firmnumber IN ('F3M','F3C');
+                DELETE FROM acnt WHERE firmnumber IN ('F3M','F3C');
+                INSERT INTO acntcontrol VALUES ('F3M',2024,'BANKSG','CB01'),('F3M',2024,'BANKSG','CB02'),('F3C',2024,'CASHSG','01CASH');
+                INSERT INTO acnt VALUES ('F3M','P001','H0371','Alpha',0,'R','CHQ1','T1','IH1',1),('F3C','P100','H0371','Plain',0,'R','CHQ1','T1','IH1',1),
+                 ('F3C','" + Enc("P200") + "','H0371','" + Enc("Secret Beta") + @"',1,'P','CHQ2','T1','IH1',1);
+                INSERT INTO acntrans (firmnumber,branchid,subbranchid,trandate,slno,vouchernumber,credit,debit,particulars,trantype,productcode,isdeleted,cashaccode,finyear) VALUES
+                 ('F3M','H0371','S1','2024-04-10',1,'W301',500,0,'P001','RC',1,0,'CB01',2024),
+                 ('F3M','H0371','S1','2024-04-15',1,'W401',250,0,'P001','RC',1,0,'CB02',2024),
+                 ('F3M','H0371','S1','2024-05-01',1,'W302',0,30,'P001','PY',1,0,'CB01',2024),
+                 ('F3C','H0371','S1','2024-04-11',1,'K501',150.75,0,'P100','RC',1,0,'01CASH',2024),
+                 ('F3C','H0371','S1','2024-04-12',1,'" + Enc("K502") + "',0,75.25,'" + Enc("P200") + @"','PY',1,0,'01CASH',2024);");
+        }
+
+        [Fact]
+        public void BookOfOneAccountLeavesOutTheFirmsOtherAccounts()
+        {
+            SeedAccounts();
+            DataTable loBank = Run(Database.Login("F3M"), "CB01", 4).Tables["CASHBANK"];
+            Assert.Equal(new[] { "W301", "W302" }, loBank.Rows.Cast<DataRow>().Select(r => (string)r["VOUCHERNUMBER"]));
+            DataTable loBook = Run(Database.Login("F3M"), "CB01", 2).Tables["CASHBANK"];
+            Assert.Equal(470m, Dec(loBook.Rows[loBook.Rows.Count - 1], "RBALANCE"));
+        }
+
+        [Fact]
+        public void CashBookKeepsTheEncodedPartysEntryByTheControlCode()
+        {
+            SeedAccounts();
+            DataTable loCash = Run(Database.Login("F3C"), "01CASH", 5).Tables["CASHBANK"];
+            Assert.Equal(new[] { "K501", "K502" }, loCash.Rows.Cast<DataRow>().Select(r => (string)r["VOUCHERNUMBER"]).OrderBy(v => v));
+            Assert.Equal("01CASH", loCash.Rows[0]["CASHACCODE"]);
+            Assert.Equal(new[] { 150.75m, 75.25m }, new[] { "DEBIT", "CREDIT" }.Select(c => loCash.Rows.Cast<DataRow>().Sum(r => Dec(r, c))));
+            Assert.Empty(Run(Database.Login("F3C"), "01CASH", 4).Tables["CASHBANK"].Rows);
+        }
+
+        [Fact]
+        public void FamilyFilterKeepsTheEntriesOfTheFamilysBranches()
+        {
+            Seed();
+            Database.Seed("DELETE FROM branch WHERE branchcode IN ('H0371','H0372'); INSERT INTO branch (branchcode, dealercode) VALUES ('H0371','FAM1'),('H0372','FAM2');");
+            var loLdcommon = Database.Login("F3A");
+            loLdcommon.gcBranchid = "H03";
+            loLdcommon.gnSubho = 1;
+            loLdcommon.gaSubbranchho = new[] { "H0371", "H0372", "" };
+            loLdcommon.gnFamilyfilter = 1;
+            loLdcommon.gaSubbranchcode = new[] { "FAM1", "" };
+            DataTable loBook = Run(loLdcommon, "CB01", 2).Tables["CASHBANK"];
+            Assert.Equal(new[] { "V0001", "V0003", "V0004" }, loBook.Rows.Cast<DataRow>().Select(r => (string)r["VOUCHERNUMBER"]).OrderBy(v => v));
+        }
+
         [Fact]
         public void ExchangeRegionAndBranchFiltersKeepTheirEntries()
         {
@@ -117,15 +171,15 @@ namespace cashandjournal.Tests
         public void FailingStatementReturnsNullWithTheErrorAndItsLine()
         {
             Seed();
-            // the family filter names an alias (BRANCH) that no statement of the job joins
+            // the dealer filter names an alias (BRID) that no statement of the job joins
             var loLdcommon = Database.Login("F3A");
             loLdcommon.gcBranchid = "H03";
             loLdcommon.gnSubho = 1;
             loLdcommon.gaSubbranchho = new[] { "H0371", "" };
-            loLdcommon.gnFamilyfilter = 1;
+            loLdcommon.gnDealerfilter = 1;
             loLdcommon.gaSubbranchcode = new[] { "FAM1", "" };
             Assert.Null(Run(loLdcommon, "CB01", 2));
-            Assert.Matches(@"(?s)^Error : .*""branch"".*Class and Method : getcashbankdetails, Error Line No :\d{3}$", loLdcommon.gcErrormessage);
+            Assert.Matches(@"(?s)^Error : .*""brid"".*Class and Method : getcashbankdetails, Error Line No :\d{3}$", loLdcommon.gcErrormessage);
             Assert.Null(loLdcommon.gcConn);
         }
 

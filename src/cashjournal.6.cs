@@ -65,7 +65,7 @@ namespace cashandjournal
                 lcclmncls = lcclmncls + " and   t.lcfirmcode=:firmcode";
                 lcclmn2 = lcclmn2 + " and   a.lcfirmcode=:firmcode";
 
-                lcsql = " select a.lcCashbankNo lcVoucherNo,a.ldCashbankDate ldVoucherDate,a.lnTotAmount lnTotAmount, ";
+                lcsql = " select c.lcCashbankNo lcVoucherNo,c.ldCashbankDate ldVoucherDate,c.lnTotAmount lnTotAmount, ";
                 lcsql = lcsql + " Streetadress strStreetAddress,Companyname strCompanyName ,b.lcLocation lcLocation, ";
                 lcsql = lcsql + " b.LCPNNO lcPNNo,b.LCCSTNO lcCstNo,c.lcAccountcode lcAccountCode,";
                 lcsql = lcsql + " d.lcCashbookrefno lcCashbookRefNo,d.ldCashbookrefdate ldCashbookRefDate,";
@@ -76,7 +76,7 @@ namespace cashandjournal
                 lcsql = lcsql + " where a.lcfirmcode=b.lcfirmcode and a.lcbrnchid=b.lcbrnchid and c.lcFirmcode=a.lcFirmcode ";
                 lcsql = lcsql + " and c.lcBrnchid=a.lcBrnchid and a.lcFirmcode=c.lcFirmcode and a.lcHomebranchid=c.lcBrnchid ";
 
-                lcsql = lcsql + " and (UPPER(c.lnSrno)=A.lnSrno or UPPER(c.lnSrno)=A.lncode) and c.lcaccountcode=e.lcAccountcode ";
+                lcsql = lcsql + " and (UPPER(c.lnSrno)=A.lnSrno or UPPER(c.lnSrno)=A.lncode) and c.lcaccountcode=e.lcAccountcode and e.lcFirmcode=c.lcFirmcode ";
                 lcsql = lcsql + " and a.lcactivitycode=f.lcactivitycode(+)";
                 lcsql = lcsql + " and a.lcactivityobjcode=g.lcactivityobjcode(+)";
                 lcsql = lcsql + " and c.lcCashbankno=d.lCcashbankno and   c.lcFirmcode=d.lcFirmcode and   c.lcBrnchid=d.lcBrnchid ";
@@ -136,6 +136,7 @@ namespace cashandjournal
                 lcsql = lcsql + " and   r.lcActivitycode(+)=a.lcActivitycode and   s.lcActivityobjcode(+)=a.lcActivityobjcode and   t.lccashbankno=:voucherno";
                 lcsql = lcsql + " and   t.lctype=" + lcltype + " ";
                 lcsql = lcsql + " and   t.lnfinancialyear=" + loLdcommon.gnFinancialyear.ToString() + " ";
+                lcsql = lcsql + " and   t.lcBrnchid in (select lcHomebranchid from tfirm where lcFirmcode=t.lcFirmcode)";
                 lcsql = lcsql + lcclmncls + lcclmn2;
                 if (lcltype == "'001'")
                 {

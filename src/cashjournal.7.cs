@@ -437,7 +437,9 @@ namespace cashandjournal
                 lcSql = lcSql + "      , FN_EMAIL_ID(A.CLIENT_CODE) AS EMAIL \n";
                 lcSql = lcSql + "      , A.BRANCH_CODE \n";
                 lcSql = lcSql + "      , FN_COLLATERALS(A.CLIENT_CODE, TO_CHAR(SYSDATE, 'YYYY/MM/DD')) AS COLLATERAL \n";
-                string lcNoaccess = loLdcommon.gnAccessControl == 1 ? "      , 'N' AS ACCESSCONTROL \n      , '" + loLdcommon.gcUserid + "'" : "";
+                string lcNoaccess = loLdcommon.gnAccessControl == 1 ? "      , 'N' AS ACCESSCONTROL \n      , :pUserid" : "";
+                if (loLdcommon.gnAccessControl == 1)
+                    loParams.Add(new OracleParameter("pUserid", OracleDbType.Varchar2, loLdcommon.gcUserid, ParameterDirection.Input));
                 lcSql = lcSql + lcNoaccess;
                 lcSql = lcSql + "   FROM CLIENT_DETAILS A \n";
                 lcSql = lcSql + "   LEFT OUTER JOIN ACCOUNT_MASTER D ON A.CLIENT_CODE = D.CLIENT_CODE \n";

@@ -12,10 +12,10 @@ namespace cashandjournal.Tests
 DELETE FROM tfirm WHERE lcfirmcode = 'F5A'; DELETE FROM tbranch WHERE lcfirmcode = 'F5A'; DELETE FROM tcashbank WHERE lcfirmcode = 'F5A';
 DELETE FROM tcashbankdetail WHERE lcfirmcode = 'F5A'; DELETE FROM taccount WHERE lcfirmcode = 'F5A';
 DELETE FROM tactivity WHERE lcactivitycode LIKE 'F5A%'; DELETE FROM tactivityobject WHERE lcactivityobjcode LIKE 'F5A%'; DELETE FROM tcrccode WHERE lccrccode LIKE 'F5A%';
-INSERT INTO tfirm VALUES ('F5A','B1','B1','JE0001','2024-05-10',300,'1 Market St','Alpha Ltd','1','X','F5AACT','F5AOBJ');
+INSERT INTO tfirm VALUES ('F5A','B1','B1','1 Market St','Alpha Ltd','1','X','F5AACT','F5AOBJ');
 INSERT INTO tbranch VALUES ('F5A','B1','Mumbai','PN1','CST1');
-INSERT INTO tcashbank VALUES ('F5A','B1','JE0001','2024-05-10','001',2024,'F5ACASH',300,'F5ACRC','1'),
-  ('F5A','B1','JE0001','2023-05-10','001',2023,'F5ACASH',50,'F5ACRC','1'), ('F5A','B1','CB0001','2024-06-01','002',2024,'F5ABANK',70,'F5ACRC','1');
+INSERT INTO tcashbank VALUES ('F5A','B1','JE0001','2024-05-10','001',2024,'F5ACASH',300,'F5ACRC','1',300),
+  ('F5A','B1','JE0001','2023-05-10','001',2023,'F5ACASH',50,'F5ACRC','1',50), ('F5A','B1','CB0001','2024-06-01','002',2024,'F5ABANK',70,'F5ACRC','1',70);
 INSERT INTO tcashbankdetail VALUES ('F5A','B1','JE0001','2024-05-10','REF1','2024-05-09',100,'10','F5ABANK',NULL,NULL,NULL,NULL),
   ('F5A','B1','JE0001','2024-05-10','REF1','2024-05-09',200,'1','F5ACASH',NULL,NULL,NULL,NULL),
   ('F5A','B1','JE0001','2023-05-10','REF0','2023-05-09',50,'1','F5ACASH',NULL,NULL,NULL,NULL),
@@ -46,6 +46,21 @@ INSERT INTO tcrccode VALUES ('F5ACRC','Head office');";
             Assert.Equal("", loLines.Rows[1]["lcActivityName"]);
             Assert.Equal("Returns 2", loLdcommon.gcErrormessage);
             Assert.Null(loLdcommon.gcConn);
+        }
+
+        [Fact]
+        public void ZoomHeaderShowsTheVoucherOnceALineAndTheLinesOfItsBranchOnly()
+        {
+            // Account F5ACASH also in firm F5Y; JE0001 also in branch B2 of F5A (line 3).
+            Database.Seed(ZoomSeed + @"DELETE FROM taccount WHERE lcfirmcode = 'F5Y'; INSERT INTO taccount VALUES ('F5Y','F5ACASH','Cash of Y',NULL,NULL);
+INSERT INTO tcashbank VALUES ('F5A','B2','JE0001','2024-05-10','001',2024,'F5ACASH',25,'F5ACRC','1',25);
+INSERT INTO tcashbankdetail VALUES ('F5A','B2','JE0001','2024-05-10','REF3','2024-05-09',25,'3','F5ACASH',NULL,NULL,NULL,NULL);");
+            var loLdcommon = Database.Login("F5A");
+            DataSet loDs = new cashjournal().getCashbankrecpayzoom("JE0001", loLdcommon, null);
+            Assert.Equal(new[] { "JE0001|2024-05-10|Cash", "JE0001|2024-05-10|Cash" },
+                loDs.Tables["Table"].Rows.Cast<DataRow>().Select(r => $"{r["lcVoucherNo"]}|{(DateTime)r["ldVoucherDate"]:yyyy-MM-dd}|{r["lcAccDescription"]}"));
+            Assert.Equal(new[] { "1", "10" }, loDs.Tables["Table1"].Rows.Cast<DataRow>().Select(r => r["lnId"].ToString()));
+            Assert.Equal("Returns 2", loLdcommon.gcErrormessage);
         }
 
         [Fact]

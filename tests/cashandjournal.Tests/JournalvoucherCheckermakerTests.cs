@@ -200,6 +200,7 @@ namespace cashandjournal.Tests
         private static void SeedVouchers()
         {
             string lcSql = "DELETE FROM finjv WHERE fininsequenceno BETWEEN 4101 AND 4103; DELETE FROM finjventryautodet WHERE fininsequenceno BETWEEN 4101 AND 4103;"
+                + "DELETE FROM fintrans WHERE fininsequenceno BETWEEN 4101 AND 4103;"
                 + "DELETE FROM loginmast WHERE firmnumber = 412; DELETE FROM branchmast WHERE branchcode LIKE 'B4C%'; DELETE FROM finledgerfile WHERE finclass = 'F4C';"
                 + "DELETE FROM finpaymentadvtrans WHERE finpaymentadvtransno = 4171;"
                 + "INSERT INTO loginmast (firmnumber, exchgcode, branchcode, calcindicator, calcindicatorsq, influence, dealercode) VALUES"
@@ -247,6 +248,20 @@ namespace cashandjournal.Tests
             Assert.Equal(5m, Convert.ToDecimal(loLine["primarykeyno"]));
             Assert.Equal("500", loLine["amt"]);
             Assert.Equal("9001", loLine["contrano"]);
+        }
+
+        [Fact]
+        public void JournalcheckermakerListsEachVoucherOnceAndEachLineOnce()
+        {
+            // Voucher 5 gets a second entry line and two FINTRANS rows (contra 9999 and 1).
+            SeedVouchers();
+            Database.Seed("INSERT INTO fintrans (fininsequenceno, contrano, transamount) VALUES (4101, 9999, 500), (4101, 1, 500);"
+                + "INSERT INTO finjventryautodet VALUES (" + Q(Database.Encode("300")) + "," + Q(Database.Encode("9003")) + ",'D',4101);");
+            var loLdcommon = Database.Login("412");
+            DataSet loSet = Journalcheckermaker(loLdcommon);
+            Assert.Equal("5,6", Vouchers(loSet));
+            Assert.Equal("Records : 2", loLdcommon.gcErrormessage);
+            Assert.Equal(new[] { "300|9003", "500|9001" }, loSet.Tables["tmpchildrecord"].Rows.Cast<DataRow>().Select(r => r["amt"] + "|" + r["contrano"]).OrderBy(v => v));
         }
 
         [Fact]

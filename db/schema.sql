@@ -47,7 +47,8 @@ END $$;
 CREATE TABLE master_files (series_code varchar(10), bill_no varchar(20), client_code varchar(20), sub_branch_code varchar(10),
   trans_date date, run_no numeric(10), exch_code varchar(10), narration varchar(200), user_id varchar(20), record_type varchar(20),
   encrypted_field numeric(1), debit_amount numeric(18,2), credit_amount numeric(18,2), record_source varchar(20), entry_type varchar(5),
-  branch_code varchar(10), remarks varchar(100), fin_year varchar(4));
+  branch_code varchar(10), remarks varchar(100), fin_year varchar(4), family_code varchar(10), subfamily_code varchar(10), dealer_code varchar(10),
+  client5_code varchar(10), cross_dealer_code varchar(10), teamleader_code varchar(10), introducer_code varchar(10));
 CREATE TABLE posted_outstanding (head_branch_code varchar(10), branch_code varchar(10), series_code varchar(10), bill_no numeric(20),
   client_code varchar(20), fin_year varchar(4), tot_bill_cnt numeric(10), tot_billed_paris numeric(10), card_cnt numeric(10),
   authorisedby varchar(20), authorised_date date, card_amt numeric(18,2), card_payamt numeric(18,2), settled_amount numeric(18,2));

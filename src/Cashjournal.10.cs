@@ -410,15 +410,15 @@ namespace cashandjournal
                         {
                             // A total is written only when it is non-zero, and it is reset so it
                             // does not carry into the next account.
-                            if (loodnetamount != 0)
+                            if (Math.Round(loodnetamount, 2) != 0)
                             {
-                                loFile.WriteLine( lcmooverrefno + ZENDELORConstants.dptran + tdTransactiondate.ToString(ZENDELORConstants.sss) + ZENDELORConstants.dptran +  tcExchcode + ZENDELORConstants.dptranbranchcode + lcmoodacno + ZENDELORConstants.dptranacno + tcOffsetaccount + ZENDELORConstants.dptran + loodnetamount.ToString()+ZENDELORConstants.bindReferenceno +tcNarrationline1 + ZENDELORConstants.dptran + tcNarrationline2 + ZENDELORConstants.dptran + tcNarrationline3 + ZENDELORConstants.dptran + tcNarrationline4 + ZENDELORConstants.inquote);
+                                loFile.WriteLine( lcmooverrefno + ZENDELORConstants.dptran + tdTransactiondate.ToString(ZENDELORConstants.sss) + ZENDELORConstants.dptran +  tcExchcode + ZENDELORConstants.dptranbranchcode + lcmoodacno + ZENDELORConstants.dptranacno + tcOffsetaccount + ZENDELORConstants.dptran + Math.Round(loodnetamount, 2).ToString()+ZENDELORConstants.bindReferenceno +tcNarrationline1 + ZENDELORConstants.dptran + tcNarrationline2 + ZENDELORConstants.dptran + tcNarrationline3 + ZENDELORConstants.dptran + tcNarrationline4 + ZENDELORConstants.inquote);
 
                                 loodnetamount = 0;
                             }
-                            if (lodonetamount != 0)
+                            if (Math.Round(lodonetamount, 2) != 0)
                             {
-                                loFile.WriteLine( lcmooddno + ZENDELORConstants.dptran + tdTransactiondate.ToString(ZENDELORConstants.sss) + ZENDELORConstants.dptran + tcExchcode + ZENDELORConstants.dptranbranchcode + lcmoodacno + ZENDELORConstants.dptranacno + tcOffsetaccount + ZENDELORConstants.dptran + lodonetamount.ToString() + ZENDELORConstants.bindReferencenoalt + tcNarrationline1  + ZENDELORConstants.dptran + tcNarrationline2 + ZENDELORConstants.dptran + tcNarrationline3 + ZENDELORConstants.dptran + tcNarrationline4 + ZENDELORConstants.inquote);
+                                loFile.WriteLine( lcmooddno + ZENDELORConstants.dptran + tdTransactiondate.ToString(ZENDELORConstants.sss) + ZENDELORConstants.dptran + tcExchcode + ZENDELORConstants.dptranbranchcode + lcmoodacno + ZENDELORConstants.dptranacno + tcOffsetaccount + ZENDELORConstants.dptran + Math.Round(lodonetamount, 2).ToString() + ZENDELORConstants.bindReferencenoalt + tcNarrationline1  + ZENDELORConstants.dptran + tcNarrationline2 + ZENDELORConstants.dptran + tcNarrationline3 + ZENDELORConstants.dptran + tcNarrationline4 + ZENDELORConstants.inquote);
                                 lodonetamount = 0;
                             }
                         }
@@ -519,13 +519,13 @@ namespace cashandjournal
 
                 // The loop only flushes totals when the account changes, so the last account is
                 // closed here.
-                if (loodnetamount != 0)
+                if (Math.Round(loodnetamount, 2) != 0)
                 {
-                    loFile.WriteLine( lcmooverrefno + ZENDELORConstants.dptran + tdTransactiondate.ToString(ZENDELORConstants.sss) + ZENDELORConstants.dptran +  tcExchcode + ZENDELORConstants.dptranbranchcode + lcmoodacno + ZENDELORConstants.dptranacno + tcOffsetaccount + ZENDELORConstants.dptran + loodnetamount.ToString() + ZENDELORConstants.bindReferenceno + tcNarrationline1 + ZENDELORConstants.dptran + tcNarrationline2 + ZENDELORConstants.dptran + tcNarrationline3 + ZENDELORConstants.dptran + tcNarrationline4 + ZENDELORConstants.inquote);
+                    loFile.WriteLine( lcmooverrefno + ZENDELORConstants.dptran + tdTransactiondate.ToString(ZENDELORConstants.sss) + ZENDELORConstants.dptran +  tcExchcode + ZENDELORConstants.dptranbranchcode + lcmoodacno + ZENDELORConstants.dptranacno + tcOffsetaccount + ZENDELORConstants.dptran + Math.Round(loodnetamount, 2).ToString() + ZENDELORConstants.bindReferenceno + tcNarrationline1 + ZENDELORConstants.dptran + tcNarrationline2 + ZENDELORConstants.dptran + tcNarrationline3 + ZENDELORConstants.dptran + tcNarrationline4 + ZENDELORConstants.inquote);
                 }
-                if (lodonetamount != 0)
+                if (Math.Round(lodonetamount, 2) != 0)
                 {
-                    loFile.WriteLine( lcmooddno + ZENDELORConstants.dptran + tdTransactiondate.ToString(ZENDELORConstants.sss) + ZENDELORConstants.dptran + tcExchcode + ZENDELORConstants.dptranbranchcode + lcmoodacno + ZENDELORConstants.dptranacno + tcOffsetaccount + ZENDELORConstants.dptran + loodnetamount.ToString() + ZENDELORConstants.bindReferencenoalt + tcNarrationline1 + ZENDELORConstants.dptran + tcNarrationline2 + ZENDELORConstants.dptran + tcNarrationline3 + ZENDELORConstants.dptran + tcNarrationline4 + ZENDELORConstants.inquote);
+                    loFile.WriteLine( lcmooddno + ZENDELORConstants.dptran + tdTransactiondate.ToString(ZENDELORConstants.sss) + ZENDELORConstants.dptran + tcExchcode + ZENDELORConstants.dptranbranchcode + lcmoodacno + ZENDELORConstants.dptranacno + tcOffsetaccount + ZENDELORConstants.dptran + Math.Round(loodnetamount, 2).ToString() + ZENDELORConstants.bindReferencenoalt + tcNarrationline1 + ZENDELORConstants.dptran + tcNarrationline2 + ZENDELORConstants.dptran + tcNarrationline3 + ZENDELORConstants.dptran + tcNarrationline4 + ZENDELORConstants.inquote);
                 }
 
                 // The writer is closed before the path is published, so the caller never gets a

@@ -225,7 +225,7 @@ namespace cashandjournal
                                             }
                                             else
                                             {
-                                                lcRepbranchcode = lcRepbranchcode + ")";
+                                                lcRepbranchcode = lcRepbranchcode + " 1 = 2)";
                                                 break;
                                             }
                                         }
@@ -289,7 +289,7 @@ namespace cashandjournal
                 lcSql = lcSql + "	rowid as mysqlrowid";
                 lcSql = lcSql + "	From master_files where record_source='UNREGBRK' and entry_type='AR' ";
                 lcSql = lcSql + "	and branch_code=:firmnumber";
-                lcSql = lcSql + lcSubbranchSql;
+                lcSql = lcSql + lcSubbranchSql + lcRepbranchcode;
                 // The dates are formatted with the MMM pattern, so the month abbreviation follows
                 // the current culture and must be one that Oracle's 'mon' format accepts.
                 lcSql = lcSql + "	and trunc(trans_date) between to_date('" + tdStartdate.ToString("dd-MMM-yyyy") + "','dd-mon-yyyy') and to_date('" + tdEnddate.ToString("dd-MMM-yyyy") + "','dd-mon-yyyy') ";
@@ -371,9 +371,9 @@ namespace cashandjournal
                                 // Totals reset only when they differ. If a series' debits and
                                 // credits are equal but non-zero, those totals carry over into the
                                 // next series.
-                                if (lnTotCredit - lnTotDebit != 0)
+                                if (Math.Round(lnTotCredit - lnTotDebit, 2) != 0)
                                 {
-                                    double lnBalnceamount = Math.Abs(lnTotCredit - lnTotDebit);
+                                    double lnBalnceamount = Math.Abs(Math.Round(lnTotCredit - lnTotDebit, 2));
 
                                     // The date, series, contract, run, place, narration, user and
                                     // head branch come from the last row of the closing series.
@@ -430,7 +430,7 @@ namespace cashandjournal
                             Convert.ToString(ldtContract.Rows[lnCount2]["run_number"]) + "\t" +
                             Convert.ToString(ldtContract.Rows[lnCount2]["settlement_place"]) + "\t" +
                             Convert.ToString(ldtContract.Rows[lnCount2]["narration"]) + "\t" +
-                            Convert.ToString(ldtContract.Rows[lnCount2]["declcontract"]) + "\t" +
+                            lcOffsetaccount + "\t" +
                             ((Convert.ToDouble(ldtContract.Rows[lnCount2]["DEBITAMOUNT"]) != 0) ? Convert.ToString(ldtContract.Rows[lnCount2]["DEBITAMOUNT"]) : Convert.ToString(ldtContract.Rows[lnCount2]["CREDITAMOUNT"])) + "\t" +
                             Convert.ToString(ldtContract.Rows[lnCount2]["balance_type"]) + "\t" +
                             lcClientcode + "\t" +
@@ -461,9 +461,9 @@ namespace cashandjournal
                 // check at 274.
                 if (lnTotCredit != 0 || lnTotDebit != 0)
                 {
-                    if (lnTotCredit - lnTotDebit != 0)
+                    if (Math.Round(lnTotCredit - lnTotDebit, 2) != 0)
                     {
-                        double lnBalnceamount = Math.Abs(lnTotCredit - lnTotDebit);
+                        double lnBalnceamount = Math.Abs(Math.Round(lnTotCredit - lnTotDebit, 2));
                         lsw.WriteLine(lcOldexchprefix + "\t" +
                                        Convert.ToDateTime(ldtContract.Rows[lnCount2 - 1]["trans_date"]).ToString() + "\t" +
                                        Convert.ToString(ldtContract.Rows[lnCount2 - 1]["card_series_code"]) + "\t" +

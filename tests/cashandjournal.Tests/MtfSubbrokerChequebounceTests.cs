@@ -78,6 +78,18 @@ INSERT INTO mtf_funding (firm_number, fin_year, exch_code, product_code, trans_d
         }
 
         [Fact]
+        public void MtfOffsetWritesTheAccountsTotalToThePaisa()
+        {
+            SeedMtf("F6E", "N", 0);
+            Database.Seed("UPDATE mtf_funding SET amount = 100.10 WHERE firm_number = 'F6E' AND script_code = 'INFY';"
+                + "UPDATE mtf_funding SET amount = 200.20, drcr_flag = 'D' WHERE firm_number = 'F6E' AND script_code = 'TCS' AND drcr_flag = 'D';"
+                + "DELETE FROM mtf_funding WHERE firm_number = 'F6E' AND (script_code = 'TCS' AND drcr_flag = 'C' OR master_acno <> 'C001');");
+            Assert.NotNull(RunMtf(Database.Login("F6E"), gdMarch31, gdMarch31, Database.NewFolder(), out string lcFile));
+            Assert.Equal(new[] { "OFFACC|300.3|C", "OFFACC|300.3|D" },
+                File.ReadAllLines(lcFile).Select(x => string.Join("|", x.Split('|').Skip(4).Take(3))).Where(x => x.StartsWith("OFFACC")));
+        }
+
+        [Fact]
         public void MtfOffsetChecksSetupProductOffsetAndSeriesFirst()
         {
             SeedMtf("F6B", "P", 3);
@@ -163,15 +175,72 @@ INSERT INTO posted_outstanding (head_branch_code, branch_code, series_code, bill
                 loResult.Rows.Cast<DataRow>().Select(r => r["contract_number"] + "|" + r["client_code"] + "|" + r["branch_code"]));
             Assert.Equal(new[]
             {
-                "S1\t05/02/2024 10:15:00\tS1\t101\t1\tNSE\tn1\tRT1\t500.00\tBALANCETYPE1\tCL1\tCL1\tCL1\tB1\tUSR1\tF6C",
-                "S1\t05/10/2024 11:00:00\tS1\t102\t3\tNSE\tn3\tRT1\t200.00\tBALANCETYPE1\tCL1\tCL1\tCL1\tB1\tUSR1\tF6C",
-                "S1\t05/31/2024 16:00:00\tS1\t103\t4\tNSE\tn4\tRT1\t100.00\tBALANCETYPE1\tCL3\tCL3\tCL3\tB1\tUSR1\tF6C",
+                "S1\t05/02/2024 10:15:00\tS1\t101\t1\tNSE\tn1\tACX\t500.00\tBALANCETYPE1\tCL1\tCL1\tCL1\tB1\tUSR1\tF6C",
+                "S1\t05/10/2024 11:00:00\tS1\t102\t3\tNSE\tn3\tACX\t200.00\tBALANCETYPE1\tCL1\tCL1\tCL1\tB1\tUSR1\tF6C",
+                "S1\t05/31/2024 16:00:00\tS1\t103\t4\tNSE\tn4\tACX\t100.00\tBALANCETYPE1\tCL3\tCL3\tCL3\tB1\tUSR1\tF6C",
                 "S1\t05/31/2024 16:00:00\tS1\t103\t4\tNSE\tn4\tOFFACC\t400\tOB\tCL3\tCL3\tCL3\tB1\tUSR1\tF6C",
-                "S2\t05/03/2024 09:00:00\tS2\t201\t2\tNSE\tn2\tRT1\t300.00\tBALANCETYPE1\tCL2\tCL2\tCL2\tB2\tUSR1\tF6C",
+                "S2\t05/03/2024 09:00:00\tS2\t201\t2\tNSE\tn2\tOFFACC\t300.00\tBALANCETYPE1\tCL2\tCL2\tCL2\tB2\tUSR1\tF6C",
                 "S2\t05/03/2024 09:00:00\tS2\t201\t2\tNSE\tn2\tOFFACC\t300\tOB\tCL2\tCL2\tCL2\tB2\tUSR1\tF6C",
             }, File.ReadAllLines(lcFile));
             Assert.Equal("6|8|1|U1|600.00;0|0|0||0.00;1|1|3|U1|30.00", Scalar(@"SELECT string_agg(tot_bill_cnt || '|' || tot_billed_paris || '|' ||
                 card_cnt || '|' || coalesce(authorisedby, '') || '|' || card_amt, ';' ORDER BY bill_no) FROM posted_outstanding WHERE head_branch_code = 'F6C'"));
+        }
+
+        // Series S7 (650.40 Dr; 150.15 and 1000 Cr, type RTA) and S9 (100.10 and 200.20 Dr against 300.30 Cr, type RTB) of firm F6G;
+        // the transfer file maps RTA/S7 to ACC7 and RTB/S9 to ACC9. S7's entries are of family FAMY.
+        private static string SeedSeries(string tcFolder)
+        {
+            Database.Seed(@"DELETE FROM setup_parameters WHERE firm_number = 'F6G'; DELETE FROM master_files WHERE branch_code = 'F6G';
+INSERT INTO setup_parameters VALUES ('F6G', 2024, 5, '2024-04-01', '2025-03-31');
+INSERT INTO master_files (series_code, bill_no, client_code, sub_branch_code, trans_date, run_no, exch_code, narration, user_id, record_type,
+  encrypted_field, debit_amount, credit_amount, record_source, entry_type, branch_code, fin_year, family_code) VALUES
+  ('S7', '701', 'CL7', 'B1', '2024-05-02', 1, 'NSE', 'n', 'USR1', 'RTA', 0, 650.40, 0, 'UNREGBRK', 'AR', 'F6G', '2024', 'FAMY'),
+  ('S7', '702', 'CL7', 'B1', '2024-05-03', 1, 'NSE', 'n', 'USR1', 'RTA', 0, 0, 150.15, 'UNREGBRK', 'AR', 'F6G', '2024', 'FAMY'),
+  ('S7', '703', 'CL7', 'B1', '2024-05-04', 1, 'NSE', 'n', 'USR1', 'RTA', 0, 0, 1000, 'UNREGBRK', 'AR', 'F6G', '2024', 'FAMY'),
+  ('S9', '901', 'CL9', 'B1', '2024-05-02', 1, 'NSE', 'n', 'USR1', 'RTB', 0, 100.10, 0, 'UNREGBRK', 'AR', 'F6G', '2024', NULL),
+  ('S9', '902', 'CL9', 'B1', '2024-05-03', 1, 'NSE', 'n', 'USR1', 'RTB', 0, 200.20, 0, 'UNREGBRK', 'AR', 'F6G', '2024', NULL),
+  ('S9', '903', 'CL9', 'B1', '2024-05-04', 1, 'NSE', 'n', 'USR1', 'RTB', 0, 0, 300.30, 'UNREGBRK', 'AR', 'F6G', '2024', NULL);");
+            var loTransfer = new DataTable("transfer");
+            loTransfer.Columns.Add("code_type");
+            loTransfer.Columns.Add("entity_code");
+            loTransfer.Columns.Add("acaudit_code");
+            loTransfer.Rows.Add("RTA", "S7", "ACC7");
+            loTransfer.Rows.Add("RTB", "S9", "ACC9");
+            string lcXml = Path.Combine(tcFolder, "transfer.xml");
+            loTransfer.WriteXml(lcXml, XmlWriteMode.WriteSchema);
+            return lcXml;
+        }
+
+        [Fact]
+        public void SubbrokerBalancesEachSeriesToThePaisaWithTheTransferFilesAccounts()
+        {
+            string lcFolder = Database.NewFolder();
+            string lcXml = SeedSeries(lcFolder);
+            Assert.NotNull(RunSubbroker(Database.Login("F6G"), new DateTime(2024, 5, 1), new DateTime(2024, 5, 31), lcFolder, lcXml, out string lcFile));
+            Assert.Equal(new[] { "S7|ACC7|650.40", "S7|ACC7|150.15", "S7|ACC7|1000.00", "S7|OFFACC|499.75", "S9|ACC9|100.10", "S9|ACC9|200.20", "S9|ACC9|300.30" },
+                File.ReadAllLines(lcFile).Select(x => x.Split('\t')).Select(f => f[0] + "|" + f[7] + "|" + f[8]));
+        }
+
+        [Fact]
+        public void SubbrokerFamilyFilterKeepsTheFamilysEntries()
+        {
+            string lcFolder = Database.NewFolder();
+            string lcXml = SeedSeries(lcFolder);
+            Ldcommon.ldclasslibrary Family(string tcFamily)
+            {
+                var loLdcommon = Database.Login("F6G");
+                loLdcommon.gcBranchid = "0SUB";
+                loLdcommon.gnSubho = 1;
+                loLdcommon.gaSubbranchho = new[] { "B1", "" };
+                loLdcommon.gnFamilyfilter = 1;
+                loLdcommon.gaSubbranchcode = new[] { tcFamily, "" };
+                return loLdcommon;
+            }
+            Assert.Equal(new[] { "701", "702", "703" }, RunSubbroker(Family("FAMY"), new DateTime(2024, 5, 1), new DateTime(2024, 5, 31), lcFolder, lcXml, out _)
+                .Rows.Cast<DataRow>().Select(r => (string)r["contract_number"]));
+            var loNone = Family("FAMZ");
+            Assert.Null(RunSubbroker(loNone, new DateTime(2024, 5, 1), new DateTime(2024, 5, 31), lcFolder, lcXml, out _));
+            Assert.Equal("No records found.", loNone.gcErrormessage);
         }
 
         [Fact]

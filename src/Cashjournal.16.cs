@@ -215,11 +215,11 @@ namespace cashandjournal
                 lcSqlstring = lcSqlstring + "FROM  ";
                 lcSqlstring = lcSqlstring + "(  ";
                 lcSqlstring = lcSqlstring + "SELECT RECPAYHID VOUCHERHID,SERVICETYPE TARGETTYPE,SUBSECCONSESECTIONS CONSECTIONHID  FROM FSALESREGISTER WHERE PERFORMINVOICE<3   AND SERVICETYPE='SUBSC' AND (FINMONTH <9 OR FINMONTH>3) ";
-                lcSqlstring = lcSqlstring + "	AND (EXTRACT(YEAR FROM SUBSCFROMDATE)  = " + (loLdcommon.gnFinancialyear + 1) + ")  ";
-                lcSqlstring = lcSqlstring + "AND SUBSCFROMDATE  >=TO_DATE('" + loLdcommon.gnFinancialyear + "-04-01','yyyy-mm-dd') AND subscfromdate <=TO_DATE('" + (loLdcommon.gnFinancialyear + 1) + "-03-31','yyyy-mm-dd')  ";
+                lcSqlstring = lcSqlstring + "	AND (EXTRACT(YEAR FROM SUBSCFROMDATE)  = :pNextyear)  ";
+                lcSqlstring = lcSqlstring + "AND SUBSCFROMDATE  >=TO_DATE(:pYear || '-04-01','yyyy-mm-dd') AND subscfromdate <=TO_DATE(:pNextyear || '-03-31','yyyy-mm-dd')  ";
                 lcSqlstring = lcSqlstring + "UNION ALL ";
                 lcSqlstring = lcSqlstring + "SELECT RECPAYHID VOUCHERHID,SERVICETYPE TARGETTYPE,SUBSECCONSESECTIONS CONSECTIONHID  FROM FSALESREGISTER WHERE PERFORMINVOICE<3    AND SERVICETYPE='SUBSC' AND (FINMONTH <9 OR FINMONTH>3)	  ";
-                lcSqlstring = lcSqlstring + "AND (EXTRACT(YEAR FROM SUBSCFROMDATE)) = " + (loLdcommon.gnFinancialyear + 1) + "    ";
+                lcSqlstring = lcSqlstring + "AND (EXTRACT(YEAR FROM SUBSCFROMDATE)) = :pNextyear    ";
                 lcSqlstring = lcSqlstring + "AND SUBSCFROMDATE  <= TO_DATE('" + tdTransactiondate.ToString(("dd-MMM-yyyy")) + "', 'dd-mon-yyyy') ";
                 lcSqlstring = lcSqlstring + ") A ";
                 lcSqlstring = lcSqlstring + "INNER JOIN ";
@@ -234,6 +234,9 @@ namespace cashandjournal
                 lcSqlstring = lcSqlstring + ")DEPT " + lcSubbranch + lcSubbranchname + lcSubbranchfilter;
                 lcSqlstring += " group by BRANCHCODE) ";
                 loLdcommon.moDataadapter = new OracleDataAdapter(lcSqlstring, ((OracleConnection)loLdcommon.gcConn));
+                loLdcommon.moDataadapter.SelectCommand.BindByName = true;
+                loLdcommon.moDataadapter.SelectCommand.Parameters.Add("pYear", loLdcommon.gnFinancialyear);
+                loLdcommon.moDataadapter.SelectCommand.Parameters.Add("pNextyear", loLdcommon.gnFinancialyear + 1);
                 var rows = loLdcommon.moDataadapter.Fill(loTable);
                 if (loTable.Rows.Count == 0)
                 {

@@ -155,7 +155,7 @@ namespace cashandjournal
                 string jcLine = string.Empty;
                 double dCgst = 0, dSgst = 0, dIgst = 0, dUgst = 0, dNgst = 0;
 
-                int i;
+                int i, lnVouchers = 0;
                 for (i = 0; i <= loTable.Rows.Count - 1; i++)
                 {
                     if (jcVoucherno != System.Convert.ToString(loTable.Rows[i]["VOUCHERNO"]))
@@ -201,7 +201,7 @@ namespace cashandjournal
 
                         // NVL turns a series with no last number into 0, so the first voucher
                         // becomes 1. The query only reads the series and writes nothing back to
-                        // voucherseries.
+                        // voucherseries; each voucher of the run adds its position in the run.
                         lcSql = "SELECT NVL(lastvoucherno,0)+1 AS newvoucherno FROM anbahispanramasynproductdb.voucherseries WHERE firmnumber=:firmnumber";
                         lcSql = lcSql + " AND finyear=:finyear AND seriescode=:seriescode AND tag=:tag";
                         // ODP.NET binds by position unless BindByName is set, so the
@@ -240,7 +240,7 @@ namespace cashandjournal
 
                         // Convert.ToInt32 throws OverflowException when the next number is above
                         // int.MaxValue. The catch below handles that and the method returns null.
-                        int vouchernol = Convert.ToInt32(Dt_checkannouce.Rows[0]["newvoucherno"]);
+                        int vouchernol = Convert.ToInt32(Dt_checkannouce.Rows[0]["newvoucherno"]) + lnVouchers++;
                         string strId = vouchernol.ToString().Trim();
                         // Voucher key is eight spaces, the series code padded right to 5
                         // characters, then the number zero-padded to 7 digits. For example, series

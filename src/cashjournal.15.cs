@@ -269,7 +269,7 @@ namespace cashandjournal
                         loWriter?.Dispose();
                         return null;
                     }
-                    var lnVoucherNumber = (Convert.ToInt32(loSelectdatatable.Rows[0]["Add_to_voucher_code"]) - 1).ToString().Trim();
+                    var lnVoucherNumber = (Convert.ToInt32(loSelectdatatable.Rows[0]["Add_to_voucher_code"]) - 1 + i).ToString().Trim();
                     lcJournalvoucher = "      "  + tcSeriescode.PadRight(5, ' ') + lnVoucherNumber.PadLeft(7, '0');
 
                     lcFilevalue = Convert.ToString(loDatatable.Rows[i]["Account_IDENTIFICATION_NO"]);

@@ -152,8 +152,8 @@ namespace cashandjournal
                     int lnSchargerows = loLdcommon.moDataadapter.Fill(gcDatatable);
                     loLdcommon.gcErrormessage = "No error";
 
-                    // A counter is looked up again for every entry, and all the lines of that
-                    // entry share it.
+                    // A counter is looked up again for every entry, the entry's position in the
+                    // run is added to it, and all the lines of that entry share it.
                     for (int lnCtr = 0; lnCtr <= xmldata.Rows.Count - 1; lnCtr++)
                     {
                         // Fill appends to temp, so it is cleared first to keep Rows[0] as this
@@ -181,7 +181,7 @@ namespace cashandjournal
                         // "JOURNAL" would be cut to "JOURN". This lines up with the Substr(…, 6,
                         // 7) in the query.
                         string lcJvcounter = tcJvseriescode.PadRight(5, ' ').Substring(0, 5)
-                            + Convert.ToString(temp.Rows[0]["Empcode"]).ToString().PadLeft(7, '0');
+                            + (Convert.ToInt32(temp.Rows[0]["Empcode"]) + lnCtr).ToString().PadLeft(7, '0');
                         // This check passes while gcErrormessage starts with "No", as set after
                         // the column query above. Any other text stops the import here.
                         if (loLdcommon.gcErrormessage.Substring(0, 2) != "No")

@@ -186,7 +186,7 @@ namespace cashandjournal
                             + (tdEnddate.ToString("dd-MMM-yyyy") + "\' "))))))));
                 if ((tnParticularbranch == 1))
                 {
-                    p_CBRANCHFILTER = (" AND  ( INVDATA.BRANCHCODE NOT IN (" 
+                    p_CBRANCHFILTER = (" AND  ( INVDATA.BRANCHCODE IN (" 
                                 + (tcBranchfilter + ( ")  ) " + string.Empty)));
                 }
                 string P_CZONEFILTER;
@@ -194,11 +194,11 @@ namespace cashandjournal
                 P_CREGIONFILTER = String.Empty;
                 if ((tnEntireZone == 0))
                 {
-                    P_CZONEFILTER = " AND  ( INVDATA.ZONE NOT IN (" + (tcZonefilter + ")  ) " );
+                    P_CZONEFILTER = " AND  ( INVDATA.ZONE IN (" + (tcZonefilter + ")  ) " );
                 }
                 if (tnEntireregion == 0)
                 {
-                    P_CREGIONFILTER = " AND ( INVDATA.REGION NOT IN (" + (tcRegionfilter + (") )" + string.Empty));
+                    P_CREGIONFILTER = " AND ( INVDATA.REGION IN (" + (tcRegionfilter + (") )" + string.Empty));
                 }
                 SQRY = string.Empty;
                 loParameters.Add(new OracleParameter("FIRMNUMBER", loLdcommon.gcFirmnumber));
@@ -304,6 +304,7 @@ namespace cashandjournal
                     SQRY = (SQRY + " AND LEDGER.BRANCHCODE = INVDATA.BRANCHCODE");
                     SQRY = (SQRY + " AND LEDGER.INVOICE = INVDATA.INVOICE");
                     SQRY = (SQRY + " WHERE INVDATA.FIRMNUMBER = :FIRMNUMBER");
+                    SQRY = SQRY + (string.IsNullOrEmpty(tcServicestate) ? "" : " AND INVDATA.SERVICESTATE = :SERVICESTATE");
                     SQRY = (SQRY + P_CSTARTDATE);
                     SQRY = (SQRY + " AND INVDATA.FINANCIALYEAR = " + loLdcommon.gnFinancialyear.ToString() + " ");
                     SQRY = SQRY + p_CBRANCHFILTER + SSUBBRANCH + P_CREGIONFILTER + P_CZONEFILTER;
@@ -416,6 +417,7 @@ namespace cashandjournal
                     SQRY = (SQRY + " AND LEDGER.BRANCHCODE = INVDATA.BRANCHCODE");
                     SQRY = (SQRY + " AND LEDGER.INVOICE = INVDATA.INVOICE");
                     SQRY = (SQRY + " WHERE INVDATA.FIRMNUMBER = :FIRMNUMBER");
+                    SQRY = SQRY + (string.IsNullOrEmpty(tcServicestate) ? "" : " AND INVDATA.SERVICESTATE = :SERVICESTATE");
                     SQRY = (SQRY + P_CSTARTDATE);
                     SQRY = (SQRY + " AND INVDATA.FINANCIALYEAR = " + loLdcommon.gnFinancialyear.ToString() + " ");
                     SQRY = SQRY + p_CBRANCHFILTER + SSUBBRANCH + P_CREGIONFILTER + P_CZONEFILTER;

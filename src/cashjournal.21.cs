@@ -459,9 +459,9 @@ namespace cashandjournal
             {
                 // This runs on every exit, including success. The connection is disposed and
                 // cleared, so the caller must supply a fresh open connection for each call.
-                loLdcommon.moDataadapter.Dispose();
+                loLdcommon.moDataadapter?.Dispose();
                 loLdcommon.moDataadapter = null;
-                loLdcommon.gcConn.Dispose();
+                loLdcommon.gcConn?.Dispose();
                 loLdcommon.gcConn = null;
             }
         }

@@ -291,6 +291,7 @@ namespace cashandjournal {
 				lcProg = lcProg + @" and ""T_CGTBILLDATA_JV"".FINANCIAL_YEAR = '" + loLdcommon.gnFinancialyear + "' and  ";
 				lcProg = lcProg + @" ""T_CGTBILLDATA_JV"".SERIAL_NUMBER = ""T_BRSUBBRMASTER"".SERIAL_NUMBER and ";
 				lcProg = lcProg + @"  ""T_CGTBILLDATA_JV"".particular_code = ""T_PARTICULAR"".particular_code  ";
+				lcProg = lcProg + tcClientFilter + (tnIgnoreinactiveclient == 1 ? @" and NVL(""T_BROKERAGE"".ACTIVE_FLAG, 'Y') = 'Y' " : "") + (tnOnlyclients == 1 ? @" and (length(""T_MASTER"".ACCOUNT_LEFT_CODE) = 14 and ""T_MASTER"".ACCOUNT_LEFT_CODE = ""T_MASTER"".ACCOUNT_RIGHT_CODE) " : "");
 
 				lcProg = lcProg + " UNION ALL ";
 				lcProg = lcProg + "  SELECT ";
@@ -351,7 +352,7 @@ namespace cashandjournal {
 
 				lcProg = lcProg + @"  and ""T_HOLDINGINTTRAN_JV"".FIRM_NUMBER = '" + loLdcommon.gcFirmnumber + "' ";
 				lcProg = lcProg + @" and ""T_HOLDINGINTTRAN_JV"".SERIAL_NUMBER = ""T_BRSUBBRMASTER"".SERIAL_NUMBER ";
-				lcProg = lcProg + "  " + lcBranchfilter;
+				lcProg = lcProg + "  " + lcBranchfilter + lcDatefilter + lcParticularexchnageflter + lcAccountfilter;
 				lcProg = lcProg + @" and ""T_HOLDINGINTTRAN_JV"".PARTICULAR_CODE = ""T_PARTICULAR"".PARTICULAR_CODE ";
 				lcProg = lcProg + @" and ""T_JOURNAL"".ACCOUNT_LEFT_CODE = ""T_BROKERAGE"".ACCOUNT_LEFT_CODE ";
 				lcProg = lcProg + @" and ""T_JOURNAL"".ACCOUNT_RIGHT_CODE = ""T_BROKERAGE"".ACCOUNT_RIGHT_CODE ";

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace cashandjournal.Tests
 {
-    /// <summary>getChqBounce_Ralletix (cashjournal.19.cs), getInvoicenumber (cashjournal.20.cs), Clientgstcharges (cashjournal.22.cs).</summary>
+    /// <summary>getChqBounce_Ralletix (cashjournal.19.cs), getInvoicenumber (cashjournal.20.cs), AsmVarmargin (cashjournal.21.cs), Clientgstcharges (cashjournal.22.cs).</summary>
     public class ChqbounceInvoiceGstchargesTests
     {
         // Two disbursement vouchers in January 2024: C1 (encoded, sub-branch SB1, family FM1, dealer B1, named Ravi Kumar in encoded parts) and
@@ -97,7 +97,7 @@ INSERT INTO loantransactions VALUES ('F8A', 'L1', 'V1', '2024', '30', '01', '1',
             Assert.Null(loLdcommon.gcConn);
         }
 
-        // INV001 (branch B1, zone Z1, dealer D1, TN) and INV002 (branch B2, zone Z2, dealer D2) in January 2024;
+        // INV001 (branch B1, zone Z1, region R1, dealer D1, TN) and INV002 (branch B2, zone Z2, region R2, dealer D2, KA) in January 2024;
         // INV003 belongs to year 2023. INV001 has ledger credits 10 + 5 (and one debit row < 0 left out).
         private static void SeedInvoices()
         {
@@ -107,7 +107,7 @@ DELETE FROM nbfc_master_party WHERE partycode LIKE 'F8B%'; DELETE FROM view_bran
 INSERT INTO nbfc_fixedasset_invoice (firmnumber, financialyear, invoice, invoicedate, deliverydate, branchcode, zone, region, servicestate,
   partycode, customercode, schemecode, dealercode, invoiceamount, debitnoteamount, to_date_principal, to_date_interest) VALUES
  ('F8B', 2024, 'INV001', '2024-01-10', '2024-01-12', 'B1', 'Z1', 'R1', 'TN', 'F8BP1', 'CU1', 'S1', 'D1', 1000, 100, 200, 50),
- ('F8B', 2024, 'INV002', '2024-01-20', '2024-01-21', 'B2', 'Z2', 'R1', 'KA', 'F8BP2', 'CU2', 'S2', 'D2', 500, 0, 0, 0),
+ ('F8B', 2024, 'INV002', '2024-01-20', '2024-01-21', 'B2', 'Z2', 'R2', 'KA', 'F8BP2', 'CU2', 'S2', 'D2', 500, 0, 0, 0),
  ('F8B', 2023, 'INV003', '2024-01-20', '2024-01-21', 'B1', 'Z1', 'R1', 'TN', 'F8BP1', 'CU1', 'S1', 'D1', 700, 0, 0, 0);
 INSERT INTO nbfc_fixedasset_ledger VALUES ('F8B', 'B1', 'INV001', 'TN', 0, 10, 0), ('F8B', 'B1', 'INV001', 'TN', 5, 0, 5),
  ('F8B', 'B1', 'INV001', 'TN', -1, 99, 0);
@@ -116,9 +116,9 @@ INSERT INTO view_branch_summary VALUES ('F8B', 'U1', 'B2', 'L'), ('F8B', 'U1', '
         }
 
         private static DataTable Invoices(Ldcommon.ldclasslibrary loLdcommon, out DataTable loDigital, int tnParticularbranch = 0, string tcBranchfilter = "",
-            int tnEntireZone = 1, string tcZonefilter = "", long tnFrom = 0, long tnTo = 0, string tcFilepath = "/tmp") =>
+            int tnEntireZone = 1, string tcZonefilter = "", long tnFrom = 0, long tnTo = 0, string tcFilepath = "/tmp", string tcRegionfilter = "", string tcServicestate = "") =>
             new cashjournal().getInvoicenumber(0, "", "", new DateTime(2024, 1, 1), new DateTime(2024, 1, 31), tnFrom, tnTo, tnParticularbranch, tcBranchfilter,
-                1, tnEntireZone, tcZonefilter, 1, "", loLdcommon, "", out loDigital, "", tcFilepath, false);
+                1, tnEntireZone, tcZonefilter, tcRegionfilter == "" ? 1 : 0, tcRegionfilter, loLdcommon, tcServicestate, out loDigital, "", tcFilepath, false);
 
         // This job's unrestricted branch id is "H0".
         private static Ldcommon.ldclasslibrary Headoffice()
@@ -154,8 +154,9 @@ INSERT INTO view_branch_summary VALUES ('F8B', 'U1', 'B2', 'L'), ('F8B', 'U1', '
         public void InvoicesKeepToTheBranchZoneAndNumberFilters()
         {
             SeedInvoices();
-            Assert.Equal(new[] { "INV002" }, Numbers(Invoices(Headoffice(), out _, 1, "'B1','B3'")));
-            Assert.Equal(new[] { "INV002" }, Numbers(Invoices(Headoffice(), out _, tnEntireZone: 0, tcZonefilter: "'Z1','Z3'")));
+            Assert.Equal(new[] { "INV001" }, Numbers(Invoices(Headoffice(), out _, 1, "'B1','B3'")));
+            Assert.Equal(new[] { "INV001" }, Numbers(Invoices(Headoffice(), out _, tnEntireZone: 0, tcZonefilter: "'Z1','Z3'")));
+            Assert.Equal(new[] { "INV002" }, Numbers(Invoices(Headoffice(), out _, tcRegionfilter: "'R2','R8'")));
             Assert.Equal(new[] { "INV002" }, Numbers(Invoices(Headoffice(), out _, tnFrom: 2, tnTo: 2)));
 
             var loLdcommon = Database.Login("F8B");
@@ -171,6 +172,26 @@ INSERT INTO view_branch_summary VALUES ('F8B', 'U1', 'B2', 'L'), ('F8B', 'U1', '
             loLdcommon.gnSubho = 1;
             loLdcommon.gaSubbranchho = Enumerable.Range(0, 80).Select(i => "B" + i).ToArray();
             Assert.Equal(new[] { "INV002" }, Numbers(Invoices(loLdcommon, out _)));
+        }
+
+        [Fact]
+        public void InvoicesOfAServiceStateAreThatStatesOnly()
+        {
+            SeedInvoices();
+            DataTable loTable = Invoices(Headoffice(), out _, tcServicestate: "TN");
+            Assert.Equal(new[] { "INV001" }, Numbers(loTable));
+            Assert.Equal(835m, loTable.Rows[0]["BALANCEAMOUNT"]);
+        }
+
+        [Fact]
+        public void AsmVarmarginEarlyExitReturnsNullWithoutAThrow()
+        {
+            // No setup row for the firm: the job stops after getsetupparameters.
+            var loLdcommon = Database.Login("F8X");
+            Assert.Null(new cashjournal().AsmVarmargin(DateTime.Today, DateTime.Today, 10, loLdcommon, 1, Database.NewFolder(), "JV", "ASM", "NSE",
+                "n1", "n2", "n3", "n4", "OFFACC", out _, "ORACLE", "BK", 1, "N"));
+            Assert.StartsWith("01", loLdcommon.gcErrormessage);
+            Assert.Null(loLdcommon.gcConn);
         }
 
         // Account A1 of firm F8C (GSTIN on capmst, firm's service state F8CTN): charges GI1 (branch F8CB1, GST), GI2 (F8CB2, IGST),

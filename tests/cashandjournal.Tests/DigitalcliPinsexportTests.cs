@@ -45,9 +45,12 @@ namespace cashandjournal.Tests
             return loLdcommon;
         }
 
-        private static DataTable Run23(Ldcommon.ldclasslibrary loLdcommon, string tcCriteria, string tcFolder = "/nonexistent/") =>
+        private static DataTable Run23(Ldcommon.ldclasslibrary loLdcommon, string tcCriteria, string tcFolder = "/nonexistent/", string tcExchangefilter = "",
+            int tnIgnoreinactiveclient = 0, int tnIgnorestartdate = 0) =>
             new cashjournal().Debitcreditdigitalclifilter(loLdcommon, 0, "", "", 1, new DateTime(2024, 4, 1), new DateTime(2025, 3, 31), 0, 1,
-                "NSE", tcFolder, new LdAddon.ldclasslibrary(), 0, "", 0, tcCriteria, "", "", "", 0);
+                "NSE", tcFolder, new LdAddon.ldclasslibrary(), tcExchangefilter == "" ? 0 : 1, tcExchangefilter, tnIgnoreinactiveclient, tcCriteria, "", "", "", tnIgnorestartdate);
+
+        private static string[] Refs(DataTable loTable) => loTable.Rows.Cast<DataRow>().Select(r => r["VALIDATED_COUNT"].ToString()).OrderBy(v => v).ToArray();
 
         [Fact]
         public void Debitcreditdigitalclifilter_lists_bills_and_interest_with_their_files()
@@ -72,9 +75,9 @@ namespace cashandjournal.Tests
         public void Debitcreditdigitalclifilter_criteria_branch_list_and_no_rows()
         {
             Seed23();
-            // Counterparty PS: only the bill whose brokerage row is PS (branch 2 takes no account filter).
+            // Counterparty PS: only the bill whose brokerage row is PS (the interest row JV3 is on account 40, OT).
             DataTable loResult = Run23(Login23(), "COUNTERPARTYPSLEDGER");
-            Assert.Equal(new[] { "BILL9A2", "JV3" }, loResult.Rows.Cast<DataRow>().Select(r => r["VALIDATED_COUNT"].ToString()));
+            Assert.Equal(new[] { "BILL9A2" }, loResult.Rows.Cast<DataRow>().Select(r => r["VALIDATED_COUNT"].ToString()));
             Assert.Equal(new[] { "BILL9A1", "JV3" }, Run23(Login23(), "DEBTORLEDGER").Rows.Cast<DataRow>().Select(r => r["VALIDATED_COUNT"].ToString()));
 
             // A sub-branch login whose list has no trailing blank entry.
@@ -87,6 +90,25 @@ namespace cashandjournal.Tests
             loLdcommon = Login23("F9Z");
             Assert.Null(Run23(loLdcommon, "ALLLEDGER"));
             Assert.Equal("Data table query in TI_BILLASPECT has no record ", loLdcommon.gcErrormessage);
+        }
+
+        [Fact]
+        public void Debitcreditdigitalclifilter_filters_reach_both_parts()
+        {
+            // Interest row INT8 (January 2023, account 60, a BSE particular); bill BILLB whose brokerage row (account 50) is inactive.
+            Seed23();
+            Database.Seed(@"DELETE FROM t_particular WHERE particular_code = 'P9B'; INSERT INTO t_particular VALUES ('P9B', 'BSE');
+                INSERT INTO t_master VALUES ('50', '9A03'); INSERT INTO t_brokerage VALUES ('F9A', '50', '9A03', 'OT', 'N');
+                INSERT INTO t_journal VALUES ('F9A', 'C9A', 'BSE', 'S8', 'N', '2023-01-10', '2023-01-10', 'BR9', 'INT8', '60', '9A02', '2023-01-10', '2023-01-10'),
+                  ('F9A', 'C9A', 'NSE', 'S4', 'N', '2024-05-04', '2024-05-04', 'BR9', 'JV4', '50', '9A03', '2024-05-04', '2024-05-04');
+                INSERT INTO t_holdinginttran_jv VALUES ('F9A', 'BSE', 'C9A', 'S8', 'N', '2023-01-10', '2023-01-10', '2023-01-10', 'INT8', 5, 9901, 'P9B');
+                INSERT INTO t_cgtbilldata_jv (exchange_code, company_code, settlement_no, settlement_type, bill_from_date, bill_to_date, branch_code,
+                  financial_year, serial_number, particular_code, bill_ref_no, total_amount) VALUES
+                  ('NSE', 'C9A', 'S4', 'N', '2024-05-04', '2024-05-04', 'BR9', '2024', 9901, 'P9A', 'BILLB', 300);");
+            Assert.Equal(new[] { "BILL9A1", "BILL9A2", "BILLB", "JV3" }, Refs(Run23(Login23(), "ALLLEDGER")));
+            Assert.Equal(new[] { "BILL9A1", "JV3" }, Refs(Run23(Login23(), "DEBTORLEDGER", tnIgnorestartdate: 1)));
+            Assert.Equal(new[] { "BILL9A1", "BILL9A2", "BILLB", "JV3" }, Refs(Run23(Login23(), "ALLLEDGER", tcExchangefilter: "'NSE'", tnIgnorestartdate: 1)));
+            Assert.Equal(new[] { "BILL9A1", "BILL9A2", "JV3" }, Refs(Run23(Login23(), "ALLLEDGER", tnIgnoreinactiveclient: 1)));
         }
 
         // ---- 24

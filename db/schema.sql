@@ -214,8 +214,8 @@ CREATE FUNCTION gst_servicestate_to_servicestate_name(tcstate varchar, tcfirm va
 CREATE FUNCTION cbr_brancode_to_user(tcbranch varchar, tcfirm varchar, tcuser varchar) RETURNS varchar LANGUAGE sql STABLE AS
   $$ SELECT CASE WHEN EXISTS (SELECT 1 FROM useraccess WHERE firmnumber = tcfirm AND branchcode = tcbranch AND userid = tcuser) THEN 'Y' ELSE 'N' END $$;
 -- getCashbankrecpayzoom (cashjournal.6.cs): the header reads the voucher columns through tfirm's alias as written.
-CREATE TABLE tfirm (lcfirmcode varchar(10), lcbrnchid varchar(10), lchomebranchid varchar(10), streetadress varchar(200), companyname varchar(100), lnsrno varchar(10), lncode varchar(10),
-  lcactivitycode varchar(10), lcactivityobjcode varchar(10));
+CREATE TABLE tfirm (lcfirmcode varchar(10), lcbrnchid varchar(10), lchomebranchid varchar(10), streetadress varchar(200), companyname varchar(100),
+  lnsrno varchar(10), lncode varchar(10), lcactivitycode varchar(10), lcactivityobjcode varchar(10));
 CREATE TABLE tbranch (lcfirmcode varchar(10), lcbrnchid varchar(10), lclocation varchar(50), lcpnno varchar(20), lccstno varchar(20));
 CREATE TABLE tcashbank (lcfirmcode varchar(10), lcbrnchid varchar(10), lccashbankno varchar(20), ldcashbankdate date, lctype varchar(3),
   lnfinancialyear numeric(4), lcaccountcode varchar(20), lndrcamount numeric(18,2), lccrccode varchar(10), lnsrno varchar(10), lntotamount numeric(18,2));

@@ -146,11 +146,18 @@ INSERT INTO posted_outstanding (head_branch_code, branch_code, series_code, bill
   ('{tcFirm}', 'B1', 'S1', 101, 'CL1', '2024', 5, 7, 0, 0, 1000, 400),
   ('{tcFirm}', 'B2', 'S2', 201, 'CL2', '2024', 0, 0, 2, 0, 50, 20),
   ('{tcFirm}', 'B1', 'S1', 104, 'CL1', '2024', 0, 0, 0, 0, 90, 10);");
+            return TransferXml(tcFolder, new[] { "RT1", "S1", "ACX" });
+        }
+
+        // The transfer file: (code_type, entity_code) to acaudit_code, with its inline schema.
+        private static string TransferXml(string tcFolder, params string[][] taRows)
+        {
             var loTransfer = new DataTable("transfer");
             loTransfer.Columns.Add("code_type");
             loTransfer.Columns.Add("entity_code");
             loTransfer.Columns.Add("acaudit_code");
-            loTransfer.Rows.Add("RT1", "S1", "ACX");
+            foreach (string[] laRow in taRows)
+                loTransfer.Rows.Add(laRow);
             string lcXml = Path.Combine(tcFolder, "transfer.xml");
             loTransfer.WriteXml(lcXml, XmlWriteMode.WriteSchema);
             return lcXml;
@@ -200,15 +207,7 @@ INSERT INTO master_files (series_code, bill_no, client_code, sub_branch_code, tr
   ('S9', '901', 'CL9', 'B1', '2024-05-02', 1, 'NSE', 'n', 'USR1', 'RTB', 0, 100.10, 0, 'UNREGBRK', 'AR', 'F6G', '2024', NULL),
   ('S9', '902', 'CL9', 'B1', '2024-05-03', 1, 'NSE', 'n', 'USR1', 'RTB', 0, 200.20, 0, 'UNREGBRK', 'AR', 'F6G', '2024', NULL),
   ('S9', '903', 'CL9', 'B1', '2024-05-04', 1, 'NSE', 'n', 'USR1', 'RTB', 0, 0, 300.30, 'UNREGBRK', 'AR', 'F6G', '2024', NULL);");
-            var loTransfer = new DataTable("transfer");
-            loTransfer.Columns.Add("code_type");
-            loTransfer.Columns.Add("entity_code");
-            loTransfer.Columns.Add("acaudit_code");
-            loTransfer.Rows.Add("RTA", "S7", "ACC7");
-            loTransfer.Rows.Add("RTB", "S9", "ACC9");
-            string lcXml = Path.Combine(tcFolder, "transfer.xml");
-            loTransfer.WriteXml(lcXml, XmlWriteMode.WriteSchema);
-            return lcXml;
+            return TransferXml(tcFolder, new[] { "RTA", "S7", "ACC7" }, new[] { "RTB", "S9", "ACC9" });
         }
 
         [Fact]

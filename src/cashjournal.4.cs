@@ -668,7 +668,7 @@ try
             lcSqlstatement = lcSqlstatement + " AND ACNT.FIRMNUMBER = '" + loLdcommon.gcFirmnumber + "'";
             lcSqlstatement += " LEFT OUTER JOIN INSTHEAD ON ACNT.INSTHEADCODE =INSTHEAD.INSTHEADCODE";
             lcSqlstatement = lcSqlstatement + " AND INSTHEAD.FIRMNUMBER = '" + loLdcommon.gcFirmnumber + "'";
-            lcSqlstatement += " INNER JOIN ACNTCONTROL ON ACNTRANS.FIRMNUMBER = ACNTCONTROL.FIRMNUMBER";
+            lcSqlstatement += " INNER JOIN ACNTCONTROL ON ACNTRANS.FIRMNUMBER = ACNTCONTROL.FIRMNUMBER AND ACNTRANS.CASHACCODE = ACNTCONTROL.CASHACCODE";
             lcSqlstatement = lcSqlstatement + " AND ACNTRANS.FIRMNUMBER = '" + loLdcommon.gcFirmnumber + "'";
             lcSqlstatement = lcSqlstatement + " AND ACNTCONTROL.FINYEAR = " + loLdcommon.gnFinancialyear.ToString() + " ";
             lcSqlstatement = lcSqlstatement + " WHERE ACNTRANS.TRANDATE >= TO_DATE('" + tdStartdate.ToString("dd/MM/yyyy") + "','DD/MM/YYYY')";
@@ -689,7 +689,7 @@ try
             lcSqlstatement += "ACNT.ENCODED B_ENCODED,ACNT.PARTICULARTYPE AS PAYMENTTYPE,ACNTRANS.FIRMNUMBER AS FIRMNUMBER,ACNTRANS.BRANCHID,ACNTRANS.SUBBRANCHID,ACNTRANS.PRODUCTCODE AS PRODUCTCODE,";
             lcSqlstatement += "' ' AS VOUCHERDATE1,0 AS DEBITBAL,0 AS CREDITBAL";
             lcSqlstatement = lcSqlstatement + " FROM ACNTRANS " + lcExchangedetails;
-            lcSqlstatement = lcSqlstatement + " INNER JOIN ACNTCONTROL ON ACNTRANS.FIRMNUMBER = ACNTCONTROL.FIRMNUMBER AND ACNTRANS.FIRMNUMBER = '" + loLdcommon.gcFirmnumber + "'";
+            lcSqlstatement = lcSqlstatement + " INNER JOIN ACNTCONTROL ON ACNTRANS.FIRMNUMBER = ACNTCONTROL.FIRMNUMBER AND ACNTRANS.CASHACCODE = ACNTCONTROL.CASHACCODE AND ACNTRANS.FIRMNUMBER = '" + loLdcommon.gcFirmnumber + "'";
             lcSqlstatement = lcSqlstatement + " AND ACNTCONTROL.FINYEAR = " + loLdcommon.gnFinancialyear.ToString() + " ";
             lcSqlstatement += " LEFT OUTER JOIN ACNT ON ACNTRANS.FIRMNUMBER = ACNT.FIRMNUMBER ";
             lcSqlstatement += "AND ACNTRANS.BRANCHID = ACNT.BRANCHID AND ACNTRANS.PARTICULARS = ACNT.ACCODE";

@@ -113,6 +113,18 @@ namespace cashandjournal.Tests
         }
 
         [Fact]
+        public void FirmWideAnglesListEachEntryOnceWithItsOwnAccount()
+        {
+            SeedAccounts();
+            foreach (int lnAngle in new[] { 8, 10 })
+            {
+                DataTable loBook = Run(Database.Login("F3M"), "CB01", lnAngle).Tables["CASHBANK"];
+                Assert.Equal(new[] { "W301/CB01", "W302/CB01", "W401/CB02" },
+                    loBook.Rows.Cast<DataRow>().Select(r => r["VOUCHERNUMBER"] + "/" + r["CASHACCODE"]).OrderBy(v => v));
+            }
+        }
+
+        [Fact]
         public void CashBookKeepsTheEncodedPartysEntryByTheControlCode()
         {
             SeedAccounts();

@@ -486,6 +486,9 @@ namespace cashandjournal
 
                 //BRANCH WISE AND SERIES WISE COUNT GETTING
                 lcSql = string.Empty;
+                // The three updates run in one transaction: one that fails rolls back the others.
+                loOraTran = loLdcommon.gcConn.BeginTransaction();
+                loCommand.Transaction = loOraTran;
                 // The first array execution increments the bill counters once for each exported
                 // row, so two rows with the same key add 2.
                 lcSql = "update posted_outstanding set tot_bill_cnt=tot_bill_cnt+1,tot_billed_paris=tot_billed_paris+1\n";

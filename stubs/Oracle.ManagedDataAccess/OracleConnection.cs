@@ -23,6 +23,7 @@ namespace Oracle.ManagedDataAccess.Client
         public override void Close() => Inner.Close();
         public new OracleCommand CreateCommand() => new OracleCommand(null, this);
         protected override DbCommand CreateDbCommand() => CreateCommand();
+        public new OracleTransaction BeginTransaction() => (OracleTransaction)BeginDbTransaction(IsolationLevel.Unspecified);
         protected override DbTransaction BeginDbTransaction(IsolationLevel isolationLevel) =>
             new OracleTransaction(this, Inner.BeginTransaction(isolationLevel));
 

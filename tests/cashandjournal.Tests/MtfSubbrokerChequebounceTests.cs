@@ -260,6 +260,12 @@ INSERT INTO master_files (series_code, bill_no, client_code, sub_branch_code, tr
             Assert.Null(RunSubbroker(loLdcommon, new DateTime(2024, 7, 1), new DateTime(2024, 7, 31), lcFolder, lcXml, out _));
             Assert.Equal("No records found.", loLdcommon.gcErrormessage);
             Assert.Null(loLdcommon.gcConn);
+            // A card count at its column's limit fails the second update: the first one's counts are rolled back with it.
+            Database.Seed("UPDATE posted_outstanding SET card_cnt = 9999999999 WHERE head_branch_code = 'F6D' AND bill_no = 201;");
+            loLdcommon = Database.Login("F6D");
+            Assert.Null(RunSubbroker(loLdcommon, new DateTime(2024, 5, 1), new DateTime(2024, 5, 31), lcFolder, lcXml, out _));
+            Assert.StartsWith("UE", loLdcommon.gcErrormessage);
+            Assert.Equal("5|7", Scalar("SELECT tot_bill_cnt || '|' || tot_billed_paris FROM posted_outstanding WHERE head_branch_code = 'F6D' AND bill_no = 101"));
         }
 
         // ---- Chequebouncecharge ----

@@ -145,8 +145,8 @@ namespace cashandjournal
                 loLdcommon.moDataadapter.SelectCommand.Parameters.Add(new OracleParameter("firmnumber", loLdcommon.gcFirmnumber));
                 loLdcommon.moDataadapter.Fill(ldTable);
 
-                // The main trust account name is written into the (+) journal and the
-                // due-to-owners rows, so without it no file is made.
+                // The main trust account name is the cash account of the (+) journal, so
+                // without it no file is made.
                 if (ldTable.Rows.Count == 0)
                 {
                     if (loLdcommon.gcConn.State == ConnectionState.Open) loLdcommon.gcConn.Close();
@@ -192,13 +192,11 @@ namespace cashandjournal
                         if (Convert.ToString(ldData.Rows[i]["ACCOUNT"]) == "DLL")
                         {
                             loSw.WriteLine(Convert.ToString(ldData.Rows[i]["lccreditaccountno"]).Trim() + "," +
-                                            Convert.ToString(ldData.Rows[i]["Dll_ending_balance"]).Trim() + "," +
-                                            tcDescription + "," +
-                                            Convert.ToString(ldData.Rows[i]["checkno"]).Trim() + "," +
                                             Convert.ToString(ldData.Rows[i]["bank_account_number"]).Trim() + "," +
                                             Convert.ToString(ldData.Rows[i]["Dll_ending_balance"]).Trim() + "," +
+                                            tdTransactiondate.ToString("d") + "," + tdLedgerdate.ToString("d") + "," +
                                             tcDescription + "," +
-                                            Convert.ToString(ldData.Rows[i]["bank_account_number"]).Trim());
+                                            Convert.ToString(ldData.Rows[i]["checkno"]).Trim());
                         }
                     }
                 }
@@ -223,11 +221,9 @@ namespace cashandjournal
                     {
                         if (Convert.ToString(ldData.Rows[i]["ACCOUNT"]) == "DLL")
                         {
-                            loSw.WriteLine(Convert.ToString(ldData.Rows[i]["Client_accountno"]).Trim() + "," +
-                                    Convert.ToString(ldData.Rows[i]["checkno"]).Trim() + "," +
-                                    Convert.ToString(ldData.Rows[i]["Total_Checks"]).Trim() +
-                                    "," + tcDescription + "," + Convert.ToString(ldData.Rows[i]["bank_account_number"]).Trim() + "," + tcBankaccountno + "," +
-                                    Convert.ToString(ldData.Rows[i]["Total_Checks"]).Trim() + "," + tcDescription + "," + lcclientbankaccountno.Trim() + "," + tdTransactiondate.ToString("d"));
+                            loSw.WriteLine(Convert.ToString(ldData.Rows[i]["Client_accountno"]).Trim() + "," + lcclientbankaccountno.Trim() + "," +
+                                    Convert.ToString(ldData.Rows[i]["Total_Checks"]).Trim() + "," + tdTransactiondate.ToString("d") + "," + tdLedgerdate.ToString("d") +
+                                    "," + tcDescription + "," + Convert.ToString(ldData.Rows[i]["checkno"]).Trim());
                         }
                     }
                 }
@@ -299,9 +295,9 @@ namespace cashandjournal
 
                 for (int i = 0; i <= ldData.Rows.Count - 1; i++)
                 {
-                    // Deposit rows are chosen by a nonzero checks_amount, while the line written
-                    // carries deposit_amount.
-                    if (Convert.ToDouble(ldData.Rows[i]["checks_amount"]) != 0)
+                    // Deposit rows are chosen by a nonzero deposit_amount, the amount the line
+                    // carries.
+                    if (Convert.ToDouble(ldData.Rows[i]["deposit_amount"]) != 0)
                     {
                         if (Convert.ToString(ldData.Rows[i]["ACCOUNT"]) == "DEPOSIT")
                         {
@@ -331,17 +327,15 @@ namespace cashandjournal
 
                 for (int i = 0; i <= ldData.Rows.Count - 1; i++)
                 {
-                    // Here deposit rows are chosen by a nonzero deposit_amount, so this file and
-                    // the deposit journal can list different rows.
+                    // Deposit rows are chosen by a nonzero deposit_amount, as in the deposit
+                    // journal.
                     if (Convert.ToDouble(ldData.Rows[i]["deposit_amount"]) != 0)
                     {
                         if (Convert.ToString(ldData.Rows[i]["ACCOUNT"]) == "DEPOSIT")
                         {
                             loSw.WriteLine(Convert.ToString(ldData.Rows[i]["Client_accountno"]).Trim() + "," + Convert.ToString(ldData.Rows[i]["bank_account_number"]).Trim() + "," +
-                                                                 Convert.ToString(ldData.Rows[i]["lccreditaccountno"]).Trim() + "," +
-                                                                 Convert.ToString(ldData.Rows[i]["deposit_amount"]).Trim() + "," +
-                                                                 tdTransactiondate.ToString("d") + "," + tcBankaccountno + "," +
-                                                                 lcclientbankaccountno.Trim() + "," + tcDescription);
+                                                                 Convert.ToString(ldData.Rows[i]["deposit_amount"]).Trim() + "," + tcDescription + "," + tcBankaccountno + "," +
+                                                                 tdTransactiondate.ToString("d") + "," + tdLedgerdate.ToString("d"));
                         }
                     }
 

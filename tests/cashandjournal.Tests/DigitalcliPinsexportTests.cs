@@ -227,6 +227,8 @@ namespace cashandjournal.Tests
                 loXml.Columns.Add(lcColumn, typeof(double));
             loXml.Rows.Add("DLL", "CA1", "BA1", "CHK1", "CR1", 1500, 2, 0, 0);
             loXml.Rows.Add("DEPOSIT", "CA2", "BA1", "CHK2", "CR2", 1500, 0, 400, 250);
+            loXml.Rows.Add("DEPOSIT", "CA3", "BA1", "CHK3", "CR3", 0, 0, 0, 300);   // a deposit without checks
+            loXml.Rows.Add("DEPOSIT", "CA4", "BA1", "CHK4", "CR4", 0, 0, 80, 0);    // checks without a deposit
             string lcOut = Path.Combine(lcFolder, "out");
             var ldTrans = new DateTime(2024, 5, 10);
             var loLdcommon = Database.Login("F9D");
@@ -236,12 +238,15 @@ namespace cashandjournal.Tests
             string[] laFiles = loFiles.Rows.Cast<DataRow>().Select(r => r["cfile"].ToString()).ToArray();
             Assert.All(laFiles, f => Assert.Equal(lcOut, Path.GetDirectoryName(f)));
             string[] Lines(string tcPrefix) => File.ReadAllLines(laFiles.Single(f => Path.GetFileName(f).StartsWith(tcPrefix))).Skip(1).ToArray();
-            string lcDate = ldTrans.ToString("d");
-            Assert.Equal(new[] { "CR1,1500,CN-Checkrun,CHK1,BA1,1500,CN-Checkrun,BA1" }, Lines("Journal_(-)"));
-            Assert.Equal(new[] { "CA1,CHK1,2,CN-Checkrun,BA1,DTO-9,2,CN-Checkrun,TRUST9," + lcDate }, Lines("Journal_(+)"));
-            Assert.Equal(new[] { "CA2,BA1," + lcDate + "," + new DateTime(2024, 5, 11).ToString("d") + ",1100,,2-1-" }, Lines("Wire_transfer_BA1_"));
-            Assert.Equal(new[] { "CA2,CHK2,250,CN-Checkrun,BA1,CR2,250,CN-Checkrun,BA1" }, Lines("Journal_deposits_"));
-            Assert.Equal(new[] { "CA2,BA1,CR2,250," + lcDate + ",DTO-9,TRUST9,CN-Checkrun" }, Lines("Wire_transfer_due_owners_"));
+            string lcDate = ldTrans.ToString("d"), lcLedger = new DateTime(2024, 5, 11).ToString("d");
+            // Every line has the seven columns of its file's header, in the header's order.
+            Assert.Equal(new[] { "CR1,BA1,1500," + lcDate + "," + lcLedger + ",CN-Checkrun,CHK1" }, Lines("Journal_(-)"));
+            Assert.Equal(new[] { "CA1,TRUST9,2," + lcDate + "," + lcLedger + ",CN-Checkrun,CHK1" }, Lines("Journal_(+)"));
+            Assert.Equal(new[] { "CA2,BA1," + lcDate + "," + lcLedger + ",1100,,2-1-" }, Lines("Wire_transfer_BA1_"));
+            Assert.Equal(new[] { "CA2,CHK2,250,CN-Checkrun,BA1,CR2,250,CN-Checkrun,BA1", "CA3,CHK3,300,CN-Checkrun,BA1,CR3,300,CN-Checkrun,BA1" },
+                Lines("Journal_deposits_"));
+            Assert.Equal(new[] { "CA2,BA1,250,CN-Checkrun,DTO-9," + lcDate + "," + lcLedger, "CA3,BA1,300,CN-Checkrun,DTO-9," + lcDate + "," + lcLedger },
+                Lines("Wire_transfer_due_owners_"));
         }
 
         [Fact]

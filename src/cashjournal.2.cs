@@ -140,10 +140,10 @@ namespace cashandjournal
                             }
                             else
                             {
-                                // The user must match both the firm number and the user id on
-                                // usercode.
+                                // The approving user must be the login user, on the receipts of
+                                // the login's firm.
                                 lcLevelfilter = "AND se_user.branchcode IS NOT NULL ";
-                                lcLevelfilter += " AND (se_user.usercode=('" + EscapeSqlliteral(loLdcommon.gcFirmnumber) + "') AND se_user.usercode='" + EscapeSqlliteral(loLdcommon.gcUserid) + "' ";
+                                lcLevelfilter += " AND (receiptro.FIRMNUMBER=('" + EscapeSqlliteral(loLdcommon.gcFirmnumber) + "') AND se_user.usercode='" + EscapeSqlliteral(loLdcommon.gcUserid) + "' ";
                                 lcLevelfilter += " ) ";
                             }
                         }
@@ -156,11 +156,10 @@ namespace cashandjournal
                     }
                 }
                 string lcDatefilter = string.Empty;
-                // Dates are embedded as MMM-dd-yyyy text. The comparison relies on the database
-                // converting this text to a date. Month names come from the current culture, for
-                // example Jan-05-2024.
-                lcDatefilter = "AND (receiptro.thekedate>='" + tdStartdate.ToString("MMM-dd-yyyy") + "') ";
-                lcDatefilter = lcDatefilter + "AND (receiptro.thekedate<='" + tdEnddate.ToString("MMM-dd-yyyy") + "') ";
+                // Dates are embedded as yyyy-MM-dd text of the invariant culture and converted
+                // with TO_DATE, for example TO_DATE('2024-01-05','YYYY-MM-DD').
+                lcDatefilter = "AND (receiptro.thekedate>=TO_DATE('" + tdStartdate.ToString("yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture) + "','YYYY-MM-DD')) ";
+                lcDatefilter = lcDatefilter + "AND (receiptro.thekedate<=TO_DATE('" + tdEnddate.ToString("yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture) + "','YYYY-MM-DD')) ";
 
                 // -1 means all products, so no product condition is added.
                 string lcProductfilte=tnProductcode == -1 ? "" : "AND receiptro.pdtgrpcode=" + tnProductcode.ToString() + " ";
@@ -184,10 +183,10 @@ namespace cashandjournal
                 // debitamt and creditamt use the same condition and the same value. Rows marked
                 // exempted_service_tax = 'Y' give 0, and a null marker counts as not exempt.
                 lcSqlcommand = lcSqlcommand + "(CASE WHEN (receiptro.rectid='DC' OR receiptro.rectid='DB' OR (receiptro.rectid='PF'  ";
-                lcSqlcommand = lcSqlcommand + "AND receiptro.thekedate>='2015-12-26 00:00:00' AND receiptro.thekedate<='2016-04-06 23:59:59') OR receiptro.rectid='CC' AND receiptro.itemcode='1503000017') THEN ";
+                lcSqlcommand = lcSqlcommand + "AND receiptro.thekedate>=TO_DATE('2015-12-26 00:00:00','YYYY-MM-DD HH24:MI:SS') AND receiptro.thekedate<=TO_DATE('2016-04-06 23:59:59','YYYY-MM-DD HH24:MI:SS')) OR receiptro.rectid='CC' AND receiptro.itemcode='1503000017') THEN ";
                 lcSqlcommand = lcSqlcommand + "(CASE WHEN(receiptro.exempted_service_tax<>'Y' OR receiptro.exempted_service_tax IS NULL)  THEN receiptro.thekeamount ELSE 0 END) ELSE 0 END)AS debitamt, ";
-                lcSqlcommand = lcSqlcommand + "(CASE WHEN (receiptro.rectid='DC' OR receiptro.rectid='DB' OR (receiptro.rectid='PF' AND receiptro.thekedate>='2015-12-26 00:00:00' ";
-                lcSqlcommand = lcSqlcommand + "AND receiptro.thekedate<='2016-04-06 23:59:59')  OR  receiptro.rectid='CC' AND receiptro.itemcode='1503000017')  THEN ";
+                lcSqlcommand = lcSqlcommand + "(CASE WHEN (receiptro.rectid='DC' OR receiptro.rectid='DB' OR (receiptro.rectid='PF' AND receiptro.thekedate>=TO_DATE('2015-12-26 00:00:00','YYYY-MM-DD HH24:MI:SS') ";
+                lcSqlcommand = lcSqlcommand + "AND receiptro.thekedate<=TO_DATE('2016-04-06 23:59:59','YYYY-MM-DD HH24:MI:SS'))  OR  receiptro.rectid='CC' AND receiptro.itemcode='1503000017')  THEN ";
                 lcSqlcommand = lcSqlcommand + "(CASE WHEN(receiptro.exempted_service_tax<>'Y' OR receiptro.exempted_service_tax IS NULL)  THEN receiptro.thekeamount ELSE 0 END) ELSE 0 END)AS creditamt, ";
                 lcSqlcommand = lcSqlcommand + "receiptro.refxact AS referbank,se_pgrp.pdtgrpnm  AS pdtgrpname,receiptro.flcstatus,se_user.ltid,se_user.zncode,se_user.fmid as ishofmid,se_user.fmid as fmid,'' as comment1, ";
                 lcSqlcommand = lcSqlcommand + "(CASE WHEN receiptro.approvalsrno1=TO_DATE   ( '1800-01-01' || ' 00:00:00', 'YYYY-MM-DD HH24:MI:SS' )  THEN ";

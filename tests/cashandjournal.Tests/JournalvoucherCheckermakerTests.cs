@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Globalization;
 using System.Linq;
 using Xunit;
 
@@ -168,6 +169,12 @@ namespace cashandjournal.Tests
             loRow = loTable.Select("thekedocumentno = '2'")[0];
             Assert.Equal("CUST2", loRow["custcode"]);
             Assert.Equal("M1 M2 P2 400002 D2", loRow["address"]);
+            // The period is the same under a culture with other month names.
+            CultureInfo loCulture = (CultureInfo)CultureInfo.InvariantCulture.Clone(), loSaved = CultureInfo.CurrentCulture;
+            loCulture.DateTimeFormat.AbbreviatedMonthNames = loCulture.DateTimeFormat.AbbreviatedMonthGenitiveNames = new[] { "janv.", "févr.", "mars", "avr.", "mai", "juin", "juil.", "août", "sept.", "oct.", "nov.", "déc.", "" };
+            CultureInfo.CurrentCulture = loCulture;
+            try { Assert.Equal("1,2", Documents(Cashbankcheckermaker(Database.Login("F4B")))); }
+            finally { CultureInfo.CurrentCulture = loSaved; }
         }
 
         [Fact]
@@ -176,7 +183,7 @@ namespace cashandjournal.Tests
             SeedReceipts();
             Assert.Equal("1,2", Documents(Cashbankcheckermaker(Database.Login("F4B"), 5, tnEntireZone: 0, tcZonefilter: "Z4B1,'Z4B2'")));
             Assert.Equal("1", Documents(Cashbankcheckermaker(Database.Login("F4B"), tnParticularexchange: 0, tcExchangecode: "NSE")));
-            Assert.Equal("2", Documents(Cashbankcheckermaker(Database.Login("F4B"), tnEntireregion: 0, tcRegionfilter: "R4B1,R4B2", tnEntirebranch: 0, tcBranchcode: "B4B2")));
+            Assert.Equal("2", Documents(Cashbankcheckermaker(Database.Login("F4B"), tnEntireregion: 0, tcRegionfilter: "R4B2", tnEntirebranch: 0, tcBranchcode: "B4B1,B4B2")));
             Assert.Equal("", Documents(Cashbankcheckermaker(Database.Login("F4B"), 6)));
             // Branch scope of an X login: its sub-branches, then its dealers; without sub-branches its own branch.
             var loLdcommon = Database.Login("F4B");
@@ -193,6 +200,13 @@ namespace cashandjournal.Tests
             loLdcommon = Database.Login("F4B");
             loLdcommon.gcBranchid = "X01";
             loLdcommon.gcBranchcode = "B4B1";
+            Assert.Equal("1", Documents(Cashbankcheckermaker(loLdcommon)));
+            // More than 75 sub-branches and no individual login: the receipts the login user approved.
+            loLdcommon = Database.Login("F4B");
+            loLdcommon.gcBranchid = "X01";
+            loLdcommon.gcUserid = "AP4B1";
+            loLdcommon.gnSubho = 1;
+            loLdcommon.gaSubbranchho = Enumerable.Range(1, 76).Select(n => "B" + n).Append("").ToArray();
             Assert.Equal("1", Documents(Cashbankcheckermaker(loLdcommon)));
         }
 

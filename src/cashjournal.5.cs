@@ -471,7 +471,7 @@ namespace cashandjournal
 				{
 					if (Conversion.Val(Regex.Match(ex2.StackTrace, ":line").Index) > 0.0)
 					{
-						num3 = Convert.ToInt32(ex2.StackTrace.Substring(ex2.StackTrace.IndexOf(":line ", 0) + 6));
+						int.TryParse(Regex.Match(ex2.StackTrace, ":line (\\d+)\\s*$").Groups[1].Value, out num3);
 					}
 				}
 				loLdcommon.gcErrormessage = "Message : " + ex2.Message + Environment.NewLine + "Error occurred in the method : " + MethodBase.GetCurrentMethod().Name + " on line : " + num3.ToString();

@@ -390,7 +390,7 @@ namespace cashandjournal
                 {
                     if (Regex.Match(Exp.StackTrace, ("\\:line (?<Line>\\d+)$")).Index > 0)
                     {
-                        lnLineNo = Convert.ToInt32(Exp.StackTrace.Substring(Exp.StackTrace.IndexOf("line", 0) + 6));
+                        lnLineNo = Convert.ToInt32(Regex.Match(Exp.StackTrace, ("\\:line (?<Line>\\d+)$")).Groups["Line"].Value);
                     }
                 }
                 loLdcommon.gcErrormessage = "Error Occured :" + Exp.Message + System.Environment.NewLine + " Module Name:" + MethodBase.GetCurrentMethod().Name + "\r\nLine number" + lnLineNo.ToString();

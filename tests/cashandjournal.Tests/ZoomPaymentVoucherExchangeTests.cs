@@ -201,6 +201,11 @@ INSERT INTO mainstring (firmnumber, financialyear, vtype, vdate, acode, amount, 
             loLdcommon.gaSubbranchho = Enumerable.Range(0, 80).Select(n => "S" + n).Append("").ToArray();
             Assert.Equal(new[] { 40m, 100m }, Vouchers(loLdcommon, 1).Rows.Cast<DataRow>().Select(r => (decimal)r["AMOUNT"]).OrderBy(x => x));
 
+            // An angle the job does not know: its statement stays empty; the message carries the job's line.
+            loLdcommon = Database.Login("F5V");
+            Assert.Null(Vouchers(loLdcommon, 5));
+            Assert.Matches(@"\r\nLine number\d{3}$", loLdcommon.gcErrormessage);
+
             loLdcommon = Database.Login("F5V");
             loLdcommon.gcConn.Close();
             Assert.Null(Vouchers(loLdcommon, 1));

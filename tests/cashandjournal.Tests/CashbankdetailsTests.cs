@@ -158,6 +158,9 @@ namespace cashandjournal.Tests
             var loLdcommon = Database.Login("F3A");
             DataTable loBook = Run(loLdcommon, "CB01", 8, 0, "X3N").Tables["CASHBANK"];
             Assert.Equal(new[] { "V0001", "V0003", "V0004" }, loBook.Rows.Cast<DataRow>().Select(r => (string)r["VOUCHERNUMBER"]));
+            // exchange alone, party-wise book (angle 2)
+            loBook = Run(Database.Login("F3A"), "CB01", 2, 0, "X3N").Tables["CASHBANK"];
+            Assert.Equal(new[] { "V0001", "V0003", "V0004" }, loBook.Rows.Cast<DataRow>().Select(r => (string)r["VOUCHERNUMBER"]).OrderBy(v => v));
             // region A3B and both branches: H0372 only
             loLdcommon = Database.Login("F3A");
             loBook = Run(loLdcommon, "CB01", 9, 1, "", 0, "H0371[COMMASEP]H0372", 0, "A3B").Tables["CASHBANK"];

@@ -51,12 +51,11 @@ namespace cashandjournal
                 lodStrsql += "valid_to >= :end_date )";
                 lodStrsql += " and firm_no = :firm_no ";
                 lodStrsql += "UNION ";
-                // This picks the newest record, by valid_from, that starts on or before
-                // :start_date. The row number is ranked across all firms before the firm filter is
-                // applied.
+                // This picks the firm's newest record, by valid_from, that starts on or before
+                // :start_date: the row number is ranked within each firm.
                 lodStrsql += "select 'Settings' as flag, exchange_code, ";
                 lodStrsql += "ROUND(exchange_rate,5) as exchange_rate from (select exchange_code,exchange_rate,firm_no,row_number() ";
-                lodStrsql += "over (partition by exchange_code order by valid_from desc) as " + " exch_curr_rec_id from acc_curr_exchange ";
+                lodStrsql += "over (partition by firm_no, exchange_code order by valid_from desc) as " + " exch_curr_rec_id from acc_curr_exchange ";
                 lodStrsql += "WHERE valid_from <= :start_date) t ";
                 lodStrsql += " where t.exch_curr_rec_id = '1' and exchange_code = :exchange_code ";
                 lodStrsql += " and firm_no = :firm_no ";
@@ -92,7 +91,7 @@ namespace cashandjournal
                 lodStrsql += "and (valid_from <= (:start_date-1) and valid_to >= (:end_date-1)) or ";
                 lodStrsql += "(valid_to is null   and valid_from <=(:start_date-1)) and valid_to is null  or (valid_from <= (:start_date-1)  ";
                 lodStrsql += "and (valid_to <= (:end_date-1))) or ((valid_from>(:start_date-1))) ";
-                lodStrsql += "and valid_to<=(:end_date-1)) and exchange_code = :exchange_code ";
+                lodStrsql += "and valid_to<=(:end_date-1)) and exchange_code = :exchange_code and firm_no = :firm_no ";
                 // The inner rn <= 3 caps this at the three newest records by valid_from. When the
                 // window holds no record, the max is 0 and no row passes.
                 lodStrsql += "group by exchange_code,exchange_rate,valid_from,valid_to order by exchange_code)t) t1  where  rn <= (select coalesce(max(rn),0) from( ";
@@ -148,10 +147,10 @@ namespace cashandjournal
                 // campaignid matches only details whose campaignid is null or '1'.
                 lodStrsql += "on COALESCE(campaigns.campaignid, '1') =  COALESCE(vw_acc_docdetl.campaignid,campaigns.campaignid, '1') ";
                 lodStrsql += "inner join acc_docmast on vw_acc_docdetl.batch_no = acc_docmast.batch_no LEFT OUTER JOIN ACC_DOCMAST_FCY ON ACC_DOCMAST.BATCH_NO=ACC_DOCMAST_FCY.BATCH_NO ";
-                lodStrsql += "left join acc_curr_exchange on acc_docmast.exchange_code = acc_curr_exchange.exchange_code and firstofmonth(add_months(acc_docmast.batch_date,-1)) = acc_curr_exchange.valid_from ";
+                lodStrsql += "left join acc_curr_exchange on acc_docmast.exchange_code = acc_curr_exchange.exchange_code and firstofmonth(add_months(acc_docmast.batch_date,-1)) = acc_curr_exchange.valid_from and acc_curr_exchange.firm_no = :firm_no ";
                 lodStrsql += "inner join t1 on decode (COALESCE((SELECT exchange_code from acc_curr_exchange where acc_curr_exchange.firm_no = :firm_no ";
                 lodStrsql += "and exchange_code = acc_docmast.exchange_code and firstofmonth(add_months(acc_docmast.batch_date,-1)) = acc_curr_exchange.valid_from), '0'), '0', acc_docmast.exchange_code , ";
-                lodStrsql += "(SELECT max(exchange_code) from acc_curr_exchange where valid_from = firstofmonth(acc_docmast.batch_date)), 0, t1.exchange_code) = t1.exchange_code  ";
+                lodStrsql += "(SELECT max(exchange_code) from acc_curr_exchange where firm_no = :firm_no and valid_from = firstofmonth(acc_docmast.batch_date)), 0, t1.exchange_code) = t1.exchange_code  ";
                 lodStrsql += "WHERE acc_docmast.firm_no = :firm_no AND trim(t1.exchange_code) = :exchange_code ";
                 lodStrsql += "AND acc_docmast.batch_type = :batch_type AND vw_acc_docdetl.earning_type = 'UB' ";
                 // BETWEEN is inclusive, and an Oracle DATE keeps a time. With tdEnddate at 31-Mar
@@ -192,9 +191,9 @@ namespace cashandjournal
                 lodStrsql += "union select description, campaigncode,campiono,remarks,printmedia_buyers_code as prntmediacode,campaignid from tm_le_bas_camp WHERE CAMPAIGNCODE <> 'XXXX' and firm_no = :firm_no)b) ";
                 lodStrsql += "campaigns on COALESCE(campaigns.campaignid, '1') =  COALESCE(vw_acc_docdetl.campaignid, campaigns.campaignid, '1') inner join acc_docmast on vw_acc_docdetl.batch_no = ";
                 lodStrsql += "acc_docmast.batch_no LEFT OUTER JOIN ACC_DOCMAST_FCY ON ACC_DOCMAST.BATCH_NO=ACC_DOCMAST_FCY.BATCH_NO left join acc_curr_exchange on acc_docmast.exchange_code =  ";
-                lodStrsql += "acc_curr_exchange.exchange_code and firstofmonth(add_months(acc_docmast.batch_date,-1)) = acc_curr_exchange.valid_from inner join t1 on DECODE (COALESCE((SELECT exchange_code ";
+                lodStrsql += "acc_curr_exchange.exchange_code and firstofmonth(add_months(acc_docmast.batch_date,-1)) = acc_curr_exchange.valid_from and acc_curr_exchange.firm_no = :firm_no inner join t1 on DECODE (COALESCE((SELECT exchange_code ";
                 lodStrsql += "from acc_curr_exchange where acc_curr_exchange.firm_no = :firm_no and exchange_code = acc_docmast.exchange_code and firstofmonth(add_months(acc_docmast.batch_date,-1)) = ";
-                lodStrsql += "acc_curr_exchange.valid_from), '0'), '0', acc_docmast.exchange_code,(SELECT max(exchange_code) from acc_curr_exchange where valid_from = firstofmonth(acc_docmast.batch_date)), 0, t1.exchange_code) = ";
+                lodStrsql += "acc_curr_exchange.valid_from), '0'), '0', acc_docmast.exchange_code,(SELECT max(exchange_code) from acc_curr_exchange where firm_no = :firm_no and valid_from = firstofmonth(acc_docmast.batch_date)), 0, t1.exchange_code) = ";
                 lodStrsql += "t1.exchange_code WHERE acc_docmast.firm_no = :firm_no AND trim(t1.exchange_code) = :exchange_code and acc_docmast.batch_type = :batch_type and vw_acc_docdetl.earning_type = ('UB') ";
                 lodStrsql += "and acc_docmast.batch_date BETWEEN :start_date AND :end_date AND (vw_acc_docdetl.debitamt) <> '0' ";
                 lodStrsql += "AND (vw_acc_docdetl.creditamt IS NULL OR vw_acc_docdetl.creditamt = '0') AND (vw_acc_docdetl.chequeadonly) = '0' AND trim(vw_acc_docdetl.caption) = 'Physical Printing' ";

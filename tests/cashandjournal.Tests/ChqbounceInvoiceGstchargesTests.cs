@@ -95,6 +95,10 @@ INSERT INTO loantransactions VALUES ('F8A', 'L1', 'V1', '2024', '30', '01', '1',
             Assert.StartsWith(modLoandsmart.gcERRORWHILEFILL, loLdcommon.gcErrormessage);
             Assert.Matches(@"getChqBounce_Ralletix at line number: [1-9][0-9]{2}$", loLdcommon.gcErrormessage);
             Assert.Null(loLdcommon.gcConn);
+            loLdcommon = Database.Login("F8A");
+            loLdcommon.gcConn.Close();
+            Assert.Null(Loans(loLdcommon));
+            Assert.Equal(modLoandsmart.gcUNABLETOPROCESSYOURREQUEST, loLdcommon.gcErrormessage);
         }
 
         // INV001 (branch B1, zone Z1, region R1, dealer D1, TN) and INV002 (branch B2, zone Z2, region R2, dealer D2, KA) in January 2024;

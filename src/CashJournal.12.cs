@@ -240,7 +240,7 @@ namespace cashandjournal
 
                         case "CANCELLLED LOGINS BY USERID IN CASTE":
                             {
-                                lcCondition += " AND FINJV.CANUSERID IS NULL AND FINJV.ENDUSERID IS NULL";
+                                lcCondition += " AND FINJV.CANUSERID IS NOT NULL AND FINJV.ENDUSERID IS NULL";
                                 break;
                             }
 
@@ -646,11 +646,10 @@ namespace cashandjournal
                 if (System.Text.RegularExpressions.Regex.IsMatch(exc.StackTrace, @"line (\d+)"))
                 {
                     // The line number is taken from the text after the first "line" in the stack
-                    // trace. If that text is not purely numeric, Convert.ToInt32 throws from
-                    // inside this handler.
+                    // trace: the digits that follow it.
                     if (Conversion.Val(System.Text.RegularExpressions.Regex.Match(exc.StackTrace, @"line (\d+)").Index) > 0)
                     {
-                        lnLineNumber = Convert.ToInt32(exc.StackTrace.Substring(exc.StackTrace.IndexOf(@"line", 0) + 6));
+                        lnLineNumber = Convert.ToInt32(System.Text.RegularExpressions.Regex.Match(exc.StackTrace, @"line (\d+)").Groups[1].Value);
                     }
                 }
 

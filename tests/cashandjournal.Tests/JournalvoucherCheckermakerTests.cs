@@ -287,6 +287,17 @@ namespace cashandjournal.Tests
             loLdcommon.gaSubbranchho = new[] { "B4C1", "B4C2", "" };
             loLdcommon.gaSubbranchcode = new[] { "D4C2", "" };
             Assert.Equal("6", Vouchers(Journalcheckermaker(loLdcommon)));
+            // More than 75 sub-branches: the user's logmast branches.
+            Database.Seed("DELETE FROM logmast WHERE firmnumber = 412; INSERT INTO logmast VALUES ('B4C1', 412, 101);");
+            loLdcommon = Database.Login("412");
+            loLdcommon.gcBranchid = "B4C";
+            loLdcommon.gcUserid = "101";
+            loLdcommon.gnSubho = 1;
+            loLdcommon.gaSubbranchho = Enumerable.Range(0, 80).Select(n => "B4C" + n).Append("").ToArray();
+            Assert.Equal("5", Vouchers(Journalcheckermaker(loLdcommon)));
+            // Cancelled vouchers are those with a cancelling user.
+            Database.Seed("UPDATE finjv SET canuserid = 9 WHERE fininsequenceno = 4102;");
+            Assert.Equal("6", Vouchers(Journalcheckermaker(Database.Login("412"), "CANCELLLED LOGINS BY USERID IN CASTE")));
         }
 
         [Fact]
@@ -308,6 +319,10 @@ namespace cashandjournal.Tests
             loLdcommon.gcConn.Close();
             Assert.Null(Journalcheckermaker(loLdcommon));
             Assert.Equal("Unable to Connect Server...Please contact Network Administrator...", loLdcommon.gcErrormessage);
+            // A failure inside a helper (a null product list) returns null with the first line number of the trace.
+            loLdcommon = Database.Login("412");
+            Assert.Null(Journalcheckermaker(loLdcommon, tnProductcode: 0, tcProductfilter: null));
+            Assert.Matches(@"^Error : .*\r?\nFuncion Name : getJournalcheckermaker Line Number : [1-9][0-9]{2}$", loLdcommon.gcErrormessage);
         }
     }
 }

@@ -120,6 +120,10 @@ INSERT INTO mainstring (firmnumber, acode, vdate, accounttype, amount, vstatus) 
                 Codes(loDt, "CLIENT_CODE", "FIRMDESCRIPTION", "LEDGER", "LEDGER1", "LEDGER2", "EMAIL", "COLLATERAL"));
             Assert.Equal("No Records Found/Total Records : " + loDt.Rows.Count, loLdcommon.gcErrormessage);
             Assert.Null(loLdcommon.gcConn);
+            // One client's rows, with the clear-balance filter.
+            loDt = new cashjournal().Paymentrequest("", "All", new DateTime(2024, 4, 30), new DateTime(2024, 5, 31), new DateTime(2024, 6, 30),
+                "", "", 1, "", "", Database.Login("F5P"), 1, 0, 0, 0, "F5PC4", 1);
+            Assert.Equal(new[] { "F5PC4|-50", "F5PC4|0", "F5PC4|0" }, Codes(loDt, "CLIENT_CODE", "LEDGER"));
         }
 
         [Fact]

@@ -97,6 +97,10 @@ namespace cashandjournal
                                             break;
                                         }
                                     }
+                                    else
+                                    {
+                                        lcBranchandordername += ")";
+                                    }
                                 }
 
                                 // The family, dealer and related filters add a second IN list
@@ -175,6 +179,10 @@ namespace cashandjournal
                                                 lcFamilyorderby += ")";
                                                 break;
                                             }
+                                        }
+                                        else
+                                        {
+                                            lcFamilyorderby += ")";
                                         }
                                     }
                                 }

@@ -444,9 +444,13 @@ namespace cashandjournal {
 						lodrnew["FILE_NAME"] = lcfilepath;
 						lodrnew["PREPARED_BY"] = "";
 						lodrnew["REMARKS"] = "";
+						lodrnew["TOTAL_COUNT"] = DBNull.Value;
 						lodrnew["VALIDATED_COUNT"] = lodt1.Rows[I]["BILL_REF_NO"];
+						lodrnew["BOUNCED_COUNT"] = DBNull.Value;
 						lodrnew["UPLOAD_STATUS"] = 0;
+						lodrnew["UPLOAD_REMARKS"] = DBNull.Value;
 						lodrnew["UPLOAD_COMPLETION_TIME"] = lodt1.Rows[I]["BILL_TO_DATE"];
+						lodrnew["CHEQUE_DATE"] = DBNull.Value;
 						if (System.IO.File.Exists(lcfilepath)) {
 							lodrnew["GENERATION_STATUS"] = "File exists";
 						} else {

@@ -253,6 +253,14 @@ INSERT INTO cllgstcharges (clgfno, clgbrc, clgtyp, clgacc, clggstcode, clggst, c
             loLdcommon.gnSubho = 1;
             loLdcommon.gaSubbranchho = Enumerable.Range(0, 80).Select(i => "F8CX" + i).ToArray();
             Assert.Equal(new[] { "GI2" }, Charges(loLdcommon));
+
+            // A sub head office with the family filter whose lists hold only the closing blank entry: no rows.
+            loLdcommon = Database.Login("F8C");
+            loLdcommon.gcBranchid = "F1";
+            loLdcommon.gnSubho = 1;
+            loLdcommon.gnFamilyfilter = 1;
+            Assert.Empty(Charges(loLdcommon));
+            Assert.Equal("Total number of Records fetched is : 0", loLdcommon.gcErrormessage);
         }
 
         [Fact]

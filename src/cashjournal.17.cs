@@ -258,7 +258,7 @@ namespace cashandjournal
                 {
                     if (Regex.Match(ex.StackTrace, "line").Index > 0)
                     {
-                        lnlinenumber = Convert.ToInt32(ex.StackTrace.Substring(ex.StackTrace.IndexOf("line", 0) + 6));
+                        int.TryParse(Regex.Match(ex.StackTrace, "line ([0-9]+)").Groups[1].Value, out lnlinenumber);
                     }
                 }
 

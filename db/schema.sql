@@ -8,7 +8,7 @@ CREATE TABLE setup_parameters (firm_number varchar(10), fin_year numeric(4), set
 CREATE TABLE series_master (firm_number varchar(10), company_code varchar(10), series_type varchar(2), series_code varchar(10),
   serial_auto varchar(1), restart_period numeric(2), voucher_date date);
 
--- getcashbankdetails (cashjournal.4.cs)
+-- getcashbankdetails (cashjournal.getcashbankdetails.cs)
 CREATE TABLE acntrans (firmnumber varchar(10), branchid varchar(10), subbranchid varchar(10), trandate date, slno numeric(10),
   vouchernumber varchar(30), credit numeric(18,2), debit numeric(18,2), particulars varchar(30), trantype varchar(10),
   productcode numeric(5), contracode varchar(20), isdeleted numeric(1), cashaccode varchar(30), finyear numeric(4));
@@ -24,7 +24,7 @@ CREATE TABLE zonemaster (zncode varchar(10), areacode varchar(10));
 CREATE TABLE dlcontrol (firmnumber varchar(10), branchcode varchar(10), houserid varchar(20));
 CREATE TABLE useraccess (firmnumber varchar(10), branchcode varchar(10), userid varchar(20));
 
--- SebiMtfOffsetdrcr (Cashjournal.10.cs), Unregisteredsubbroker (cashjournal.11.cs), Chequebouncecharge (cashjournal.13.cs)
+-- SebiMtfOffsetdrcr (cashjournal.SebiMtfOffsetdrcr.cs), Unregisteredsubbroker (cashjournal.Unregisteredsubbroker.cs), Chequebouncecharge (cashjournal.Chequebouncecharge.cs)
 -- 10: the margin-funding rows, the client master, the user's branch rights and the voucher counter its statements read.
 CREATE TABLE mtf_funding (firm_number varchar(10), fin_year varchar(4), exch_code varchar(10), product_code numeric(5),
   trans_date date, master_acno varchar(20), script_code varchar(20), script_name varchar(60), isin_code varchar(12),
@@ -66,8 +66,8 @@ CREATE TABLE msubbalmaster (firmnumber varchar(10), branchcode varchar(10), slco
   ugstchargetext varchar(100), cgstchargetext1 varchar(100), cgstchargetext2 varchar(100));
 CREATE TABLE branch (branchcode varchar(10), branchho varchar(10), dealercode varchar(10), acd_branchcode varchar(10));
 CREATE TABLE usersettings (firmnumber varchar(10), userid varchar(20), branchho varchar(10), branchhomanagement numeric(1));
--- Debitcreditdigitalclifilter (cashjournal.23.cs), FundsPayoutdigitalclifilter (cashjournal.24.cs),
--- getNriPinsdetails (cashjournal.25.cs), LantevioPinsexport (cashjournal.26.cs)
+-- Debitcreditdigitalclifilter (cashjournal.Debitcreditdigitalclifilter.cs), FundsPayoutdigitalclifilter (cashjournal.FundsPayoutdigitalclifilter.cs),
+-- getNriPinsdetails (cashjournal.getNriPinsdetails.cs), LantevioPinsexport (cashjournal.LantevioPinsexport.cs)
 CREATE TABLE t_cgtbilldata_jv (exchange_code varchar(10), company_code varchar(10), settlement_no varchar(20), settlement_type varchar(5),
   bill_from_date date, bill_to_date date, branch_code varchar(20), financial_year varchar(9), serial_number numeric, particular_code varchar(10),
   bill_ref_no varchar(30), security_type varchar(10), security_code varchar(20), scrip_name varchar(100), document_no varchar(30),
@@ -137,7 +137,7 @@ CREATE TABLE t001007_sub_branch_licence_restiction (t001006_license_key_no varch
 CREATE SCHEMA norlania;
 CREATE TABLE norlania.premier_banks (pbname varchar(100), lbismaintrust numeric(1), gcfirmnumber varchar(10));
 CREATE TABLE norlania.deduced_filenames (cfile varchar(260), inofyear numeric(1));
--- getChqBounce_Ralletix (cashjournal.19.cs)
+-- getChqBounce_Ralletix (cashjournal.getChqBounce_Ralletix.cs)
 CREATE TABLE loantransactions (firmnumber varchar(10), loanno varchar(20), vouchernumber varchar(30), financialyear varchar(4),
   vouchertype varchar(2), subvouchertype varchar(2), finsep varchar(1), chqbounceyesno varchar(1), bankvoucherdate date);
 CREATE TABLE loanmanagement (firmnumber varchar(10), loanno varchar(20), loanrenewno varchar(5), clientid varchar(20), loanamount numeric(15,2),
@@ -157,7 +157,7 @@ CREATE FUNCTION address(tcfirm varchar, tcbranch varchar, tcclient varchar, tcty
   RETURNS varchar LANGUAGE sql STABLE AS
   $$ SELECT concat_ws(tcsep, nullif(trim(adr1), ''), nullif(trim(adr2), ''), nullif(trim(adr3), '')) FROM ldclientregister WHERE firmnumber = tcfirm AND clientid = tcclient $$;
 
--- getInvoicenumber (cashjournal.20.cs)
+-- getInvoicenumber (cashjournal.getInvoicenumber.cs)
 CREATE TABLE nbfc_fixedasset_invoice (firmnumber varchar(10), financialyear numeric(4), companycode varchar(10), invoice varchar(20), invoicedate date,
   deliverydate date, branchcode varchar(20), zone varchar(20), region varchar(20), servicestate varchar(20), partycode varchar(20), cluster varchar(20),
   sector varchar(20), departmentcode varchar(20), categorycode varchar(20), binno varchar(20), agemths numeric, schemecode varchar(20),
@@ -187,7 +187,7 @@ CREATE TABLE view_branch_summary (firmnumber varchar(10), userid varchar(20), br
 -- The digits of an invoice number.
 CREATE FUNCTION donostri(tcinvoice varchar) RETURNS varchar LANGUAGE sql IMMUTABLE AS $$ SELECT regexp_replace(tcinvoice, '[^0-9]', '', 'g') $$;
 
--- Clientgstcharges (cashjournal.22.cs)
+-- Clientgstcharges (cashjournal.Clientgstcharges.cs)
 CREATE TABLE cllgstcharges (clgfno varchar(10), clgbrc varchar(10), clgtyp varchar(5), clgacc varchar(20), clggstcode numeric,
   clgtravelcharge numeric(15,2), clgbrokcharge numeric(15,2), clginscharge numeric(15,2), clgrtacharge numeric(15,2), clgpropcharge numeric(15,2),
   clgvatcharge numeric(15,2), clgbrokfee numeric(15,2), clgsbcess numeric(15,2), clgkkcess numeric(15,2), clgigst numeric(15,2),
@@ -213,7 +213,7 @@ CREATE FUNCTION gst_servicestate_to_servicestate_name(tcstate varchar, tcfirm va
 -- 'Y' when the user may see the branch (useraccess), 'N' otherwise.
 CREATE FUNCTION cbr_brancode_to_user(tcbranch varchar, tcfirm varchar, tcuser varchar) RETURNS varchar LANGUAGE sql STABLE AS
   $$ SELECT CASE WHEN EXISTS (SELECT 1 FROM useraccess WHERE firmnumber = tcfirm AND branchcode = tcbranch AND userid = tcuser) THEN 'Y' ELSE 'N' END $$;
--- getCashbankrecpayzoom (cashjournal.6.cs): the header reads the voucher columns through tfirm's alias as written.
+-- getCashbankrecpayzoom (cashjournal.getCashbankrecpayzoom.cs): the header reads the voucher columns through tfirm's alias as written.
 CREATE TABLE tfirm (lcfirmcode varchar(10), lcbrnchid varchar(10), lchomebranchid varchar(10), streetadress varchar(200), companyname varchar(100),
   lnsrno varchar(10), lncode varchar(10), lcactivitycode varchar(10), lcactivityobjcode varchar(10));
 CREATE TABLE tbranch (lcfirmcode varchar(10), lcbrnchid varchar(10), lclocation varchar(50), lcpnno varchar(20), lccstno varchar(20));
@@ -227,13 +227,13 @@ CREATE TABLE tactivity (lcactivitycode varchar(10), lcactivityname varchar(100))
 CREATE TABLE tactivityobject (lcactivityobjcode varchar(10), lcactivityobjectname varchar(100));
 CREATE TABLE tcrccode (lccrccode varchar(10), lccrcname varchar(50));
 
--- Exchangerecpayconversion (cashjournal.9.cs): cmntable.status is numeric (nvl(a.status, 0) = 0).
+-- Exchangerecpayconversion (cashjournal.Exchangerecpayconversion.cs): cmntable.status is numeric (nvl(a.status, 0) = 0).
 CREATE TABLE cmndataentity (firmnumber varchar(10), corpaccid varchar(25), exc_op varchar(10), partaccid varchar(25), cashjouseqno numeric(10),
   status varchar(10), exch_seg varchar(10));
 CREATE TABLE cmntable (exchangecode varchar(25), fromaccount varchar(25), shortamount numeric(18,2), smssent varchar(1), status numeric(1), normalid numeric(10));
 CREATE TABLE geninfo (id varchar(25), status varchar(1));
 
--- getVoucherdetails (cashjournal.8.cs): accessind = 1 marks a row whose acode, particulars, billno and chequeno are encoded.
+-- getVoucherdetails (cashjournal.getVoucherdetails.cs): accessind = 1 marks a row whose acode, particulars, billno and chequeno are encoded.
 CREATE TABLE mainstring (firmnumber varchar(10), financialyear numeric(4), vtype varchar(2), vdate date, acode varchar(20), amount numeric(18,2),
   voucherno numeric(10), voucheruniqueid numeric(12), narration varchar(200), bcode varchar(10), orderno varchar(20), branchcode varchar(10),
   accounttype varchar(2), particulars varchar(200), billno varchar(20), chequeno varchar(20), chequedate date, paymenttype varchar(10),
@@ -247,7 +247,7 @@ CREATE TABLE firmaccess (firmnumber varchar(10), userid varchar(20), branchcode 
 -- Oracle's TO_CHAR of a character value returns it unchanged.
 CREATE FUNCTION to_char(text) RETURNS text LANGUAGE sql IMMUTABLE AS 'SELECT $1';
 
--- Paymentrequest (cashjournal.7.cs): the FN_ functions read the firm, client-id and collateral tables below; a client's ledger
+-- Paymentrequest (cashjournal.Paymentrequest.cs): the FN_ functions read the firm, client-id and collateral tables below; a client's ledger
 -- balance is the sum of its MAINSTRING entries (debit positive) up to the date.
 CREATE TABLE client_details (client_code varchar(20), long_name varchar(100), short_name varchar(50), islinkid varchar(10), sub_broker varchar(10),
   subbroker varchar(10), odd_lot_broker varchar(10), dp_id varchar(16), client_id varchar(16), unique_id varchar(20), communication_address varchar(200),
@@ -280,8 +280,8 @@ CREATE FUNCTION fn_collaterals(varchar, varchar) RETURNS numeric LANGUAGE sql ST
   AS 'SELECT coalesce(sum(collateral), 0) FROM client_collateral WHERE client_code = $1 AND as_on <= to_date($2, ''YYYY/MM/DD'')';
 CREATE FUNCTION fn_top_margin(varchar, varchar, numeric, numeric) RETURNS numeric LANGUAGE sql STABLE
   AS 'SELECT coalesce(sum(top_margin), 0) FROM client_collateral WHERE client_code = $1 AND as_on <= to_date($2, ''YYYY/MM/DD'')';
--- SaveChequebouncecharge (cashjournal.14.cs), Subscriptionchargesdebit (cashjournal.15.cs), Subscriptionchargesstatus
--- (Cashjournal.16.cs), Physicalprintingcharges (cashjournal.17.cs), Updateprintingcharges (cashjournal.18.cs)
+-- SaveChequebouncecharge (cashjournal.SaveChequebouncecharge.cs), Subscriptionchargesdebit (cashjournal.Subscriptionchargesdebit.cs), Subscriptionchargesstatus
+-- (cashjournal.Subscriptionchargesstatus.cs), Physicalprintingcharges (cashjournal.Physicalprintingcharges.cs), Updateprintingcharges (cashjournal.Updateprintingcharges.cs)
 CREATE SCHEMA anbahispanramasynproductdb;
 CREATE TABLE anbahispanramasynproductdb.voucherseries (firmnumber varchar(10), finyear varchar(10), seriescode varchar(10), tag varchar(10),
   lastvoucherno numeric);
@@ -290,7 +290,7 @@ CREATE TABLE vrm_remittance_info (firm_number varchar(10), fin_year numeric(4), 
   fund_type varchar(30), subbranch_code varchar(10), product_code varchar(20));
 CREATE TABLE plt_account_holder_info (firm_number varchar(10), account_code varchar(20), account_holder_name varchar(100),
   account_identification_no varchar(30));
--- The source of cashjournal.15's derived table e is named nowhere in the code: this table stands in for it.
+-- The source of Subscriptionchargesdebit's derived table e is named nowhere in the code: this table stands in for it.
 CREATE TABLE account_hierarchy (firm_number varchar(10), transaction_date date, account_code varchar(20), dealer_code varchar(20),
   teamleader_code varchar(20), introducer_code varchar(20), crossdealer_code varchar(20));
 CREATE TABLE par_procedure_description (firm_number varchar(10), procedure_code varchar(20), user_name varchar(30), p_text_content varchar(128));
@@ -339,7 +339,7 @@ CREATE FUNCTION decode(tcExpr text, tcSearch1 text, tnResult1 numeric, tcSearch2
 CREATE FUNCTION decode(tcExpr text, tcSearch1 text, tcResult1 text, tcSearch2 text, tnResult2 integer, tcDefault text) RETURNS text
   LANGUAGE sql IMMUTABLE AS $$ SELECT CASE WHEN tcExpr = tcSearch1 OR (tcExpr IS NULL AND tcSearch1 IS NULL) THEN tcResult1
   WHEN tcExpr = tcSearch2 OR (tcExpr IS NULL AND tcSearch2 IS NULL) THEN tnResult2::text ELSE tcDefault END $$;
--- getJournalvoucher (cashjournal.5.cs)
+-- getJournalvoucher (cashjournal.getJournalvoucher.cs)
 CREATE TABLE aih_rect_bill_hdr (billnumber varchar(30), firmnumber varchar(30), financialyear numeric(4), agencycode varchar(20),
   agencyname varchar(200), investorname varchar(200), branchcode varchar(10), department varchar(10), departmentcode varchar(10),
   dateofproceeds_dd date, "timestamp" date, lastupdated date, createmodified varchar(1), invalid varchar(1), remark1 varchar(200),
@@ -362,7 +362,7 @@ CREATE TABLE aih_rect_bill_ledger (billnumber varchar(30), firmnumber varchar(30
 CREATE FUNCTION gettsxnamount(tcDepartmentcode varchar, tcBillnumber varchar, tdCrdate date, tcExtra varchar) RETURNS numeric
   LANGUAGE sql STABLE AS $$ SELECT sum(cr) FROM aih_rect_bill_det WHERE billnumber = tcBillnumber $$;
 
--- getCashbankcheckermaker (cashjournal.2.cs)
+-- getCashbankcheckermaker (cashjournal.getCashbankcheckermaker.cs)
 CREATE TABLE agrmnttable (
   agrmntno varchar
 );
@@ -448,7 +448,7 @@ CREATE TABLE sec_regiontable (
 CREATE SCHEMA receiptfl;
 CREATE TABLE receiptfl.derived (rectid varchar, receiptbrcd varchar, documentno numeric, source_type varchar);
 
--- getJournalcheckermaker (CashJournal.12.cs)
+-- getJournalcheckermaker (cashjournal.getJournalcheckermaker.cs)
 -- JVFLAG and PAYRECIND are integer so that orafce's DECODE takes them with integer literals.
 CREATE TABLE advset (
   advsetsq numeric, transcode varchar, transtype numeric, transtypename varchar

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace cashandjournal.Tests
 {
-    /// <summary>getcashbankdetails (cashjournal.4.cs): the cash/bank book.</summary>
+    /// <summary>getcashbankdetails (cashjournal.getcashbankdetails.cs): the cash/bank book.</summary>
     public class CashbankdetailsTests
     {
         private static DataSet Run(Ldcommon.ldclasslibrary loLdcommon, string tcCashbankcode, int tnAngle, int tnParticularexchange = 1, string tcExchangecode = "",

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace cashandjournal.Tests
 {
-    /// <summary>getChqBounce_Ralletix (cashjournal.19.cs), getInvoicenumber (cashjournal.20.cs), AsmVarmargin (cashjournal.21.cs), Clientgstcharges (cashjournal.22.cs).</summary>
+    /// <summary>getChqBounce_Ralletix (cashjournal.getChqBounce_Ralletix.cs), getInvoicenumber (cashjournal.getInvoicenumber.cs), AsmVarmargin (cashjournal.AsmVarmargin.cs), Clientgstcharges (cashjournal.Clientgstcharges.cs).</summary>
     public class ChqbounceInvoiceGstchargesTests
     {
         // Two disbursement vouchers in January 2024: C1 (encoded, sub-branch SB1, family FM1, dealer B1, named Ravi Kumar in encoded parts) and

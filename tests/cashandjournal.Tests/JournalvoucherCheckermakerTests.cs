@@ -6,7 +6,7 @@ using Xunit;
 
 namespace cashandjournal.Tests
 {
-    /// <summary>getJournalvoucher (cashjournal.5.cs), getCashbankcheckermaker (cashjournal.2.cs), getJournalcheckermaker (CashJournal.12.cs).</summary>
+    /// <summary>getJournalvoucher (cashjournal.getJournalvoucher.cs), getCashbankcheckermaker (cashjournal.getCashbankcheckermaker.cs), getJournalcheckermaker (cashjournal.getJournalcheckermaker.cs).</summary>
     public class JournalvoucherCheckermakerTests
     {
         private static string Q(string tcValue) => "'" + tcValue.Replace("'", "''") + "'";

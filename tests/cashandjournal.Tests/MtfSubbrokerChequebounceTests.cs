@@ -7,7 +7,7 @@ using Xunit;
 
 namespace cashandjournal.Tests
 {
-    /// <summary>SebiMtfOffsetdrcr (Cashjournal.10.cs), Unregisteredsubbroker (cashjournal.11.cs), Chequebouncecharge (cashjournal.13.cs).</summary>
+    /// <summary>SebiMtfOffsetdrcr (cashjournal.SebiMtfOffsetdrcr.cs), Unregisteredsubbroker (cashjournal.Unregisteredsubbroker.cs), Chequebouncecharge (cashjournal.Chequebouncecharge.cs).</summary>
     public class MtfSubbrokerChequebounceTests
     {
         private static readonly DateTime gdMarch31 = new DateTime(2025, 3, 31);

@@ -2,7 +2,7 @@ using System;
 
 namespace cashandjournal {
 	public partial class cashjournal : BLL.BllDisposable {
-		#region T2
+		#region Debitcreditdigitalclifilter
 		public System.Data.DataTable Debitcreditdigitalclifilter(
 			Ldcommon.ldclasslibrary loLdcommon, int tnIgnorefirmnumber,
 			string tcFirmfilter, string tcClientFilter, int tnSortorder, System.DateTime tdStartdate,

@@ -111,7 +111,7 @@ namespace cashandjournal
                 lcSql = lcSql + "cmntable a ";
                 lcSql = lcSql + "WHERE ";
                 lcSql = lcSql + "a.exchangecode in (select id from geninfo where nvl(status,'X') = 'A')";
-                lcSql = lcSql + "AND nvl(a.status, 0) = 0 AND "; //Reverse engine fix
+                lcSql = lcSql + "AND nvl(a.status, 0) = 0 AND ";
                 lcSql = lcSql + "a.exchangecode <> ' ' ";
                 lcSql = lcSql + "ORDER BY ";
                 lcSql = lcSql + "normalid ";

@@ -179,7 +179,7 @@ namespace cashandjournal
                 lcSqlstring = lcSqlstring + " join ";
                 lcSqlstring = lcSqlstring + " (";
                 lcSqlstring = lcSqlstring + "        select distinct account_code ho_code,dealer_code,teamleader_code,introducer_code,crossdealer_code";
-                // The source of e is named nowhere in the code; account_hierarchy (db/schema.sql) is the table of the accounts' dealer chain.
+                // e: the accounts' dealer chain.
                 lcSqlstring = lcSqlstring + " from account_hierarchy";
                 lcSqlstring = lcSqlstring + "                        ";
                 lcSqlstring = lcSqlstring + "                        ";

@@ -15,7 +15,6 @@ public partial class cashjournal : BLL.BllDisposable
 #region @ Get Cashbanka Details.. @
 
 //getcashbankdetails
-#region Snippet_57
 public System.Data.DataSet getcashbankdetails(string tcCashbankcode, DateTime tdStartdate, DateTime tdEnddate, int tnIgnorefirmnumber, int tnAngleselection, int tnDatasessionid, string tcBackend, string tcDbfalias, string tcMainstring, string tcSubstring, int tnIgnorestartdate, string tcStartchequeno, string tcEndchequeno, int tnParticularexchange, string tcExchangecode, int tnEntirebranch, string tcBranchcode, int tnProductcode, int tnEntireZone, string tcZonefilter, int tnEntireregion, string tcRegionfilter, ldclasslibrary loLdcommon, int tnEntireVouchernos, string tcStartVouchernumber, string tcEndvouchernumber)
 {
 string lcSqlstatement = string.Empty;
@@ -907,7 +906,6 @@ private static void BindParameter(OracleDataAdapter toAdapter, string tcName, st
    toAdapter.SelectCommand.BindByName = true;
    toAdapter.SelectCommand.Parameters.Add(tcName, (object)tcValue ?? DBNull.Value);
 }
-#endregion
 #endregion
 
 }

@@ -7,7 +7,7 @@ namespace cashandjournal
 {
     public partial class cashjournal :BLL.BllDisposable
     {
-        private string TranslateUserCode(string CashJournalUserCode, int ReportFormAcc, Ldcommon.ldclasslibrary pcgBase)
+        private string TranslateUserCode(string CashJournalUserCode, int ReportFormAcc, Ldcommon.ldclasslibrary loLdcommon)
         {
             try
             {
@@ -20,8 +20,8 @@ namespace cashandjournal
                 string Between = null;
                 int Num2 = 0;
                 string Result1 = null;
-                alfa = A.c5017699bd238949a5e6169185bb7bd00.cefacc22d6b4f97f3e9b910add22e9b3f(15489);
-                beta = A.c5017699bd238949a5e6169185bb7bd00.cefacc22d6b4f97f3e9b910add22e9b3f(15608);
+                alfa = A.HiddenStrings.Get(15489);
+                beta = A.HiddenStrings.Get(15608);
                 pos = Microsoft.VisualBasic.Strings.InStr(alfa, CashJournalUserCode.Substring(0, 1), Microsoft.VisualBasic.CompareMethod.Binary);
                 // Doubling lets the 59-character window taken below start at any matched character
                 // and wrap past the end of the original alphabet.
@@ -65,23 +65,23 @@ namespace cashandjournal
             {
                 int lineNumber = 0;
 
-                if (Regex.IsMatch(ex.StackTrace, A.c5017699bd238949a5e6169185bb7bd00.cefacc22d6b4f97f3e9b910add22e9b3f(15337)))
+                if (Regex.IsMatch(ex.StackTrace, A.HiddenStrings.Get(15337)))
                 {
-                    if (Regex.Match(ex.StackTrace, A.c5017699bd238949a5e6169185bb7bd00.cefacc22d6b4f97f3e9b910add22e9b3f(15337)).Index > 0)
+                    if (Regex.Match(ex.StackTrace, A.HiddenStrings.Get(15337)).Index > 0)
                     {
-                        lineNumber = Convert.ToInt32(ex.StackTrace.Substring(ex.StackTrace.IndexOf(A.c5017699bd238949a5e6169185bb7bd00.cefacc22d6b4f97f3e9b910add22e9b3f(15348), 0) + 6));
+                        lineNumber = Convert.ToInt32(ex.StackTrace.Substring(ex.StackTrace.IndexOf(A.HiddenStrings.Get(15348), 0) + 6));
                     }
                 }
 
-                pcgBase.gcErrormessage = A.c5017699bd238949a5e6169185bb7bd00.cefacc22d6b4f97f3e9b910add22e9b3f(15361) + ex.Message + Environment.NewLine + A.c5017699bd238949a5e6169185bb7bd00.cefacc22d6b4f97f3e9b910add22e9b3f(15408) + System.Reflection.MethodBase.GetCurrentMethod().Name + A.c5017699bd238949a5e6169185bb7bd00.cefacc22d6b4f97f3e9b910add22e9b3f(15427) + lineNumber.ToString();
+                loLdcommon.gcErrormessage = A.HiddenStrings.Get(15361) + ex.Message + Environment.NewLine + A.HiddenStrings.Get(15408) + System.Reflection.MethodBase.GetCurrentMethod().Name + A.HiddenStrings.Get(15427) + lineNumber.ToString();
 
                 // Only an open connection is closed.
-                if (((System.Data.Common.DbConnection)pcgBase.gcConn).State == ConnectionState.Open)
+                if (loLdcommon.gcConn.State == ConnectionState.Open)
                 {
-                    ((System.Data.Common.DbConnection)pcgBase.gcConn).Close();
+                    loLdcommon.gcConn.Close();
                 }
 
-                pcgBase.WriteToErrorLog(A.c5017699bd238949a5e6169185bb7bd00.cefacc22d6b4f97f3e9b910add22e9b3f(15727), ex.StackTrace, pcgBase.gcErrormessage, "", "", "");
+                loLdcommon.WriteToErrorLog(A.HiddenStrings.Get(15727), ex.StackTrace, loLdcommon.gcErrormessage, "", "", "");
                 // Null means failure; the reason is left in gcErrormessage and the error log.
                 return null;
             }

@@ -445,7 +445,7 @@ namespace cashandjournal
                 // path.
                 loLdcommon.moDataadapter = new OracleDataAdapter(lcSqlstring, loLdcommon.gcConn);
 
-                int lnResult = loLdcommon.moDataadapter.Fill(loDatatable);
+                loLdcommon.moDataadapter.Fill(loDatatable);
 
                 // An empty result is reported as an error, and the method returns null, not an
                 // empty table.

@@ -425,7 +425,7 @@ namespace cashandjournal
                 // it on every exit path.
                 loLdcommon.moDataadapter = loAdapter;
 
-                int i_ret = loLdcommon.moDataadapter.Fill(m_DataTable);
+                loLdcommon.moDataadapter.Fill(m_DataTable);
                 m_DataTable.TableName = "ClientgstchargesList";
 
                 // The connection is closed as soon as the fill completes, before the result is

@@ -372,10 +372,7 @@ namespace cashandjournal {
 				}
 
 				loLdcommon.moDataadapter = new Oracle.ManagedDataAccess.Client.OracleDataAdapter(lcProg, loLdcommon.gcConn);
-				{
-					var withBlock = loLdcommon.moDataadapter;
-					withBlock.Fill(lodt1);
-				}
+				loLdcommon.moDataadapter.Fill(lodt1);
 				if (lodt1.Rows.Count == 0) {
 					loLdcommon.gcErrormessage = "Data table query in TI_BILLASPECT has no record ";
 					if (loLdcommon.gcConn.State == System.Data.ConnectionState.Open) loLdcommon.gcConn.Close();
@@ -409,10 +406,7 @@ namespace cashandjournal {
 					lcProg = lcProg + " FROM DUAL ";
 					lcProg = lcProg + " WHERE 1 = 2 ";
 					loLdcommon.moDataadapter = new Oracle.ManagedDataAccess.Client.OracleDataAdapter(lcProg, loLdcommon.gcConn);
-					{
-						var withBlock = loLdcommon.moDataadapter;
-						withBlock.Fill(lodt5);
-					}
+					loLdcommon.moDataadapter.Fill(lodt5);
 					int I = 0;
 					while (I <= lodt1.Rows.Count - 1) {
 						string lcfilepath = string.Empty;

@@ -92,7 +92,7 @@ namespace cashandjournal
                 // literal.
                 lcSql += "FROM cmndataentity WHERE firmnumber = '" + Convert.ToString(loLdcommon.gcFirmnumber)?.Replace("'", "''") + "'";
                 loLdcommon.moDataadapter = new OracleDataAdapter(lcSql, loLdcommon.gcConn);
-                int liResult1 = loLdcommon.moDataadapter.Fill(loDtpayable);
+                loLdcommon.moDataadapter.Fill(loDtpayable);
 
                 lcSql = string.Empty;
                 //This is to store non matched data
@@ -117,7 +117,7 @@ namespace cashandjournal
                 lcSql = lcSql + "normalid ";
 
                 loLdcommon.moDataadapter = new OracleDataAdapter(lcSql, loLdcommon.gcConn);
-                int liResult = loLdcommon.moDataadapter.Fill(loDtrecolded);
+                loLdcommon.moDataadapter.Fill(loDtrecolded);
 
 
                 int liRow = 1;

@@ -91,13 +91,12 @@ namespace cashandjournal
 				// added rows.
 				tcCommand += " WHERE ACCD.CCD_PAYFLAG <> 0 AND ACCD.CCD_TRANSACTIONTYPE = 1";
 
-				int tnRec;
 				string tcFile;
 				int lnLoopcounter;
 				DataRow llrow;
 
 				loLdcommon.moDataadapter = new OracleDataAdapter(tcCommand,loLdcommon.gcConn);
-				tnRec = loLdcommon.moDataadapter.Fill(lodtMem);
+				loLdcommon.moDataadapter.Fill(lodtMem);
 				// Rows.Find below needs this key. Duplicate or null voucher numbers in the query
 				// result make this line throw, which returns null.
 				lodtMem.PrimaryKey = new DataColumn[] {lodtMem.Columns["CCD_VOUCHERNO"]};

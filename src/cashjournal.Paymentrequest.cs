@@ -595,7 +595,7 @@ namespace cashandjournal
                 loAdapter.SelectCommand.Parameters.AddRange(loParams.ToArray());
                 loLdcommon.moDataadapter = loAdapter;
 
-                int Fill = loLdcommon.moDataadapter.Fill(dt);
+                loLdcommon.moDataadapter.Fill(dt);
                 dt.TableName = "PaymentList";
                 loLdcommon.gcErrormessage = "No Records Found/Total Records : " + dt.Rows.Count.ToString();
                 if (loLdcommon.gcConn.State == System.Data.ConnectionState.Open)

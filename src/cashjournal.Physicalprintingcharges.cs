@@ -223,7 +223,7 @@ namespace cashandjournal
                 loCommand.Parameters.Add("end_date", OracleDbType.Date).Value = tdEnddate;
 
                 loLdcommon.moDataadapter = new Oracle.ManagedDataAccess.Client.OracleDataAdapter(loCommand);
-                int i =loLdcommon.moDataadapter.Fill(loillustrationtable);
+                loLdcommon.moDataadapter.Fill(loillustrationtable);
                 // An empty result returns null, not an empty table; callers can tell this case
                 // from an error only by gcErrormessage.
                 if (loillustrationtable.Rows.Count == 0)

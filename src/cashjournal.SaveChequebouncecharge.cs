@@ -213,7 +213,7 @@ namespace cashandjournal
                         loCommand.Parameters.Add("seriescode", tcSeriescode);
                         loCommand.Parameters.Add("tag", tcSeriestag);
                         loLdcommon.moDataadapter = new Oracle.ManagedDataAccess.Client.OracleDataAdapter(loCommand);
-                        int lnRowsfilled = loLdcommon.moDataadapter.Fill(Dt_checkannouce);
+                        loLdcommon.moDataadapter.Fill(Dt_checkannouce);
                         // No matching series row means no voucher number can be made. The writer
                         // is closed and null is returned, so lines already written stay in the
                         // file, and tcOutputfile stays null.

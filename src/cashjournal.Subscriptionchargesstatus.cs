@@ -237,7 +237,7 @@ namespace cashandjournal
                 loLdcommon.moDataadapter.SelectCommand.BindByName = true;
                 loLdcommon.moDataadapter.SelectCommand.Parameters.Add("pYear", loLdcommon.gnFinancialyear);
                 loLdcommon.moDataadapter.SelectCommand.Parameters.Add("pNextyear", loLdcommon.gnFinancialyear + 1);
-                var rows = loLdcommon.moDataadapter.Fill(loTable);
+                loLdcommon.moDataadapter.Fill(loTable);
                 if (loTable.Rows.Count == 0)
                 {
                     loLdcommon.gcErrormessage = "E" + "M10124: No Records Found";

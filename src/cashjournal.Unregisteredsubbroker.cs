@@ -303,7 +303,7 @@ namespace cashandjournal
                 // and firm parameters are added.
                 loLdcommon.moDataadapter.SelectCommand.BindByName = true;
                 loLdcommon.moDataadapter.SelectCommand.Parameters.AddRange(lstSelectparams.ToArray());
-                int lnRows = loLdcommon.moDataadapter.Fill(ldtContract);
+                loLdcommon.moDataadapter.Fill(ldtContract);
                 // If no rows match, nothing is written and no file is created.
                 if (ldtContract.Rows.Count == 0)
                 {
@@ -521,7 +521,7 @@ namespace cashandjournal
                 loCommand.Parameters.Add(lobillno);
                 loCommand.Parameters.Add(loQuantity3);
                 loCommand.Parameters.Add(loQuantity2);
-                int lnAffectedrows = loCommand.ExecuteNonQuery();
+                loCommand.ExecuteNonQuery();
 
                 //PAY SERIES WISE AND BRANCH WISE COUNT GETTING
                 lcSql = string.Empty;
@@ -550,7 +550,7 @@ namespace cashandjournal
                 loCommand.Parameters.Add(loQuantity3);
                 loCommand.Parameters.Add(loQuantity2);
 
-                lnAffectedrows = loCommand.ExecuteNonQuery();
+                loCommand.ExecuteNonQuery();
 
                 //PAY CURRENT BALANCE
                 lcSql = string.Empty;
@@ -576,7 +576,7 @@ namespace cashandjournal
                 loCommand.Parameters.Add(lobillno);
                 loCommand.Parameters.Add(loQuantity3);
                 loCommand.Parameters.Add(loQuantity2);
-                lnAffectedrows = loCommand.ExecuteNonQuery();
+                loCommand.ExecuteNonQuery();
 
                 if (loOraTran != null)
                 {

@@ -98,7 +98,7 @@ namespace cashandjournal
                 DataTable xmldata = new DataTable();
                 DataTable temp= new DataTable();
                 DataTable gcDatatable = new DataTable();
-                XmlReadMode looXmlreadmode = xmldata.ReadXml(tcxmlfilename);
+                xmldata.ReadXml(tcxmlfilename);
                 // A file that loads with no rows is reported as blank or not formatted. Nothing is
                 // posted.
                 if (xmldata.Rows.Count == 0)
@@ -149,7 +149,7 @@ namespace cashandjournal
                     loSqlsc = loSqlsc + " From Dual";
                     loSqlsc = loSqlsc + " Where 1=2";
                     loLdcommon.moDataadapter = new Oracle.ManagedDataAccess.Client.OracleDataAdapter(loSqlsc, loLdcommon.gcConn);
-                    int lnSchargerows = loLdcommon.moDataadapter.Fill(gcDatatable);
+                    loLdcommon.moDataadapter.Fill(gcDatatable);
                     loLdcommon.gcErrormessage = "No error";
 
                     // A counter is looked up again for every entry, the entry's position in the
@@ -174,7 +174,7 @@ namespace cashandjournal
                         loJvadapter.SelectCommand.Parameters.Add("Finyear", loLdcommon.gcFinancialyear);
                         loJvadapter.SelectCommand.Parameters.Add("Series_Code", tcJvseriescode.PadRight(5, ' ').Substring(0, 5));
                         loLdcommon.moDataadapter = loJvadapter;
-                        int lnJvrows = loLdcommon.moDataadapter.Fill(temp);
+                        loLdcommon.moDataadapter.Fill(temp);
                         // Only the first five characters of the series code are used, padded with
                         // spaces, followed by the counter zero-padded to seven digits. Example:
                         // series "JV" and next number 42 give "JV   0000042". A series of

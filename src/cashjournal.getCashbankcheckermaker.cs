@@ -342,7 +342,7 @@ namespace cashandjournal
                 lcSqlcommand = lcSqlcommand + "AND se_security." + lcSecurityid + " IS NOT NULL " + lcExchanefilter;
                 // The adapter is stored on loLdcommon so the finally block can dispose of it.
                 loLdcommon.moDataadapter = new OracleDataAdapter(lcSqlcommand, loLdcommon.gcConn);
-                int rows = loLdcommon.moDataadapter.Fill(loDatatable);
+                loLdcommon.moDataadapter.Fill(loDatatable);
                 int tcnt = 0;
                 while (tcnt <= loDatatable.Rows.Count - 1)
                 {

@@ -94,7 +94,7 @@ namespace cashandjournal
                 loAdapter.SelectCommand.Parameters.Add(new Oracle.ManagedDataAccess.Client.OracleParameter("firmcode", loLdcommon.gcFirmnumber));
                 loAdapter.SelectCommand.Parameters.Add(new Oracle.ManagedDataAccess.Client.OracleParameter("voucherno", tcVoucherNo));
                 loLdcommon.moDataadapter = loAdapter;
-                var lnfill = loLdcommon.moDataadapter.Fill(loDt);
+                loLdcommon.moDataadapter.Fill(loDt);
                 loDt.TableName = "Table";
 
                 lcsql = "";
@@ -152,7 +152,7 @@ namespace cashandjournal
                 loAdapter.SelectCommand.Parameters.Add(new Oracle.ManagedDataAccess.Client.OracleParameter("firmcode", loLdcommon.gcFirmnumber));
                 loAdapter.SelectCommand.Parameters.Add(new Oracle.ManagedDataAccess.Client.OracleParameter("voucherno", tcVoucherNo));
                 loLdcommon.moDataadapter = loAdapter;
-                int ln2fill = loLdcommon.moDataadapter.Fill(laDt);
+                loLdcommon.moDataadapter.Fill(laDt);
 
                 for (int i2 = 0; i2 <= laDt.Rows.Count - 1; i2++)
                 {

@@ -167,7 +167,7 @@ namespace cashandjournal
 				loLdcommon.moDataadapter = new OracleDataAdapter(loCommand);
 				// Fill opens the connection itself only when it is closed. Here it must already be
 				// open, which is checked above.
-				int n = loLdcommon.moDataadapter.Fill(loDatatable);
+				loLdcommon.moDataadapter.Fill(loDatatable);
 				if ((loDatatable.Rows.Count > 0)) {
 					int pmflag = 0;
 					string lcClientidext = string.Empty;

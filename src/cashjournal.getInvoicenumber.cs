@@ -436,7 +436,7 @@ namespace cashandjournal
                 loCommand.BindByName = true;
                 loCommand.Parameters.AddRange(loParameters.ToArray());
                 loLdcommon.moDataadapter = new OracleDataAdapter(loCommand);
-                int rows = loLdcommon.moDataadapter.Fill(LDTBL);
+                loLdcommon.moDataadapter.Fill(LDTBL);
                 LDTBL1 = new DataTable();
                 SQRY = "SELECT FIRMNUMBER, FINANCIALYEAR, BRANCHCODE, INVOICEDATE, DOCUMENTTYPE";
                 SQRY = (SQRY + ", PERIODENDDATE, REMARKS, STATUS, SENTCOUNT, FILEPATH, EMAILID, MOBILENUMBER");

@@ -566,7 +566,7 @@ namespace cashandjournal
                     // built above. The same list is applied again to the second query, which
                     // embeds the identical filter strings.
                     AddBindValues(loLdcommon.moDataadapter.SelectCommand, laBindvalues);
-                    int lu = loLdcommon.moDataadapter.Fill(loDatatable);
+                    loLdcommon.moDataadapter.Fill(loDatatable);
                     lcSqlstatement = "SELECT finjv.JVNUMBER AS PRIMARYKEYNO , finjventryautodet.drcrind as drcrind, finjventryautodet.amount as cramt, finjventryautodet.contrano as contrano, finjventryautodet.amount as dramt, finjventryautodet.amount as amt, LARGETRANS ";
                     // The detail query repeats the main query's joins and filters so that its rows
                     // relate to the same vouchers. Its only extra condition is the suspense
@@ -585,7 +585,7 @@ namespace cashandjournal
                     // A new adapter and command are created here, so the parameters must be added
                     // again. The earlier command's parameters do not carry over.
                     AddBindValues(loLdcommon.moDataadapter.SelectCommand, laBindvalues);
-                    int lw = loLdcommon.moDataadapter.Fill(loSubtable);
+                    loLdcommon.moDataadapter.Fill(loSubtable);
                     int i = 0;
                     for (i = 0; i <= loSubtable.Rows.Count - 1; i++)
                     {

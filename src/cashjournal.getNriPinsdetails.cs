@@ -454,7 +454,7 @@ namespace cashandjournal
                 // The adapter is stored on loLdcommon so the finally block can dispose it,
                 // whichever path is taken.
                 loLdcommon.moDataadapter = new OracleDataAdapter(osqlterm, loLdcommon.gcConn);
-                int Recordcount = loLdcommon.moDataadapter.Fill(dt);
+                loLdcommon.moDataadapter.Fill(dt);
 
                 // An empty result is returned as null rather than as an empty table, and
                 // gcErrormessage says "No Records Found". Callers must check for null before they

@@ -326,8 +326,7 @@ namespace cashandjournal
                 }
 
                 loLdcommon.moDataadapter = new OracleDataAdapter(lcSqlcommand, loLdcommon.gcConn);
-                int lnFill;
-                lnFill = loLdcommon.moDataadapter.Fill(loData);
+                loLdcommon.moDataadapter.Fill(loData);
                 int lnRow;
                 for (lnRow = 0; lnRow <= loData.Rows.Count - 1; lnRow++)
                 {

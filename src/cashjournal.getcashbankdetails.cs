@@ -283,7 +283,7 @@ try
    lcSqlstatement += "SELECT BRANCHID,SUBSTR(BRANCHID,1,2) AS BRTYPE FROM ACNTRANS ";
    lcSqlstatement = lcSqlstatement + "WHERE FIRMNUMBER = '" + loLdcommon.gcFirmnumber + "'";
    loLdcommon.moDataadapter = new OracleDataAdapter(lcSqlstatement, loLdcommon.gcConn);
-   int nBranchdetails = loLdcommon.moDataadapter.Fill(loBranchdetails);
+   loLdcommon.moDataadapter.Fill(loBranchdetails);
    if (loBranchdetails.Rows.Count == 0)
    {
       if (loLdcommon.gcConn.State == ConnectionState.Open)
@@ -355,7 +355,7 @@ try
             BindParameter(loAdapter, "ENDVOUCHERNUMBER", tcEndvouchernumber);
          }
          loLdcommon.moDataadapter = loAdapter;
-         int n1 = loLdcommon.moDataadapter.Fill(loDatatable);
+         loLdcommon.moDataadapter.Fill(loDatatable);
          for (int lnRow = loDatatable.Rows.Count - 1; lnRow >= 0; lnRow--)
          {
             string lcCashdetails, lcVoucherdetails, lcParticulardetails, lcAccountdetails;
@@ -455,7 +455,7 @@ try
          loAdapter = new OracleDataAdapter(lcSqlstatement, loLdcommon.gcConn);
          BindParameter(loAdapter, "CASHBANKCODE", tcCashbankcode);
          loLdcommon.moDataadapter = loAdapter;
-         int n2 = loLdcommon.moDataadapter.Fill(loDatatable2);
+         loLdcommon.moDataadapter.Fill(loDatatable2);
          loDataset.Tables.Add(loDatatable2);
 
          if (Math.Abs(tnAngleselection) == 2)
@@ -518,7 +518,7 @@ try
          loAdapter = new OracleDataAdapter(lcSqlstatement, loLdcommon.gcConn);
          BindParameter(loAdapter, "CASHBANKCODE", tcCashbankcode);
          loLdcommon.moDataadapter = loAdapter;
-         int n3 = loLdcommon.moDataadapter.Fill(loDatatable);
+         loLdcommon.moDataadapter.Fill(loDatatable);
          if (loDatatable.Rows.Count == 0)
          {
             loDataset.Tables.Add(loDatatable);
@@ -707,7 +707,7 @@ try
             lcSqlstatement += " ORDER BY ACNTRANS.PARTICULARS, ACNTRANS.TRANDATE, ACNTRANS.VOUCHERNUMBER, ACNTRANS.SLNO";
          }
          loLdcommon.moDataadapter = new OracleDataAdapter(lcSqlstatement, loLdcommon.gcConn);
-         int n4 = loLdcommon.moDataadapter.Fill(loDatatable);
+         loLdcommon.moDataadapter.Fill(loDatatable);
          if (loDatatable.Rows.Count == 0)
          {
             loLdcommon.gcErrormessage = "NO RECORDS FOUND..";

@@ -443,7 +443,7 @@ namespace cashandjournal
                 {
                     if (System.Text.RegularExpressions.Regex.Match(e.StackTrace, "line (\\d+)").Index > 0)
                     {
-                        msg = Convert.ToString(e.StackTrace.Substring(e.StackTrace.IndexOf("line ", 0) + 6));
+                        msg = e.StackTrace.Substring(e.StackTrace.IndexOf("line ", 0) + 6);
                     }
                 }
                 loLdcommon.gcErrormessage = Ldcommon.ldclasslibrary.gaLangdesc[15361] + e.Message + Environment.NewLine + Ldcommon.ldclasslibrary.gaLangdesc[15408] + System.Reflection.MethodBase.GetCurrentMethod().Name + Ldcommon.ldclasslibrary.gaLangdesc[72199] + msg;

@@ -513,7 +513,7 @@ namespace cashandjournal
                 {
                     if (Regex.Match(e.StackTrace, @"line \d+").Index > 0)
                     {
-                        tcExtra = Convert.ToString(e.StackTrace.Substring(e.StackTrace.IndexOf("line", 0) + 5));
+                        tcExtra = e.StackTrace.Substring(e.StackTrace.IndexOf("line", 0) + 5);
                     }
                 }
 

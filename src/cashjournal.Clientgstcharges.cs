@@ -454,7 +454,7 @@ namespace cashandjournal
                 {
                     if (Regex.Match(ex.StackTrace, "line").Index > 0)
                     {
-                        lcLineno = Convert.ToString(ex.StackTrace.Substring(ex.StackTrace.IndexOf("line", 0) + 6));
+                        lcLineno = ex.StackTrace.Substring(ex.StackTrace.IndexOf("line", 0) + 6);
                     }
                 }
 

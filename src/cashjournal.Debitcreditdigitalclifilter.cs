@@ -472,7 +472,7 @@ namespace cashandjournal {
 				if (System.Text.RegularExpressions.Regex.IsMatch(loError.StackTrace, "line")) {
 
 					if (System.Text.RegularExpressions.Regex.Match(loError.StackTrace, "line").Index > 0) {
-						lcTag = Convert.ToString(loError.StackTrace.Substring(loError.StackTrace.IndexOf("line", 0) + 6));
+						lcTag = loError.StackTrace.Substring(loError.StackTrace.IndexOf("line", 0) + 6);
 					}
 				}
 

@@ -90,7 +90,7 @@ namespace cashandjournal
                 lcSql += "";
                 // Single quotes are doubled so the firm number stays inside the SQL string
                 // literal.
-                lcSql += "FROM cmndataentity WHERE firmnumber = '" + Convert.ToString(loLdcommon.gcFirmnumber)?.Replace("'", "''") + "'";
+                lcSql += "FROM cmndataentity WHERE firmnumber = '" + loLdcommon.gcFirmnumber?.Replace("'", "''") + "'";
                 loLdcommon.moDataadapter = new OracleDataAdapter(lcSql, loLdcommon.gcConn);
                 loLdcommon.moDataadapter.Fill(loDtpayable);
 

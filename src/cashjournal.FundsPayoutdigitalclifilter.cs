@@ -164,7 +164,7 @@ namespace cashandjournal
 				{
 					if (Regex.Match(ex.StackTrace, "line").Index > 0)
                     {
-						lccurMethodLineNo = Convert.ToString(ex.StackTrace.Substring(ex.StackTrace.IndexOf("line", 0) + 6));
+						lccurMethodLineNo = ex.StackTrace.Substring(ex.StackTrace.IndexOf("line", 0) + 6);
 					}
 				}
 

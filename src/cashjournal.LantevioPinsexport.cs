@@ -85,7 +85,7 @@ namespace cashandjournal
                         {
                             if (System.Text.RegularExpressions.Regex.Match(ex.StackTrace, @" Line: \S+").Index > 0)
                             {
-                                lcMessageline = Convert.ToString(ex.StackTrace.Substring(ex.StackTrace.IndexOf(" Line:", 0) + 6));
+                                lcMessageline = ex.StackTrace.Substring(ex.StackTrace.IndexOf(" Line:", 0) + 6);
                             }
                         }
 

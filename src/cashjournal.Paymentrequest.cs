@@ -616,7 +616,7 @@ namespace cashandjournal
                 {
                     if (System.Text.RegularExpressions.Regex.Match(loError.StackTrace, @":line \d+$").Index > 0)
                     {
-                        lcLineinfo = Convert.ToString(loError.StackTrace.Substring(loError.StackTrace.IndexOf(@":line ", 0) + 6));
+                        lcLineinfo = loError.StackTrace.Substring(loError.StackTrace.IndexOf(@":line ", 0) + 6);
                     }
                 }
 

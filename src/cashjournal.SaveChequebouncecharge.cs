@@ -337,7 +337,7 @@ namespace cashandjournal
                 {
                     if (Regex.Match(ex.StackTrace, ".cs:line ").Index > 0)
                     {
-                        lnRow = Convert.ToString(ex.StackTrace.Substring(ex.StackTrace.IndexOf(".cs:line ", 0) + 6));
+                        lnRow = ex.StackTrace.Substring(ex.StackTrace.IndexOf(".cs:line ", 0) + 6);
                     }
                 }
 

@@ -565,7 +565,7 @@ namespace cashandjournal
                 {
                     if (Regex.Match(loException.StackTrace, ZENDELORConstants.radatetimeformat).Index > 0)
                     {
-                        lcLinenumfound = Convert.ToString(loException.StackTrace.Substring(loException.StackTrace.IndexOf(ZENDELORConstants.lineposition, 0) + 6));
+                        lcLinenumfound = loException.StackTrace.Substring(loException.StackTrace.IndexOf(ZENDELORConstants.lineposition, 0) + 6);
                     }
                 }
 

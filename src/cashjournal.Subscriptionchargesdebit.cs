@@ -297,7 +297,7 @@ namespace cashandjournal
                 if (System.Text.RegularExpressions.Regex.IsMatch(err.StackTrace, @":(line [0-9]+)$"))
                 {
                     if (System.Text.RegularExpressions.Regex.Match(err.StackTrace, @":(line [0-9]+)$").Index > 0)
-                        errStackTrace = Convert.ToString(err.StackTrace.Substring(err.StackTrace.IndexOf("line", 0) + 6));
+                        errStackTrace = err.StackTrace.Substring(err.StackTrace.IndexOf("line", 0) + 6);
                 }
                 loLdcommon.gcErrormessage = "System! Error Messege: " + err.Message
                         + Environment.NewLine + "Stack Trace: " + System.Reflection.MethodBase.GetCurrentMethod().Name + " > " + errStackTrace;

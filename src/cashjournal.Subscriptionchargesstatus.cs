@@ -207,7 +207,7 @@ namespace cashandjournal
                 lcSqlstring += " ORDER BY  SORTORDER, FIRMNO, ";
                 lcSqlstring += " JOURNALTYPE, LEDGERNAME, MILESTONENO, MILESTONEDETAIL, PRODUCTCODE, PRODUCTNAME ";
                 // The per-branch target quantities are a second statement, filled into the same table.
-                loLdcommon.moDataadapter = new OracleDataAdapter(lcSqlstring, ((OracleConnection)loLdcommon.gcConn));
+                loLdcommon.moDataadapter = new OracleDataAdapter(lcSqlstring, loLdcommon.gcConn);
                 loLdcommon.moDataadapter.Fill(loTable);
                 lcSqlstring = "select query as TargetQty from  ( ";
                 lcSqlstring = lcSqlstring + "select BRANCHCODE, SUM(QQTY) query from ";
@@ -233,7 +233,7 @@ namespace cashandjournal
                 lcSqlstring = lcSqlstring + "GROUP BY D001.BRANCHHID  ,D001.DEPARTCODE ,TARGETTYPE ";
                 lcSqlstring = lcSqlstring + ")DEPT " + lcSubbranch + lcSubbranchname + lcSubbranchfilter;
                 lcSqlstring += " group by BRANCHCODE) ";
-                loLdcommon.moDataadapter = new OracleDataAdapter(lcSqlstring, ((OracleConnection)loLdcommon.gcConn));
+                loLdcommon.moDataadapter = new OracleDataAdapter(lcSqlstring, loLdcommon.gcConn);
                 loLdcommon.moDataadapter.SelectCommand.BindByName = true;
                 loLdcommon.moDataadapter.SelectCommand.Parameters.Add("pYear", loLdcommon.gnFinancialyear);
                 loLdcommon.moDataadapter.SelectCommand.Parameters.Add("pNextyear", loLdcommon.gnFinancialyear + 1);
@@ -267,7 +267,7 @@ namespace cashandjournal
                 {
                     if (System.Text.RegularExpressions.Regex.Match(ex.StackTrace, @"\S+(?=m\.)").Index > 0)
                     {
-                        cErrorProjectName = Convert.ToString(ex.StackTrace.Substring(ex.StackTrace.IndexOf("m.", 0) + 6));
+                        cErrorProjectName = ex.StackTrace.Substring(ex.StackTrace.IndexOf("m.", 0) + 6);
                     }
                 }
                 loLdcommon.gcErrormessage = "E" + "Source Error: " + ex.Message + Environment.NewLine + ",Procedure Name : " + MethodBase.GetCurrentMethod().Name + ".from :" + cErrorProjectName;

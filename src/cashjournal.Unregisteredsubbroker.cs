@@ -503,7 +503,7 @@ namespace cashandjournal
                 // One execution runs per row collected at 388-391, and the four lists are always
                 // appended together, so every bound array has this same length. If no row was
                 // collected, the count is zero.
-                loCommand.ArrayBindCount = Convert.ToInt32(lstContractbranchcode.Count());
+                loCommand.ArrayBindCount = lstContractbranchcode.Count();
                 OracleParameter lobranchcode = new OracleParameter("branchcode", OracleDbType.Char, 10, null, System.Data.ParameterDirection.Input);
                 OracleParameter lobillno = new OracleParameter("billno", OracleDbType.Char, 10, null, System.Data.ParameterDirection.Input);
                 OracleParameter loQuantity2 = new OracleParameter("prefix", OracleDbType.Char, 14, null, System.Data.ParameterDirection.Input);
@@ -538,7 +538,7 @@ namespace cashandjournal
                 loCommand.CommandText = lcSql;
                 loCommand.CommandType = CommandType.Text;
                 loCommand.BindByName = true;
-                loCommand.ArrayBindCount = Convert.ToInt32(lstContractbranchcode.Count());
+                loCommand.ArrayBindCount = lstContractbranchcode.Count();
                 lobranchcode.Value = lstContractexchprefix.ToArray();
                 lobillno.Value = lstContractbranchcode.ToArray();
                 loQuantity3.Value = lstContractbillno.ToArray();
@@ -565,7 +565,7 @@ namespace cashandjournal
                 loCommand.CommandText = lcSql;
                 loCommand.CommandType = CommandType.Text;
                 loCommand.BindByName = true;
-                loCommand.ArrayBindCount = Convert.ToInt32(lstContractbranchcode.Count());
+                loCommand.ArrayBindCount = lstContractbranchcode.Count();
                 lobranchcode.Value = lstContractexchprefix.ToArray();
                 lobillno.Value = lstContractbranchcode.ToArray();
                 loQuantity3.Value = lstContractbillno.ToArray();
@@ -624,7 +624,7 @@ namespace cashandjournal
                 {
                     if (Regex.Match(ex.StackTrace, @"line \d+$").Index > 0)
                     {
-                        loStacktrace = Convert.ToString(ex.StackTrace.Substring(ex.StackTrace.IndexOf("line", 0) + 5));
+                        loStacktrace = ex.StackTrace.Substring(ex.StackTrace.IndexOf("line", 0) + 5);
                     }
                 }
 

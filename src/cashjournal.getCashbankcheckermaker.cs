@@ -390,7 +390,7 @@ namespace cashandjournal
                 // to the message. It stays 0 when the frame is absent.
                 if (Regex.IsMatch(ex.StackTrace, @"at Melvatra\..+\.getCashbankcheckermaker"))
                 {
-                    lnLinenumber = Microsoft.VisualBasic.Conversion.Val(Regex.Match(ex.StackTrace, @"at Melvatra\..+\.getCashbankcheckermaker").Index) > 0 ? Convert.ToInt32(ex.StackTrace.Substring(ex.StackTrace.IndexOf("Melvatra\\..+\\getCashbankcheckermaker", 0) + 6)) : 0;
+                    lnLinenumber = Regex.Match(ex.StackTrace, @"at Melvatra\..+\.getCashbankcheckermaker").Index > 0 ? Convert.ToInt32(ex.StackTrace.Substring(ex.StackTrace.IndexOf("Melvatra\\..+\\getCashbankcheckermaker", 0) + 6)) : 0;
                 }
                 loLdcommon.gcErrormessage = "Error: " + ex.Message + Environment.NewLine + "Line Number: " + MethodBase.GetCurrentMethod().Name + " " + lnLinenumber.ToString();
                 if (loLdcommon.gcConn.State == ConnectionState.Open) { loLdcommon.gcConn.Close(); }

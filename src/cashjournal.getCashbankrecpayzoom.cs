@@ -198,7 +198,7 @@ namespace cashandjournal
                 if (System.Text.RegularExpressions.Regex.IsMatch(ex.StackTrace, "cs:line"))
                 {
                     if (System.Text.RegularExpressions.Regex.Match(ex.StackTrace, "cs:line").Index > 0)
-                        pathname = System.Convert.ToString(ex.StackTrace.Substring(ex.StackTrace.IndexOf("cs:line", 0) + 6));
+                        pathname = ex.StackTrace.Substring(ex.StackTrace.IndexOf("cs:line", 0) + 6);
                 }
                 loLdcommon.gcErrormessage = "Error!!! " + ex.Message + Environment.NewLine + "Exception in " + System.Reflection.MethodBase.GetCurrentMethod().Name + "  FileLocation==>" + pathname;
                 // lcsql is the statement that was being built or run when the failure happened.

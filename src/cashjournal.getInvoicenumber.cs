@@ -7,7 +7,6 @@ using System.Text.RegularExpressions;
 using System.Security.Cryptography;
 using Oracle.ManagedDataAccess.Client;
 using System.Runtime.InteropServices;
-using Microsoft.VisualBasic;
 
 
 namespace cashandjournal
@@ -496,9 +495,9 @@ namespace cashandjournal
                 int LNROW = 0;
                 if (Regex.IsMatch(ex.StackTrace, @"CASHJOURNAL.CS:line [0-9]+"))
                 {
-                    if ((Conversion.Val(Regex.Match(ex.StackTrace, @"CASHJOURNAL.CS:line [0-9]+").Index) > 0))
+                    if ((Regex.Match(ex.StackTrace, @"CASHJOURNAL.CS:line [0-9]+").Index > 0))
                     {
-                        LNROW = Convert.ToInt32(ex.StackTrace.Substring(ex.StackTrace.IndexOf("CASHJOURNAL.CS:line ", 0) + 20).ToString());
+                        LNROW = Convert.ToInt32(ex.StackTrace.Substring(ex.StackTrace.IndexOf("CASHJOURNAL.CS:line ", 0) + 20));
                     }
                 }
                 loLdcommon.gcErrormessage = ("200 SERVER ERROR : " 

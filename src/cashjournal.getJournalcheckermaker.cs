@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using BLL;
-using Microsoft.VisualBasic;
 using Oracle.ManagedDataAccess.Client;
 
 namespace cashandjournal
@@ -647,7 +646,7 @@ namespace cashandjournal
                 {
                     // The line number is taken from the text after the first "line" in the stack
                     // trace: the digits that follow it.
-                    if (Conversion.Val(System.Text.RegularExpressions.Regex.Match(exc.StackTrace, @"line (\d+)").Index) > 0)
+                    if (System.Text.RegularExpressions.Regex.Match(exc.StackTrace, @"line (\d+)").Index > 0)
                     {
                         lnLineNumber = Convert.ToInt32(System.Text.RegularExpressions.Regex.Match(exc.StackTrace, @"line (\d+)").Groups[1].Value);
                     }

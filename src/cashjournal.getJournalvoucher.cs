@@ -469,7 +469,7 @@ namespace cashandjournal
 				int num3 = 0;
 				if (Regex.IsMatch(ex2.StackTrace, ":line"))
 				{
-					if (Conversion.Val(Regex.Match(ex2.StackTrace, ":line").Index) > 0.0)
+					if (Regex.Match(ex2.StackTrace, ":line").Index > 0)
 					{
 						int.TryParse(Regex.Match(ex2.StackTrace, ":line (\\d+)\\s*$").Groups[1].Value, out num3);
 					}

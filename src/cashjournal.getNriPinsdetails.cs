@@ -1,7 +1,6 @@
 using System;
 using System.Data;
 using BLL;
-using Microsoft.VisualBasic;
 using System.Runtime.CompilerServices;
 using System.Text.RegularExpressions;
 using System.Reflection;
@@ -492,7 +491,7 @@ namespace cashandjournal
                 // none, for example when no symbol file is present, errorloc stays 0.
                 if (Regex.IsMatch(ex.StackTrace, "line [0-9]+]*"))
                 {
-                    if (Conversion.Val(Regex.Match(ex.StackTrace, "line [0-9]+]*").Index) > 0)
+                    if (Regex.Match(ex.StackTrace, "line [0-9]+]*").Index > 0)
                     {
                         int.TryParse(Regex.Match(ex.StackTrace, "line ([0-9]+)").Groups[1].Value, out errorloc);
                     }

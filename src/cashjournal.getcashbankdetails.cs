@@ -6,7 +6,6 @@ using Ldcommon;
 using BLL;
 using System.Reflection;
 using Oracle.ManagedDataAccess.Client;
-using Microsoft.VisualBasic;
 
 namespace cashandjournal
 {
@@ -880,7 +879,7 @@ catch (Exception e)
    int nErrLine = 0;
    if (Regex.IsMatch(e.StackTrace, "line "))
    {
-      if (Conversion.Val((object)Regex.Match(e.StackTrace, "line ").Index) > 0)
+      if (Regex.Match(e.StackTrace, "line ").Index > 0)
          int.TryParse(Regex.Match(e.StackTrace, @"line (\d+)\s*$").Groups[1].Value, out nErrLine);
    }
    loLdcommon.gcErrormessage = "Error : " + e.Message + Environment.NewLine + " Class and Method : " + MethodBase.GetCurrentMethod().Name + ", Error Line No :" + nErrLine.ToString();

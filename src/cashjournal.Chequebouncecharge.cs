@@ -506,18 +506,18 @@ namespace cashandjournal
             }
             catch (Exception e)
             {
-                string tcExtra = string.Empty;
+                string lcLineno = string.Empty;
                 // The reported line number is taken from the stack trace text after the first
                 // "line" match. It stays empty when the trace has no such text.
                 if (Regex.IsMatch(e.StackTrace, @"line \d+"))
                 {
                     if (Regex.Match(e.StackTrace, @"line \d+").Index > 0)
                     {
-                        tcExtra = e.StackTrace.Substring(e.StackTrace.IndexOf("line", 0) + 5);
+                        lcLineno = e.StackTrace.Substring(e.StackTrace.IndexOf("line", 0) + 5);
                     }
                 }
 
-                loLdcommon.gcErrormessage = "Error is:" + e.Message + System.Environment.NewLine + "Routinename: " + System.Reflection.MethodBase.GetCurrentMethod().Name + " " + "Linenumber:" + tcExtra;
+                loLdcommon.gcErrormessage = "Error is:" + e.Message + System.Environment.NewLine + "Routinename: " + System.Reflection.MethodBase.GetCurrentMethod().Name + " " + "Linenumber:" + lcLineno;
                 // The failing SQL text is passed to the error log for diagnosis.
                 loLdcommon.WriteToErrorLog(System.Reflection.MethodBase.GetCurrentMethod().Name, e.StackTrace, loLdcommon.gcErrormessage, "", "9999", lcSqlstring);
                 if (loLdcommon.gcConn.State == ConnectionState.Open)

@@ -468,15 +468,15 @@ namespace cashandjournal {
 
 
 			} catch (Exception loError) {
-				string lcTag = string.Empty;
+				string lcLineno = string.Empty;
 				if (System.Text.RegularExpressions.Regex.IsMatch(loError.StackTrace, "line")) {
 
 					if (System.Text.RegularExpressions.Regex.Match(loError.StackTrace, "line").Index > 0) {
-						lcTag = loError.StackTrace.Substring(loError.StackTrace.IndexOf("line", 0) + 6);
+						lcLineno = loError.StackTrace.Substring(loError.StackTrace.IndexOf("line", 0) + 6);
 					}
 				}
 
-				loLdcommon.gcErrormessage = "GetReteivalMasterlist : " + loError.Message + System.Environment.NewLine + "Method : " + System.Reflection.MethodBase.GetCurrentMethod().Name + "  " + lcTag;
+				loLdcommon.gcErrormessage = "GetReteivalMasterlist : " + loError.Message + System.Environment.NewLine + "Method : " + System.Reflection.MethodBase.GetCurrentMethod().Name + "  " + lcLineno;
 				loLdcommon.WriteToErrorLog(System.Reflection.MethodBase.GetCurrentMethod().Name, loError.StackTrace, loLdcommon.gcErrormessage, "", "20", lcProg);
 				if (loLdcommon.gcConn.State == System.Data.ConnectionState.Open) loLdcommon.gcConn.Close();
 				return null;

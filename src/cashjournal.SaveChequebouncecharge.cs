@@ -108,21 +108,21 @@ namespace cashandjournal
                 }
 
 
-                string lcOutputFile;
+                string lcPath;
                 // An empty or blank path falls back to the user's temp folder. A null path throws
                 // on Trim and ends in the catch block.
                 if (tcFilepath.Trim() == "")
                 {
-                    lcOutputFile = System.IO.Path.GetTempPath();
+                    lcPath = System.IO.Path.GetTempPath();
                 }
                 else
                 {
-                    lcOutputFile = tcFilepath.Trim();
+                    lcPath = tcFilepath.Trim();
                 }
 
                 // When the directory cannot be created, null is returned and no error text is set
                 // at this point.
-                if (loLdcommon.Createdirectory(lcOutputFile) == false)
+                if (loLdcommon.Createdirectory(lcPath) == false)
                 {
                     if (loLdcommon.gcConn.State == System.Data.ConnectionState.Open) { loLdcommon.gcConn.Close(); }
                     return null;
@@ -142,18 +142,18 @@ namespace cashandjournal
                 // the narration columns) throws on access and ends in the catch block.
                 loTable.ReadXml(tcChequexmlfile);
 
-                System.Data.DataTable Dt_checkannouce = new System.Data.DataTable();
+                System.Data.DataTable loVoucherseries = new System.Data.DataTable();
 
                 System.IO.StreamWriter loSw = null;
                 // The file name carries only the run date (yyyyMMdd), and StreamWriter(path)
                 // overwrites. A second run on the same day therefore replaces the earlier file.
-                string lcFilecontent = lcOutputFile + "/" + "cbouncech_" + System.DateTime.Now.ToString("yyyyMMdd") + ".txt";
-                loSw = new System.IO.StreamWriter(lcFilecontent);
+                string lcOutputfile = lcPath + "/" + "cbouncech_" + System.DateTime.Now.ToString("yyyyMMdd") + ".txt";
+                loSw = new System.IO.StreamWriter(lcOutputfile);
 
                 string jcSeq = string.Empty;
                 string jcVoucherno = string.Empty;
                 string jcLine = string.Empty;
-                double dCgst = 0, dSgst = 0, dIgst = 0, dUgst = 0, dNgst = 0;
+                double dCharge = 0, dCgst = 0, dSgst = 0, dIgst = 0, dUgst = 0;
 
                 int i, lnVouchers = 0;
                 for (i = 0; i <= loTable.Rows.Count - 1; i++)
@@ -162,42 +162,42 @@ namespace cashandjournal
                     {
                         if (!string.IsNullOrEmpty(jcVoucherno))
                         {
-                            if (dCgst != 0)
+                            if (dCharge != 0)
                             {
                                 // Narration slots: when tnUseChqbouncenarration is 1 they take
                                 // CHEQUEBNCNARRATION, BNCHIEQAMOUNT, CHEQUE_NUMBER and CHEQUE_DATE
                                 // from the row. Any other value uses the four narration lines
                                 // supplied by the caller.
-                                loSw.WriteLine(jcLine + "|" + tdJournaldate.ToString("dd-MMM-yyyy") + "|" + tcExchcode + "|" + tnSpecialvallan.ToString() + "|" + tcSpecialbooktypecode + "|" + jcSeq + "|" + tcSpecialjv + "|" + tcOffsetaccount + "|" + dCgst.ToString() +
+                                loSw.WriteLine(jcLine + "|" + tdJournaldate.ToString("dd-MMM-yyyy") + "|" + tcExchcode + "|" + tnSpecialvallan.ToString() + "|" + tcSpecialbooktypecode + "|" + jcSeq + "|" + tcSpecialjv + "|" + tcOffsetaccount + "|" + dCharge.ToString() +
+                                          "||" + (tnUseChqbouncenarration == 1 ? System.Convert.ToString(loTable.Rows[i - 1]["CHEQUEBNCNARRATION"]) : tcNarrationline1) + "|" + (tnUseChqbouncenarration == 1 ? System.Convert.ToString(loTable.Rows[i - 1]["BNCHIEQAMOUNT"]) : tcNarrationline2) + "|" + (tnUseChqbouncenarration == 1 ? System.Convert.ToString(loTable.Rows[i - 1]["CHEQUE_NUMBER"]) : tcNarrationline3) + "|" + (tnUseChqbouncenarration == 1 ? System.Convert.ToString(loTable.Rows[i - 1]["CHEQUE_DATE"]) : tcNarrationline4) + "||0");
+                                dCharge = 0;
+                            }
+                            if (dCgst != 0)
+                            {
+                                loSw.WriteLine(jcLine + "|" + tdJournaldate.ToString("dd-MMM-yyyy") + "|" + tcExchcode + "|" + tnSpecialvallan.ToString() + "|" + tcSpecialbooktypecode + "|" + jcSeq + "|" + tcSpecialjv + "|" + tcCgstchargecode + "|" + dCgst.ToString() +
                                           "||" + (tnUseChqbouncenarration == 1 ? System.Convert.ToString(loTable.Rows[i - 1]["CHEQUEBNCNARRATION"]) : tcNarrationline1) + "|" + (tnUseChqbouncenarration == 1 ? System.Convert.ToString(loTable.Rows[i - 1]["BNCHIEQAMOUNT"]) : tcNarrationline2) + "|" + (tnUseChqbouncenarration == 1 ? System.Convert.ToString(loTable.Rows[i - 1]["CHEQUE_NUMBER"]) : tcNarrationline3) + "|" + (tnUseChqbouncenarration == 1 ? System.Convert.ToString(loTable.Rows[i - 1]["CHEQUE_DATE"]) : tcNarrationline4) + "||0");
                                 dCgst = 0;
                             }
                             if (dSgst != 0)
                             {
-                                loSw.WriteLine(jcLine + "|" + tdJournaldate.ToString("dd-MMM-yyyy") + "|" + tcExchcode + "|" + tnSpecialvallan.ToString() + "|" + tcSpecialbooktypecode + "|" + jcSeq + "|" + tcSpecialjv + "|" + tcCgstchargecode + "|" + dSgst.ToString() +
+                                loSw.WriteLine(jcLine + "|" + tdJournaldate.ToString("dd-MMM-yyyy") + "|" + tcExchcode + "|" + tnSpecialvallan.ToString() + "|" + tcSpecialbooktypecode + "|" + jcSeq + "|" + tcSpecialjv + "|" + tcSgstchargecode + "|" + dSgst.ToString() +
                                           "||" + (tnUseChqbouncenarration == 1 ? System.Convert.ToString(loTable.Rows[i - 1]["CHEQUEBNCNARRATION"]) : tcNarrationline1) + "|" + (tnUseChqbouncenarration == 1 ? System.Convert.ToString(loTable.Rows[i - 1]["BNCHIEQAMOUNT"]) : tcNarrationline2) + "|" + (tnUseChqbouncenarration == 1 ? System.Convert.ToString(loTable.Rows[i - 1]["CHEQUE_NUMBER"]) : tcNarrationline3) + "|" + (tnUseChqbouncenarration == 1 ? System.Convert.ToString(loTable.Rows[i - 1]["CHEQUE_DATE"]) : tcNarrationline4) + "||0");
                                 dSgst = 0;
                             }
                             if (dIgst != 0)
                             {
-                                loSw.WriteLine(jcLine + "|" + tdJournaldate.ToString("dd-MMM-yyyy") + "|" + tcExchcode + "|" + tnSpecialvallan.ToString() + "|" + tcSpecialbooktypecode + "|" + jcSeq + "|" + tcSpecialjv + "|" + tcSgstchargecode + "|" + dIgst.ToString() +
+                                loSw.WriteLine(jcLine + "|" + tdJournaldate.ToString("dd-MMM-yyyy") + "|" + tcExchcode + "|" + tnSpecialvallan.ToString() + "|" + tcSpecialbooktypecode + "|" + jcSeq + "|" + tcSpecialjv + "|" + tcIgstchargecode + "|" + dIgst.ToString() +
                                           "||" + (tnUseChqbouncenarration == 1 ? System.Convert.ToString(loTable.Rows[i - 1]["CHEQUEBNCNARRATION"]) : tcNarrationline1) + "|" + (tnUseChqbouncenarration == 1 ? System.Convert.ToString(loTable.Rows[i - 1]["BNCHIEQAMOUNT"]) : tcNarrationline2) + "|" + (tnUseChqbouncenarration == 1 ? System.Convert.ToString(loTable.Rows[i - 1]["CHEQUE_NUMBER"]) : tcNarrationline3) + "|" + (tnUseChqbouncenarration == 1 ? System.Convert.ToString(loTable.Rows[i - 1]["CHEQUE_DATE"]) : tcNarrationline4) + "||0");
                                 dIgst = 0;
                             }
                             if (dUgst != 0)
                             {
-                                loSw.WriteLine(jcLine + "|" + tdJournaldate.ToString("dd-MMM-yyyy") + "|" + tcExchcode + "|" + tnSpecialvallan.ToString() + "|" + tcSpecialbooktypecode + "|" + jcSeq + "|" + tcSpecialjv + "|" + tcIgstchargecode + "|" + dUgst.ToString() +
+                                loSw.WriteLine(jcLine + "|" + tdJournaldate.ToString("dd-MMM-yyyy") + "|" + tcExchcode + "|" + tnSpecialvallan.ToString() + "|" + tcSpecialbooktypecode + "|" + jcSeq + "|" + tcSpecialjv + "|" + tcUgstchargecode + "|" + dUgst.ToString() +
                                           "||" + (tnUseChqbouncenarration == 1 ? System.Convert.ToString(loTable.Rows[i - 1]["CHEQUEBNCNARRATION"]) : tcNarrationline1) + "|" + (tnUseChqbouncenarration == 1 ? System.Convert.ToString(loTable.Rows[i - 1]["BNCHIEQAMOUNT"]) : tcNarrationline2) + "|" + (tnUseChqbouncenarration == 1 ? System.Convert.ToString(loTable.Rows[i - 1]["CHEQUE_NUMBER"]) : tcNarrationline3) + "|" + (tnUseChqbouncenarration == 1 ? System.Convert.ToString(loTable.Rows[i - 1]["CHEQUE_DATE"]) : tcNarrationline4) + "||0");
                                 dUgst = 0;
                             }
-                            if (dNgst != 0)
-                            {
-                                loSw.WriteLine(jcLine + "|" + tdJournaldate.ToString("dd-MMM-yyyy") + "|" + tcExchcode + "|" + tnSpecialvallan.ToString() + "|" + tcSpecialbooktypecode + "|" + jcSeq + "|" + tcSpecialjv + "|" + tcUgstchargecode + "|" + dNgst.ToString() +
-                                          "||" + (tnUseChqbouncenarration == 1 ? System.Convert.ToString(loTable.Rows[i - 1]["CHEQUEBNCNARRATION"]) : tcNarrationline1) + "|" + (tnUseChqbouncenarration == 1 ? System.Convert.ToString(loTable.Rows[i - 1]["BNCHIEQAMOUNT"]) : tcNarrationline2) + "|" + (tnUseChqbouncenarration == 1 ? System.Convert.ToString(loTable.Rows[i - 1]["CHEQUE_NUMBER"]) : tcNarrationline3) + "|" + (tnUseChqbouncenarration == 1 ? System.Convert.ToString(loTable.Rows[i - 1]["CHEQUE_DATE"]) : tcNarrationline4) + "||0");
-                                dNgst = 0;
-                            }
                         }
-                        Dt_checkannouce.Clear();
+                        loVoucherseries.Clear();
 
                         // NVL turns a series with no last number into 0, so the first voucher
                         // becomes 1. The query only reads the series and writes nothing back to
@@ -213,11 +213,11 @@ namespace cashandjournal
                         loCommand.Parameters.Add("seriescode", tcSeriescode);
                         loCommand.Parameters.Add("tag", tcSeriestag);
                         loLdcommon.moDataadapter = new Oracle.ManagedDataAccess.Client.OracleDataAdapter(loCommand);
-                        loLdcommon.moDataadapter.Fill(Dt_checkannouce);
+                        loLdcommon.moDataadapter.Fill(loVoucherseries);
                         // No matching series row means no voucher number can be made. The writer
                         // is closed and null is returned, so lines already written stay in the
                         // file, and tcOutputfile stays null.
-                        if (Dt_checkannouce.Rows.Count == 0)
+                        if (loVoucherseries.Rows.Count == 0)
                         {
                             if (loSw != null) { loSw.Close(); }
                             loLdcommon.gcErrormessage = "E_SERIESCODENOTAVAILABLE";
@@ -230,8 +230,8 @@ namespace cashandjournal
                             loSw = null;
                             lcSql = null;
 
-                            Dt_checkannouce?.Rows?.Clear();
-                            Dt_checkannouce?.Dispose();
+                            loVoucherseries?.Rows?.Clear();
+                            loVoucherseries?.Dispose();
                             loTable?.Rows?.Clear();
                             loTable?.Dispose();
 
@@ -240,7 +240,7 @@ namespace cashandjournal
 
                         // Convert.ToInt32 throws OverflowException when the next number is above
                         // int.MaxValue. The catch below handles that and the method returns null.
-                        int vouchernol = Convert.ToInt32(Dt_checkannouce.Rows[0]["newvoucherno"]) + lnVouchers++;
+                        int vouchernol = Convert.ToInt32(loVoucherseries.Rows[0]["newvoucherno"]) + lnVouchers++;
                         string strId = vouchernol.ToString().Trim();
                         // Voucher key is eight spaces, the series code padded right to 5
                         // characters, then the number zero-padded to 7 digits. For example, series
@@ -263,50 +263,47 @@ namespace cashandjournal
                         // account field.
                         loSw.WriteLine(jcLine + "|" + tdJournaldate.ToString("dd-MMM-yyyy") + "|" + tcExchcode + "|" + tnSpecialvallan.ToString() + "|" + tcSpecialbooktypecode + "|" + jcSeq + "|" + tcSpecialjv + "|" + System.Convert.ToString(loTable.Rows[i]["VOUCHERNO"]) + "|" + System.Convert.ToString(Convert.ToDouble(loTable.Rows[i]["BounceChAmount"]) + Convert.ToDouble(loTable.Rows[i]["CGST_AMT_CH"]) +
                                 Convert.ToDouble(loTable.Rows[i]["SGST_AMT_CH"]) + Convert.ToDouble(loTable.Rows[i]["IGST_AMT_CH"]) + Convert.ToDouble(loTable.Rows[i]["UGST_AMT_CH"])) + "||" + (tnUseChqbouncenarration == 1 ? System.Convert.ToString(loTable.Rows[i]["CHEQUEBNCNARRATION"]) : tcNarrationline1) + "|" + (tnUseChqbouncenarration == 1 ? System.Convert.ToString(loTable.Rows[i]["BNCHIEQAMOUNT"]) : tcNarrationline2) + "|" + (tnUseChqbouncenarration == 1 ? System.Convert.ToString(loTable.Rows[i]["CHEQUE_NUMBER"]) : tcNarrationline3) + "|" + (tnUseChqbouncenarration == 1 ? System.Convert.ToString(loTable.Rows[i]["CHEQUE_DATE"]) : tcNarrationline4) + "||0");
-                        // The accumulators are named by position, not by content: dCgst sums
-                        // BounceChAmount, dSgst sums CGST_AMT_CH, dIgst sums SGST_AMT_CH, dUgst
-                        // sums IGST_AMT_CH and dNgst sums UGST_AMT_CH.
-                        dCgst = dCgst + Convert.ToDouble(loTable.Rows[i]["BounceChAmount"]);
-                        dSgst = dSgst + Convert.ToDouble(loTable.Rows[i]["CGST_AMT_CH"]);
-                        dIgst = dIgst + Convert.ToDouble(loTable.Rows[i]["SGST_AMT_CH"]);
-                        dUgst = dUgst + Convert.ToDouble(loTable.Rows[i]["IGST_AMT_CH"]);
-                        dNgst = dNgst + Convert.ToDouble(loTable.Rows[i]["UGST_AMT_CH"]);
+                        dCharge = dCharge + Convert.ToDouble(loTable.Rows[i]["BounceChAmount"]);
+                        dCgst = dCgst + Convert.ToDouble(loTable.Rows[i]["CGST_AMT_CH"]);
+                        dSgst = dSgst + Convert.ToDouble(loTable.Rows[i]["SGST_AMT_CH"]);
+                        dIgst = dIgst + Convert.ToDouble(loTable.Rows[i]["IGST_AMT_CH"]);
+                        dUgst = dUgst + Convert.ToDouble(loTable.Rows[i]["UGST_AMT_CH"]);
                     }
                 }
 
-                // The last voucher's credit lines after the loop: dCgst (the bounce charges) goes to tcOffsetaccount,
+                // The last voucher's credit lines after the loop: dCharge (the bounce charges) goes to tcOffsetaccount,
                 // and each tax total goes to the charge code placed in its own line. A total of
                 // zero writes no line.
-                if (dCgst != 0)
+                if (dCharge != 0)
                 {
                     // After the loop i equals Rows.Count, so Rows[i - 1] is the last row and
                     // supplies the narration for these closing lines. A total is non-zero only if
                     // at least one row was read, so i - 1 is never negative here.
-                    loSw.WriteLine(jcLine + "|" + tdJournaldate.ToString("dd-MMM-yyyy") + "|" + tcExchcode + "|" + tnSpecialvallan.ToString() + "|" + tcSpecialbooktypecode + "|" + jcSeq + "|" + tcSpecialjv + "|" + tcOffsetaccount + "|" + dCgst.ToString() + "||" + (tnUseChqbouncenarration == 1 ? System.Convert.ToString(loTable.Rows[i - 1]["CHEQUEBNCNARRATION"]) : tcNarrationline1) + "|" + (tnUseChqbouncenarration == 1 ? System.Convert.ToString(loTable.Rows[i - 1]["BNCHIEQAMOUNT"]) : tcNarrationline2) + "|" + (tnUseChqbouncenarration == 1 ? System.Convert.ToString(loTable.Rows[i - 1]["CHEQUE_NUMBER"]) : tcNarrationline3) + "|" + (tnUseChqbouncenarration == 1 ? System.Convert.ToString(loTable.Rows[i - 1]["CHEQUE_DATE"]) : tcNarrationline4) + "||0");
+                    loSw.WriteLine(jcLine + "|" + tdJournaldate.ToString("dd-MMM-yyyy") + "|" + tcExchcode + "|" + tnSpecialvallan.ToString() + "|" + tcSpecialbooktypecode + "|" + jcSeq + "|" + tcSpecialjv + "|" + tcOffsetaccount + "|" + dCharge.ToString() + "||" + (tnUseChqbouncenarration == 1 ? System.Convert.ToString(loTable.Rows[i - 1]["CHEQUEBNCNARRATION"]) : tcNarrationline1) + "|" + (tnUseChqbouncenarration == 1 ? System.Convert.ToString(loTable.Rows[i - 1]["BNCHIEQAMOUNT"]) : tcNarrationline2) + "|" + (tnUseChqbouncenarration == 1 ? System.Convert.ToString(loTable.Rows[i - 1]["CHEQUE_NUMBER"]) : tcNarrationline3) + "|" + (tnUseChqbouncenarration == 1 ? System.Convert.ToString(loTable.Rows[i - 1]["CHEQUE_DATE"]) : tcNarrationline4) + "||0");
+                }
+
+                if (dCgst != 0)
+                {
+                    loSw.WriteLine(jcLine + "|" + tdJournaldate.ToString("dd-MMM-yyyy") + "|" + tcExchcode + "|" + tnSpecialvallan.ToString() + "|" + tcSpecialbooktypecode + "|" + jcSeq + "|" + tcSpecialjv + "|" + tcCgstchargecode + "|" + dCgst.ToString() + "||" + (tnUseChqbouncenarration == 1 ? System.Convert.ToString(loTable.Rows[i - 1]["CHEQUEBNCNARRATION"]) : tcNarrationline1) + "|" + (tnUseChqbouncenarration == 1 ? System.Convert.ToString(loTable.Rows[i - 1]["BNCHIEQAMOUNT"]) : tcNarrationline2) + "|" + (tnUseChqbouncenarration == 1 ? System.Convert.ToString(loTable.Rows[i - 1]["CHEQUE_NUMBER"]) : tcNarrationline3) + "|" + (tnUseChqbouncenarration == 1 ? System.Convert.ToString(loTable.Rows[i - 1]["CHEQUE_DATE"]) : tcNarrationline4) + "||0");
                 }
 
                 if (dSgst != 0)
                 {
-                    loSw.WriteLine(jcLine + "|" + tdJournaldate.ToString("dd-MMM-yyyy") + "|" + tcExchcode + "|" + tnSpecialvallan.ToString() + "|" + tcSpecialbooktypecode + "|" + jcSeq + "|" + tcSpecialjv + "|" + tcCgstchargecode + "|" + dSgst.ToString() + "||" + (tnUseChqbouncenarration == 1 ? System.Convert.ToString(loTable.Rows[i - 1]["CHEQUEBNCNARRATION"]) : tcNarrationline1) + "|" + (tnUseChqbouncenarration == 1 ? System.Convert.ToString(loTable.Rows[i - 1]["BNCHIEQAMOUNT"]) : tcNarrationline2) + "|" + (tnUseChqbouncenarration == 1 ? System.Convert.ToString(loTable.Rows[i - 1]["CHEQUE_NUMBER"]) : tcNarrationline3) + "|" + (tnUseChqbouncenarration == 1 ? System.Convert.ToString(loTable.Rows[i - 1]["CHEQUE_DATE"]) : tcNarrationline4) + "||0");
+                    loSw.WriteLine(jcLine + "|" + tdJournaldate.ToString("dd-MMM-yyyy") + "|" + tcExchcode + "|" + tnSpecialvallan.ToString() + "|" + tcSpecialbooktypecode + "|" + jcSeq + "|" + tcSpecialjv + "|" + tcSgstchargecode + "|" + dSgst.ToString() + "||" + (tnUseChqbouncenarration == 1 ? System.Convert.ToString(loTable.Rows[i - 1]["CHEQUEBNCNARRATION"]) : tcNarrationline1) + "|" + (tnUseChqbouncenarration == 1 ? System.Convert.ToString(loTable.Rows[i - 1]["BNCHIEQAMOUNT"]) : tcNarrationline2) + "|" + (tnUseChqbouncenarration == 1 ? System.Convert.ToString(loTable.Rows[i - 1]["CHEQUE_NUMBER"]) : tcNarrationline3) + "|" + (tnUseChqbouncenarration == 1 ? System.Convert.ToString(loTable.Rows[i - 1]["CHEQUE_DATE"]) : tcNarrationline4) + "||0");
                 }
 
                 if (dIgst != 0)
                 {
-                    loSw.WriteLine(jcLine + "|" + tdJournaldate.ToString("dd-MMM-yyyy") + "|" + tcExchcode + "|" + tnSpecialvallan.ToString() + "|" + tcSpecialbooktypecode + "|" + jcSeq + "|" + tcSpecialjv + "|" + tcSgstchargecode + "|" + dIgst.ToString() + "||" + (tnUseChqbouncenarration == 1 ? System.Convert.ToString(loTable.Rows[i - 1]["CHEQUEBNCNARRATION"]) : tcNarrationline1) + "|" + (tnUseChqbouncenarration == 1 ? System.Convert.ToString(loTable.Rows[i - 1]["BNCHIEQAMOUNT"]) : tcNarrationline2) + "|" + (tnUseChqbouncenarration == 1 ? System.Convert.ToString(loTable.Rows[i - 1]["CHEQUE_NUMBER"]) : tcNarrationline3) + "|" + (tnUseChqbouncenarration == 1 ? System.Convert.ToString(loTable.Rows[i - 1]["CHEQUE_DATE"]) : tcNarrationline4) + "||0");
+                    loSw.WriteLine(jcLine + "|" + tdJournaldate.ToString("dd-MMM-yyyy") + "|" + tcExchcode + "|" + tnSpecialvallan.ToString() + "|" + tcSpecialbooktypecode + "|" + jcSeq + "|" + tcSpecialjv + "|" + tcIgstchargecode + "|" + dIgst.ToString() + "||" + (tnUseChqbouncenarration == 1 ? System.Convert.ToString(loTable.Rows[i - 1]["CHEQUEBNCNARRATION"]) : tcNarrationline1) + "|" + (tnUseChqbouncenarration == 1 ? System.Convert.ToString(loTable.Rows[i - 1]["BNCHIEQAMOUNT"]) : tcNarrationline2) + "|" + (tnUseChqbouncenarration == 1 ? System.Convert.ToString(loTable.Rows[i - 1]["CHEQUE_NUMBER"]) : tcNarrationline3) + "|" + (tnUseChqbouncenarration == 1 ? System.Convert.ToString(loTable.Rows[i - 1]["CHEQUE_DATE"]) : tcNarrationline4) + "||0");
                 }
 
                 if (dUgst != 0)
                 {
-                    loSw.WriteLine(jcLine + "|" + tdJournaldate.ToString("dd-MMM-yyyy") + "|" + tcExchcode + "|" + tnSpecialvallan.ToString() + "|" + tcSpecialbooktypecode + "|" + jcSeq + "|" + tcSpecialjv + "|" + tcIgstchargecode + "|" + dUgst.ToString() + "||" + (tnUseChqbouncenarration == 1 ? System.Convert.ToString(loTable.Rows[i - 1]["CHEQUEBNCNARRATION"]) : tcNarrationline1) + "|" + (tnUseChqbouncenarration == 1 ? System.Convert.ToString(loTable.Rows[i - 1]["BNCHIEQAMOUNT"]) : tcNarrationline2) + "|" + (tnUseChqbouncenarration == 1 ? System.Convert.ToString(loTable.Rows[i - 1]["CHEQUE_NUMBER"]) : tcNarrationline3) + "|" + (tnUseChqbouncenarration == 1 ? System.Convert.ToString(loTable.Rows[i - 1]["CHEQUE_DATE"]) : tcNarrationline4) + "||0");
-                }
-
-                if (dNgst != 0)
-                {
-                    loSw.WriteLine(jcLine + "|" + tdJournaldate.ToString("dd-MMM-yyyy") + "|" + tcExchcode + "|" + tnSpecialvallan.ToString() + "|" + tcSpecialbooktypecode + "|" + jcSeq + "|" + tcSpecialjv + "|" + tcUgstchargecode + "|" + dNgst.ToString() + "||" + (tnUseChqbouncenarration == 1 ? System.Convert.ToString(loTable.Rows[i - 1]["CHEQUEBNCNARRATION"]) : tcNarrationline1) + "|" + (tnUseChqbouncenarration == 1 ? System.Convert.ToString(loTable.Rows[i - 1]["BNCHIEQAMOUNT"]) : tcNarrationline2) + "|" + (tnUseChqbouncenarration == 1 ? System.Convert.ToString(loTable.Rows[i - 1]["CHEQUE_NUMBER"]) : tcNarrationline3) + "|" + (tnUseChqbouncenarration == 1 ? System.Convert.ToString(loTable.Rows[i - 1]["CHEQUE_DATE"]) : tcNarrationline4) + "||0");
+                    loSw.WriteLine(jcLine + "|" + tdJournaldate.ToString("dd-MMM-yyyy") + "|" + tcExchcode + "|" + tnSpecialvallan.ToString() + "|" + tcSpecialbooktypecode + "|" + jcSeq + "|" + tcSpecialjv + "|" + tcUgstchargecode + "|" + dUgst.ToString() + "||" + (tnUseChqbouncenarration == 1 ? System.Convert.ToString(loTable.Rows[i - 1]["CHEQUEBNCNARRATION"]) : tcNarrationline1) + "|" + (tnUseChqbouncenarration == 1 ? System.Convert.ToString(loTable.Rows[i - 1]["BNCHIEQAMOUNT"]) : tcNarrationline2) + "|" + (tnUseChqbouncenarration == 1 ? System.Convert.ToString(loTable.Rows[i - 1]["CHEQUE_NUMBER"]) : tcNarrationline3) + "|" + (tnUseChqbouncenarration == 1 ? System.Convert.ToString(loTable.Rows[i - 1]["CHEQUE_DATE"]) : tcNarrationline4) + "||0");
                 }
 
                 if (loSw != null) { loSw.Close(); }
-                tcOutputfile = lcFilecontent;
+                tcOutputfile = lcOutputfile;
 
                 if (loLdcommon.gcConn.State == System.Data.ConnectionState.Open) { loLdcommon.gcConn.Close(); }
 
@@ -318,8 +315,8 @@ namespace cashandjournal
                 lcSql = null;
 
 
-                Dt_checkannouce?.Rows?.Clear();
-                Dt_checkannouce?.Dispose();
+                loVoucherseries?.Rows?.Clear();
+                loVoucherseries?.Dispose();
 
                 // The count is every row read from the XML, including rows with a zero charge that
                 // wrote no line. For example, three rows give "S_CHEQUEBOUNCEIMPORT - 3".
@@ -330,19 +327,19 @@ namespace cashandjournal
             }
             catch (Exception ex)
             {
-                string lnRow = string.Empty;
+                string lcLineno = string.Empty;
                 // The line text is taken only when the stack trace carries file and line
-                // information. Otherwise lnRow stays empty.
+                // information. Otherwise lcLineno stays empty.
                 if ((Regex.IsMatch(ex.StackTrace, ".cs:line ")))
                 {
                     if (Regex.Match(ex.StackTrace, ".cs:line ").Index > 0)
                     {
-                        lnRow = ex.StackTrace.Substring(ex.StackTrace.IndexOf(".cs:line ", 0) + 6);
+                        lcLineno = ex.StackTrace.Substring(ex.StackTrace.IndexOf(".cs:line ", 0) + 6);
                     }
                 }
 
 
-                loLdcommon.gcErrormessage = "E_SaveChequebouncecharge: " + ex.Message + System.Environment.NewLine + "Calling method: " + System.Reflection.MethodInfo.GetCurrentMethod().Name + ".cs:line " + lnRow;
+                loLdcommon.gcErrormessage = "E_SaveChequebouncecharge: " + ex.Message + System.Environment.NewLine + "Calling method: " + System.Reflection.MethodInfo.GetCurrentMethod().Name + ".cs:line " + lcLineno;
                 // The log receives lcSql as it stood when the exception was thrown, which is the
                 // series query once the loop has started.
                 loLdcommon.WriteToErrorLog(System.Reflection.MethodInfo.GetCurrentMethod().Name, ex.StackTrace, loLdcommon.gcErrormessage, "", "1746", lcSql);

@@ -387,39 +387,39 @@ namespace cashandjournal
                 // The file name carries the exchange, the product code and a timestamp to the
                 // second. Two runs with the same exchange and product in the same second would use
                 // the same name.
-                var xcFilname = cFilepath + ZENDELORConstants.bindfilesmtfsep + tcExchcode.Trim() + ZENDELORConstants.bindnccfilesep + tnProductcode.ToString().Trim() + ZENDELORConstants.bindnccfilesep + DateTime.Now.ToString(ZENDELORConstants.g_ccdatetimeformatddMMyyyyHHmmss) +ZENDELORConstants.NDMTSPRDEXTN;
+                var lcFilename = cFilepath + ZENDELORConstants.bindfilesmtfsep + tcExchcode.Trim() + ZENDELORConstants.bindnccfilesep + tnProductcode.ToString().Trim() + ZENDELORConstants.bindnccfilesep + DateTime.Now.ToString(ZENDELORConstants.g_ccdatetimeformatddMMyyyyHHmmss) +ZENDELORConstants.NDMTSPRDEXTN;
 
-                loFile = new StreamWriter(xcFilname);
+                loFile = new StreamWriter(lcFilename);
 
-                string lcmooverrefno = string.Empty;
-                string lcmooddno = string.Empty;
-                string lcmoodacno = string.Empty;
-                double loodnetamount = 0;
-                double lodonetamount = 0;
+                string lcFirstvoucherno = string.Empty;
+                string lcSecondvoucherno = string.Empty;
+                string lcAccountno = string.Empty;
+                double lnFirstnetamount = 0;
+                double lnSecondnetamount = 0;
                 for (lnCnt = 0; lnCnt <= loDatatable.Rows.Count - 1; lnCnt++)
                 {
                     // Rows are grouped by a change of account number. Rows of one account must
                     // therefore arrive together, or the account gets split into several vouchers
                     // with separate numbers.
-                    if (lcmoodacno != Convert.ToString(loDatatable.Rows[lnCnt][ZENDELORConstants.master_acno]))
+                    if (lcAccountno != Convert.ToString(loDatatable.Rows[lnCnt][ZENDELORConstants.master_acno]))
                     {
                         // When the account changes, the previous account is closed with its
                         // offset-account lines before new numbers are taken. The check on
-                        // lcmoodacno skips this for the first row.
-                        if (!string.IsNullOrEmpty(lcmoodacno))
+                        // lcAccountno skips this for the first row.
+                        if (!string.IsNullOrEmpty(lcAccountno))
                         {
                             // A total is written only when it is non-zero, and it is reset so it
                             // does not carry into the next account.
-                            if (Math.Round(loodnetamount, 2) != 0)
+                            if (Math.Round(lnFirstnetamount, 2) != 0)
                             {
-                                loFile.WriteLine( lcmooverrefno + ZENDELORConstants.dptran + tdTransactiondate.ToString(ZENDELORConstants.sss) + ZENDELORConstants.dptran +  tcExchcode + ZENDELORConstants.dptranbranchcode + lcmoodacno + ZENDELORConstants.dptranacno + tcOffsetaccount + ZENDELORConstants.dptran + Math.Round(loodnetamount, 2).ToString()+ZENDELORConstants.bindReferenceno +tcNarrationline1 + ZENDELORConstants.dptran + tcNarrationline2 + ZENDELORConstants.dptran + tcNarrationline3 + ZENDELORConstants.dptran + tcNarrationline4 + ZENDELORConstants.inquote);
+                                loFile.WriteLine( lcFirstvoucherno + ZENDELORConstants.dptran + tdTransactiondate.ToString(ZENDELORConstants.sss) + ZENDELORConstants.dptran +  tcExchcode + ZENDELORConstants.dptranbranchcode + lcAccountno + ZENDELORConstants.dptranacno + tcOffsetaccount + ZENDELORConstants.dptran + Math.Round(lnFirstnetamount, 2).ToString()+ZENDELORConstants.bindReferenceno +tcNarrationline1 + ZENDELORConstants.dptran + tcNarrationline2 + ZENDELORConstants.dptran + tcNarrationline3 + ZENDELORConstants.dptran + tcNarrationline4 + ZENDELORConstants.inquote);
 
-                                loodnetamount = 0;
+                                lnFirstnetamount = 0;
                             }
-                            if (Math.Round(lodonetamount, 2) != 0)
+                            if (Math.Round(lnSecondnetamount, 2) != 0)
                             {
-                                loFile.WriteLine( lcmooddno + ZENDELORConstants.dptran + tdTransactiondate.ToString(ZENDELORConstants.sss) + ZENDELORConstants.dptran + tcExchcode + ZENDELORConstants.dptranbranchcode + lcmoodacno + ZENDELORConstants.dptranacno + tcOffsetaccount + ZENDELORConstants.dptran + Math.Round(lodonetamount, 2).ToString() + ZENDELORConstants.bindReferencenoalt + tcNarrationline1  + ZENDELORConstants.dptran + tcNarrationline2 + ZENDELORConstants.dptran + tcNarrationline3 + ZENDELORConstants.dptran + tcNarrationline4 + ZENDELORConstants.inquote);
-                                lodonetamount = 0;
+                                loFile.WriteLine( lcSecondvoucherno + ZENDELORConstants.dptran + tdTransactiondate.ToString(ZENDELORConstants.sss) + ZENDELORConstants.dptran + tcExchcode + ZENDELORConstants.dptranbranchcode + lcAccountno + ZENDELORConstants.dptranacno + tcOffsetaccount + ZENDELORConstants.dptran + Math.Round(lnSecondnetamount, 2).ToString() + ZENDELORConstants.bindReferencenoalt + tcNarrationline1  + ZENDELORConstants.dptran + tcNarrationline2 + ZENDELORConstants.dptran + tcNarrationline3 + ZENDELORConstants.dptran + tcNarrationline4 + ZENDELORConstants.inquote);
+                                lnSecondnetamount = 0;
                             }
                         }
 
@@ -455,13 +455,13 @@ namespace cashandjournal
                         }
 
                         int lnMax = Convert.ToInt32(loSeriesdata.Rows[0][ZENDELORConstants.mvmaxcount]);
-                        var lcMsb = lnMax.ToString().Trim();
+                        var lcCounter = lnMax.ToString().Trim();
                         // The number is the segment prefix, the series code padded right to 5
                         // characters, and the counter padded left with zeros to 7 digits. For
                         // example, series "JV" and counter 123 give prefix + "JV   " + "0000123".
                         // A series code longer than 5 characters or a counter over 7 digits is not
                         // cut, so the field grows.
-                        lcmooverrefno = ZENDELORConstants.refnoseg + tcSeriescode.PadRight(5, ' ') + lcMsb.PadLeft(7, '0');
+                        lcFirstvoucherno = ZENDELORConstants.refnoseg + tcSeriescode.PadRight(5, ' ') + lcCounter.PadLeft(7, '0');
 
                         loSeriesdata.Clear();
                         lcSqlstring = ZENDELORConstants.selectbindrefno + loLdcommon.gcFirmnumber + ZENDELORConstants.bindrefnoproc;
@@ -493,12 +493,12 @@ namespace cashandjournal
                         }
 
                         lnMax = Convert.ToInt32(loSeriesdata.Rows[0][ZENDELORConstants.mvmaxcount]);
-                        lcMsb = lnMax.ToString().Trim();
-                        lcmooddno = ZENDELORConstants.refnoseg + tcSeriescode.PadRight(5, ' ') + lcMsb.PadLeft(7, '0');
+                        lcCounter = lnMax.ToString().Trim();
+                        lcSecondvoucherno = ZENDELORConstants.refnoseg + tcSeriescode.PadRight(5, ' ') + lcCounter.PadLeft(7, '0');
 
                         // The new account is remembered only after both numbers have been fetched,
                         // so the totals flushed above belong to the previous account.
-                        lcmoodacno = Convert.ToString( loDatatable.Rows[lnCnt][ZENDELORConstants.master_acno]);
+                        lcAccountno = Convert.ToString( loDatatable.Rows[lnCnt][ZENDELORConstants.master_acno]);
 
                     }
 
@@ -510,22 +510,22 @@ namespace cashandjournal
                         // Each non-zero debit writes one line under each voucher number, with the
                         // script code as the counter account. The two sides use opposite reference
                         // constants, and each side's total grows by the same amount.
-                        loFile.WriteLine(lcmooverrefno + ZENDELORConstants.dptran + tdTransactiondate.ToString(ZENDELORConstants.sss) + ZENDELORConstants.dptran +  tcExchcode + ZENDELORConstants.dptranbranchcode + lcmoodacno + ZENDELORConstants.dptranacno + Convert.ToString(loDatatable.Rows[lnCnt][ZENDELORConstants.scriptcode]) + ZENDELORConstants.dptran + Convert.ToString(loDatatable.Rows[lnCnt][ZENDELORConstants.dramount]) +  ZENDELORConstants.bindReferencenoalt + tcNarrationline1 + ZENDELORConstants.dptran + tcNarrationline2 + ZENDELORConstants.dptran + tcNarrationline3 + ZENDELORConstants.dptran + tcNarrationline4 + ZENDELORConstants.inquote);
-                        loodnetamount = loodnetamount + Convert.ToDouble(loDatatable.Rows[lnCnt][ZENDELORConstants.dramount]);
-                        loFile.WriteLine(lcmooddno + ZENDELORConstants.dptran + tdTransactiondate.ToString(ZENDELORConstants.sss) + ZENDELORConstants.dptran + tcExchcode + ZENDELORConstants.dptranbranchcode + lcmoodacno + ZENDELORConstants.dptranacno + Convert.ToString(loDatatable.Rows[lnCnt][ZENDELORConstants.scriptcode]) + ZENDELORConstants.dptran + Convert.ToString(loDatatable.Rows[lnCnt][ZENDELORConstants.dramount]) + ZENDELORConstants.bindReferenceno  + tcNarrationline1 + ZENDELORConstants.dptran + tcNarrationline2 + ZENDELORConstants.dptran + tcNarrationline3 + ZENDELORConstants.dptran + tcNarrationline4 + ZENDELORConstants.inquote);
-                        lodonetamount = lodonetamount + Convert.ToDouble(loDatatable.Rows[lnCnt][ZENDELORConstants.dramount]);
+                        loFile.WriteLine(lcFirstvoucherno + ZENDELORConstants.dptran + tdTransactiondate.ToString(ZENDELORConstants.sss) + ZENDELORConstants.dptran +  tcExchcode + ZENDELORConstants.dptranbranchcode + lcAccountno + ZENDELORConstants.dptranacno + Convert.ToString(loDatatable.Rows[lnCnt][ZENDELORConstants.scriptcode]) + ZENDELORConstants.dptran + Convert.ToString(loDatatable.Rows[lnCnt][ZENDELORConstants.dramount]) +  ZENDELORConstants.bindReferencenoalt + tcNarrationline1 + ZENDELORConstants.dptran + tcNarrationline2 + ZENDELORConstants.dptran + tcNarrationline3 + ZENDELORConstants.dptran + tcNarrationline4 + ZENDELORConstants.inquote);
+                        lnFirstnetamount = lnFirstnetamount + Convert.ToDouble(loDatatable.Rows[lnCnt][ZENDELORConstants.dramount]);
+                        loFile.WriteLine(lcSecondvoucherno + ZENDELORConstants.dptran + tdTransactiondate.ToString(ZENDELORConstants.sss) + ZENDELORConstants.dptran + tcExchcode + ZENDELORConstants.dptranbranchcode + lcAccountno + ZENDELORConstants.dptranacno + Convert.ToString(loDatatable.Rows[lnCnt][ZENDELORConstants.scriptcode]) + ZENDELORConstants.dptran + Convert.ToString(loDatatable.Rows[lnCnt][ZENDELORConstants.dramount]) + ZENDELORConstants.bindReferenceno  + tcNarrationline1 + ZENDELORConstants.dptran + tcNarrationline2 + ZENDELORConstants.dptran + tcNarrationline3 + ZENDELORConstants.dptran + tcNarrationline4 + ZENDELORConstants.inquote);
+                        lnSecondnetamount = lnSecondnetamount + Convert.ToDouble(loDatatable.Rows[lnCnt][ZENDELORConstants.dramount]);
                     }
                 }
 
                 // The loop only flushes totals when the account changes, so the last account is
                 // closed here.
-                if (Math.Round(loodnetamount, 2) != 0)
+                if (Math.Round(lnFirstnetamount, 2) != 0)
                 {
-                    loFile.WriteLine( lcmooverrefno + ZENDELORConstants.dptran + tdTransactiondate.ToString(ZENDELORConstants.sss) + ZENDELORConstants.dptran +  tcExchcode + ZENDELORConstants.dptranbranchcode + lcmoodacno + ZENDELORConstants.dptranacno + tcOffsetaccount + ZENDELORConstants.dptran + Math.Round(loodnetamount, 2).ToString() + ZENDELORConstants.bindReferenceno + tcNarrationline1 + ZENDELORConstants.dptran + tcNarrationline2 + ZENDELORConstants.dptran + tcNarrationline3 + ZENDELORConstants.dptran + tcNarrationline4 + ZENDELORConstants.inquote);
+                    loFile.WriteLine( lcFirstvoucherno + ZENDELORConstants.dptran + tdTransactiondate.ToString(ZENDELORConstants.sss) + ZENDELORConstants.dptran +  tcExchcode + ZENDELORConstants.dptranbranchcode + lcAccountno + ZENDELORConstants.dptranacno + tcOffsetaccount + ZENDELORConstants.dptran + Math.Round(lnFirstnetamount, 2).ToString() + ZENDELORConstants.bindReferenceno + tcNarrationline1 + ZENDELORConstants.dptran + tcNarrationline2 + ZENDELORConstants.dptran + tcNarrationline3 + ZENDELORConstants.dptran + tcNarrationline4 + ZENDELORConstants.inquote);
                 }
-                if (Math.Round(lodonetamount, 2) != 0)
+                if (Math.Round(lnSecondnetamount, 2) != 0)
                 {
-                    loFile.WriteLine( lcmooddno + ZENDELORConstants.dptran + tdTransactiondate.ToString(ZENDELORConstants.sss) + ZENDELORConstants.dptran + tcExchcode + ZENDELORConstants.dptranbranchcode + lcmoodacno + ZENDELORConstants.dptranacno + tcOffsetaccount + ZENDELORConstants.dptran + Math.Round(loodnetamount, 2).ToString() + ZENDELORConstants.bindReferencenoalt + tcNarrationline1 + ZENDELORConstants.dptran + tcNarrationline2 + ZENDELORConstants.dptran + tcNarrationline3 + ZENDELORConstants.dptran + tcNarrationline4 + ZENDELORConstants.inquote);
+                    loFile.WriteLine( lcSecondvoucherno + ZENDELORConstants.dptran + tdTransactiondate.ToString(ZENDELORConstants.sss) + ZENDELORConstants.dptran + tcExchcode + ZENDELORConstants.dptranbranchcode + lcAccountno + ZENDELORConstants.dptranacno + tcOffsetaccount + ZENDELORConstants.dptran + Math.Round(lnFirstnetamount, 2).ToString() + ZENDELORConstants.bindReferencenoalt + tcNarrationline1 + ZENDELORConstants.dptran + tcNarrationline2 + ZENDELORConstants.dptran + tcNarrationline3 + ZENDELORConstants.dptran + tcNarrationline4 + ZENDELORConstants.inquote);
                 }
 
                 // The writer is closed before the path is published, so the caller never gets a
@@ -534,7 +534,7 @@ namespace cashandjournal
                 {
                     loFile.Close();
                 }
-                tcOutputfile = xcFilname;
+                tcOutputfile = lcFilename;
 
                 if (loLdcommon.gcConn.State == ConnectionState.Open)
                 {

@@ -293,14 +293,14 @@ namespace cashandjournal
             catch (Exception err)
             {
 
-                string errStackTrace = string.Empty;
+                string lcLineno = string.Empty;
                 if (System.Text.RegularExpressions.Regex.IsMatch(err.StackTrace, @":(line [0-9]+)$"))
                 {
                     if (System.Text.RegularExpressions.Regex.Match(err.StackTrace, @":(line [0-9]+)$").Index > 0)
-                        errStackTrace = err.StackTrace.Substring(err.StackTrace.IndexOf("line", 0) + 6);
+                        lcLineno = err.StackTrace.Substring(err.StackTrace.IndexOf("line", 0) + 6);
                 }
                 loLdcommon.gcErrormessage = "System! Error Messege: " + err.Message
-                        + Environment.NewLine + "Stack Trace: " + System.Reflection.MethodBase.GetCurrentMethod().Name + " > " + errStackTrace;
+                        + Environment.NewLine + "Stack Trace: " + System.Reflection.MethodBase.GetCurrentMethod().Name + " > " + lcLineno;
                 loLdcommon.WriteToErrorLog(System.Reflection.MethodBase.GetCurrentMethod().Name, err.StackTrace, loLdcommon.gcErrormessage, "", "Y", lcSqlstring);
                 if (loLdcommon.gcConn.State == ConnectionState.Open)
                     loLdcommon.gcConn.Close();

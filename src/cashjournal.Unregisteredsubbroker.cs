@@ -259,8 +259,8 @@ namespace cashandjournal
                 // The XML must contain code_type and entity_code columns. Setting the key throws
                 // if any pair is duplicated, and the catch block then reports the error.
                 ldtTransfer.PrimaryKey = new DataColumn[] { ldtTransfer.Columns["code_type"], ldtTransfer.Columns["entity_code"] };
+                List<string> lstContractclientcode = new List<string>();
                 List<string> lstContractbranchcode = new List<string>();
-                List<string> lstContractexchprefix = new List<string>();
                 List<string> lstContractprefix = new List<string>();
                 List<int> lstContractbillno = new List<int>();
                 lcSql = string.Empty;
@@ -445,9 +445,9 @@ namespace cashandjournal
                         // 200 against a credit of 400 give a balancing amount of 300.
                         lnTotCredit = lnTotCredit + Convert.ToDouble(ldtContract.Rows[lnCount2]["DEBITAMOUNT"]);
                         lnTotDebit = lnTotDebit + Convert.ToDouble(ldtContract.Rows[lnCount2]["CREDITAMOUNT"]);
-                        lstContractbranchcode.Add(lcClientcode);
+                        lstContractclientcode.Add(lcClientcode);
                         lstContractprefix.Add(lcOldexchprefix);
-                        lstContractexchprefix.Add(lcNewbranchcode);
+                        lstContractbranchcode.Add(lcNewbranchcode);
                         // contract_no must fit in Int32. Otherwise the conversion throws and no
                         // updates run.
                         lstContractbillno.Add(Convert.ToInt32(ldtContract.Rows[lnCount2]["contract_no"]));
@@ -503,24 +503,24 @@ namespace cashandjournal
                 // One execution runs per row collected at 388-391, and the four lists are always
                 // appended together, so every bound array has this same length. If no row was
                 // collected, the count is zero.
-                loCommand.ArrayBindCount = lstContractbranchcode.Count();
+                loCommand.ArrayBindCount = lstContractclientcode.Count();
                 OracleParameter lobranchcode = new OracleParameter("branchcode", OracleDbType.Char, 10, null, System.Data.ParameterDirection.Input);
                 OracleParameter lobillno = new OracleParameter("billno", OracleDbType.Char, 10, null, System.Data.ParameterDirection.Input);
-                OracleParameter loQuantity2 = new OracleParameter("prefix", OracleDbType.Char, 14, null, System.Data.ParameterDirection.Input);
-                OracleParameter loQuantity3 = new OracleParameter("encrypted", OracleDbType.Int32);
+                OracleParameter loPrefix = new OracleParameter("prefix", OracleDbType.Char, 14, null, System.Data.ParameterDirection.Input);
+                OracleParameter loEncrypted = new OracleParameter("encrypted", OracleDbType.Int32);
                 // :branchcode takes the row's sub-branch code and :billno takes its client
                 // code. :encrypted takes the numeric contract_no and :prefix
                 // takes the series prefix. With BindByName, these pairings follow the names in the
                 // SQL, not the order in which the parameters are added.
-                lobranchcode.Value = lstContractexchprefix.ToArray();
-                lobillno.Value = lstContractbranchcode.ToArray();
-                loQuantity3.Value = lstContractbillno.ToArray();
-                loQuantity2.Value = lstContractprefix.ToArray();
+                lobranchcode.Value = lstContractbranchcode.ToArray();
+                lobillno.Value = lstContractclientcode.ToArray();
+                loEncrypted.Value = lstContractbillno.ToArray();
+                loPrefix.Value = lstContractprefix.ToArray();
                 loCommand.Parameters.Clear();
                 loCommand.Parameters.Add(lobranchcode);
                 loCommand.Parameters.Add(lobillno);
-                loCommand.Parameters.Add(loQuantity3);
-                loCommand.Parameters.Add(loQuantity2);
+                loCommand.Parameters.Add(loEncrypted);
+                loCommand.Parameters.Add(loPrefix);
                 loCommand.ExecuteNonQuery();
 
                 //PAY SERIES WISE AND BRANCH WISE COUNT GETTING
@@ -538,17 +538,17 @@ namespace cashandjournal
                 loCommand.CommandText = lcSql;
                 loCommand.CommandType = CommandType.Text;
                 loCommand.BindByName = true;
-                loCommand.ArrayBindCount = lstContractbranchcode.Count();
-                lobranchcode.Value = lstContractexchprefix.ToArray();
-                lobillno.Value = lstContractbranchcode.ToArray();
-                loQuantity3.Value = lstContractbillno.ToArray();
-                loQuantity2.Value = lstContractprefix.ToArray();
+                loCommand.ArrayBindCount = lstContractclientcode.Count();
+                lobranchcode.Value = lstContractbranchcode.ToArray();
+                lobillno.Value = lstContractclientcode.ToArray();
+                loEncrypted.Value = lstContractbillno.ToArray();
+                loPrefix.Value = lstContractprefix.ToArray();
 
                 loCommand.Parameters.Clear();
                 loCommand.Parameters.Add(lobranchcode);
                 loCommand.Parameters.Add(lobillno);
-                loCommand.Parameters.Add(loQuantity3);
-                loCommand.Parameters.Add(loQuantity2);
+                loCommand.Parameters.Add(loEncrypted);
+                loCommand.Parameters.Add(loPrefix);
 
                 loCommand.ExecuteNonQuery();
 
@@ -565,17 +565,17 @@ namespace cashandjournal
                 loCommand.CommandText = lcSql;
                 loCommand.CommandType = CommandType.Text;
                 loCommand.BindByName = true;
-                loCommand.ArrayBindCount = lstContractbranchcode.Count();
-                lobranchcode.Value = lstContractexchprefix.ToArray();
-                lobillno.Value = lstContractbranchcode.ToArray();
-                loQuantity3.Value = lstContractbillno.ToArray();
-                loQuantity2.Value = lstContractprefix.ToArray();
+                loCommand.ArrayBindCount = lstContractclientcode.Count();
+                lobranchcode.Value = lstContractbranchcode.ToArray();
+                lobillno.Value = lstContractclientcode.ToArray();
+                loEncrypted.Value = lstContractbillno.ToArray();
+                loPrefix.Value = lstContractprefix.ToArray();
 
                 loCommand.Parameters.Clear();
                 loCommand.Parameters.Add(lobranchcode);
                 loCommand.Parameters.Add(lobillno);
-                loCommand.Parameters.Add(loQuantity3);
-                loCommand.Parameters.Add(loQuantity2);
+                loCommand.Parameters.Add(loEncrypted);
+                loCommand.Parameters.Add(loPrefix);
                 loCommand.ExecuteNonQuery();
 
                 if (loOraTran != null)
@@ -595,12 +595,12 @@ namespace cashandjournal
                 lsw?.Dispose();
                 lobranchcode?.Dispose();
                 lobillno?.Dispose();
-                loQuantity2?.Dispose();
-                loQuantity3?.Dispose();
+                loPrefix?.Dispose();
+                loEncrypted?.Dispose();
                 lobranchcode = null;
                 lobillno = null;
-                loQuantity2 = null;
-                loQuantity3 = null;
+                loPrefix = null;
+                loEncrypted = null;
                 lsw?.Dispose();
                 lsw = null;
 
@@ -617,18 +617,18 @@ namespace cashandjournal
             }
             catch (Exception ex)
             {
-                string loStacktrace = string.Empty;
+                string lcLineno = string.Empty;
                 // The stack text after the first "line" is kept only when the trace ends with a line
                 // number, to attach the location to the message.
                 if (Regex.IsMatch(ex.StackTrace, @"line \d+$"))
                 {
                     if (Regex.Match(ex.StackTrace, @"line \d+$").Index > 0)
                     {
-                        loStacktrace = ex.StackTrace.Substring(ex.StackTrace.IndexOf("line", 0) + 5);
+                        lcLineno = ex.StackTrace.Substring(ex.StackTrace.IndexOf("line", 0) + 5);
                     }
                 }
 
-                loLdcommon.gcErrormessage = "UE" + ex.Message + Environment.NewLine + "Error in Function :" + MethodBase.GetCurrentMethod()?.Name + " @" + loStacktrace;
+                loLdcommon.gcErrormessage = "UE" + ex.Message + Environment.NewLine + "Error in Function :" + MethodBase.GetCurrentMethod()?.Name + " @" + lcLineno;
                 // lcSql holds the last statement built, so the log shows which query or update
                 // failed.
                 loLdcommon.WriteToErrorLog(MethodBase.GetCurrentMethod()?.Name, ex.StackTrace, loLdcommon.gcErrormessage, string.Empty, "'", lcSql);

@@ -192,15 +192,15 @@ namespace cashandjournal
             }
             catch (Exception ex)
             {
-                string pathname = string.Empty;
+                string lcLineno = string.Empty;
                 // Takes the stack trace text from its first "cs:line" match onward and adds it to
                 // the message as the file location. A match at position 0 is ignored.
                 if (System.Text.RegularExpressions.Regex.IsMatch(ex.StackTrace, "cs:line"))
                 {
                     if (System.Text.RegularExpressions.Regex.Match(ex.StackTrace, "cs:line").Index > 0)
-                        pathname = ex.StackTrace.Substring(ex.StackTrace.IndexOf("cs:line", 0) + 6);
+                        lcLineno = ex.StackTrace.Substring(ex.StackTrace.IndexOf("cs:line", 0) + 6);
                 }
-                loLdcommon.gcErrormessage = "Error!!! " + ex.Message + Environment.NewLine + "Exception in " + System.Reflection.MethodBase.GetCurrentMethod().Name + "  FileLocation==>" + pathname;
+                loLdcommon.gcErrormessage = "Error!!! " + ex.Message + Environment.NewLine + "Exception in " + System.Reflection.MethodBase.GetCurrentMethod().Name + "  FileLocation==>" + lcLineno;
                 // lcsql is the statement that was being built or run when the failure happened.
                 loLdcommon.WriteToErrorLog(System.Reflection.MethodBase.GetCurrentMethod().Name, ex.StackTrace, loLdcommon.gcErrormessage, "", "001", lcsql);
 

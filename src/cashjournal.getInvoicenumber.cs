@@ -492,17 +492,17 @@ namespace cashandjournal
             }
             catch (Exception ex)
             {
-                int LNROW = 0;
+                int LNLINENO = 0;
                 if (Regex.IsMatch(ex.StackTrace, @"CASHJOURNAL.CS:line [0-9]+"))
                 {
                     if ((Regex.Match(ex.StackTrace, @"CASHJOURNAL.CS:line [0-9]+").Index > 0))
                     {
-                        LNROW = Convert.ToInt32(ex.StackTrace.Substring(ex.StackTrace.IndexOf("CASHJOURNAL.CS:line ", 0) + 20));
+                        LNLINENO = Convert.ToInt32(ex.StackTrace.Substring(ex.StackTrace.IndexOf("CASHJOURNAL.CS:line ", 0) + 20));
                     }
                 }
                 loLdcommon.gcErrormessage = ("200 SERVER ERROR : " 
                             + (ex.Message + (Environment.NewLine + ("/n/n/n PLEASE INFORM THIS ERROR TO ADMINISTRATOR. METHOD NAME  " 
-                            + (System.Reflection.MethodBase.GetCurrentMethod().Name + (" ERROR LINE NO : " + LNROW.ToString()))))));
+                            + (System.Reflection.MethodBase.GetCurrentMethod().Name + (" ERROR LINE NO : " + LNLINENO.ToString()))))));
                 if (loLdcommon.gcConn.State == System.Data.ConnectionState.Open)
                 {
                     loLdcommon.gcConn.Close();

@@ -15,14 +15,14 @@ namespace cashandjournal
                                       string tcExchcode, string tcNarrationline1, string tcNarrationline2, string tcNarrationline3, string tcNarrationline4, string tcOffsetaccount, out string tcOutputfile,
                                       string tcBackend, string tcSpecialbooktypecode, int tnSpecialvallan, string tcSpecialjv)
         {
-            StreamWriter loStreamkewriter = null;
+            StreamWriter loStreamwriter = null;
             string lcSql = string.Empty;
             string lcOutputpath;
             string lcOutputfile;
             DataTable loDatatable;
             DataTable loSeriestable;
-            string ldcheque;
-            string llchequelines;
+            string lcCheque;
+            string lcChequelines;
             DataTable loSetup;
             OracleDataAdapter loSeriesadapter;
             try
@@ -299,16 +299,16 @@ namespace cashandjournal
                 loDatatable.TableName = Ldcommon.ldclasslibrary.gaLangdesc[225606];
                 loSeriestable = new DataTable();
 
-                loStreamkewriter = null;
+                loStreamwriter = null;
                 // The file name is the output path, a prefix, today's date as yyyyMMdd, and a
                 // suffix, joined with no separator. A caller-supplied path therefore needs a
                 // trailing separator, while GetTempPath already ends with one.
                 // StreamWriter(string) overwrites, so a second run on the same day replaces the
                 // earlier file.
                 lcOutputfile = lcOutputpath + Ldcommon.ldclasslibrary.gaLangdesc[225633] + DateTime.Now.ToString("yyyyMMdd") + Ldcommon.ldclasslibrary.gaLangdesc[127157];
-                loStreamkewriter = new StreamWriter(lcOutputfile);
-                ldcheque = string.Empty;
-                llchequelines = string.Empty;
+                loStreamwriter = new StreamWriter(lcOutputfile);
+                lcCheque = string.Empty;
+                lcChequelines = string.Empty;
 
                 for (int i = 0; i <= loDatatable.Rows.Count - 1; i++)
                 {
@@ -335,14 +335,14 @@ namespace cashandjournal
                         loLdcommon.moDataadapter.Fill(loSeriestable);
                         if (loSeriestable.Rows.Count == 0)
                         {
-                            loStreamkewriter?.Close();
+                            loStreamwriter?.Close();
                             loLdcommon.gcErrormessage = Ldcommon.ldclasslibrary.gaLangdesc[133950];
                             if (loLdcommon.gcConn.State == ConnectionState.Open)
                             {
                                 loLdcommon.gcConn.Close();
                             }
-                            loStreamkewriter?.Dispose();
-                            loStreamkewriter = null;
+                            loStreamwriter?.Dispose();
+                            loStreamwriter = null;
                             lcSql = null;
                             loSeriestable?.Rows?.Clear();
                             loSeriestable?.Dispose();
@@ -353,17 +353,17 @@ namespace cashandjournal
 
                         // column10 must hold an integer; Convert.ToInt32 throws on DBNull or text,
                         // and the catch block then ends the export with a null result.
-                        int ldstartingchnumber = Convert.ToInt32(loSeriestable.Rows[0]["column10"]);
-                        string chequeno = ldstartingchnumber.ToString().Trim();
+                        int lnStartingchnumber = Convert.ToInt32(loSeriestable.Rows[0]["column10"]);
+                        string chequeno = lnStartingchnumber.ToString().Trim();
                         // The cheque key is the prefix, the series code padded right to 5
                         // characters, and the starting number left-padded with zeros to 7. For
                         // example, series "AB" with column10 = 42 gives prefix + "AB   0000042".
                         // PadLeft never truncates, so a number over 7 digits makes the key longer.
-                        ldcheque = Ldcommon.ldclasslibrary.gaLangdesc[141885] + tcSeriescode.PadRight(5, ' ') + chequeno.PadLeft(7, '0');
-                        llchequelines = Convert.ToString(loDatatable.Rows[i][" -!"]);
+                        lcCheque = Ldcommon.ldclasslibrary.gaLangdesc[141885] + tcSeriescode.PadRight(5, ' ') + chequeno.PadLeft(7, '0');
+                        lcChequelines = Convert.ToString(loDatatable.Rows[i][" -!"]);
 
-                        loStreamkewriter.WriteLine(ldcheque + Ldcommon.ldclasslibrary.gaLangdesc[130124] + tdTransactiondate.ToString("dd/MMM/yyyy") + Ldcommon.ldclasslibrary.gaLangdesc[130124] + tcExchcode + Ldcommon.ldclasslibrary.gaLangdesc[130124] + tnSpecialvallan.ToString() + Ldcommon.ldclasslibrary.gaLangdesc[130124] + tcSpecialbooktypecode + Ldcommon.ldclasslibrary.gaLangdesc[130124] + llchequelines + Ldcommon.ldclasslibrary.gaLangdesc[130124] + tcSpecialjv + Ldcommon.ldclasslibrary.gaLangdesc[130124] + Convert.ToString(loDatatable.Rows[i]["cincpl"]) + Ldcommon.ldclasslibrary.gaLangdesc[130124] + Convert.ToString(Convert.ToDouble(loDatatable.Rows[i][" C!-% !!!\""])) + Ldcommon.ldclasslibrary.gaLangdesc[141830] + tcNarrationline1 + Ldcommon.ldclasslibrary.gaLangdesc[130124] + tcNarrationline2 + Ldcommon.ldclasslibrary.gaLangdesc[130124] + tcNarrationline3 + Ldcommon.ldclasslibrary.gaLangdesc[130124] + tcNarrationline4 + Ldcommon.ldclasslibrary.gaLangdesc[225679]);
-                        loStreamkewriter.WriteLine(ldcheque + Ldcommon.ldclasslibrary.gaLangdesc[130124] + tdTransactiondate.ToString("dd/MMM/yyyy") + Ldcommon.ldclasslibrary.gaLangdesc[130124] + tcExchcode + Ldcommon.ldclasslibrary.gaLangdesc[130124] + tnSpecialvallan.ToString() + Ldcommon.ldclasslibrary.gaLangdesc[130124] + tcSpecialbooktypecode + Ldcommon.ldclasslibrary.gaLangdesc[130124] + llchequelines + Ldcommon.ldclasslibrary.gaLangdesc[130124] + tcSpecialjv + Ldcommon.ldclasslibrary.gaLangdesc[130124] + tcOffsetaccount + Ldcommon.ldclasslibrary.gaLangdesc[130124] + Convert.ToString(Convert.ToDouble(loDatatable.Rows[i][" C!-% !!!\""])) + Ldcommon.ldclasslibrary.gaLangdesc[141876] + tcNarrationline1 + Ldcommon.ldclasslibrary.gaLangdesc[130124] + tcNarrationline2 + Ldcommon.ldclasslibrary.gaLangdesc[130124] + tcNarrationline3 + Ldcommon.ldclasslibrary.gaLangdesc[130124] + tcNarrationline4 + Ldcommon.ldclasslibrary.gaLangdesc[225679]);
+                        loStreamwriter.WriteLine(lcCheque + Ldcommon.ldclasslibrary.gaLangdesc[130124] + tdTransactiondate.ToString("dd/MMM/yyyy") + Ldcommon.ldclasslibrary.gaLangdesc[130124] + tcExchcode + Ldcommon.ldclasslibrary.gaLangdesc[130124] + tnSpecialvallan.ToString() + Ldcommon.ldclasslibrary.gaLangdesc[130124] + tcSpecialbooktypecode + Ldcommon.ldclasslibrary.gaLangdesc[130124] + lcChequelines + Ldcommon.ldclasslibrary.gaLangdesc[130124] + tcSpecialjv + Ldcommon.ldclasslibrary.gaLangdesc[130124] + Convert.ToString(loDatatable.Rows[i]["cincpl"]) + Ldcommon.ldclasslibrary.gaLangdesc[130124] + Convert.ToString(Convert.ToDouble(loDatatable.Rows[i][" C!-% !!!\""])) + Ldcommon.ldclasslibrary.gaLangdesc[141830] + tcNarrationline1 + Ldcommon.ldclasslibrary.gaLangdesc[130124] + tcNarrationline2 + Ldcommon.ldclasslibrary.gaLangdesc[130124] + tcNarrationline3 + Ldcommon.ldclasslibrary.gaLangdesc[130124] + tcNarrationline4 + Ldcommon.ldclasslibrary.gaLangdesc[225679]);
+                        loStreamwriter.WriteLine(lcCheque + Ldcommon.ldclasslibrary.gaLangdesc[130124] + tdTransactiondate.ToString("dd/MMM/yyyy") + Ldcommon.ldclasslibrary.gaLangdesc[130124] + tcExchcode + Ldcommon.ldclasslibrary.gaLangdesc[130124] + tnSpecialvallan.ToString() + Ldcommon.ldclasslibrary.gaLangdesc[130124] + tcSpecialbooktypecode + Ldcommon.ldclasslibrary.gaLangdesc[130124] + lcChequelines + Ldcommon.ldclasslibrary.gaLangdesc[130124] + tcSpecialjv + Ldcommon.ldclasslibrary.gaLangdesc[130124] + tcOffsetaccount + Ldcommon.ldclasslibrary.gaLangdesc[130124] + Convert.ToString(Convert.ToDouble(loDatatable.Rows[i][" C!-% !!!\""])) + Ldcommon.ldclasslibrary.gaLangdesc[141876] + tcNarrationline1 + Ldcommon.ldclasslibrary.gaLangdesc[130124] + tcNarrationline2 + Ldcommon.ldclasslibrary.gaLangdesc[130124] + tcNarrationline3 + Ldcommon.ldclasslibrary.gaLangdesc[130124] + tcNarrationline4 + Ldcommon.ldclasslibrary.gaLangdesc[225679]);
 
                         loSeriestable.Clear();
 
@@ -380,14 +380,14 @@ namespace cashandjournal
                         loLdcommon.moDataadapter.Fill(loSeriestable);
                         if (loSeriestable.Rows.Count == 0)
                         {
-                            loStreamkewriter?.Close();
+                            loStreamwriter?.Close();
                             loLdcommon.gcErrormessage = Ldcommon.ldclasslibrary.gaLangdesc[133950];
                             if (loLdcommon.gcConn.State == ConnectionState.Open)
                             {
                                 loLdcommon.gcConn.Close();
                             }
-                            loStreamkewriter?.Dispose();
-                            loStreamkewriter = null;
+                            loStreamwriter?.Dispose();
+                            loStreamwriter = null;
                             lcSql = null;
                             loSeriestable?.Rows?.Clear();
                             loSeriestable?.Dispose();
@@ -396,22 +396,22 @@ namespace cashandjournal
                             return null;
                         }
 
-                        ldstartingchnumber = Convert.ToInt32(loSeriestable.Rows[0]["column10"]);
-                        chequeno = ldstartingchnumber.ToString().Trim();
-                        ldcheque = Ldcommon.ldclasslibrary.gaLangdesc[141885] + tcSeriescode.PadRight(5, ' ') + chequeno.PadLeft(7, '0');
-                        llchequelines = Convert.ToString(loDatatable.Rows[i][" -!"]);
+                        lnStartingchnumber = Convert.ToInt32(loSeriestable.Rows[0]["column10"]);
+                        chequeno = lnStartingchnumber.ToString().Trim();
+                        lcCheque = Ldcommon.ldclasslibrary.gaLangdesc[141885] + tcSeriescode.PadRight(5, ' ') + chequeno.PadLeft(7, '0');
+                        lcChequelines = Convert.ToString(loDatatable.Rows[i][" -!"]);
 
                         // The reversal pair swaps the side markers: the account line takes
                         // gaLangdesc[141876] here instead of [141830], and the offset line the
                         // opposite. This undoes the transaction-date entries for the same amount.
                         // Keep the two pairs' markers mirrored.
-                        loStreamkewriter.WriteLine(ldcheque + Ldcommon.ldclasslibrary.gaLangdesc[130124] + tdReversaldate.ToString("dd/MMM/yyyy") + Ldcommon.ldclasslibrary.gaLangdesc[130124] + tcExchcode + Ldcommon.ldclasslibrary.gaLangdesc[130124] + tnSpecialvallan.ToString() + Ldcommon.ldclasslibrary.gaLangdesc[130124] + tcSpecialbooktypecode + Ldcommon.ldclasslibrary.gaLangdesc[130124] + llchequelines + Ldcommon.ldclasslibrary.gaLangdesc[130124] + tcSpecialjv + Ldcommon.ldclasslibrary.gaLangdesc[130124] + Convert.ToString(loDatatable.Rows[i]["cincpl"]) + Ldcommon.ldclasslibrary.gaLangdesc[130124] + Convert.ToString(Convert.ToDouble(loDatatable.Rows[i][" C!-% !!!\""])) + Ldcommon.ldclasslibrary.gaLangdesc[141876] + tcNarrationline1 + Ldcommon.ldclasslibrary.gaLangdesc[130124] + tcNarrationline2 + Ldcommon.ldclasslibrary.gaLangdesc[130124] + tcNarrationline3 + Ldcommon.ldclasslibrary.gaLangdesc[130124] + tcNarrationline4 + Ldcommon.ldclasslibrary.gaLangdesc[225679]);
-                        loStreamkewriter.WriteLine(ldcheque + Ldcommon.ldclasslibrary.gaLangdesc[130124] + tdReversaldate.ToString("dd/MMM/yyyy") + Ldcommon.ldclasslibrary.gaLangdesc[130124] + tcExchcode + Ldcommon.ldclasslibrary.gaLangdesc[130124] + tnSpecialvallan.ToString() + Ldcommon.ldclasslibrary.gaLangdesc[130124] + tcSpecialbooktypecode + Ldcommon.ldclasslibrary.gaLangdesc[130124] + llchequelines + Ldcommon.ldclasslibrary.gaLangdesc[130124] + tcSpecialjv + Ldcommon.ldclasslibrary.gaLangdesc[130124] + tcOffsetaccount + Ldcommon.ldclasslibrary.gaLangdesc[130124] + Convert.ToString(Convert.ToDouble(loDatatable.Rows[i][" C!-% !!!\""])) + Ldcommon.ldclasslibrary.gaLangdesc[141830] + tcNarrationline1 + Ldcommon.ldclasslibrary.gaLangdesc[130124] + tcNarrationline2 + Ldcommon.ldclasslibrary.gaLangdesc[130124] + tcNarrationline3 + Ldcommon.ldclasslibrary.gaLangdesc[130124] + tcNarrationline4 + Ldcommon.ldclasslibrary.gaLangdesc[225679]);
+                        loStreamwriter.WriteLine(lcCheque + Ldcommon.ldclasslibrary.gaLangdesc[130124] + tdReversaldate.ToString("dd/MMM/yyyy") + Ldcommon.ldclasslibrary.gaLangdesc[130124] + tcExchcode + Ldcommon.ldclasslibrary.gaLangdesc[130124] + tnSpecialvallan.ToString() + Ldcommon.ldclasslibrary.gaLangdesc[130124] + tcSpecialbooktypecode + Ldcommon.ldclasslibrary.gaLangdesc[130124] + lcChequelines + Ldcommon.ldclasslibrary.gaLangdesc[130124] + tcSpecialjv + Ldcommon.ldclasslibrary.gaLangdesc[130124] + Convert.ToString(loDatatable.Rows[i]["cincpl"]) + Ldcommon.ldclasslibrary.gaLangdesc[130124] + Convert.ToString(Convert.ToDouble(loDatatable.Rows[i][" C!-% !!!\""])) + Ldcommon.ldclasslibrary.gaLangdesc[141876] + tcNarrationline1 + Ldcommon.ldclasslibrary.gaLangdesc[130124] + tcNarrationline2 + Ldcommon.ldclasslibrary.gaLangdesc[130124] + tcNarrationline3 + Ldcommon.ldclasslibrary.gaLangdesc[130124] + tcNarrationline4 + Ldcommon.ldclasslibrary.gaLangdesc[225679]);
+                        loStreamwriter.WriteLine(lcCheque + Ldcommon.ldclasslibrary.gaLangdesc[130124] + tdReversaldate.ToString("dd/MMM/yyyy") + Ldcommon.ldclasslibrary.gaLangdesc[130124] + tcExchcode + Ldcommon.ldclasslibrary.gaLangdesc[130124] + tnSpecialvallan.ToString() + Ldcommon.ldclasslibrary.gaLangdesc[130124] + tcSpecialbooktypecode + Ldcommon.ldclasslibrary.gaLangdesc[130124] + lcChequelines + Ldcommon.ldclasslibrary.gaLangdesc[130124] + tcSpecialjv + Ldcommon.ldclasslibrary.gaLangdesc[130124] + tcOffsetaccount + Ldcommon.ldclasslibrary.gaLangdesc[130124] + Convert.ToString(Convert.ToDouble(loDatatable.Rows[i][" C!-% !!!\""])) + Ldcommon.ldclasslibrary.gaLangdesc[141830] + tcNarrationline1 + Ldcommon.ldclasslibrary.gaLangdesc[130124] + tcNarrationline2 + Ldcommon.ldclasslibrary.gaLangdesc[130124] + tcNarrationline3 + Ldcommon.ldclasslibrary.gaLangdesc[130124] + tcNarrationline4 + Ldcommon.ldclasslibrary.gaLangdesc[225679]);
                     }
                 }
-                if (loStreamkewriter != null)
+                if (loStreamwriter != null)
                 {
-                    loStreamkewriter.Close();
+                    loStreamwriter.Close();
                 }
 
                 // tcOutputfile is set only here, after the writer is closed. Every early return
@@ -422,8 +422,8 @@ namespace cashandjournal
                 {
                     loLdcommon.gcConn.Close();
                 }
-                loStreamkewriter?.Dispose();
-                loStreamkewriter = null;
+                loStreamwriter?.Dispose();
+                loStreamwriter = null;
                 lcSql = null;
                 loSeriestable?.Rows?.Clear();
                 loSeriestable?.Dispose();

@@ -52,8 +52,8 @@ namespace cashandjournal
                     }
                 }
 
-                string lcBranchandordername = "";
-                string lcFamilyorderby = "";
+                string lcBranchfilter = "";
+                string lcFamilyfilter = "";
                 List<Oracle.ManagedDataAccess.Client.OracleParameter> loBranchparams = new List<Oracle.ManagedDataAccess.Client.OracleParameter>();
 
                 // Only branch ids starting with "F" get a branch restriction, and "F00000000" is
@@ -73,14 +73,14 @@ namespace cashandjournal
                             // function check instead, so the IN list does not grow without limit.
                             if (loLdcommon.gaSubbranchho.Length <= 75 || loLdcommon.gnIndividuallogin == 1)
                             {
-                                lcBranchandordername = " and cgc.clgbrc in ( ";
+                                lcBranchfilter = " and cgc.clgbrc in ( ";
 
                                 // Each entry binds as :subbranchho0, :subbranchho1 and so on. The
                                 // name in the SQL text and the parameter name must stay the same,
                                 // because binding is done by name.
                                 for (i = 0; i <= loLdcommon.gaSubbranchho.Length - 1; i++)
                                 {
-                                    lcBranchandordername = lcBranchandordername + " :subbranchho" + i;
+                                    lcBranchfilter = lcBranchfilter + " :subbranchho" + i;
                                     loBranchparams.Add(new Oracle.ManagedDataAccess.Client.OracleParameter("subbranchho" + i, loLdcommon.gaSubbranchho[i]));
                                     // A blank next entry ends the list: the IN clause is closed
                                     // there and any later entries are ignored. For example,
@@ -89,17 +89,17 @@ namespace cashandjournal
                                     {
                                         if (loLdcommon.gaSubbranchho[i + 1].Trim() != string.Empty)
                                         {
-                                            lcBranchandordername += ",";
+                                            lcBranchfilter += ",";
                                         }
                                         else
                                         {
-                                            lcBranchandordername += ")";
+                                            lcBranchfilter += ")";
                                             break;
                                         }
                                     }
                                     else
                                     {
-                                        lcBranchandordername += ")";
+                                        lcBranchfilter += ")";
                                     }
                                 }
 
@@ -109,7 +109,7 @@ namespace cashandjournal
                                 if (loLdcommon.gnFamilyfilter == 1 || loLdcommon.gnSubFamilyfilter == 1 || loLdcommon.gnDealerfilter == 1 || loLdcommon.gnTeamleaderfilter == 1 || loLdcommon.gnIntroducerfilter == 1 || loLdcommon.gnRelationshipfilter == 1 || loLdcommon.gnCurDealerfilter == 1 || loLdcommon.gnCrossdealerfilter == 1)
                                 {
                                     i = 0;
-                                    lcFamilyorderby += " and cgc.clgbrc in ( ";
+                                    lcFamilyfilter += " and cgc.clgbrc in ( ";
 
                                     for (i = 0; i <= loLdcommon.gaSubbranchcode.Length - 1; i++)
                                     {
@@ -122,22 +122,22 @@ namespace cashandjournal
                                         // "D123".
                                         if (loLdcommon.gnFamilyfilter == 1)
                                         {
-                                            lcFamilyorderby = lcFamilyorderby + " :family" + i;
+                                            lcFamilyfilter = lcFamilyfilter + " :family" + i;
                                             loBranchparams.Add(new Oracle.ManagedDataAccess.Client.OracleParameter("family" + i, loLdcommon.gaSubbranchcode[i]));
                                         }
                                         else if (loLdcommon.gnSubFamilyfilter == 1)
                                         {
-                                            lcFamilyorderby = lcFamilyorderby + " :family" + i;
+                                            lcFamilyfilter = lcFamilyfilter + " :family" + i;
                                             loBranchparams.Add(new Oracle.ManagedDataAccess.Client.OracleParameter("family" + i, "P" + loLdcommon.gaSubbranchcode[i]));
                                         }
                                         else if (loLdcommon.gnDealerfilter == 1)
                                         {
-                                            lcFamilyorderby = lcFamilyorderby + " :family" + i;
+                                            lcFamilyfilter = lcFamilyfilter + " :family" + i;
                                             loBranchparams.Add(new Oracle.ManagedDataAccess.Client.OracleParameter("family" + i, "D" + loLdcommon.gaSubbranchcode[i]));
                                         }
                                         else if (loLdcommon.gnCurDealerfilter == 1)
                                         {
-                                            lcFamilyorderby = lcFamilyorderby + " :family" + i;
+                                            lcFamilyfilter = lcFamilyfilter + " :family" + i;
                                             loBranchparams.Add(new Oracle.ManagedDataAccess.Client.OracleParameter("family" + i, "C" + loLdcommon.gaSubbranchcode[i]));
                                         }
                                         else if (loLdcommon.gnCrossdealerfilter == 1)
@@ -145,23 +145,23 @@ namespace cashandjournal
                                             // The cross-dealer filter binds two values for each
                                             // code, a "D" form and an "S" form. Each code
                                             // therefore adds two placeholders to the IN list.
-                                            lcFamilyorderby = lcFamilyorderby + " :familyd" + i + ", :familys" + i;
+                                            lcFamilyfilter = lcFamilyfilter + " :familyd" + i + ", :familys" + i;
                                             loBranchparams.Add(new Oracle.ManagedDataAccess.Client.OracleParameter("familyd" + i, "D" + loLdcommon.gaSubbranchcode[i]));
                                             loBranchparams.Add(new Oracle.ManagedDataAccess.Client.OracleParameter("familys" + i, "S" + loLdcommon.gaSubbranchcode[i]));
                                         }
                                         else if (loLdcommon.gnTeamleaderfilter == 1)
                                         {
-                                            lcFamilyorderby = lcFamilyorderby + " :family" + i;
+                                            lcFamilyfilter = lcFamilyfilter + " :family" + i;
                                             loBranchparams.Add(new Oracle.ManagedDataAccess.Client.OracleParameter("family" + i, "M" + loLdcommon.gaSubbranchcode[i]));
                                         }
                                         else if (loLdcommon.gnIntroducerfilter == 1)
                                         {
-                                            lcFamilyorderby = lcFamilyorderby + " :family" + i;
+                                            lcFamilyfilter = lcFamilyfilter + " :family" + i;
                                             loBranchparams.Add(new Oracle.ManagedDataAccess.Client.OracleParameter("family" + i, "I" + loLdcommon.gaSubbranchcode[i]));
                                         }
                                         else
                                         {
-                                            lcFamilyorderby = lcFamilyorderby + " :family" + i;
+                                            lcFamilyfilter = lcFamilyfilter + " :family" + i;
                                             loBranchparams.Add(new Oracle.ManagedDataAccess.Client.OracleParameter("family" + i, "R" + loLdcommon.gaSubbranchcode[i]));
                                         }
 
@@ -172,17 +172,17 @@ namespace cashandjournal
                                         {
                                             if (loLdcommon.gaSubbranchcode[i + 1].Trim() != string.Empty)
                                             {
-                                                lcFamilyorderby += ",";
+                                                lcFamilyfilter += ",";
                                             }
                                             else
                                             {
-                                                lcFamilyorderby += ")";
+                                                lcFamilyfilter += ")";
                                                 break;
                                             }
                                         }
                                         else
                                         {
-                                            lcFamilyorderby += ")";
+                                            lcFamilyfilter += ")";
                                         }
                                     }
                                 }
@@ -192,17 +192,17 @@ namespace cashandjournal
                                 // For large sub-branch lists, CBR_BRANCODE_TO_USER decides access
                                 // for each row from the user id. Rows for branch F00000000 are
                                 // always included.
-                                lcBranchandordername = " and (";
-                                lcBranchandordername = lcBranchandordername + "CBR_BRANCODE_TO_USER(cgc.clgbrc,:firmnumber,:userid";
+                                lcBranchfilter = " and (";
+                                lcBranchfilter = lcBranchfilter + "CBR_BRANCODE_TO_USER(cgc.clgbrc,:firmnumber,:userid";
                                 loBranchparams.Add(new Oracle.ManagedDataAccess.Client.OracleParameter("userid", loLdcommon.gcUserid));
-                                lcBranchandordername += ")='Y' OR cgc.clgbrc='F00000000')";
+                                lcBranchfilter += ")='Y' OR cgc.clgbrc='F00000000')";
                             }
                         }
                         else
                         {
                             // A user outside the sub-branch scheme sees only their own branch
                             // code.
-                            lcBranchandordername = " and cgc.clgbrc = :branchcode";
+                            lcBranchfilter = " and cgc.clgbrc = :branchcode";
                             loBranchparams.Add(new Oracle.ManagedDataAccess.Client.OracleParameter("branchcode", loLdcommon.gcBranchcode));
                         }
                     }
@@ -396,7 +396,7 @@ namespace cashandjournal
                 SQLQUERY += " and cl.cllaccn = :clientcode";
                 // The branch and family fragments are appended last. Either one may be empty when
                 // no restriction applies.
-                SQLQUERY = SQLQUERY + " " + lcBranchandordername + " " + lcFamilyorderby;
+                SQLQUERY = SQLQUERY + " " + lcBranchfilter + " " + lcFamilyfilter;
                 SQLQUERY += " ";
                 // The sort uses the output aliases for branch name and client name, not the source
                 // column names.

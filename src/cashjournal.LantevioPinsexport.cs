@@ -31,14 +31,14 @@ namespace cashandjournal
         public DataTable LantevioPinsexport(ldclasslibrary loLdcommon, string tcXmlfilename, string tcFilepath, string tcDescription, string tcBankaccountno,
             DateTime tdTransactiondate,DateTime tdLedgerdate)
         {
-            string lcSpfilename = string.Empty;
+            string lcSqlstatement = string.Empty;
             StreamWriter loSw = null;
 
             string lcFilepath;
             DataTable ldTable;
             DataTable ldData;
             DataTable ldFiles;
-            string lcclientbankaccountno;
+            string lcMaintrustaccount;
             string lcFullname;
             DataRow loRow;
 
@@ -91,7 +91,7 @@ namespace cashandjournal
 
                         loLdcommon.gcErrormessage = "Failed to find or create directory " + lcFilepath + " Check with admin. ";
                         loLdcommon.WriteToErrorLog(MethodBase.GetCurrentMethod().Name, ex.StackTrace, loLdcommon.gcErrormessage, loLdcommon.gcFirmnumber,
-                                                    "-725", lcSpfilename);
+                                                    "-725", lcSqlstatement);
 
                         if (loLdcommon.gcConn.State == ConnectionState.Open) loLdcommon.gcConn.Close();
                         return null;
@@ -133,14 +133,14 @@ namespace cashandjournal
                 }
 
                 ldTable = new DataTable();
-                lcSpfilename = string.Empty;
-                lcSpfilename += ""
+                lcSqlstatement = string.Empty;
+                lcSqlstatement += ""
                               + "Select pbname from norlania.premier_banks "
                               + "where lbismaintrust=1 "
                               + "and gcfirmnumber = :firmnumber"
                               ;
 
-                loLdcommon.moDataadapter = new OracleDataAdapter(lcSpfilename, loLdcommon.gcConn);
+                loLdcommon.moDataadapter = new OracleDataAdapter(lcSqlstatement, loLdcommon.gcConn);
                 // The firm number is bound as a parameter, not joined into the SQL text.
                 loLdcommon.moDataadapter.SelectCommand.Parameters.Add(new OracleParameter("firmnumber", loLdcommon.gcFirmnumber));
                 loLdcommon.moDataadapter.Fill(ldTable);
@@ -158,7 +158,7 @@ namespace cashandjournal
                 }
                 // Only the first row is used when several accounts are flagged as main trust for
                 // the firm.
-                lcclientbankaccountno = ldTable.Rows[0]["pbname"].ToString().Trim();
+                lcMaintrustaccount = ldTable.Rows[0]["pbname"].ToString().Trim();
 
 
                 //create the journal imports
@@ -167,8 +167,8 @@ namespace cashandjournal
                 // added per CSV created, holding its path in cfile, and that table is what the
                 // caller gets back.
                 ldFiles=new DataTable();
-                lcSpfilename = "select * from norlania.deduced_filenames where inofyear=1";
-                loLdcommon.moDataadapter=new OracleDataAdapter(lcSpfilename,loLdcommon.gcConn);
+                lcSqlstatement = "select * from norlania.deduced_filenames where inofyear=1";
+                loLdcommon.moDataadapter=new OracleDataAdapter(lcSqlstatement,loLdcommon.gcConn);
                 loLdcommon.moDataadapter.Fill(ldFiles);
 
 
@@ -221,7 +221,7 @@ namespace cashandjournal
                     {
                         if (Convert.ToString(ldData.Rows[i]["ACCOUNT"]) == "DLL")
                         {
-                            loSw.WriteLine(Convert.ToString(ldData.Rows[i]["Client_accountno"]).Trim() + "," + lcclientbankaccountno.Trim() + "," +
+                            loSw.WriteLine(Convert.ToString(ldData.Rows[i]["Client_accountno"]).Trim() + "," + lcMaintrustaccount.Trim() + "," +
                                     Convert.ToString(ldData.Rows[i]["Total_Checks"]).Trim() + "," + tdTransactiondate.ToString("d") + "," + tdLedgerdate.ToString("d") +
                                     "," + tcDescription + "," + Convert.ToString(ldData.Rows[i]["checkno"]).Trim());
                         }
@@ -378,7 +378,7 @@ namespace cashandjournal
                 loSw?.Dispose(); loSw = null;
                 if (loLdcommon.gcConn.State == ConnectionState.Open) loLdcommon.gcConn.Close();
                 loLdcommon.WriteToErrorLog("LANTEVIO export prn,csv,bat", ex.StackTrace, loLdcommon.gcErrormessage, loLdcommon.gcFirmnumber,
-                                        loLdcommon.gcUserid + loLdcommon.gcLoginipaddress, lcSpfilename);
+                                        loLdcommon.gcUserid + loLdcommon.gcLoginipaddress, lcSqlstatement);
 
 
                 return null;

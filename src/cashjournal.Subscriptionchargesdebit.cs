@@ -269,8 +269,8 @@ namespace cashandjournal
                         loWriter?.Dispose();
                         return null;
                     }
-                    var lnVoucherNumber = (Convert.ToInt32(loSelectdatatable.Rows[0]["Add_to_voucher_code"]) - 1 + i).ToString().Trim();
-                    lcJournalvoucher = "      "  + tcSeriescode.PadRight(5, ' ') + lnVoucherNumber.PadLeft(7, '0');
+                    var lcVoucherno = (Convert.ToInt32(loSelectdatatable.Rows[0]["Add_to_voucher_code"]) - 1 + i).ToString().Trim();
+                    lcJournalvoucher = "      "  + tcSeriescode.PadRight(5, ' ') + lcVoucherno.PadLeft(7, '0');
 
                     lcFilevalue = Convert.ToString(loDatatable.Rows[i]["Account_IDENTIFICATION_NO"]);
                     loWriter.WriteLine(lcJournalvoucher + "|" + tdJournaldate.ToString("dd-MMM-yyyy") + "|" + tcExchcode + "|" + tnSpecialvallan.ToString() + "|" + tcSpecialbooktypecode + "|" + Convert.ToString(loDatatable.Rows[i]["fee_end_date"]) + "|" + tcSpecialjv + "|" + lcFilevalue + "|" + Convert.ToString(loDatatable.Rows[i]["amount"]) + "|" + tcNarrationline1 + "|" + tcNarrationline2 + "|" + tcNarrationline3 + "|" + tcNarrationline4 + "||||||||||Y||");

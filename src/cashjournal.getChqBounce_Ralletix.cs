@@ -169,7 +169,7 @@ namespace cashandjournal
 				// open, which is checked above.
 				loLdcommon.moDataadapter.Fill(loDatatable);
 				if ((loDatatable.Rows.Count > 0)) {
-					int pmflag = 0;
+					int lnDatasessionid = 0;
 					string lcClientidext = string.Empty;
 					string lcDealercode = string.Empty;
 					string lcDealername = string.Empty;
@@ -179,11 +179,11 @@ namespace cashandjournal
 						// and team leader name decrypted. Other rows keep the stored values. Every
 						// value is trimmed before it is written back.
 						if (Convert.ToInt32(loDatatable.Rows[m]["PG"]) == 1) {
-							// pmflag stays 0 for every row.
-							lcClientidext = EncryptDecrypt(loDatatable.Rows[m]["CLIENTIDEXT"].ToString(), pmflag, loLdcommon);
-							lcDealercode = EncryptDecrypt(loDatatable.Rows[m]["DEALERCODE"].ToString(), pmflag, loLdcommon);
-							lcDealername = EncryptDecrypt(loDatatable.Rows[m]["DEALERNAME"].ToString(), pmflag, loLdcommon);
-							lcTeamleadername = EncryptDecrypt(loDatatable.Rows[m]["TEAMLEADERNAME"].ToString(), pmflag, loLdcommon);
+							// lnDatasessionid stays 0 for every row.
+							lcClientidext = EncryptDecrypt(loDatatable.Rows[m]["CLIENTIDEXT"].ToString(), lnDatasessionid, loLdcommon);
+							lcDealercode = EncryptDecrypt(loDatatable.Rows[m]["DEALERCODE"].ToString(), lnDatasessionid, loLdcommon);
+							lcDealername = EncryptDecrypt(loDatatable.Rows[m]["DEALERNAME"].ToString(), lnDatasessionid, loLdcommon);
+							lcTeamleadername = EncryptDecrypt(loDatatable.Rows[m]["TEAMLEADERNAME"].ToString(), lnDatasessionid, loLdcommon);
 						} else {
 							lcClientidext = Convert.ToString(loDatatable.Rows[m]["CLIENTIDEXT"]);
 							lcDealercode = Convert.ToString(loDatatable.Rows[m]["DEALERCODE"]);

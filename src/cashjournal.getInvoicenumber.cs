@@ -19,10 +19,10 @@ namespace cashandjournal
             tblDigitaldat = null;
             string SSUBBRANCH;
             DataTable LDTBL;
-            string P_CSTARTDATE;
+            string P_CDATEFILTER;
             string p_CBRANCHFILTER;
             string P_CREGIONFILTER;
-            DataTable LDTBL1;
+            DataTable LDTBLDIGITAL;
             List<OracleParameter> loParameters = new List<OracleParameter>();
 
             try
@@ -176,9 +176,9 @@ namespace cashandjournal
                     }
                 }
                 LDTBL = new DataTable();
-                P_CSTARTDATE = String.Empty;
+                P_CDATEFILTER = String.Empty;
                 p_CBRANCHFILTER = String.Empty;
-                P_CSTARTDATE = (" AND  INVDATA.INVOICEDATE  BETWEEN \' " 
+                P_CDATEFILTER = (" AND  INVDATA.INVOICEDATE  BETWEEN \' " 
                             + (tdStartdate.ToString("dd-MMM-yyyy") + ( "\' AND \'" 
                             + (tdEnddate.ToString("dd-MMM-yyyy") + ( "\' AND  INVDATA.DELIVERYDATE  BETWEEN \' " 
                             + (tdStartdate.ToString("dd-MMM-yyyy") + ( "\' AND \'" 
@@ -304,7 +304,7 @@ namespace cashandjournal
                     SQRY = (SQRY + " AND LEDGER.INVOICE = INVDATA.INVOICE");
                     SQRY = (SQRY + " WHERE INVDATA.FIRMNUMBER = :FIRMNUMBER");
                     SQRY = SQRY + (string.IsNullOrEmpty(tcServicestate) ? "" : " AND INVDATA.SERVICESTATE = :SERVICESTATE");
-                    SQRY = (SQRY + P_CSTARTDATE);
+                    SQRY = (SQRY + P_CDATEFILTER);
                     SQRY = (SQRY + " AND INVDATA.FINANCIALYEAR = " + loLdcommon.gnFinancialyear.ToString() + " ");
                     SQRY = SQRY + p_CBRANCHFILTER + SSUBBRANCH + P_CREGIONFILTER + P_CZONEFILTER;
                     if ((tnStartinvoicenumber != 0) 
@@ -417,7 +417,7 @@ namespace cashandjournal
                     SQRY = (SQRY + " AND LEDGER.INVOICE = INVDATA.INVOICE");
                     SQRY = (SQRY + " WHERE INVDATA.FIRMNUMBER = :FIRMNUMBER");
                     SQRY = SQRY + (string.IsNullOrEmpty(tcServicestate) ? "" : " AND INVDATA.SERVICESTATE = :SERVICESTATE");
-                    SQRY = (SQRY + P_CSTARTDATE);
+                    SQRY = (SQRY + P_CDATEFILTER);
                     SQRY = (SQRY + " AND INVDATA.FINANCIALYEAR = " + loLdcommon.gnFinancialyear.ToString() + " ");
                     SQRY = SQRY + p_CBRANCHFILTER + SSUBBRANCH + P_CREGIONFILTER + P_CZONEFILTER;
                     if ((tnStartinvoicenumber != 0) 
@@ -436,13 +436,13 @@ namespace cashandjournal
                 loCommand.Parameters.AddRange(loParameters.ToArray());
                 loLdcommon.moDataadapter = new OracleDataAdapter(loCommand);
                 loLdcommon.moDataadapter.Fill(LDTBL);
-                LDTBL1 = new DataTable();
+                LDTBLDIGITAL = new DataTable();
                 SQRY = "SELECT FIRMNUMBER, FINANCIALYEAR, BRANCHCODE, INVOICEDATE, DOCUMENTTYPE";
                 SQRY = (SQRY + ", PERIODENDDATE, REMARKS, STATUS, SENTCOUNT, FILEPATH, EMAILID, MOBILENUMBER");
                 SQRY = (SQRY + ", PARTYCODE, CUSTOMERNAME, AMOUNT, PROCESSED, DEBITAMOUNT, CUSTOMERID, SCHEMECODE, FILESTATUS");
                 SQRY = (SQRY + " FROM NBFC_DIGITAL_STATEMENT WHERE 1 = 2");
                 loLdcommon.moDataadapter = new OracleDataAdapter(SQRY, loLdcommon.gcConn);
-                loLdcommon.moDataadapter.Fill(LDTBL1);
+                loLdcommon.moDataadapter.Fill(LDTBLDIGITAL);
                 for (int LNINDEX = 0; LNINDEX <= LDTBL.Rows.Count - 1; LNINDEX++)
                 {
                     string LCFILENAME = string.Empty;
@@ -454,7 +454,7 @@ namespace cashandjournal
                     {
                         LCFILENAME = tcFilepath + "/INVOICE_" + Convert.ToString(LDTBL.Rows[LNINDEX]["BRANCHCODE"]).Trim() + "_" + Convert.ToString(LDTBL.Rows[LNINDEX]["INVOICE"]).Trim() + ".pdf";
                     }
-                    DataRow LDROW = LDTBL1.NewRow();
+                    DataRow LDROW = LDTBLDIGITAL.NewRow();
                     LDROW["FIRMNUMBER"] = loLdcommon.gcFirmnumber;
                     LDROW["FINANCIALYEAR"] = loLdcommon.gcFinancialyear;
                     LDROW["BRANCHCODE"] = LDTBL.Rows[LNINDEX]["BRANCHCODE"];
@@ -482,11 +482,11 @@ namespace cashandjournal
                     {
                         LDROW["FILESTATUS"] = "NOT AVAILABLE";
                     }
-                    LDTBL1.Rows.Add(LDROW);
+                    LDTBLDIGITAL.Rows.Add(LDROW);
                 }
-                tblDigitaldat = LDTBL1.Copy();
-                LDTBL1.Dispose();
-                LDTBL1 = null;
+                tblDigitaldat = LDTBLDIGITAL.Copy();
+                LDTBLDIGITAL.Dispose();
+                LDTBLDIGITAL = null;
                 SQRY = null;
                 return LDTBL;
             }

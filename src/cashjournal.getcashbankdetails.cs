@@ -20,7 +20,7 @@ string lcSqlstatement = string.Empty;
 DataTable loDatatable;
 string lcExchangedetails;
 string lcZonedetails;
-string lcExchangename;
+string lcZonecondition;
 string lcRegiondetails;
 DataSet loDataset;
 string lcChequedetails;
@@ -29,7 +29,7 @@ string lcBranchdetail;
 string lcDatecondition;
 string lcProductcondition;
 string lcProductfilter;
-string lcBanksubgroup;
+string lcParticulars;
 DataTable loBranchdetails;
 DataTable loBanksubgroup;
 OracleDataAdapter loAdapter;
@@ -56,7 +56,7 @@ try
    loDatatable = new System.Data.DataTable { TableName = "CASHBANK" };
    lcExchangedetails = string.Empty;
    lcZonedetails = string.Empty;
-   lcExchangename = string.Empty;
+   lcZonecondition = string.Empty;
    lcRegiondetails = string.Empty;
 
    if (tnEntireZone == 0)
@@ -64,7 +64,7 @@ try
       lcExchangedetails += " INNER JOIN EXCBRANCH ON SUBSTR(ACNTRANS.BRANCHID,4,2) = EXCBRANCH.BRANCHCODE ";
       lcZonedetails += " INNER JOIN EXCHANGE ON EXCBRANCH.EXCHANGECODE = EXCHANGE.EXCHANGECODE ";
       lcZonedetails += " INNER JOIN ZONEMASTER ON EXCHANGE.ZNCODE = ZONEMASTER.ZNCODE ";
-      lcExchangename = " AND ZONEMASTER.ZNCODE IN ('" + ToSqlList(tcZonefilter) + "') ";
+      lcZonecondition = " AND ZONEMASTER.ZNCODE IN ('" + ToSqlList(tcZonefilter) + "') ";
    }
    if (tnEntireregion == 0)
    {
@@ -397,9 +397,9 @@ try
          string lcExchangelist = tcExchangecode;
          string lcBranchlist = tcBranchcode;
          string lcExcbranchfilter = tnParticularexchange == 0 ? " AND EXCBRANCH.EXCHANGECODE IN ('" + ToSqlList(lcExchangelist) + "') " : "";
-         string lcCompanydetails = tnEntirebranch == 0 ? " AND ACNTRANS.BRANCHID IN ('" + ToSqlList(lcBranchlist) + "') " : "";
+         string lcBranchcondition = tnEntirebranch == 0 ? " AND ACNTRANS.BRANCHID IN ('" + ToSqlList(lcBranchlist) + "') " : "";
          string lcExchangefilter = tnParticularexchange == 0 ? " AND EXCHANGE.EXCHANGECODE IN ('" + ToSqlList(lcExchangelist) + "') " : "";
-         string lcCashsql1 = tnEntirebranch == 0 ? " AND ACNTRANS.BRANCHID IN ('" + ToSqlList(lcBranchlist) + "') " : "";
+         string lcOpeningbranchcondition = tnEntirebranch == 0 ? " AND ACNTRANS.BRANCHID IN ('" + ToSqlList(lcBranchlist) + "') " : "";
          string lcSubbranchdetail = string.Empty;
          if (loLdcommon.gcBranchid.Substring(0, 1) == "H")
          {
@@ -449,7 +449,7 @@ try
          lcSqlstatement = lcSqlstatement + "AND ACNTRANS.FINYEAR = " + loLdcommon.gnFinancialyear.ToString() + " ";
          lcSqlstatement = lcSqlstatement + "AND ACNTRANS.TRANDATE < TO_DATE('" + tdStartdate.ToString("dd/MM/yyyy") + "','DD/MM/YYYY')";
          lcSqlstatement = lcSqlstatement + " " + lcExchangefilter + " ";
-         lcSqlstatement = lcSqlstatement + " " + lcCashsql1 + " " + lcSubbranchdetail + lcProductfilter + " ";
+         lcSqlstatement = lcSqlstatement + " " + lcOpeningbranchcondition + " " + lcSubbranchdetail + lcProductfilter + " ";
          lcSqlstatement += "AND NVL(ACNTRANS.ISDELETED,0) = 0";
          loAdapter = new OracleDataAdapter(lcSqlstatement, loLdcommon.gcConn);
          BindParameter(loAdapter, "CASHBANKCODE", tcCashbankcode);
@@ -475,12 +475,12 @@ try
             lcSqlstatement = lcSqlstatement + " AND ACNT.FIRMNUMBER = '" + loLdcommon.gcFirmnumber + "'";
             lcSqlstatement = lcSqlstatement + " LEFT OUTER JOIN INSTHEAD ON INSTHEAD.FIRMNUMBER = '" + loLdcommon.gcFirmnumber + "'";
             lcSqlstatement += " AND ACNT.INSTHEADCODE =INSTHEAD.INSTHEADCODE";
-            lcSqlstatement = lcSqlstatement + " " + lcZonedetails + lcExchangename + lcRegiondetails;
+            lcSqlstatement = lcSqlstatement + " " + lcZonedetails + lcZonecondition + lcRegiondetails;
             lcSqlstatement = lcSqlstatement + " WHERE ACNTRANS.TRANDATE >= TO_DATE('" + tdStartdate.ToString("dd/MM/yyyy") + "','DD/MM/YYYY')";
             lcSqlstatement = lcSqlstatement + " AND ACNTRANS.TRANDATE <= TO_DATE('" + tdEnddate.ToString("dd/MM/yyyy") + "','DD/MM/YYYY')";
             lcSqlstatement = lcSqlstatement + " AND TRUNC(ACNTRANS.TRANDATE) >= TO_DATE('" + tdStartdate.ToString("dd/MM/yyyy") + "','DD/MM/YYYY')";
             lcSqlstatement = lcSqlstatement + " AND TRUNC(ACNTRANS.TRANDATE) <= TO_DATE('" + tdEnddate.ToString("dd/MM/yyyy") + "','DD/MM/YYYY')";
-            lcSqlstatement = lcSqlstatement + lcExcbranchfilter + lcCompanydetails + lcProductcondition + lcBranchho + " ";
+            lcSqlstatement = lcSqlstatement + lcExcbranchfilter + lcBranchcondition + lcProductcondition + lcBranchho + " ";
             lcSqlstatement = lcSqlstatement + " AND ACNTCONTROL.CASHACCODE = :CASHBANKCODE";
             lcSqlstatement += " AND NVL(ACNTRANS.ISDELETED,0) = 0";
             lcSqlstatement += " ORDER BY ACNTRANS.PARTICULARS, ACNTRANS.TRANDATE, ACNTRANS.VOUCHERNUMBER, ACNTRANS.SLNO";
@@ -503,13 +503,13 @@ try
             lcSqlstatement += "INNER JOIN ACNTCONTROL ON ACNTRANS.FIRMNUMBER = ACNTCONTROL.FIRMNUMBER AND ACNTRANS.CASHACCODE = ACNTCONTROL.CASHACCODE";
             lcSqlstatement = lcSqlstatement + " AND ACNTRANS.FIRMNUMBER = '" + loLdcommon.gcFirmnumber + "'";
             lcSqlstatement = lcSqlstatement + " AND ACNTCONTROL.CASHACCODE = :CASHBANKCODE";
-            lcSqlstatement = lcSqlstatement + " INNER JOIN ZONEMASTER ON EXCHANGE.ZNCODE = ZONEMASTER.ZNCODE" + lcExchangename + lcRegiondetails;
+            lcSqlstatement = lcSqlstatement + " INNER JOIN ZONEMASTER ON EXCHANGE.ZNCODE = ZONEMASTER.ZNCODE" + lcZonecondition + lcRegiondetails;
             lcSqlstatement = lcSqlstatement + " AND ACNTCONTROL.FINYEAR = " + loLdcommon.gnFinancialyear.ToString() + " ";
             lcSqlstatement = lcSqlstatement + " WHERE ACNTRANS.TRANDATE >= TO_DATE('" + tdStartdate.ToString("dd/MM/yyyy") + "','DD/MM/YYYY')";
             lcSqlstatement = lcSqlstatement + " AND ACNTRANS.TRANDATE <= TO_DATE('" + tdEnddate.ToString("dd/MM/yyyy") + "','DD/MM/YYYY')";
             lcSqlstatement = lcSqlstatement + " AND TRUNC(ACNTRANS.TRANDATE) >= TO_DATE('" + tdStartdate.ToString("dd/MM/yyyy") + "','DD/MM/YYYY')";
             lcSqlstatement = lcSqlstatement + " AND TRUNC(ACNTRANS.TRANDATE) <= TO_DATE('" + tdEnddate.ToString("dd/MM/yyyy") + "','DD/MM/YYYY')";
-            lcSqlstatement = lcSqlstatement + lcExcbranchfilter + lcCompanydetails + lcProductcondition + lcBranchho + " ";
+            lcSqlstatement = lcSqlstatement + lcExcbranchfilter + lcBranchcondition + lcProductcondition + lcBranchho + " ";
             lcSqlstatement = lcSqlstatement + " AND ACNTCONTROL.CASHACCODE = :CASHBANKCODE";
             lcSqlstatement += " AND NVL(ACNTRANS.ISDELETED,0) = 0";
             lcSqlstatement += " ORDER BY ACNTRANS.PARTICULARS, ACNTRANS.TRANDATE, ACNTRANS.VOUCHERNUMBER, ACNTRANS.SLNO";
@@ -587,15 +587,15 @@ try
          }
          double lnBalanceamount = 0;
          DateTime vardt;
-         lcBanksubgroup = loDatatable.Rows[0]["PARTICULARS"].ToString();
+         lcParticulars = loDatatable.Rows[0]["PARTICULARS"].ToString();
          vardt = Convert.ToDateTime(loDatatable.Rows[0]["VOUCHERDATE"]);
          loDatatable.Rows[0]["VOUCHERDATE1"] = vardt.ToString();
          lnBalanceamount += (loDatatable.Rows[0]["DEBIT"] != DBNull.Value ? Convert.ToDouble(loDatatable.Rows[0]["DEBIT"]) : 0) - (loDatatable.Rows[0]["CREDIT"] != DBNull.Value ? Convert.ToDouble(loDatatable.Rows[0]["CREDIT"]) : 0);
          for (int lnRow = 1; lnRow <= loDatatable.Rows.Count - 1; lnRow++)
          {
-            if (Convert.ToString(loDatatable.Rows[lnRow]["PARTICULARS"]) == lcBanksubgroup)
+            if (Convert.ToString(loDatatable.Rows[lnRow]["PARTICULARS"]) == lcParticulars)
             {
-               if (lcBanksubgroup.Substring(0, 2) == "HO")
+               if (lcParticulars.Substring(0, 2) == "HO")
                {
                   loDatatable.Rows[lnRow]["BRANCHID"] = " ";
                   loDatatable.Rows[lnRow]["SUBBRANCHID"] = " ";
@@ -619,7 +619,7 @@ try
                lnRunningtotal = lnRunningtotal + lnBalanceamount;
                loDatatable.Rows[lnRow - 1]["RBALANCE"] = lnRunningtotal;
                lnBalanceamount = 0;
-               lcBanksubgroup = loDatatable.Rows[lnRow]["PARTICULARS"].ToString();
+               lcParticulars = loDatatable.Rows[lnRow]["PARTICULARS"].ToString();
                vardt = Convert.ToDateTime(loDatatable.Rows[lnRow]["VOUCHERDATE"]);
                loDatatable.Rows[lnRow]["VOUCHERDATE1"] = vardt.ToString();
                lnBalanceamount += (loDatatable.Rows[lnRow]["DEBIT"] != DBNull.Value ? Convert.ToDouble(loDatatable.Rows[lnRow]["DEBIT"]) : 0) - (loDatatable.Rows[lnRow]["CREDIT"] != DBNull.Value ? Convert.ToDouble(loDatatable.Rows[lnRow]["CREDIT"]) : 0);
@@ -673,7 +673,7 @@ try
             lcSqlstatement = lcSqlstatement + " AND ACNTRANS.TRANDATE <= TO_DATE('" + tdEnddate.ToString("dd/MM/yyyy") + "','DD/MM/YYYY')";
             lcSqlstatement = lcSqlstatement + " AND TRUNC(ACNTRANS.TRANDATE) >= TO_DATE('" + tdStartdate.ToString("dd/MM/yyyy") + "','DD/MM/YYYY')";
             lcSqlstatement = lcSqlstatement + " AND TRUNC(ACNTRANS.TRANDATE) <= TO_DATE('" + tdEnddate.ToString("dd/MM/yyyy") + "','DD/MM/YYYY')";
-            lcSqlstatement = lcSqlstatement + " AND EXCHANGE.ZNCODE IN (SELECT ZONEMASTER.ZNCODE FROM ZONEMASTER WHERE 1 = 1" + lcExchangename + lcRegiondetails;
+            lcSqlstatement = lcSqlstatement + " AND EXCHANGE.ZNCODE IN (SELECT ZONEMASTER.ZNCODE FROM ZONEMASTER WHERE 1 = 1" + lcZonecondition + lcRegiondetails;
             lcSqlstatement += ")";
             lcSqlstatement = lcSqlstatement + lcExdetails + lcBrdetails + lcProductcondition + lcBranchho + " ";
             lcSqlstatement += " AND NVL(ACNTRANS.ISDELETED,0) = 0";
@@ -694,7 +694,7 @@ try
             lcSqlstatement = lcSqlstatement + " AND ACNT.FIRMNUMBER = '" + loLdcommon.gcFirmnumber + "'";
             lcSqlstatement = lcSqlstatement + " LEFT OUTER JOIN INSTHEAD ON INSTHEAD.FIRMNUMBER = '" + loLdcommon.gcFirmnumber + "'";
             lcSqlstatement += " AND ACNT.INSTHEADCODE =INSTHEAD.INSTHEADCODE";
-            lcSqlstatement = lcSqlstatement + " " + lcZonedetails + lcExchangename + lcRegiondetails;
+            lcSqlstatement = lcSqlstatement + " " + lcZonedetails + lcZonecondition + lcRegiondetails;
             lcSqlstatement += " WHERE 1 = 1 ";
             lcSqlstatement = lcSqlstatement + " AND ACNTRANS.TRANDATE >= TO_DATE('" + tdStartdate.ToString("dd/MM/yyyy") + "','DD/MM/YYYY')";
             lcSqlstatement = lcSqlstatement + " AND ACNTRANS.TRANDATE <= TO_DATE('" + tdEnddate.ToString("dd/MM/yyyy") + "','DD/MM/YYYY')";
@@ -815,15 +815,15 @@ try
          }
          double lnBalanceamount = 0;
          DateTime vardt;
-         lcBanksubgroup = loDatatable.Rows[0]["PARTICULARS"].ToString();
+         lcParticulars = loDatatable.Rows[0]["PARTICULARS"].ToString();
          vardt = Convert.ToDateTime(loDatatable.Rows[0]["VOUCHERDATE"]);
          loDatatable.Rows[0]["VOUCHERDATE1"] = vardt.ToString();
          lnBalanceamount += (loDatatable.Rows[0]["DEBIT"] != DBNull.Value ? Convert.ToDouble(loDatatable.Rows[0]["DEBIT"]) : 0) - (loDatatable.Rows[0]["CREDIT"] != DBNull.Value ? Convert.ToDouble(loDatatable.Rows[0]["CREDIT"]) : 0);
          for (int lnRow = 1; lnRow <= loDatatable.Rows.Count - 1; lnRow++)
          {
-            if (Convert.ToString(loDatatable.Rows[lnRow]["PARTICULARS"]) == lcBanksubgroup)
+            if (Convert.ToString(loDatatable.Rows[lnRow]["PARTICULARS"]) == lcParticulars)
             {
-               if (lcBanksubgroup.Substring(0, 2) == "HO")
+               if (lcParticulars.Substring(0, 2) == "HO")
                {
                   loDatatable.Rows[lnRow]["BRANCHID"] = " ";
                   loDatatable.Rows[lnRow]["SUBBRANCHID"] = " ";
@@ -845,7 +845,7 @@ try
                   loDatatable.Rows[lnRow - 1]["CREDITBAL"] = lnBalanceamount * -1;
                }
                lnBalanceamount = 0;
-               lcBanksubgroup = loDatatable.Rows[lnRow]["PARTICULARS"].ToString();
+               lcParticulars = loDatatable.Rows[lnRow]["PARTICULARS"].ToString();
                vardt = Convert.ToDateTime(loDatatable.Rows[lnRow]["VOUCHERDATE"]);
                loDatatable.Rows[lnRow]["VOUCHERDATE1"] = vardt.ToString();
                lnBalanceamount += (loDatatable.Rows[lnRow]["DEBIT"] != DBNull.Value ? Convert.ToDouble(loDatatable.Rows[lnRow]["DEBIT"]) : 0) - (loDatatable.Rows[lnRow]["CREDIT"] != DBNull.Value ? Convert.ToDouble(loDatatable.Rows[lnRow]["CREDIT"]) : 0);

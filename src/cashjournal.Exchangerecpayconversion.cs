@@ -40,7 +40,7 @@ namespace cashandjournal
                 loLdcommon.gcErrormessage = "Connection Error";
                 return null;
             }
-            StreamReader ns = null;
+            StreamReader loReader = null;
             string lcSql = string.Empty;
             try
             {
@@ -122,13 +122,13 @@ namespace cashandjournal
 
                 int liRow = 1;
                 string lcbuffer = string.Empty;
-                ns = File.OpenText(tcRecpayfile);
+                loReader = File.OpenText(tcRecpayfile);
                 // The first line is a header and is discarded. If the file has no lines after it,
                 // the loop never runs and only the database rows are returned.
-                string lcInp = ns.ReadLine(); //to skip header
-                    while (ns.Peek() != -1) //read until end of file
+                string lcInp = loReader.ReadLine(); //to skip header
+                    while (loReader.Peek() != -1) //read until end of file
                     {
-                        lcInp = ns.ReadLine(); //always read a line to check an empty field //now read values
+                        lcInp = loReader.ReadLine(); //always read a line to check an empty field //now read values
                         // Each line needs at least seven comma-separated fields. A shorter line
                         // throws, and the whole import returns null.
                         string[] lsSplit = lcInp.Split(',');
@@ -166,9 +166,9 @@ namespace cashandjournal
                     }
 
 
-                if (ns != null)
+                if (loReader != null)
                 {
-                    ns.Close();
+                    loReader.Close();
                 }
                 // The count covers the rows loaded from cmntable plus the rows added from the
                 // file.
@@ -177,11 +177,11 @@ namespace cashandjournal
                 {
                     loLdcommon.gcConn.Close();
                 }
-                if (ns != null)
+                if (loReader != null)
                 {
-                    ns.Dispose();
+                    loReader.Dispose();
                 }
-                ns = null;
+                loReader = null;
                 lcSql = null;
                 loDtpayable?.Rows?.Clear();
                 loDtpayable?.Dispose();
@@ -195,13 +195,13 @@ namespace cashandjournal
                 Int32 lnLine = 0; if (Regex.IsMatch(ex.StackTrace, @":line [0-9]+")) { if (Regex.Match(ex.StackTrace, @":line [0-9]+").Index > 0) { lnLine = Convert.ToInt32(ex.StackTrace.Substring(ex.StackTrace.IndexOf(":line ", 0) + 6)); } }
                 loLdcommon.gcErrormessage = @"Error: " + ex.Message + Environment.NewLine + "Problematic method: " + MethodBase.GetCurrentMethod().Name + "   Line: " + lnLine.ToString();  //version 1.1.0 added line number to display
                 loLdcommon.WriteToErrorLog(MethodBase.GetCurrentMethod().Name, ex.StackTrace, loLdcommon.gcErrormessage, loLdcommon.gcFirmnumber, loLdcommon.gcUserid, lcSql);
-                if (ns != null)
+                if (loReader != null)
                 {
-                    ns.Close();
+                    loReader.Close();
                 }
-                if (ns != null)
+                if (loReader != null)
                 {
-                    ns.Dispose();
+                    loReader.Dispose();
                 }
                 if (loLdcommon.gcConn.State == ConnectionState.Open)
                 {

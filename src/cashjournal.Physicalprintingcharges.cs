@@ -17,7 +17,7 @@ namespace cashandjournal
         /// </summary>
         public DataTable Physicalprintingcharges(Ldcommon.ldclasslibrary loLdcommon, DateTime tdStartdate, DateTime tdEnddate, string tcCgstchargecode, string tcSgstchargecode, string tcIgstchargecode, string tcUgstchargecode, string tcExchangecode, string tcBooktypecode)
         {
-            DataTable loillustrationtable = new DataTable();
+            DataTable loDatatable = new DataTable();
             string lodStrsql = string.Empty;
             try
             {
@@ -223,10 +223,10 @@ namespace cashandjournal
                 loCommand.Parameters.Add("end_date", OracleDbType.Date).Value = tdEnddate;
 
                 loLdcommon.moDataadapter = new Oracle.ManagedDataAccess.Client.OracleDataAdapter(loCommand);
-                loLdcommon.moDataadapter.Fill(loillustrationtable);
+                loLdcommon.moDataadapter.Fill(loDatatable);
                 // An empty result returns null, not an empty table; callers can tell this case
                 // from an error only by gcErrormessage.
-                if (loillustrationtable.Rows.Count == 0)
+                if (loDatatable.Rows.Count == 0)
                 {
                     loLdcommon.gcErrormessage = "No Records Exists";
                     if (loLdcommon.gcConn.State == ConnectionState.Open)
@@ -234,20 +234,20 @@ namespace cashandjournal
                         loLdcommon.gcConn.Close();
                     }
 
-                    loillustrationtable?.Dispose();
-                    loillustrationtable = null;
+                    loDatatable?.Dispose();
+                    loDatatable = null;
                     return null;
                 }
 
                 // No separator is added, so 12 rows gives "No of Rows Displayed12".
-                loLdcommon.gcErrormessage = "No of Rows Displayed" + loillustrationtable.Rows.Count.ToString();
+                loLdcommon.gcErrormessage = "No of Rows Displayed" + loDatatable.Rows.Count.ToString();
                 if (loLdcommon.gcConn.State == ConnectionState.Open)
                 {
                     loLdcommon.gcConn.Close();
                 }
 
                 lodStrsql = null;
-                return loillustrationtable;
+                return loDatatable;
             }
             catch (Exception ex)
             {

@@ -343,8 +343,8 @@ namespace cashandjournal
                 // The adapter is stored on loLdcommon so the finally block can dispose of it.
                 loLdcommon.moDataadapter = new OracleDataAdapter(lcSqlcommand, loLdcommon.gcConn);
                 loLdcommon.moDataadapter.Fill(loDatatable);
-                int tcnt = 0;
-                while (tcnt <= loDatatable.Rows.Count - 1)
+                int lnRow = 0;
+                while (lnRow <= loDatatable.Rows.Count - 1)
                 {
                     string lcCustomercode = string.Empty;
                     string lcCustomername = string.Empty;
@@ -353,27 +353,27 @@ namespace cashandjournal
                     // Only rows flagged 1 are decrypted with the data session. Other rows are
                     // copied as they are. Both paths are then trimmed and written back into the
                     // same columns.
-                    if (Convert.ToInt32(loDatatable.Rows[tcnt]["ckestat"]) == 1)
+                    if (Convert.ToInt32(loDatatable.Rows[lnRow]["ckestat"]) == 1)
                     {
-                        lcCustomercode = EncryptDecrypt(loDatatable.Rows[tcnt]["custcode"].ToString(), tnDatasessionid,loLdcommon);
-                        lcCustomername = EncryptDecrypt(loDatatable.Rows[tcnt]["ptname"].ToString(), tnDatasessionid, loLdcommon);
-                        lcAddress = EncryptDecrypt(loDatatable.Rows[tcnt]["address"].ToString(), tnDatasessionid, loLdcommon);
-                        lcKindattn = EncryptDecrypt(loDatatable.Rows[tcnt]["KINDATTN"].ToString(), tnDatasessionid, loLdcommon);
+                        lcCustomercode = EncryptDecrypt(loDatatable.Rows[lnRow]["custcode"].ToString(), tnDatasessionid,loLdcommon);
+                        lcCustomername = EncryptDecrypt(loDatatable.Rows[lnRow]["ptname"].ToString(), tnDatasessionid, loLdcommon);
+                        lcAddress = EncryptDecrypt(loDatatable.Rows[lnRow]["address"].ToString(), tnDatasessionid, loLdcommon);
+                        lcKindattn = EncryptDecrypt(loDatatable.Rows[lnRow]["KINDATTN"].ToString(), tnDatasessionid, loLdcommon);
                     }
                     else
                     {
                         // Convert.ToString turns DBNull into an empty string, so Trim below never
                         // sees null.
-                        lcCustomercode = Convert.ToString(loDatatable.Rows[tcnt]["custcode"]);
-                        lcCustomername = Convert.ToString(loDatatable.Rows[tcnt]["ptname"]);
-                        lcAddress = Convert.ToString(loDatatable.Rows[tcnt]["address"]);
-                        lcKindattn = Convert.ToString(loDatatable.Rows[tcnt]["KINDATTN"]);
+                        lcCustomercode = Convert.ToString(loDatatable.Rows[lnRow]["custcode"]);
+                        lcCustomername = Convert.ToString(loDatatable.Rows[lnRow]["ptname"]);
+                        lcAddress = Convert.ToString(loDatatable.Rows[lnRow]["address"]);
+                        lcKindattn = Convert.ToString(loDatatable.Rows[lnRow]["KINDATTN"]);
                     }
-                    loDatatable.Rows[tcnt]["custcode"] = lcCustomercode.Trim();
-                    loDatatable.Rows[tcnt]["ptname"] = lcCustomername.Trim();
-                    loDatatable.Rows[tcnt]["address"] = lcAddress.Trim();
-                    loDatatable.Rows[tcnt]["KINDATTN"] = lcKindattn.Trim();
-                    tcnt++;
+                    loDatatable.Rows[lnRow]["custcode"] = lcCustomercode.Trim();
+                    loDatatable.Rows[lnRow]["ptname"] = lcCustomername.Trim();
+                    loDatatable.Rows[lnRow]["address"] = lcAddress.Trim();
+                    loDatatable.Rows[lnRow]["KINDATTN"] = lcKindattn.Trim();
+                    lnRow++;
                 }
                 // On success the connection is closed here, and the finally block then disposes of
                 // it.

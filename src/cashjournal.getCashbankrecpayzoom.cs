@@ -25,10 +25,10 @@ namespace cashandjournal
             System.Data.DataSet loRetds = new System.Data.DataSet();
 
 
-            string lcedesc1;
-            string lcedesc2;
-            string lcedesc3;
-            string lcedesc4;
+            string lcActivitycode;
+            string lcActivityname;
+            string lcActivityobjectcode;
+            string lcActivityobjectname;
 
             try
             {
@@ -162,22 +162,22 @@ namespace cashandjournal
                     // Convert.ToInt32 throw.
                     if (Convert.ToInt32(laDt.Rows[i2]["lnId"]) == 1)
                     {
-                        lcedesc1 = replacespecialcharacters(laDt.Rows[i2]["lcActivityCode"].ToString(), 1, loLdcommon);
-                        lcedesc2 = replacespecialcharacters(laDt.Rows[i2]["lcActivityName"].ToString(), 1, loLdcommon);
-                        lcedesc3 = replacespecialcharacters(laDt.Rows[i2]["lcActivityObjectCode"].ToString(), 1, loLdcommon);
-                        lcedesc4 = replacespecialcharacters(laDt.Rows[i2]["lcActivityObjectName"].ToString(), 1, loLdcommon);
+                        lcActivitycode = replacespecialcharacters(laDt.Rows[i2]["lcActivityCode"].ToString(), 1, loLdcommon);
+                        lcActivityname = replacespecialcharacters(laDt.Rows[i2]["lcActivityName"].ToString(), 1, loLdcommon);
+                        lcActivityobjectcode = replacespecialcharacters(laDt.Rows[i2]["lcActivityObjectCode"].ToString(), 1, loLdcommon);
+                        lcActivityobjectname = replacespecialcharacters(laDt.Rows[i2]["lcActivityObjectName"].ToString(), 1, loLdcommon);
                     }
                     else
                     {
-                        lcedesc1 = System.Convert.ToString(laDt.Rows[i2]["lcActivityCode"]);
-                        lcedesc2 = System.Convert.ToString(laDt.Rows[i2]["lcActivityName"]);
-                        lcedesc3 = System.Convert.ToString(laDt.Rows[i2]["lcActivityObjectCode"]);
-                        lcedesc4 = System.Convert.ToString(laDt.Rows[i2]["lcActivityObjectName"]);
+                        lcActivitycode = System.Convert.ToString(laDt.Rows[i2]["lcActivityCode"]);
+                        lcActivityname = System.Convert.ToString(laDt.Rows[i2]["lcActivityName"]);
+                        lcActivityobjectcode = System.Convert.ToString(laDt.Rows[i2]["lcActivityObjectCode"]);
+                        lcActivityobjectname = System.Convert.ToString(laDt.Rows[i2]["lcActivityObjectName"]);
                     }
-                    laDt.Rows[i2]["lcActivityCode"] = lcedesc1.Trim();
-                    laDt.Rows[i2]["lcActivityName"] = lcedesc2.Trim();
-                    laDt.Rows[i2]["lcActivityObjectCode"] = lcedesc3.Trim();
-                    laDt.Rows[i2]["lcActivityObjectName"] = lcedesc4.Trim();
+                    laDt.Rows[i2]["lcActivityCode"] = lcActivitycode.Trim();
+                    laDt.Rows[i2]["lcActivityName"] = lcActivityname.Trim();
+                    laDt.Rows[i2]["lcActivityObjectCode"] = lcActivityobjectcode.Trim();
+                    laDt.Rows[i2]["lcActivityObjectName"] = lcActivityobjectname.Trim();
                 }
 
                 laDt.TableName = "Table1";

@@ -17,7 +17,7 @@ namespace cashandjournal
             string lcFilterquery = default;
             string lcBranchfilter = default;
             string lcExchaingefilter = default;
-            int lnOption = default;
+            int lnCount = default;
             string lcDatefilter = default;
             string lcProductfilter = default;
             string lcCondition = default;
@@ -70,22 +70,22 @@ namespace cashandjournal
                             // other login is limited to its own branch code.
                             if (loLdcommon.gnSubho == 1)
                             {
-                                lnOption = 0;
+                                lnCount = 0;
                                 // Up to 75 sub-branches, or an individual login, are listed
                                 // inline. A longer list is replaced by a subquery over the user's
                                 // logmast branches.
                                 if (loLdcommon.gaSubbranchho.Length <= 75 | loLdcommon.gnIndividuallogin == 1)
                                 {
                                     lcFilterquery = " AND loginmast.branchcode IN (";
-                                    lnOption = 0;
+                                    lnCount = 0;
                                     // The sub-branch array is read only up to its first blank
                                     // entry; the closing parenthesis follows the loop.
-                                    for (lnOption = 0; lnOption <= loLdcommon.gaSubbranchho.Length - 1; lnOption++)
+                                    for (lnCount = 0; lnCount <= loLdcommon.gaSubbranchho.Length - 1; lnCount++)
                                     {
-                                        lcFilterquery += "'" + loLdcommon.gaSubbranchho[lnOption] + "'";
-                                        if (lnOption + 1 <= loLdcommon.gaSubbranchho.Length - 1)
+                                        lcFilterquery += "'" + loLdcommon.gaSubbranchho[lnCount] + "'";
+                                        if (lnCount + 1 <= loLdcommon.gaSubbranchho.Length - 1)
                                         {
-                                            if (loLdcommon.gaSubbranchho[lnOption + 1].Trim() != string.Empty)
+                                            if (loLdcommon.gaSubbranchho[lnCount + 1].Trim() != string.Empty)
                                             {
                                                 lcFilterquery += ",";
                                             }
@@ -103,51 +103,51 @@ namespace cashandjournal
                                     // Introducer, then self.
                                     if (loLdcommon.gnFamilyfilter == 1 | loLdcommon.gnSubFamilyfilter == 1 | loLdcommon.gnDealerfilter == 1 | loLdcommon.gnTeamleaderfilter == 1 | loLdcommon.gnIntroducerfilter == 1 | loLdcommon.gnRelationshipfilter == 1 | loLdcommon.gnCurDealerfilter == 1 | loLdcommon.gnCurDealerfilter == 1 | loLdcommon.gnCrossdealerfilter == 1)
                                     {
-                                        lnOption = 0;
+                                        lnCount = 0;
                                         lcFilterquery += " AND (";
-                                        lnOption = 0;
-                                        for (lnOption = 0; lnOption <= loLdcommon.gaSubbranchcode.Length - 1; lnOption++)
+                                        lnCount = 0;
+                                        for (lnCount = 0; lnCount <= loLdcommon.gaSubbranchcode.Length - 1; lnCount++)
                                         {
                                             if (loLdcommon.gnFamilyfilter == 1)
                                             {
-                                                lcFilterquery += " (loginmast.influence = \'Family\' AND loginmast.iscode = " + "'" + loLdcommon.gaSubbranchcode[lnOption] + "'" + ")";
+                                                lcFilterquery += " (loginmast.influence = \'Family\' AND loginmast.iscode = " + "'" + loLdcommon.gaSubbranchcode[lnCount] + "'" + ")";
                                             }
                                             else if (loLdcommon.gnSubFamilyfilter == 1)
                                             {
-                                                lcFilterquery += " (loginmast.influence = \'SubFamily\' AND loginmast.iscode = " + "'" + loLdcommon.gaSubbranchcode[lnOption] + "'" + ")";
+                                                lcFilterquery += " (loginmast.influence = \'SubFamily\' AND loginmast.iscode = " + "'" + loLdcommon.gaSubbranchcode[lnCount] + "'" + ")";
                                             }
                                             else if (loLdcommon.gnDealerfilter == 1)
                                             {
-                                                lcFilterquery += " (loginmast.influence = \'Dealer\' AND loginmast.dealercode = " + "'" + loLdcommon.gaSubbranchcode[lnOption] + "'" + ")";
+                                                lcFilterquery += " (loginmast.influence = \'Dealer\' AND loginmast.dealercode = " + "'" + loLdcommon.gaSubbranchcode[lnCount] + "'" + ")";
                                             }
                                             else if (loLdcommon.gnCurDealerfilter == 1)
                                             {
-                                                lcFilterquery += " (loginmast.influence = \'Current Dealer\' AND loginmast.currentdealer = " + "'" + loLdcommon.gaSubbranchcode[lnOption] + "'" + ")";
+                                                lcFilterquery += " (loginmast.influence = \'Current Dealer\' AND loginmast.currentdealer = " + "'" + loLdcommon.gaSubbranchcode[lnCount] + "'" + ")";
                                             }
                                             // For cross branching
                                             else if (loLdcommon.gnCrossdealerfilter == 1)
                                             {
-                                                lcFilterquery += " (loginmast.influence = \'Dealer\' AND loginmast.dealercode = " + "'" + loLdcommon.gaSubbranchcode[lnOption] + "'" + " or loginmast.currentdealer = " + "'" + loLdcommon.gaSubbranchcode[lnOption] + "'" + ")";
+                                                lcFilterquery += " (loginmast.influence = \'Dealer\' AND loginmast.dealercode = " + "'" + loLdcommon.gaSubbranchcode[lnCount] + "'" + " or loginmast.currentdealer = " + "'" + loLdcommon.gaSubbranchcode[lnCount] + "'" + ")";
                                             }
                                             else if (loLdcommon.gnTeamleaderfilter == 1)
                                             {
-                                                lcFilterquery += " (loginmast.influence = \'Team\' AND loginmast.teamcode = " + "'" + loLdcommon.gaSubbranchcode[lnOption] + "'" + ")";
+                                                lcFilterquery += " (loginmast.influence = \'Team\' AND loginmast.teamcode = " + "'" + loLdcommon.gaSubbranchcode[lnCount] + "'" + ")";
                                             }
                                             else if (loLdcommon.gnIntroducerfilter == 1)
                                             {
-                                                lcFilterquery += " (loginmast.influence = \'Introducer\' AND loginmast.Orgintroducercode = " + "'" + loLdcommon.gaSubbranchcode[lnOption] + "'" + ")";
+                                                lcFilterquery += " (loginmast.influence = \'Introducer\' AND loginmast.Orgintroducercode = " + "'" + loLdcommon.gaSubbranchcode[lnCount] + "'" + ")";
                                             }
                                             else
                                             {
-                                                lcFilterquery += " (loginmast.influence = \'self\' AND loginmast.branchcode = " + "'" + loLdcommon.gaSubbranchcode[lnOption] + "'" + ")";
+                                                lcFilterquery += " (loginmast.influence = \'self\' AND loginmast.branchcode = " + "'" + loLdcommon.gaSubbranchcode[lnCount] + "'" + ")";
                                             }
 
                                             // As with the branch list, a blank code ends the OR
                                             // group; the parenthesis opened before the loop is
                                             // closed after it.
-                                            if (lnOption + 1 <= loLdcommon.gaSubbranchcode.Length - 1)
+                                            if (lnCount + 1 <= loLdcommon.gaSubbranchcode.Length - 1)
                                             {
-                                                if (loLdcommon.gaSubbranchcode[lnOption + 1].Trim() != string.Empty)
+                                                if (loLdcommon.gaSubbranchcode[lnCount + 1].Trim() != string.Empty)
                                                 {
                                                     lcFilterquery += " OR";
                                                 }

@@ -120,8 +120,6 @@ namespace cashandjournal
                 loLdcommon.moDataadapter.Fill(loDtrecolded);
 
 
-                int liRow = 1;
-                string lcbuffer = string.Empty;
                 loReader = File.OpenText(tcRecpayfile);
                 // The first line is a header and is discarded. If the file has no lines after it,
                 // the loop never runs and only the database rows are returned.
@@ -162,7 +160,6 @@ namespace cashandjournal
                             loRow["status"] = "Cspol Does not exist.";
                         }
                         loDtrecolded.Rows.Add(loRow);
-                        liRow++;
                     }
 
 
